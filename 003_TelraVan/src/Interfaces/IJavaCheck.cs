@@ -1,0 +1,9 @@
+namespace TelraVan.Interfaces
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class IJavaCheck
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace TelraVan.Interfaces
+{
+    /// <summary>
+    /// Gives access to the shared player context.
+    /// </summary>
+    public interface IPlayerAppContext
+    {
+        PlayerAppContext GetInstance();
+    }
+}

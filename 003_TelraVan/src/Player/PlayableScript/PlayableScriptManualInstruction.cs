@@ -1,0 +1,9 @@
+namespace TelraVan.Player.PlayableScript
+{
+    /// <summary>
+    /// Marker type for manual instructions.
+    /// </summary>
+    public class PlayableScriptManualInstruction : PlayableScriptBaseInstruction
+    {
+    }
+}

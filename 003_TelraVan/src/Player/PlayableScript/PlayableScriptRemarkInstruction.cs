@@ -1,0 +1,9 @@
+namespace TelraVan.Player.PlayableScript
+{
+    /// <summary>
+    /// Marker type for remark instructions.
+    /// </summary>
+    public class PlayableScriptRemarkInstruction : PlayableScriptBaseInstruction
+    {
+    }
+}

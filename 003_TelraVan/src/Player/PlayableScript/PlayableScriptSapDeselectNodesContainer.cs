@@ -1,0 +1,17 @@
+using Newtonsoft.Json;
+using System;
+
+
+namespace TelraVan.Player.PlayableScript
+{
+    /// <summary>
+    /// Marker container type with no members.
+    /// </summary>
+    [Serializable]
+    public class PlayableScriptSapDeselectNodesContainer : PlayableScriptSapInstruction
+    {
+
+    }
+   
+
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace TelraVan.Player.PlayableScript
+{
+    /// <summary>
+    /// Marker container type with no members.
+    /// </summary>
+    [Serializable]
+    public class PlayableScriptSapExpandNodesContainer : PlayableScriptSapInstruction
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace TelraVan.Player.PlayableScript
+{
+    [Serializable]
+    public abstract class PlayableScriptSapSelectDeselectRowsContainer : PlayableScriptSapInstruction
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using Newtonsoft.Json;
+using System;
+
+namespace TelraVan.Player.PlayableScript
+{
+    [Serializable]
+    public class PlayableScriptSapTreeColumn : PlayableScriptSapInstruction
+    {
+        /// <summary>
+        /// Name of the tree column.
+        /// </summary>
+        public string ColumnName { get; set; }
+    }
+}

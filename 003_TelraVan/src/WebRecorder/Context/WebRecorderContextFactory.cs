@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+
+namespace TelraVan.WebRecorder.Context
+{
+    /// <summary>
+    /// Both factory methods wrap a dictionary of rules files keyed by file name in a new
+    /// WebRecorderContext.
+    /// </summary>
+    public class WebRecorderContextFactory
+    {
+        public static WebRecorderContext CreateInstance()
+        {
+            RulesFilesReader filesReader = new RulesFilesReader();
+
+            // The false argument is passed to RulesFilesReader.Read; its meaning is defined by
+            // that reader.
+            Dictionary<string, RulesFile> rulesFilesByFileName = filesReader.Read(false);
+
+            return new WebRecorderContext(rulesFilesByFileName);
+        }
+
+        /// <summary>
+        /// Loads rules from the given folder rather than through the reader's default source.
+        /// </summary>
+        public static WebRecorderContext CreateInstanceFromDisk(string testRulesFolder)
+        {
+            RulesFilesReader filesReader = new RulesFilesReader();
+
+            Dictionary<string, RulesFile> rulesFilesByFileName = filesReader.ReadFromDisk(testRulesFolder);
+
+            return new WebRecorderContext(rulesFilesByFileName);
+        }
+    }
+}

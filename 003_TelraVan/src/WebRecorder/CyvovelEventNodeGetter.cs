@@ -1,0 +1,22 @@
+using HtmlAgilityPack;
+
+namespace TelraVan.WebRecorder
+{
+    public class CyvovelEventNodeGetter
+    {
+        /// <summary>
+        /// Returns the first marked node in document order, or null when none is marked.
+        /// </summary>
+        public HtmlNode GetCyvovelEventNode(HtmlDocument html)
+        {
+            var xpath = CommonConsts.XPATH_FOR_CYVOVEL_EVENT_NODE;
+            HtmlNodeCollection cyvovelEventElementsCollection = html.DocumentNode.SelectNodes(xpath);
+            if (cyvovelEventElementsCollection == null || cyvovelEventElementsCollection.Count <= 0)
+            {
+                return null;
+            }
+
+            return cyvovelEventElementsCollection[0];
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace TelraVan.WebRecorder.Model
+{
+    /// <summary>
+    /// Why a step was recorded as a dummy step.
+    /// </summary>
+    public enum DummyReason
+    {
+        NotDummy,
+        WebRawEventIframeNotFound,
+        ExceptionDuringWebEventGeneration,
+        ExceptionDuringWebActionGeneration,
+        ExceptionDuringStepGeneration,
+        /// <summary>
+        /// Fixed at 999, so adding members before it will not shift it.
+        /// </summary>
+        Unknown = 999
+    }
+}

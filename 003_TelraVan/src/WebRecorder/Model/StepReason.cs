@@ -1,0 +1,56 @@
+namespace TelraVan.WebRecorder.Model
+{
+    /// <summary>
+    /// Tracks a mouse click on a select element, from the click until the option is chosen.
+    /// </summary>
+    public enum MouseClickOnSelectStatus
+    {
+        NOT_SELECT,
+        CLICK_ON_SELECT,
+        CLICK_ON_OPTION,
+        SELECTED
+    }
+
+    /// <summary>
+    /// Why a recorded step was closed and a new one begun.
+    /// </summary>
+    public enum StepClosingReason
+    {
+        /// <summary>
+        /// The step stays open.
+        /// </summary>
+        DoNotClose,
+        LastWindowEvent,
+        DifferentWebApplication,
+        NavigationFlag,
+        NewScreenshotMissesAPreviousElementByImage,
+        NewScreenshotMissesAPreviousElementById,
+        /// <summary>
+        /// The Dummy members correspond to the DummyReason values.
+        /// </summary>
+        DummyExceptionDuringStepGeneration,
+        DummyExceptionDuringWebEventGeneration,
+        DummyExceptionDuringWebActionGeneration,
+        DummyIFrameNotFound,
+        DummyUnknown,
+        StopRecording,
+        Unknown,
+        /// <summary>
+        /// Moving into, out of or between tables, or between rows, closes the step.
+        /// </summary>
+        EnteredToTable,
+        ExitedFromTable,
+        MovedToAnotherTable,
+        MovedToAnotherRowInSameTable,
+        NewScreenshotNotSimilarToPrevOne,
+        SystemMessageAction,
+        SystemMessageActionMissesAPreviousElementById,
+        SystemMessageActionMissesAPreviousElementByImage,
+        DifferentTabTitle,
+        /// <summary>
+        /// Fallback handling of a web event closes the step.
+        /// </summary>
+        WebFallback,
+        WebFallbackNotSimilarScreen
+    }
+}

@@ -1,0 +1,13 @@
+namespace TelraVan.WebRecorder
+{
+    /// <summary>
+    /// Explicit values, with None equal to zero as the default.
+    /// </summary>
+    public enum WebRecorderBrowserType
+    {
+        None = 0,
+        Chrome = 1,
+        IE = 2,
+        Edge = 3
+    }
+}

@@ -1,0 +1,17 @@
+namespace Cyvovel.Model
+{
+    /// <summary>
+    /// Positions go clockwise from TopMiddle.
+    /// </summary>
+    public enum ClockwisePosition
+    {
+        TopMiddle,
+        TopRight,
+        CenterRight,
+        BottomRight,
+        BottomMiddle,
+        BottomLeft,
+        CenterLeft,
+        TopLeft
+    }
+}

@@ -1,0 +1,9 @@
+namespace WeltaRa.Data.Enums
+{
+    public enum FieldValidationStatus
+    {
+        PASS,
+        FAILED,
+        ERROR
+    }
+}

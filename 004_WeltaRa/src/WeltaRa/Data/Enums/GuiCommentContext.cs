@@ -1,0 +1,9 @@
+namespace WeltaRa.Data.Enums
+{
+    public enum GuiCommentContext
+    {
+        NEXT_STEP,
+        NEXT_ACTIVITY,
+        PREVIOUS_RESULT
+    }
+}

@@ -1,0 +1,10 @@
+namespace WeltaRa.Data.Enums
+{
+    public enum GuiSessionStatus
+    {
+        NO_SESSION,
+        VALID,
+        CLOSED_BY_USER,
+        KILLED
+    }
+}

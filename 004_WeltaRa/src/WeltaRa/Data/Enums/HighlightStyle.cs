@@ -1,0 +1,9 @@
+namespace WeltaRa.Data.Enums
+{
+    public enum HighlightStyle
+    {
+        YELLOW,
+        GREEN,
+        BLUE        
+    }
+}

@@ -1,0 +1,10 @@
+namespace WeltaRa.Data.Enums
+{
+    public enum MessageType
+    {
+        NONE,
+        ERROR,
+        WARNING,
+        INFO,
+    }
+}

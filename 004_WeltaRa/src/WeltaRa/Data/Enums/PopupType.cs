@@ -1,0 +1,8 @@
+namespace WeltaRa.Data.Enums
+{
+    public enum PopupType
+    {
+        INPUT,
+        OUTPUT
+    }
+}

@@ -1,0 +1,7 @@
+namespace WeltaRa.ExpressionResolver.Cyvovel
+{
+    public enum ExpressionResultStatus
+    {
+        PASSED, FAILED
+    }
+}

@@ -1,0 +1,9 @@
+namespace WeltaRa.ExpressionResolver.Domain
+{
+    public enum UnaryExpressionType
+    {
+        Not,
+        Negate,
+        BitwiseNot
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace WeltaRa.ExpressionResolver.Domain
+{
+    public enum ValueType
+    {
+        Integer,
+        String,
+        DateTime,
+        Float,
+        Boolean,
+        Long
+    }
+}

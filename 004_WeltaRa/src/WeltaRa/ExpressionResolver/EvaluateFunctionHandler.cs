@@ -1,0 +1,7 @@
+namespace WeltaRa.ExpressionResolver
+{
+    /// <summary>
+    /// Called with the function name; results go back through the args object.
+    /// </summary>
+    public delegate void EvaluateFunctionHandler(string name, FunctionArgs args);
+}

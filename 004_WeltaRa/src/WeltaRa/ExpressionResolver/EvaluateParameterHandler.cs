@@ -1,0 +1,4 @@
+namespace WeltaRa.ExpressionResolver
+{
+    public delegate void EvaluateParameterHandler(string name, ParameterArgs args);
+}

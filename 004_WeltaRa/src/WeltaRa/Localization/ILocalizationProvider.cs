@@ -1,0 +1,9 @@
+using System;
+
+namespace WeltaRa.Localization
+{
+    public interface ILocalizationProvider
+    {
+        String Translate(String key);
+    }
+}

@@ -1,0 +1,11 @@
+namespace WeltaRa.PlayerData
+{
+    public enum PlaybackWebActionType
+    {
+        UNKNOWN,
+        ENTER,
+        KEY,
+        CLICK,
+        SELECT
+    }
+}

@@ -1,0 +1,8 @@
+namespace WeltaRa.Utils
+{
+    public enum ScriptEngineType
+    {
+        UNKNOWN,
+        JINT
+    }
+}
