@@ -10,7 +10,6 @@ namespace Cyvovel.Model
     /// Each concrete action type must be listed here, or XmlSerializer cannot read or write it
     /// through an AbstractAction reference.
     /// </summary>
-    [XmlInclude(typeof(WebAction))]
     [XmlInclude(typeof(MouseAction))]
     [XmlInclude(typeof(DragAndDropAction))]
     [XmlInclude(typeof(ChainedActions))]

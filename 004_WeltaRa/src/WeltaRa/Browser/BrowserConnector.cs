@@ -477,7 +477,7 @@ namespace WeltaRa.Browser {
 		}
 
 		#region BrowserOpenedEventArgs
-		public class BrowserOpenedEventArgs : System.EventArgs {
+		public class BrowserOpenedEventArgs : global::System.EventArgs {
 			public WindowInfo WindowInfo { get; set; }
 		}
 		#endregion BrowserOpenedEventArgs

@@ -7,7 +7,7 @@ namespace WeltaRa.EnvironmentConnector
     /// One event element: a name plus an optional params list of param strings.
     /// </summary>
     [XmlRoot("event")]
-    [System.Serializable()]
+    [global::System.Serializable()]
     public class EnvironmentConnectorEvent
     {
         [XmlElement("name")]
@@ -22,7 +22,7 @@ namespace WeltaRa.EnvironmentConnector
     /// Root message; one connection can carry several events, handled in order.
     /// </summary>
     [XmlRoot("ConnectorRaiseEvent")]
-    [System.Serializable()]
+    [global::System.Serializable()]
     public class EnvironmentConnectorRaiseEvent
     {
         [XmlArray("events")]

@@ -1,3 +1,5 @@
+using NCalc;
+
 namespace WeltaRa.ExpressionResolver
 {
     /// <summary>

@@ -1,3 +1,5 @@
+using NCalc;
+
 namespace WeltaRa.ExpressionResolver
 {
     public delegate void EvaluateParameterHandler(string name, ParameterArgs args);

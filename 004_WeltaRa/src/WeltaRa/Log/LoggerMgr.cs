@@ -2,6 +2,7 @@ using NLog;
 using NLog.Config;
 using NLog.Targets;
 using NLog.Targets.Wrappers;
+using WeltaRa.Config;
 
 namespace WeltaRa.Log
 {

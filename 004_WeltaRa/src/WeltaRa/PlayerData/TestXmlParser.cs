@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using System.Text;
 using System.Xml;
 using NLog;
-using WeltaRa.Constants;
 using WeltaRa.Data.Enums;
 using WeltaRa.Text;
 using WeltaRa.Utils;
-using WeltaRa.Utils.log;
 using WeltaRa.Utils.xml;
-using WeltaRa.PlayerData.Models;
 
 namespace WeltaRa.PlayerData
 {
@@ -47,7 +44,7 @@ namespace WeltaRa.PlayerData
                     string sanitizedPlaybackXml = XmlSanitizeUtil.SanitizeXmlString(playbackData.playbackXml);
 
                     XmlDocument xmlDoc = new XmlDocument();
-                    var textReader = new System.IO.StringReader(sanitizedPlaybackXml);
+                    var textReader = new global::System.IO.StringReader(sanitizedPlaybackXml);
                     // With no resolver, external DTDs and entities referenced by the downloaded
                     // XML are not fetched during Load.
                     xmlDoc.XmlResolver = null;

@@ -53,13 +53,13 @@ public static class OptionTextMatcher
         }
         // Without a wildcard, the raw pattern is also accepted, so a label that literally contains
         // "\*" still matches.
-        return string.Equals(actual, Unescape(matcher), System.StringComparison.OrdinalIgnoreCase)
-            || string.Equals(actual, matcher.Pattern, System.StringComparison.OrdinalIgnoreCase);
+        return string.Equals(actual, Unescape(matcher), global::System.StringComparison.OrdinalIgnoreCase)
+            || string.Equals(actual, matcher.Pattern, global::System.StringComparison.OrdinalIgnoreCase);
     }
 
     private static string CollapseWhitespace(string text)
     {
-        return System.Text.RegularExpressions.Regex.Replace(text.Replace('\u00A0', ' '), @"\s+", " ").Trim();
+        return global::System.Text.RegularExpressions.Regex.Replace(text.Replace('\u00A0', ' '), @"\s+", " ").Trim();
     }
 
     /// <summary>
@@ -130,7 +130,7 @@ public static class OptionTextMatcher
         {
             // Options are trimmed but the target is not, so callers pass an already trimmed
             // target.
-            if (string.Equals(options[i]?.Trim(), target, System.StringComparison.OrdinalIgnoreCase))
+            if (string.Equals(options[i]?.Trim(), target, global::System.StringComparison.OrdinalIgnoreCase))
             {
                 return i;
             }

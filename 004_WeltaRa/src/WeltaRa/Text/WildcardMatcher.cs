@@ -112,6 +112,6 @@ public sealed class WildcardMatcher
             return _regex.IsMatch(candidate);
         }
         // Without a wildcard this is a case-insensitive substring test, so "b" matches "abc".
-        return candidate.Contains(_literal, System.StringComparison.OrdinalIgnoreCase);
+        return candidate.IndexOf(_literal, global::System.StringComparison.OrdinalIgnoreCase) >= 0;
     }
 }

@@ -6,7 +6,6 @@ using System.Net;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
-using System.Windows;
 using NLog;
 using WeltaRa.Config;
 using WeltaRa.Data.Enums;
@@ -52,9 +51,9 @@ namespace WeltaRa.WebSite
         private const int    UploadTimeout         = 900000;                         // 15 minutes
 
         // http handler server response constants
-        private static byte   _responseSuccess = System.Text.Encoding.UTF8.GetBytes("S")[0];
-        private static byte   _responseFailure = System.Text.Encoding.UTF8.GetBytes("F")[0];
-        private static byte   _responseNull    = System.Text.Encoding.UTF8.GetBytes("N")[0];
+        private static byte   _responseSuccess = global::System.Text.Encoding.UTF8.GetBytes("S")[0];
+        private static byte   _responseFailure = global::System.Text.Encoding.UTF8.GetBytes("F")[0];
+        private static byte   _responseNull    = global::System.Text.Encoding.UTF8.GetBytes("N")[0];
 
         #endregion
 
@@ -356,12 +355,11 @@ namespace WeltaRa.WebSite
         {
             if (sslPolicyErrors != SslPolicyErrors.None)
             {
-                System.Windows.MessageBox.Show("Server certificate could not be authenticated, player will shutdown", "Certificate error", MessageBoxButton.OK, MessageBoxImage.Error);
+                global::System.Windows.Forms.MessageBox.Show("Server certificate could not be authenticated, player will shutdown", "Certificate error", global::System.Windows.Forms.MessageBoxButtons.OK, global::System.Windows.Forms.MessageBoxIcon.Error);
                 _logger.Error(string.Format("Server certificate could not be authenticated, player will shutdown. error: {0}. Chain status: {1}", sslPolicyErrors, chain.ChainStatus));
 
-                System.Windows.Application.Current.Shutdown();
-                System.Windows.Forms.Application.Exit();
-                System.Environment.Exit(0);
+                global::System.Windows.Forms.Application.Exit();
+                global::System.Environment.Exit(0);
             }
             return true;
         }
@@ -539,7 +537,7 @@ namespace WeltaRa.WebSite
         /// </summary>
         private void SendServerRequestAsyncCallback(IAsyncResult asyncResult)
         {
-            var realResult = (System.Runtime.Remoting.Messaging.AsyncResult)asyncResult;
+            var realResult = (global::System.Runtime.Remoting.Messaging.AsyncResult)asyncResult;
             var realAsyncDelegate = (SendServerRequestAsyncDelegate)realResult.AsyncDelegate;
             var webSiteCallback = (IWebSiteCallback)realResult.AsyncState;
 
@@ -567,7 +565,7 @@ namespace WeltaRa.WebSite
                 throw new InvalidOperationException("end server request can be called only on async request with no callback");
             }
 
-            var sendServerRequestAsyncDelegate = ((SendServerRequestAsyncDelegate)(((System.Runtime.Remoting.Messaging.AsyncResult)webSiteAsyncResult.AsyncResult).AsyncDelegate));
+            var sendServerRequestAsyncDelegate = ((SendServerRequestAsyncDelegate)(((global::System.Runtime.Remoting.Messaging.AsyncResult)webSiteAsyncResult.AsyncResult).AsyncDelegate));
             return sendServerRequestAsyncDelegate.EndInvoke(webSiteAsyncResult.AsyncResult);
         }
 
@@ -652,7 +650,7 @@ namespace WeltaRa.WebSite
                 //log
                 _logger.Info("Response returned from " + CorporateFinals.CORPORATE_NAME + " server " + appResponse.GetType().Name + ": " + appResponse);
             }
-            catch (System.Runtime.Serialization.SerializationException ex)
+            catch (global::System.Runtime.Serialization.SerializationException ex)
             {
                 _logger.ErrorException("Error deserializing response.", ex);
                 throw new WebSiteProtocolException("The server returned a response in a bad format.", ex, appReq, appResponse);
@@ -667,8 +665,8 @@ namespace WeltaRa.WebSite
                 _logger.ErrorException("An unexpected error occurred during sending request to server", ex);
                 try
                 {
-                    System.Exception innerEx = ex.InnerException;
-                    System.Exception BaseException = ex.GetBaseException();
+                    global::System.Exception innerEx = ex.InnerException;
+                    global::System.Exception BaseException = ex.GetBaseException();
                     if (innerEx != null)
                     {
                         _logger.ErrorException("InnerException:" + innerEx.Message, innerEx);

@@ -257,7 +257,7 @@ namespace WeltaRa.Api.Impl
 			}
 		}
 
-		public Infra.WebSite.WebApplicationDetails OnBeforeRecording(IGuiInitializerContext context, List<Infra.WebSite.WebApplicationDetails> oracleAppplicationDetails)
+		public WeltaRa.WebSite.WebApplicationDetails OnBeforeRecording(IGuiInitializerContext context, List<WeltaRa.WebSite.WebApplicationDetails> oracleAppplicationDetails)
 		{
 			try
 			{

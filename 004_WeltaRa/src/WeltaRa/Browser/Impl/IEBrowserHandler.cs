@@ -24,7 +24,7 @@ namespace WeltaRa.Browser.Impl
             {
                 // The window is sized to the primary screen's working area, which leaves out the
                 // taskbar.
-                IEExplorerUtils.OpenExplorer(url, System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Width, System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Height);
+                IEExplorerUtils.OpenExplorer(url, global::System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Width, global::System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Height);
                 logger.Info("browser internet explorer opened with url " + url);
             }
             catch (Exception exc)

@@ -4,6 +4,7 @@ namespace WeltaRa.Data.Enums
     {
         NEXT_STEP,
         NEXT_ACTIVITY,
-        PREVIOUS_RESULT
+        PREVIOUS_RESULT,
+        RUNNER_ACTION
     }
 }

@@ -14,6 +14,16 @@ namespace WeltaRa.Data.Enums
         ERROR,
         SKIP_AND_IGNORE,
         SKIP_AND_MARK_AS_ERROR,
-        PAUSED
+        PAUSED,
+        Passed,
+        Failed,
+        RunFailed,
+        Error,
+        WinError,
+        SoftError,
+        Canceled,
+        PopUp,
+        Manual,
+        SkippedByUser
     }
 }

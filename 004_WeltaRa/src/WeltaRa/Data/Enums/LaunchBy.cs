@@ -13,6 +13,12 @@ namespace WeltaRa.Data.Enums
         WIDGETQC,
         WIDGETPANAYA,
         MYTEST_CYVOVEL,
-        MYTEST_QC
+        MYTEST_QC,
+        Other,
+        NONE,
+        Unknown,
+        SITE,
+        USER,
+        LAUNCH_SCRIPT
     }
 }

@@ -3,6 +3,8 @@ namespace WeltaRa.Data.Enums
     public enum PopupType
     {
         INPUT,
-        OUTPUT
+        OUTPUT,
+        NOTIFICATION,
+        ALERT
     }
 }

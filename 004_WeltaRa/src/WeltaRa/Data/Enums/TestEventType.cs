@@ -6,6 +6,7 @@ namespace WeltaRa.Data.Enums {
     /// </summary>
     public enum TestEventType {
         OPEN_DEFECT_IN_QC = 0,
-        OPEN_DEFECT_IN_CYVOVEL = 1
+        OPEN_DEFECT_IN_CYVOVEL = 1,
+        ADD_DEFECT = 2
     }
 }

@@ -646,7 +646,7 @@ namespace WeltaRa.Utils.Image
 
 		private void DrawDndArrow(Graphics graphics, Point arrowStartPoint, Color color)
 		{
-			System.Drawing.Pen myPen = new System.Drawing.Pen(color, 5);
+			global::System.Drawing.Pen myPen = new global::System.Drawing.Pen(color, 5);
 			myPen.EndCap = LineCap.ArrowAnchor;
 			graphics.DrawLine(myPen, arrowStartPoint.X, arrowStartPoint.Y, arrowStartPoint.X + this.MarkedImageConfiguration.DrawingDndArrowLength, arrowStartPoint.Y);
 		}
@@ -767,7 +767,7 @@ namespace WeltaRa.Utils.Image
 			return bluePen;
 		}
 
-		private void DrawKeyRectangleAndText(Graphics graphics, string text, Rectangle keyRectangle, System.Drawing.Color color)
+		private void DrawKeyRectangleAndText(Graphics graphics, string text, Rectangle keyRectangle, global::System.Drawing.Color color)
 		{
 			graphics.DrawRectangle(new Pen(color, 3), keyRectangle);
 			var keyLightBrush = new SolidBrush(Color.FromArgb(200, Color.White));
@@ -775,14 +775,14 @@ namespace WeltaRa.Utils.Image
 			DrawSpecialKeyText(graphics, text, keyRectangle);
 		}
 
-		private void DrawRightClickArcs(Graphics graphics, Rectangle surroundingBigRectangle, System.Drawing.Color fillColor, System.Drawing.Color bounaryColor)
+		private void DrawRightClickArcs(Graphics graphics, Rectangle surroundingBigRectangle, global::System.Drawing.Color fillColor, global::System.Drawing.Color bounaryColor)
 		{
 			// Left half pale and right half filled, showing the right button.
 			graphics.FillPie(new SolidBrush(Color.FromArgb(90, Color.White)), surroundingBigRectangle, 90, 180);
 			graphics.FillPie(new SolidBrush(fillColor), surroundingBigRectangle, 270, 180);
 			graphics.DrawEllipse(new Pen(bounaryColor, 1), surroundingBigRectangle);
 		}
-		private void drawTriangle(Graphics graphics, System.Drawing.Color color, PointF x1, PointF x2, PointF x3)
+		private void drawTriangle(Graphics graphics, global::System.Drawing.Color color, PointF x1, PointF x2, PointF x3)
 		{
 			var greenBrush = new SolidBrush(color);
 			var trianglePoints = new PointF[] { x1, x2, x3 };
@@ -790,7 +790,7 @@ namespace WeltaRa.Utils.Image
 			graphics.FillPolygon(greenBrush, trianglePoints, name);
 		}
 
-		private void drawTriangle(Graphics graphics, System.Drawing.Color color, PointF left, PointF right, int height, int verticalDirection)
+		private void drawTriangle(Graphics graphics, global::System.Drawing.Color color, PointF left, PointF right, int height, int verticalDirection)
 		{
 			var greenBrush = new SolidBrush(color);
 			// The apex is height px from the base midpoint, above it for -1 and below it for 1.
@@ -837,7 +837,7 @@ namespace WeltaRa.Utils.Image
 			graphics.DrawLine(pen, p1.X, p1.Y, p2.X, p2.Y);
 		}
 
-		private void DrawKeyClickRectangle(Graphics graphics, Rectangle actionIdRect, System.Drawing.Color fillColor, System.Drawing.Color boundaryColor, bool isSpecialKey)
+		private void DrawKeyClickRectangle(Graphics graphics, Rectangle actionIdRect, global::System.Drawing.Color fillColor, global::System.Drawing.Color boundaryColor, bool isSpecialKey)
 		{
 			var brush = new SolidBrush(fillColor);
 			graphics.FillRectangle(brush, actionIdRect);
@@ -847,7 +847,7 @@ namespace WeltaRa.Utils.Image
 			}
 		}
 
-		private void DrawKeyboardRectangle(Graphics graphics, Rectangle actionRectangle, System.Drawing.Color boundaryColor)
+		private void DrawKeyboardRectangle(Graphics graphics, Rectangle actionRectangle, global::System.Drawing.Color boundaryColor)
 		{
 			graphics.DrawRectangle(new Pen(boundaryColor, 1), actionRectangle);
 		}
@@ -859,13 +859,13 @@ namespace WeltaRa.Utils.Image
 			graphics.DrawEllipse(new Pen(boundaryColor, 1), actionIdRect);
 		}
 
-		private void DrawLeftClickEllipse(Graphics graphics, Rectangle surroundingBigRectangle, System.Drawing.Color fillColor, System.Drawing.Color boundaryColor)
+		private void DrawLeftClickEllipse(Graphics graphics, Rectangle surroundingBigRectangle, global::System.Drawing.Color fillColor, global::System.Drawing.Color boundaryColor)
 		{
 			graphics.FillEllipse(new SolidBrush(fillColor), surroundingBigRectangle);
 			graphics.DrawEllipse(new Pen(boundaryColor, 1), surroundingBigRectangle);
 		}
 
-		private void DrawDnDEllipse(Graphics graphics, Rectangle surroundingBigRectangle, System.Drawing.Color fillColor, System.Drawing.Color boundaryColor)
+		private void DrawDnDEllipse(Graphics graphics, Rectangle surroundingBigRectangle, global::System.Drawing.Color fillColor, global::System.Drawing.Color boundaryColor)
 		{
 			var brush = new SolidBrush(fillColor);
 			graphics.FillEllipse(brush, surroundingBigRectangle);
@@ -902,9 +902,9 @@ namespace WeltaRa.Utils.Image
 		}
 
 
-		private void DrawDoubleClickArc(Graphics graphics, System.Drawing.Rectangle actionIdRect, System.Drawing.Color color)
+		private void DrawDoubleClickArc(Graphics graphics, global::System.Drawing.Rectangle actionIdRect, global::System.Drawing.Color color)
 		{
-			var left = new System.Drawing.Rectangle(actionIdRect.X - 8, actionIdRect.Y, actionIdRect.Width, actionIdRect.Height);
+			var left = new global::System.Drawing.Rectangle(actionIdRect.X - 8, actionIdRect.Y, actionIdRect.Width, actionIdRect.Height);
 			Pen pen = new Pen(color, 5);
 			var startAngle = 105f;
 			var sweepAngle = 140f;

@@ -15,7 +15,7 @@ namespace WeltaRa.WebSite.RequestXml
          /// Excluded from the XML so only request data is sent to the server.
          /// </summary>
          [XmlIgnore]
-        public abstract System.Type ResponseType{
+        public abstract global::System.Type ResponseType{
             get;
         }
         [XmlIgnore]

@@ -15,7 +15,12 @@ namespace WeltaRa.WebSite.ResponseXml {
     public class IntResultResponse : AppBaseResponse {
         public int result;
     }
-    public class PlayerEmptyResponse : AppBaseResponse { }
+    public class PlayerEmptyResponse : AppBaseResponse {
+        /// <summary>
+        /// A shared empty reply; not serialized.
+        /// </summary>
+        public static readonly PlayerEmptyResponse VALID = new PlayerEmptyResponse();
+    }
 
     /// <summary>
     /// Every reply carries the server time, so replies of any shape expose it uniformly.

@@ -1,4 +1,3 @@
-using WeltaRa.Data.xml;
 using WeltaRa.Data.Enums;
 
 namespace WeltaRa.WebSite.ResponseXml

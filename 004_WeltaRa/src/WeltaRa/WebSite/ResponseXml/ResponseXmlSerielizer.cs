@@ -10,7 +10,7 @@ namespace WeltaRa.WebSite.ResponseXml
     public class ResponseXmlSerielizer
     {
       
-        public static AppBaseResponse deserielizeResponse(System.IO.Stream inputStream,Type responseType)
+        public static AppBaseResponse deserielizeResponse(global::System.IO.Stream inputStream,Type responseType)
         {
             AppBaseResponse retValue=null;
             string responseXmlStr = null;

@@ -1,4 +1,3 @@
-using WeltaRa.Data.xml;
 
 namespace WeltaRa.WebSite.ResponseXml
 {

@@ -1,0 +1,11 @@
+using System;
+
+namespace WeltaRa.EnvironmentConnector
+{
+    public class EnvironmentConnectorException : Exception
+    {
+        public EnvironmentConnectorException(string message) : base(message)
+        {
+        }
+    }
+}
