@@ -67,7 +67,7 @@ namespace SapGuiConnector
             SAPFEWSELib.GuiSession currentSession = comConnector.GetSession();
             // Sessions are matched by their id string. With no current session, the destroyed one
             // is never reported as current.
-            if (currentSession != null && Strings.Compare(session.Id, currentSession.Id) == 0)
+            if (currentSession != null && string.Compare(session.Id, currentSession.Id) == 0)
             {
                 isCurrentSession = true;
                 comConnector.InitSession(null);
@@ -86,6 +86,28 @@ namespace SapGuiConnector
             }
         }
 
+        /// <summary>
+        /// Hooks the application's session events to the handlers above.
+        /// </summary>
+        private void InitEventListeners()
+        {
+            logger.Debug("add event listeners to sap gui application");
+            app.CreateSession += GuiApplication_CreateSession;
+            app.DestroySession += GuiApplication_DestroySession;
+        }
+
+        /// <summary>
+        /// Unhooks what InitEventListeners hooked, so no application event reaches this listener
+        /// after the connector disconnects.
+        /// </summary>
+        internal void RemoveEventListeners()
+        {
+            if (app != null)
+            {
+                app.CreateSession -= GuiApplication_CreateSession;
+                app.DestroySession -= GuiApplication_DestroySession;
+            }
+        }
 
     }
 }

@@ -1475,5 +1475,243 @@ namespace SapGuiConnector
             }
             return res;
         }
+
+        /// <summary>
+        /// Writes one component as an element named elementName: its own attributes first, then
+        /// what its kind adds (scroll positions, shell, table, menubar or window data), then, on a
+        /// full write with writeChildren set, its children. A partial write (fullWrite false) keeps
+        /// to what identifies the component and its current state. While an end-request event is
+        /// written, every component written goes into the screen map. A null component writes
+        /// nothing, and neither does a dialog shell on SAP GUI versions whose dialog shells are not
+        /// recorded.
+        /// </summary>
+        internal void WriteComponent(SAPFEWSELib.GuiComponent comp, bool fullWrite, String elementName, bool writeChildren)
+        {
+            if (comp == null || (comp is SAPFEWSELib.GuiDialogShell && !isGuiDialogShellRecorded))
+            {
+                return;
+            }
+            try
+            {
+                writer.WriteStartElement(elementName);
+                WriteCurrentComponentData(comp, fullWrite);
+                if (screenMap != null)
+                {
+                    screenMap.Add(comp.Name, comp.TypeAsNumber, comp.Id);
+                }
+                if (comp is SAPFEWSELib.GuiUserArea)
+                {
+                    // Written as hscrollPosition and vscrollPosition, like the table's attribute.
+                    SAPFEWSELib.GuiUserArea userArea = (SAPFEWSELib.GuiUserArea)comp;
+                    if (userArea.HorizontalScrollbar != null)
+                        WriteGuidScrollbarData(userArea.HorizontalScrollbar, "h");
+                    if (userArea.VerticalScrollbar != null)
+                        WriteGuidScrollbarData(userArea.VerticalScrollbar, "v");
+                }
+
+                if (comp is SAPFEWSELib.GuiShell)
+                {
+                    WriteGuiShellData((SAPFEWSELib.GuiShell)comp, fullWrite);
+                }
+                else if (comp is SAPFEWSELib.GuiTableControl)
+                {
+                    WriteTable((SAPFEWSELib.GuiTableControl)comp, fullWrite);
+                }
+                else if (comp is SAPFEWSELib.GuiMenubar)
+                {
+                    WriteMenubar((SAPFEWSELib.GuiMenubar)comp, fullWrite);
+                }
+                else if (comp is SAPFEWSELib.GuiFrameWindow)
+                {
+                    WriteWindow((SAPFEWSELib.GuiFrameWindow)comp, fullWrite, writeChildren);
+                }
+
+                if (fullWrite && writeChildren && comp is SAPFEWSELib.GuiVContainer)
+                {
+                    WriteContainerData((SAPFEWSELib.GuiVContainer)comp);
+                }
+            }
+            finally
+            {
+                writer.WriteEndElement();
+            }
+        }
+
+        /// <summary>
+        /// Writes the component's own attributes onto the element that is open, so it must run
+        /// before any child element: id, name, type, type number, whether it is a container, and
+        /// for visual components their text, whether they can be changed, their screen position
+        /// and the value of check boxes, radio buttons, combo boxes and tab strips. A full write
+        /// adds the tooltip.
+        /// </summary>
+        private void WriteCurrentComponentData(SAPFEWSELib.GuiComponent comp, bool fullWrite)
+        {
+            writer.WriteAttributeString("id", comp.Id);
+            writer.WriteAttributeString("name", comp.Name);
+            writer.WriteAttributeString("type", comp.Type);
+            writer.WriteAttributeString("typeNumber", comp.TypeAsNumber.ToString());
+            writer.WriteAttributeString("containerType", (comp is SAPFEWSELib.GuiVContainer || comp is SAPFEWSELib.GuiContainer) ? "true" : "false");
+            if (comp is SAPFEWSELib.GuiVComponent)
+            {
+                SAPFEWSELib.GuiVComponent vcomp = (SAPFEWSELib.GuiVComponent)comp;
+                writer.WriteAttributeString("text", vcomp.Text);
+                writer.WriteAttributeString("changeable", Conversions.ToString(vcomp.Changeable));
+                writer.WriteAttributeString("left", vcomp.ScreenLeft.ToString());
+                writer.WriteAttributeString("top", vcomp.ScreenTop.ToString());
+                writer.WriteAttributeString("width", vcomp.Width.ToString());
+                writer.WriteAttributeString("height", vcomp.Height.ToString());
+                if (fullWrite)
+                {
+                    writer.WriteAttributeString("tooltip", vcomp.Tooltip);
+                }
+            }
+
+            if (comp is SAPFEWSELib.GuiCheckBox)
+            {
+                writer.WriteAttributeString("selected", Conversions.ToString(((SAPFEWSELib.GuiCheckBox)comp).Selected));
+            }
+            else if (comp is SAPFEWSELib.GuiRadioButton)
+            {
+                writer.WriteAttributeString("selected", Conversions.ToString(((SAPFEWSELib.GuiRadioButton)comp).Selected));
+            }
+            else if (comp is SAPFEWSELib.GuiComboBox)
+            {
+                writer.WriteAttributeString("key", ((SAPFEWSELib.GuiComboBox)comp).Key);
+            }
+            else if (comp is SAPFEWSELib.GuiTabStrip)
+            {
+                SAPFEWSELib.GuiTab selectedTab = ((SAPFEWSELib.GuiTabStrip)comp).SelectedTab;
+                if (selectedTab != null)
+                {
+                    writer.WriteAttributeString("selectedTab", selectedTab.Id);
+                }
+            }
+        }
+
+        /// <summary>
+        /// On a list-processing screen the list lines are plain labels and check boxes whose ids
+        /// end in [column,row]. The changed component is written, then every other component with
+        /// text on the same row of its container as rowComponent elements, so the row can be
+        /// recognised again.
+        /// </summary>
+        private void WriteComponentForListProcessing(SAPFEWSELib.GuiComponent component, SAPFEWSELib.GuiSession session)
+        {
+            WriteComponent(component, false, "component", false);
+            if (component != null && component.Parent is SAPFEWSELib.GuiVContainer)
+            {
+                String rowNumber = GetRowNumberFromId(component.Id);
+                if (rowNumber.Length > 0)
+                {
+                    SAPFEWSELib.GuiVContainer container = (SAPFEWSELib.GuiVContainer)component.Parent;
+                    for (int i = 0, loopTo = GetChildrenCount(container) - 1; i <= loopTo; i++)
+                    {
+                        SAPFEWSELib.GuiComponent child = GetChild(container, i);
+                        if (child.Id != component.Id && string.Equals(GetRowNumberFromId(child.Id), rowNumber)
+                            && child is SAPFEWSELib.GuiVComponent && !string.IsNullOrEmpty(((SAPFEWSELib.GuiVComponent)child).Text))
+                        {
+                            WriteComponent(child, true, "rowComponent", false);
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Writes a tree node as an element named elementName: key, path, text, parent key and
+        /// folder state; an empty key writes nothing. With writeChildNodes the displayed children
+        /// of an expanded folder follow as childNode elements, and theirs in turn. With
+        /// writeParents the node's parents follow as parentNode elements, nearest first. While a
+        /// tree map is being built, each node written goes into it.
+        /// </summary>
+        private void WriteTreeNode(String elementName, SAPFEWSELib.GuiTree tree, String nodeKey, bool writeChildNodes, bool writeParents)
+        {
+            if (string.IsNullOrEmpty(nodeKey))
+            {
+                return;
+            }
+            String path = tree.GetNodePathByKey(nodeKey);
+            String text = tree.GetNodeTextByKey(nodeKey);
+            bool isFolder = tree.IsFolder(nodeKey);
+            bool isExpanded = isFolder && tree.IsFolderExpanded(nodeKey);
+            if (treemap != null)
+            {
+                treemap.AddToMap(nodeKey, text);
+            }
+            try
+            {
+                writer.WriteStartElement(elementName);
+                writer.WriteAttributeString("key", nodeKey);
+                writer.WriteAttributeString("path", path);
+                writer.WriteAttributeString("text", text);
+                writer.WriteAttributeString("parentKey", tree.GetParent(nodeKey));
+                writer.WriteAttributeString("isFolder", Conversions.ToString(isFolder));
+                writer.WriteAttributeString("isExpanded", Conversions.ToString(isExpanded));
+                if (writeParents)
+                {
+                    String parentKey = tree.GetParent(nodeKey);
+                    while (!string.IsNullOrEmpty(parentKey))
+                    {
+                        writer.WriteStartElement("parentNode");
+                        writer.WriteAttributeString("key", parentKey);
+                        writer.WriteAttributeString("text", tree.GetNodeTextByKey(parentKey));
+                        writer.WriteEndElement();
+                        parentKey = tree.GetParent(parentKey);
+                    }
+                }
+                if (writeChildNodes && isExpanded)
+                {
+                    // Children are reached by their 1-based paths below this node's path.
+                    for (int i = 1, loopTo = tree.GetNodeChildrenCount(nodeKey); i <= loopTo; i++)
+                    {
+                        String childKey = tree.GetNodeKeyByPath(path + "\\" + i);
+                        if (!string.IsNullOrEmpty(childKey) && ShouldWriteTreeNode(tree, childKey))
+                        {
+                            WriteTreeNode("childNode", tree, childKey, true, false);
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                writer.WriteEndElement();
+            }
+        }
+
+        /// <summary>
+        /// Writes the component that had the focus when the request started (tracked through the
+        /// focus-change events) as a focusedComponent element between the events, partially and
+        /// without children. Nothing is written when no focus is tracked or the component is gone.
+        /// </summary>
+        internal void WriteFocusedComponent(SAPFEWSELib.GuiSession session)
+        {
+            if (session != null && !string.IsNullOrEmpty(this.FocusedComponentId))
+            {
+                SAPFEWSELib.GuiComponent focused = session.FindById(this.FocusedComponentId, false);
+                WriteComponent(focused, false, "focusedComponent", false);
+                writer.Flush();
+            }
+        }
+
+        /// <summary>
+        /// Remembers when writing an event started. StartEvent and EndEvent pair this with
+        /// EndDurationCounter, so nested starts are popped in reverse order.
+        /// </summary>
+        private void StartDurationCounter()
+        {
+            startDurations.Push(DateTime.Now);
+        }
+
+        /// <summary>
+        /// Pops the start time of the event just closed and logs how long writing it took.
+        /// </summary>
+        private void EndDurationCounter()
+        {
+            if (startDurations.Count > 0)
+            {
+                DateTime start = startDurations.Pop();
+                if (logger.IsDebugEnabled)
+                    logger.Debug("event written in " + GetDateDiff(start, DateTime.Now) + " (h:m:s)");
+            }
+        }
     }
 }

@@ -89,9 +89,10 @@ namespace SapGuiConnector
         /// <summary>
         /// Attaches to the running SAP GUI through the Running Object Table and obtains its
         /// scripting engine. Throws if neither lookup yields the SAPGUI object, or if the engine is
-        /// null. The listeners are only created once the engine exists.
+        /// null. The listeners are only created once the engine exists. A host that already holds
+        /// the scripting engine passes it as app, and the Running Object Table is not asked.
         /// </summary>
-        public SapGuiCOMConnector(bool enableRecorder, bool isWriteXmlToLogVal, RecorderPerformanceStatistics recorderStatistics, List<SapRecorderOption> sapRecorderOptions)
+        public SapGuiCOMConnector(bool enableRecorder, bool isWriteXmlToLogVal, RecorderPerformanceStatistics recorderStatistics, List<SapRecorderOption> sapRecorderOptions, GuiApplication app = null)
         {
             // Overrides currentScreenMap per screen. inits by script/control_id
             currentScreenMap =null;
@@ -113,7 +114,7 @@ namespace SapGuiConnector
                 }
                 // First attempt is the standard COM GetObject by ROT name. A failure is only
                 // logged, so the wrapper fallback below still runs.
-                guiObj = RuntimeHelpers.GetObjectValue(Interaction.GetObject("SAPGUI"));
+                guiObj = RuntimeHelpers.GetObjectValue(app ?? Interaction.GetObject("SAPGUI"));
             }
             catch (Exception exception)
             {
@@ -163,7 +164,7 @@ namespace SapGuiConnector
                 logger.Debug("Obtain SAPGUI Scripting-Engine ...");
                 // GetScriptingEngine is called through late binding because the ROT object is only
                 // known as object.
-                this.app = (GuiApplication)
+                this.app = app ?? (GuiApplication)
                     NewLateBinding.LateGet(guiObj, null, "GetScriptingEngine", new object[0], null, null, null);
                 if (recorderStatistics != null)
                 {
@@ -394,6 +395,23 @@ namespace SapGuiConnector
         public void ActivateSap()
         {
             ActivateSap(GetSession());
+        }
+
+        /// <summary>
+        ///Desc:   Activates the SAP main window of the given session: a minimized window is restored
+        ///        first, then it gets the focus
+        ///</summary>
+        internal void ActivateSap(GuiSession session)
+        {
+            GuiMainWindow window = GetMainWindow(session);
+            if (window != null)
+            {
+                if (window.Iconic)
+                {
+                    window.Restore();
+                }
+                window.SetFocus();
+            }
         }
 
         
@@ -662,6 +680,21 @@ namespace SapGuiConnector
             return GetStatusBar(GetSession());
         }
 
+        /// <summary>
+        ///Desc:   Gets the status bar of the session's main window, which shows the messages of every
+        ///        screen; null without a session or status bar
+        ///</summary>
+        internal static GuiStatusbar GetStatusBar(GuiSession session)
+        {
+            GuiStatusbar statusBar = null;
+            if (session != null)
+            {
+                statusBar = (GuiStatusbar) ((ISapSessionTarget) session).FindById("wnd[0]/sbar", false);
+            }
+
+            return statusBar;
+        }
+
         public void SetHorizontalScrollPosition(int scrollPosition)
         {
             // Scrolls the user area of the current session. The position is passed to the
@@ -791,6 +824,14 @@ namespace SapGuiConnector
         {
             GuiSession ses = GetSession();
             return GetUserArea(ses);
+        }
+
+        /// <summary>
+        ///Desc:   Gets the user area (the scrollable screen content) of the session's active window
+        ///</summary>
+        private GuiUserArea GetUserArea(GuiSession ses)
+        {
+            return (GuiUserArea) ses.ActiveWindow.FindById("usr", false);
         }
 
         /// <summary>

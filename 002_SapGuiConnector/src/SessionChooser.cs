@@ -30,6 +30,57 @@ namespace SapGuiConnector
         }
 
         /// <summary>
+        /// Walks every session of every connection, in collection order, and fills both lists in
+        /// step: the session and the text shown for it.
+        /// </summary>
+        private void BuildCurrentSessionList()
+        {
+            currentSessionStrings = new List<string>();
+            currentSessions = new List<GuiSession>();
+            GuiApplication app = comConnector.app;
+            for (int idx = 0; idx <= app.Connections.Count - 1; idx++)
+            {
+                GuiConnection connection = (GuiConnection)app.Connections.Item(idx);
+                if (connection != null)
+                {
+                    for (int idx1 = 0; idx1 <= connection.Sessions.Count - 1; idx1++)
+                    {
+                        GuiSession session = (GuiSession)connection.Sessions.Item(idx1);
+                        if (session != null)
+                        {
+                            currentSessions.Add(session);
+                            currentSessionStrings.Add(BuildSessionString(comConnector, session, session.Info.SessionNumber));
+                        }
+                    }
+                }
+            }
+            logger.Info("found " + currentSessions.Count + " sessions");
+        }
+
+        /// <summary>
+        /// The text a user recognises a session by, as SAP GUI shows it in the status bar: system,
+        /// session number in brackets and client, then user and transaction. Example:
+        /// "PRD (2) 100 BOB VA01". The text comes from the session alone; the connector is not read.
+        /// </summary>
+        internal static string BuildSessionString(SapGuiCOMConnector comConnector, GuiSession session, int sessionNumber)
+        {
+            GuiSessionInfo info = session.Info;
+            return info.SystemName + " (" + sessionNumber + ") " + info.Client + " " + info.User + " " + info.Transaction;
+        }
+
+        /// <summary>
+        /// Forgets the sessions listed by the last GetCurrentSesssions call. They are not released
+        /// here: the chosen one is still the connector's session, and the connector releases it
+        /// in its own Disconnect, which runs after this one.
+        /// </summary>
+        public void Disconnect()
+        {
+            logger.Info("disconnect session chooser");
+            currentSessions = null;
+            currentSessionStrings = null;
+        }
+
+        /// <summary>
         /// The index must be valid for the lists filled by the last GetCurrentSesssions call. A
         /// session counts as logged in only when it has session info and a non-empty user name.
         /// </summary>

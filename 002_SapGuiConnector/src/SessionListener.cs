@@ -330,5 +330,37 @@ namespace SapGuiConnector
             logger.Debug("After handling focus change event");
         }
 
+        /// <summary>
+        /// Hooks the session's events to the handlers above. Without a session nothing is hooked.
+        /// </summary>
+        private void InitEventListeners()
+        {
+            if (session != null)
+            {
+                logger.Debug("add event listeners to session " + session.Id);
+                session.StartRequest += GuiSession_StartRequest;
+                session.EndRequest += GuiSession_EndRequest;
+                session.Change += GuiSession_Change;
+                session.ContextMenu += GuiSession_ContextMenu;
+                session.FocusChanged += GuiSession_FocusChange;
+            }
+        }
+
+        /// <summary>
+        /// Unhooks what InitEventListeners hooked on the current session, if any.
+        /// </summary>
+        private void RemoveEventListeners()
+        {
+            if (session != null)
+            {
+                logger.Debug("remove event listeners from session " + session.Id);
+                session.StartRequest -= GuiSession_StartRequest;
+                session.EndRequest -= GuiSession_EndRequest;
+                session.Change -= GuiSession_Change;
+                session.ContextMenu -= GuiSession_ContextMenu;
+                session.FocusChanged -= GuiSession_FocusChange;
+            }
+        }
+
     }
 }
