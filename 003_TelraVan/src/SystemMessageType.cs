@@ -12,6 +12,8 @@ namespace TelraVan
         Information,
         Warning,
         Confirmation,
-        Unknown
+        Unknown,
+        Info = Information,
+        NavigationError
     }
 }

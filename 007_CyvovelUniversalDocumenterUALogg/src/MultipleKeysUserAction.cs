@@ -43,7 +43,7 @@ namespace Cyvovel.UniversalDocumenter.UALogger
       set { }
     }
 
-    public override Infra.Utils.win.WindowInfo WindowInfo
+    public override WeltaRa.Utils.win.WindowInfo WindowInfo
     {
       get { return OriginalActions[0].WindowInfo; }
       set { }

@@ -11,6 +11,7 @@ using TelraVan.WebRecorder.Model;
 using EventListener.Common;
 using NLog;
 using WebRecorderUtils;
+using WebRecorder.Utils;
 using StrUtils = WebRecorderUtils.StrUtils;
 
 namespace PlatformConnector

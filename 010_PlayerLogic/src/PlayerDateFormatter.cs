@@ -60,7 +60,7 @@ namespace PlayerLogic
             {
                 PluginTypeCalculator calc = new PluginTypeCalculator();
 
-                if (calc.Calculate(Instruction) == PlayableScriptPluginType.SAP_EXTENDED)
+                if (calc.Calculate(Instruction) == PlayableScriptPluginType.SAP)
                 {
                     UserFormatsData userFormats = PlayerAppContext.GetInstance().CurrentUserFormats;
                     if (userFormats != null && userFormats.DateFormat != null)
@@ -82,7 +82,7 @@ namespace PlayerLogic
         {
             PluginTypeCalculator calc = new PluginTypeCalculator();
 
-            if (calc.Calculate(Instruction) == PlayableScriptPluginType.SAP_EXTENDED)
+            if (calc.Calculate(Instruction) == PlayableScriptPluginType.SAP)
             {
                 return GetSapDate();
             }

@@ -5,7 +5,6 @@ using WeltaRa.Browser;
 using WeltaRa.Config;
 using WeltaRa.Data;
 using WeltaRa.Data.Enums;
-using WeltaRa.IPlayer;
 using WeltaRa.Utils;
 using WeltaRa.WebSite;
 using NLog;

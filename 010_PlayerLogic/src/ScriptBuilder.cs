@@ -157,7 +157,7 @@ namespace PlayerLogic
                 if (instruction != null && instruction.Variables != null && instruction.Variables.FirstOrDefault(x => x.Value != null && x.Value.ToLower().Equals("password")) != null 
                     || (instruction is PlayableScriptWebInstruction && 
                     ((PlayableScriptWebInstruction)instruction).DomElementType != null && 
-                    ((PlayableScriptWebInstruction)instruction).DomElementType.ToLower().Equals("password") && ((PlayableScriptWebInstruction)instruction).ActionType == PlayableScriptWebActionType.Typing))
+                    ((PlayableScriptWebInstruction)instruction).DomElementType.ToLower().Equals("password") && ((PlayableScriptWebInstruction)instruction).ActionType == PlayableScriptWebActionType.KEY))
                 {
                     if(instruction.DisplayText != null && instruction.DisplayText.Contains("{input}"))
                         instruction.DisplayText = instruction.DisplayText.Replace("{input}", "********");

@@ -397,7 +397,7 @@ namespace PlayerLogic
         {
             // A Windows error or a soft error does not stop auto play. Only Done and these two
             // statuses continue.
-            return instructionRunCompletedResult.RunStatus == InstructionRunStatus.Done || instructionRunCompletedResult.RunStatus == InstructionRunStatus.WinError
+            return instructionRunCompletedResult.RunStatus == InstructionRunStatus.Passed || instructionRunCompletedResult.RunStatus == InstructionRunStatus.WinError
                 || instructionRunCompletedResult.RunStatus == InstructionRunStatus.SoftError;
         }
 
@@ -444,7 +444,7 @@ namespace PlayerLogic
             instruction.IsExecutable = false;
             // Disables the nested instructions recursively as well, so none of its
             // sub-instructions run.
-            instruction.InstructionsSet.ForEach(SetInstructionAsUnexecutable);
+            instruction.InstructionsSet?.ForEach(SetInstructionAsUnexecutable);
         }
 
         private void FirePlayCompletedEvent(Exception exception)

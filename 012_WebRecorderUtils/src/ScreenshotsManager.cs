@@ -9,6 +9,7 @@ using AForge.Imaging;
 using AForge.Imaging.Filters;
 using WeltaRa.Config;
 using WeltaRa.Utils;
+using WeltaRa.Utils.Image;
 using Cyvovel.Model;
 using TelraVan.WebRecorder.Context;
 

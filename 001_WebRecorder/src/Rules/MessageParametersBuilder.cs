@@ -13,7 +13,6 @@ using TelraVan.WebRecorder;
 using TelraVan.WebRecorder.Model;
 using WebRecorder.Common.Context;
 using EventListener.Common;
-using EventListener.Common.Entities;
 namespace WebRecorder.Rules
 {
     public class MessageParametersBuilder : IMessageParametersBuilder

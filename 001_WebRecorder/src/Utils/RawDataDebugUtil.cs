@@ -54,7 +54,7 @@ namespace WebRecorder.Utils
         /// Writes the rule as JSON, then a blank line, then the rules file name, so one file ties
         /// the rule to its source.
         /// </summary>
-        public static void SaveJsonRuleToTempFile(WebRecorder.Common.Context.RuleObject rule, string folderPath, string ruleFileName) {
+        public static void SaveJsonRuleToTempFile(global::WebRecorder.Common.Context.RuleObject rule, string folderPath, string ruleFileName) {
             string htmlFileName = string.Format(JSON_RULE_FILE_PREFIX, Guid.NewGuid());
 
             using (StreamWriter writer = new StreamWriter(Path.Combine(folderPath, htmlFileName))) {

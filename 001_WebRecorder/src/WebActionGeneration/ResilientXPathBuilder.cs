@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using HtmlAgilityPack;
 using PlayerLogic.WebPlayer.WebSelectors;
@@ -153,7 +156,7 @@ public static class ResilientXPathBuilder
     {
         var classAttr = node.GetAttributeValue("class", string.Empty) ?? string.Empty;
         return classAttr
-            .Split(' ', StringSplitOptions.RemoveEmptyEntries)
+            .Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)
             .Where(c => !CaptureMarkers.Contains(c) && IsStable(c))
             .Distinct()
             .Take(6);

@@ -24,6 +24,7 @@ using WebRecorder.Utils;
 using WebRecorder.WebStepGeneration;
 using Screenshot = Cyvovel.Model.Screenshot;
 using CommandTypes = TelraVan.Player.Commands.CommandTypes;
+using HtmlDocument = HtmlAgilityPack.HtmlDocument;
 
 namespace WebRecorder.WebActionGeneration
 {
@@ -1459,7 +1460,7 @@ namespace WebRecorder.WebActionGeneration
             {
                 Evidence = "Sleep for {Seconds} seconds",
                 WebEvent = webEvent,
-                Command = CommandTypes.Sleep,
+                Command = CommandTypes.SLEEP,
                 MessageParameters = MessageParameters
             };
 

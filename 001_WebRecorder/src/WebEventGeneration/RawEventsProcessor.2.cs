@@ -6,7 +6,6 @@ using EventListener;
 using EventListener.Common;
 using Cyvovel.Model;
 using TelraVan.WebRecorder.Context;
-using TelraVan.WebRecorder.Login;
 using TelraVan.WebRecorder.Model;
 using NLog;
 using TelraVan.WebRecorder;

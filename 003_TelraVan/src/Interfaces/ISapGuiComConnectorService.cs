@@ -1,4 +1,3 @@
-using WeltaRa.Data.DataContracts;
 using WeltaRa.Data.Enums;
 using WeltaRa.PlayerData;
 using Cyvovel.Player.Common;

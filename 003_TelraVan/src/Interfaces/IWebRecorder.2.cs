@@ -7,19 +7,13 @@ namespace TelraVan.Interfaces
     /// <summary>
     /// IWebRecorder interface. 
     /// </summary>
-    public interface IWebRecorder
+    public partial interface IWebRecorder
     {
         /// <summary>
         /// Start the web recorder.
         /// </summary>
         void Start();
 
-        /// <summary>
-        /// Updates the web documenter status.
-        /// </summary>
-        /// <param name="documenterStatus">The documenter status.</param>
-        void UpdateWebDocumenterStatus(WebDocumenterStatus documenterStatus);
-        
         /// <summary>
         /// resumes recoriding.
         /// </summary>
@@ -51,11 +45,6 @@ namespace TelraVan.Interfaces
         /// </summary>
         ChromeExtensionStatus validateChromeExtensionStatus();
        
-        /// <summary>
-        /// Determines whether this instance is recording.
-        /// </summary>
-        bool IsRecording { get; set; }
-
         /// <summary>
         /// Each list raises change notifications, so replacing the whole collection through the
         /// setter bypasses handlers attached to the previous instance.

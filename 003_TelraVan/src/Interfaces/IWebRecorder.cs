@@ -2,6 +2,8 @@ using System.Collections.ObjectModel;
 using TelraVan.Player.PlayableScript;
 using WeltaRa.Data.Enums;
 using TelraVan.Utils;
+using TelraVan.WebRecorder;
+using WebRecorderUtils;
 using TelraVan.Recorder;
 
 namespace TelraVan.Interfaces
@@ -9,7 +11,7 @@ namespace TelraVan.Interfaces
     /// <summary>
     /// Contract for the web recorder, which feeds recorded actions and messages into queues.
     /// </summary>
-    public interface IWebRecorder
+    public partial interface IWebRecorder
     {
         /// <summary>
         /// Queues must be set up before events are passed on; IsQueueInitialized reports whether
@@ -19,12 +21,19 @@ namespace TelraVan.Interfaces
             string dateFormat, bool useAiAsRecordingFallback);
 
         void ReleaseQueues();
+        /// <summary>
+        /// Updates the web documenter status.
+        /// </summary>
+        /// <param name="documenterStatus">The documenter status.</param>
         void UpdateWebDocumenterStatus(WebDocumenterStatus documenterStatus);
         /// <summary>
         /// keepRecord tells the recorder whether to keep what it captured when it stops.
         /// </summary>
         void Stop(bool keepRecord);
 
+        /// <summary>
+        /// Determines whether this instance is recording.
+        /// </summary>
         bool IsRecording { get; set; }
         WebEntityQueue<bool> BrowserClosed { get; set; }
 

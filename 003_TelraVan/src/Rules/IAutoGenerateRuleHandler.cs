@@ -1,4 +1,5 @@
 using HtmlAgilityPack;
+using WebRecorder.Rules;
 using TelraVan.WebRecorder.Context;
 using TelraVan.WebRecorder.Model;
 using System.Collections.Generic;

@@ -1,4 +1,5 @@
 using HtmlAgilityPack;
+using WebRecorder.Rules;
 using System.Collections.Generic;
 
 namespace TelraVan.Rules

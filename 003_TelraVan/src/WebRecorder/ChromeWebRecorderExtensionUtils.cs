@@ -215,7 +215,7 @@ namespace TelraVan.WebRecorder
                 logger.Info("Trying to get preferences file path");
                 filePath = GetProfilePreferencesFilePath(profileFolderPath);
                 logger.Info("Got preferences file path: " + filePath);
-                return GetExtensionStateFromFile(filePath, webRecorderSettingsHolder, CHROME_EXTENSION_ID);
+                return GetExtensionStateFromFile(filePath, webRecorderSettingsHolder, webRecorderSettingsHolder.Configuration.ChromeExtensionId);
             }
             catch (Exception e)
             {
@@ -250,7 +250,7 @@ namespace TelraVan.WebRecorder
             var filePath = GetProfileSecurePreferencesFilePath(profileFolderPath);
             try
             {
-                return GetExtensionStateFromFile(filePath,webRecorderSettingsHolder, CHROME_EXTENSION_ID);
+                return GetExtensionStateFromFile(filePath,webRecorderSettingsHolder, webRecorderSettingsHolder.Configuration.ChromeExtensionId);
             }
             catch (Exception e)
             {
@@ -352,7 +352,7 @@ namespace TelraVan.WebRecorder
                 using (JsonTextReader reader = new JsonTextReader(file))
                 {
                     JObject jsonDeserialized = (JObject)JToken.ReadFrom(reader);
-                    string extensionId = CHROME_EXTENSION_ID;
+                    string extensionId = webRecorderSettingsHolder.Configuration.ChromeExtensionId;
                     attributeValue = jsonDeserialized["extensions"]["settings"][extensionId][attribute].ToString();
                     logger.Info("Finished reading extension attribute. The Chrome extension was found under the file: " + filePath);
                 }

@@ -8,6 +8,10 @@ namespace TelraVan.WebRecorder
         None = 0,
         Chrome = 1,
         IE = 2,
-        Edge = 3
+        Edge = 3,
+        CHROME = Chrome,
+        EDGE = Edge,
+        FireFox = 4,
+        Unknown = 5
     }
 }

@@ -636,5 +636,5 @@ namespace EvleVio.BaseForms
         }
     }
 
-    public enum BackgroundMode { FULL_SCREEN_FRAME = 0, BOTTOM_SCREEN_FRAME = 1, TOP_AND_BOTTOM_SCREEN_FRAME = 2 };
+    public enum BackgroundMode { FULL_SCREEN_FRAME = 0, BOTTOM_SCREEN_FRAME = 1, TOP_AND_BOTTOM_SCREEN_FRAME = 2, LEFT_TOP = 3 };
 }

@@ -12,6 +12,7 @@ namespace EvleVio.Controls
         NORMAL_NARROW,
         BIG_NARROW,
         NORMAL_RECORD,
-        ICON_ONLY
+        ICON_ONLY,
+        Medium = NORMAL
     }
 }

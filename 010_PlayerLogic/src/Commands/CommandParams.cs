@@ -29,7 +29,7 @@ namespace PlayerLogic.Commands
 
                 switch (variable.TypeAsEnum)
                 {
-                    case PlayableScriptVariableType.NUMERIC_VALUE:
+                    case PlayableScriptVariableType.INT:
                         int intValue;
                         if (false == int.TryParse(variable.FinalValue, out intValue))
                         {
@@ -37,7 +37,7 @@ namespace PlayerLogic.Commands
                         }
                         propertyInfos[variable.Name].SetValue(this, intValue, null);
                         break;
-                    case PlayableScriptVariableType.BOOLEAN_VALUE:
+                    case PlayableScriptVariableType.BOOLEAN:
                         bool boolValue;
                         if (false == bool.TryParse(variable.FinalValue, out boolValue))
                         {
@@ -45,7 +45,7 @@ namespace PlayerLogic.Commands
                         }
                         propertyInfos[variable.Name].SetValue(this, boolValue, null);
                         break;
-                    case PlayableScriptVariableType.STRING_VALUE:
+                    case PlayableScriptVariableType.STRING:
                         propertyInfos[variable.Name].SetValue(this, variable.FinalValue, null);
                         break;
                     default:

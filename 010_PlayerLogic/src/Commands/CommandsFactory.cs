@@ -27,44 +27,44 @@ namespace PlayerLogic.Commands
 
             switch (commandType)
             {
-                case CommandTypes.COMMAND_WAIT:
+                case CommandTypes.SLEEP:
                     command = new WaitCommand();
                     commandParams = new WaitCommandParams(playParameters, instruction.Variables);
                     break;
-                case CommandTypes.COMMAND_SOUND:
+                case CommandTypes.SOUND:
                     command = new SoundCommand();
                     commandParams = new SoundCommandParams(playParameters, instruction.Variables);
                     break;
-                case CommandTypes.COMMAND_RUN_URL:
+                case CommandTypes.OPEN_URL:
                     command = new OpenUrlCommand();
                     commandParams = new OpenUrlCommandParams(playParameters, instruction.Variables);
                     break;
-                case CommandTypes.COMMAND_RUN_EMAIL:
+                case CommandTypes.OPEN_EMAIL:
                     command = new OpenEmailCommand();
                     commandParams = new OpenEmailCommandParams(playParameters, instruction.Variables);
                     break;
-                case CommandTypes.COMMAND_RUN_POPUP_NOTIFICATION:
+                case CommandTypes.POPUP:
                     command = new PopupCommand();
                     commandParams = new PopupCommandParams(playParameters, instruction.Variables, PopupType.NOTIFICATION);
                     break;
-                case CommandTypes.COMMAND_RUN_POPUP_ALERT:
+                case CommandTypes.GET_VALUE:
                     command = new PopupCommand();
                     commandParams = new PopupCommandParams(playParameters, instruction.Variables, PopupType.ALERT);
                     break;
-                case CommandTypes.COMMAND_RUN_SCRIPT:
+                case CommandTypes.RUN_SCRIPT:
                     command = new RunScriptCommand();
                     commandParams = new RunScriptCommandParams(playParameters, instruction.Variables);
                     break;
-                case CommandTypes.COMMAND_RUN_JAVASCRIPT_BLOCK:
+                case CommandTypes.SCRIPT_BLOCK:
                     command = new ScriptBlockCommand();
                     commandParams = new ScriptBlockCommandParams(playParameters, instruction.Variables);
                     break;
-                case CommandTypes.COMMAND_SKIP_NEXT_INSTRUCTION:
+                case CommandTypes.SKIP_NEXT_INSTRUCTION:
                     command = new SkipNextInstructionCommand();
                     commandParams = new SkipNextInstructionParams(playParameters, instruction.Variables);
                     break;
 
-                case CommandTypes.COMMAND_VALIDATE:
+                case CommandTypes.VALIDATE:
                     command = new ValidateCommand();
                     commandParams = new ValidateCommandParams(playParameters, instruction.Variables);
                     break;

@@ -1,13 +1,11 @@
 using PlayerLogic.Interfaces.PlayerPlugins;
 using TelraVan.Player;
-using WeltaRa.Core;
 using WeltaRa.Data.Enums;
 using NLog;
 using WeltaRa.Utils;
 using PlayerLogic.Commands;
 using TelraVan.Player.PlayableScript;
 using TelraVan.Interfaces.Player;
-using TelraVan.UD;
 using TelraVan.WebRecorder;
 
 namespace PlayerLogic.PlayerPlugins

@@ -1,18 +1,11 @@
 using PlayerLogic.Interfaces.PlayerPlugins;
 using TelraVan.Player;
 using WeltaRa.Data.Enums;
-using TelraVan.Interfaces.SapGuiPlayer;
 using NLog;
-using TelraVan.UD;
-using WeltaRa.Core;
 using WeltaRa.Data;
-using WeltaRa.DataAccess;
-using TelraVan.Interfaces.Voice;
-using TelraVan.PlayerAppContext;
 using System.Collections.Concurrent;
 using System.Linq.Expressions;
 using TelraVan.Player.PlayableScript;
-using PlayerLogic.PlayerPlugins.ApiPlugin;
 
 namespace PlayerLogic.PlayerPlugins
 {

@@ -1,4 +1,4 @@
-using TelraVan.PlayerAppContext;
+using TelraVan;
 using PlayerLogic.Interfaces.PlayerPlugins;
 using TelraVan.Player.PlayableScript;
 using System;
@@ -16,19 +16,19 @@ namespace PlayerLogic.PlayerPlugins
         {
             instructionToPluginType = new Dictionary<Type, PlayableScriptPluginType>()
             {
-                {typeof(PlayableScriptWebRow), PlayableScriptPluginType.WebPlayer },
-                {typeof(PlayableScriptWebCell), PlayableScriptPluginType.WebPlayer },
-                {typeof(PlayableScriptWebInstruction), PlayableScriptPluginType.WebPlayer },
-                {typeof(PlayableScriptWebSystemMessageInstruction), PlayableScriptPluginType.WebPlayer },
-                {typeof(PlayableScriptWebCaptureParameterFromElementInstruction), PlayableScriptPluginType.WebPlayer },
-                {typeof(PlayableScriptWebValidateAndCaptureParameterFromElementInstruction), PlayableScriptPluginType.WebPlayer },
-                {typeof(PlayableScriptWebExpectedScreenInstruction), PlayableScriptPluginType.UniversalDocumenterPlugin },
-                {typeof(PlayableScriptManualInstruction), PlayableScriptPluginType.UniversalDocumenterPlugin},
-                {typeof(PlayableScriptUniversalDocumenterInstruction), PlayableScriptPluginType.UniversalDocumenterPlugin },
-                {typeof(PlayableScriptCommandInstruction), PlayableScriptPluginType.CommandPlugin },
-                {typeof(PlayableScriptParameterInstruction), PlayableScriptPluginType.ParameterPlugin },
-                {typeof(PlayableScriptRandomInstruction), PlayableScriptPluginType.RandomPlugin },
-                {typeof(PlayableScriptBaseInstruction), PlayableScriptPluginType.UniversalDocumenterPlugin },
+                {typeof(PlayableScriptWebRow), PlayableScriptPluginType.WEB },
+                {typeof(PlayableScriptWebCell), PlayableScriptPluginType.WEB },
+                {typeof(PlayableScriptWebInstruction), PlayableScriptPluginType.WEB },
+                {typeof(PlayableScriptWebSystemMessageInstruction), PlayableScriptPluginType.WEB },
+                {typeof(PlayableScriptWebCaptureParameterFromElementInstruction), PlayableScriptPluginType.WEB },
+                {typeof(PlayableScriptWebValidateAndCaptureParameterFromElementInstruction), PlayableScriptPluginType.WEB },
+                {typeof(PlayableScriptWebExpectedScreenInstruction), PlayableScriptPluginType.MANUAL },
+                {typeof(PlayableScriptManualInstruction), PlayableScriptPluginType.MANUAL},
+                {typeof(PlayableScriptUniversalDocumenterInstruction), PlayableScriptPluginType.MANUAL },
+                {typeof(PlayableScriptCommandInstruction), PlayableScriptPluginType.COMMAND },
+                {typeof(PlayableScriptParameterInstruction), PlayableScriptPluginType.PARAMETER },
+                {typeof(PlayableScriptRandomInstruction), PlayableScriptPluginType.RANDOM },
+                {typeof(PlayableScriptBaseInstruction), PlayableScriptPluginType.DUMMY },
             };
         }
 
@@ -36,19 +36,19 @@ namespace PlayerLogic.PlayerPlugins
         {
             if (instruction is PlayableScriptSapInstruction)
             {
-                return PlayableScriptPluginType.SapGuiPlayer;
+                return PlayableScriptPluginType.SAP;
             }
 
             PlayableScriptPluginType pluginType = instructionToPluginType[instruction.GetType()];
 
-            if (pluginType == PlayableScriptPluginType.WebPlayer && instruction is PlayableScriptWebInstruction)
+            if (pluginType == PlayableScriptPluginType.WEB && instruction is PlayableScriptWebInstruction)
             {
                 pluginType = CalculateWebPlugin((PlayableScriptWebInstruction)instruction);
             }
             
-            if ( LaunchModeHelper.IsOracle(PlayerAppContext.PlayerAppContext.GetInstance().LaunchMode) && instruction is PlayableScriptUniversalDocumenterInstruction)
+            if ( LaunchModeHelper.IsOracle(TelraVan.PlayerAppContext.GetInstance().LaunchMode) && instruction is PlayableScriptUniversalDocumenterInstruction)
             {
-                return PlayableScriptPluginType.UniversalDocumenterPlugin;
+                return PlayableScriptPluginType.MANUAL;
             }
 
             return pluginType;
@@ -56,17 +56,17 @@ namespace PlayerLogic.PlayerPlugins
 
         private PlayableScriptPluginType CalculateWebPlugin(PlayableScriptWebInstruction webInstruction)
         {
-            if ((HtmlStringHelper.IsPasswordInput(webInstruction.DomElementTagName,webInstruction.DomElementType,webInstruction.ActionType) && !PlayerAppContext.PlayerAppContext
+            if ((HtmlStringHelper.IsPasswordInput(webInstruction.DomElementTagName,webInstruction.DomElementType,webInstruction.ActionType) && !TelraVan.PlayerAppContext
                         .GetInstance().passwordPlayback)
-                        || (!PlayerAppContext.PlayerAppContext.GetInstance().IsWebPlayerEnabled)
+                        || (!TelraVan.PlayerAppContext.GetInstance().IsWebPlayerEnabled)
                         || webInstruction.WebFallback
                         || (webInstruction is PlayableScriptWebSystemMessageInstruction && string.IsNullOrEmpty(webInstruction.Application)))
             {
-                return PlayableScriptPluginType.UniversalDocumenterPlugin;
+                return PlayableScriptPluginType.MANUAL;
             }
             else
             {
-                return PlayableScriptPluginType.WebPlayer;
+                return PlayableScriptPluginType.WEB;
             }
 
         }

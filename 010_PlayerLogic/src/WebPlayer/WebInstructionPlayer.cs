@@ -9,17 +9,10 @@ using TelraVan.Player;
 using TelraVan.Player.PlayableScript;
 using TelraVan.WebRecorder;
 using TelraVan.WebRecorder.Context;
-using TelraVan.WebRecorder.Parameters;
 using EvleVio.Localization;
-using PlayerLogic.EventSimulation;
 using PlayerLogic.Interfaces.WebPlayer;
-using PlayerLogic.Extensions.PlayerExtension;
 using PlayerLogic.WebPlayer.Selenium;
-using PlayerLogic.WebPlayer.WebDriverArrangement;
 using WebRecorder.Common.Context;
-using WebRecorder.IframesHandler;
-using WebRecorder.Pages;
-using WebRecorder.RecordComparison;
 using WebRecorder.Rules.Reader;
 
 namespace PlayerLogic.WebPlayer
@@ -553,16 +546,16 @@ namespace PlayerLogic.WebPlayer
 
             switch (webInstruction.ActionType)
             {
-                case PlayableScriptWebActionType.SendKeys:
+                case PlayableScriptWebActionType.KEY:
                     webActionExecutor.EnterValue();
                     break;
-                case PlayableScriptWebActionType.SendKeysWithKeyBoardKey:
+                case PlayableScriptWebActionType.SPECIAL_KEY:
                     webActionExecutor.PressKey(webInstruction.DomElementText);
                     break;
-                case PlayableScriptWebActionType.Click:
+                case PlayableScriptWebActionType.CLICK:
                     webActionExecutor.ClickElement(webInstruction);
                     break;
-                case PlayableScriptWebActionType.SelectOption:
+                case PlayableScriptWebActionType.SELECT:
                     webActionExecutor.SelectElement(
                         webInstruction.SelectedValue);
                     break;

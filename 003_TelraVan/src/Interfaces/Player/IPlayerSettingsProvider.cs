@@ -7,5 +7,10 @@ namespace TelraVan.Interfaces.Player
     public interface IPlayerSettingsProvider
     {
         PlayerConfigurationData GetSettings();
+
+        /// <summary>
+        /// Switches the automation engine to Playwright or back and saves the choice.
+        /// </summary>
+        void UpdateUsePlaywright(bool usePlaywright);
     }
 }

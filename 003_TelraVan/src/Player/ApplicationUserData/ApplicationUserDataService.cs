@@ -1,6 +1,7 @@
 using NLog;
 using CyvovelAI.Interfaces;
 using TelraVan.Player.FeatureFlags;
+using TelraVan.Interfaces.Player;
 using WeltaRa.Interfaces;
 using WeltaRa.Log;
 

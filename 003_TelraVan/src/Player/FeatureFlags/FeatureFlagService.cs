@@ -51,7 +51,7 @@ namespace TelraVan.Player.FeatureFlags
                 }
             }
 
-            var allFlags = Enum.GetValues<Feature>().Select(f => $"{f}={IsEnabled(f)}");
+            var allFlags = Enum.GetValues(typeof(Feature)).Cast<Feature>().Select(f => $"{f}={IsEnabled(f)}");
             Logger.Info(LogCyvovelContext.Player, $"Feature flags state: {string.Join(", ", allFlags)}");
         }
 

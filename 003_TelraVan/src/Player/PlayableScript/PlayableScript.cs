@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using WeltaRa.Data.Enums;
-using WeltaRa.Data.DataContracts;
 using System.Xml.Serialization;
 
 namespace TelraVan.Player.PlayableScript

@@ -122,6 +122,9 @@ namespace TelraVan.Player.PlayableScript
         EXECUTE_PLAYWRIGHT_CODE,
         SAPGUI_SWITCH_SESSION,
         SCROLL_TO_VALUE,
+        VALIDATION,
+        INIT_PARAM_FROM_ELEMENT,
+        VALIDATE_FROM_CAPTURE,
     }
 
     /// <summary>
@@ -155,6 +158,7 @@ namespace TelraVan.Player.PlayableScript
         MENU,
         TAB,
         INPUT,
+        Posted,
     }
 
     /// <summary>
@@ -168,7 +172,8 @@ namespace TelraVan.Player.PlayableScript
         MANUAL,
         COMMAND,
         RANDOM,
-        PARAMETER
+        PARAMETER,
+        DUMMY
     }
 
     /// <summary>

@@ -1,5 +1,4 @@
 using WeltaRa.Data.Enums;
-using WeltaRa.Data.DataContracts;
 using WeltaRa.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WeltaRa.Text;
-using TelraVan.Player.Controls;
 
 namespace TelraVan.Player.PlayableScript
 {

@@ -1,4 +1,3 @@
-using WeltaRa.Data.DataContracts;
 using System.Collections.Generic;
 using System.Linq;
 using TelraVan.Interfaces.Player;

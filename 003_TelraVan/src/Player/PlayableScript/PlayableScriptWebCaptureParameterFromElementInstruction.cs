@@ -1,5 +1,4 @@
 using TelraVan.Player.Commands;
-using TelraVan.Player.Controls;
 using WeltaRa.Model;
 using System;
 

@@ -39,11 +39,6 @@ namespace TelraVan.Player.PlayableScript
         }
 
         /// <summary>
-        /// Set the subType according to "actionType"
-        /// </summary>
-        public PlayableScriptInstructionSubType SubType { get; set; }
-
-        /// <summary>
         /// The hwnd of the dom browser window.
         /// </summary>
         public string DomBrowserHwnd { get; set; }

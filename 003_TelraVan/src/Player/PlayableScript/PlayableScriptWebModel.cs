@@ -45,6 +45,8 @@ namespace TelraVan.Player.PlayableScript
         RIGHT_CLICK,
         DOUBLE_CLICK,
         HOVER,
+        AutoValidation,
+        OPEN_URL,
     }
 
     /// <summary>

@@ -7,7 +7,6 @@ using System.Xml.Serialization;
 using Newtonsoft.Json;
 using NLog;
 using TelraVan.Player.Expression;
-using TelraVan.Player.SmartBoost;
 using WeltaRa.ExpressionResolver.Cyvovel;
 using WeltaRa.Log;
 using WeltaRa.System;
@@ -87,7 +86,7 @@ namespace TelraVan.Player.PlayableScript
 
             // Strings shorter than two characters or not wrapped in single quotes at both ends
             // come back unchanged, so a lone "'" is never treated as quoted.
-            if ((value.Length < 2) || !value.StartsWith('\'') || !value.EndsWith('\''))
+            if ((value.Length < 2) || !value.StartsWith("'") || !value.EndsWith("'"))
             {
                 return value;
             }
@@ -447,21 +446,21 @@ namespace TelraVan.Player.PlayableScript
             var configuredCount = RemoveHiddenChildrenConditions.Count;
 
             var combined = new List<string>(requiredCount + configuredCount);
-            // SetCount sizes the list before it is written through a span. The span must not be
-            // kept after the list is modified, and a null RemoveHiddenChildrenConditions would
-            // throw at the Count read.
-            CollectionsMarshal.SetCount(combined, requiredCount + configuredCount);
-            var target = CollectionsMarshal.AsSpan(combined);
+            // The buffer is sized before it is written through a span and then copied into the
+            // list, and a null RemoveHiddenChildrenConditions would throw at the Count read.
+            var buffer = new string[requiredCount + configuredCount];
+            var target = buffer.AsSpan();
             var writeIndex = 0;
 
             ReadOnlySpan<string> requiredSpan = RequiredRemoveHiddenChildrenConditions;
             requiredSpan.CopyTo(target.Slice(writeIndex, requiredSpan.Length));
             writeIndex += requiredSpan.Length;
 
-            var configuredSpan = CollectionsMarshal.AsSpan(RemoveHiddenChildrenConditions);
+            var configuredSpan = RemoveHiddenChildrenConditions.ToArray().AsSpan();
             configuredSpan.CopyTo(target.Slice(writeIndex, configuredSpan.Length));
             writeIndex += configuredSpan.Length;
 
+            combined.AddRange(buffer);
             return combined;
         }
 

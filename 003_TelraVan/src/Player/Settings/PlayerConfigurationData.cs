@@ -196,6 +196,12 @@ namespace TelraVan.Player.Settings
         [JsonProperty(PropertyName = UseSeleniumElementFinderNewName)]
         public bool UseSeleniumElementFinderNew { get; set; }
 
+        public static readonly bool DefaultUsePlaywright = false;
+        private const string UsePlaywrightName = "USE_PLAYWRIGHT";
+
+        [JsonProperty(PropertyName = UsePlaywrightName)]
+        public bool UsePlaywright { get; set; }
+
         /// <summary>
         /// Json.NET calls this before filling properties, so any key missing from the file keeps
         /// the default set here.
@@ -226,6 +232,7 @@ namespace TelraVan.Player.Settings
             this.IsRecordDuringPlay = DefaultIsRecordDuringPlay;
             this.SkipGridScreenshotsStrategy = DefaultSkipCaptureGridScreenshotsStrategy;
             this.UseSeleniumElementFinderNew = DefaultUseSeleniumElementFinderNew;
+            this.UsePlaywright = DefaultUsePlaywright;
         }
     }
 }

@@ -40,6 +40,13 @@ namespace TelraVan.Player.Settings
             return this.playerConfigurationData;
         }
 
+        public void UpdateUsePlaywright(bool usePlaywright)
+        {
+            PlayerConfigurationData configurationData = GetSettings();
+            configurationData.UsePlaywright = usePlaywright;
+            this.playerSettingsFileHandler.Write(configurationData);
+        }
+
         private PlayerConfigurationData LoadSettings()
         {
             PlayerConfigurationData configurationData = this.playerSettingsFileHandler.Read();

@@ -3,7 +3,7 @@ using System;
 
 namespace TelraVan.WebRecorder.Context
 {
-    public class WebContext
+    public partial class WebContext
     {
         private static readonly WebContext context;
 
@@ -46,14 +46,15 @@ namespace TelraVan.WebRecorder.Context
             // false until something changes these private setters from inside this class.
             IsChromeExtensionInstalled = true;
             IsChromeExtensionUnpacked = false;
-            ChromeExtensionPath = ChromeWebRecorderExtensionUtils.GetExtensionPath();
+            ChromeExtensionPath = ChromeWebRecorderExtensionUtils.GetExtensionPath(WebRecorderSettingsHolder);
 
             IsEdgeExtensionInstalled = true;
             IsEdgeExtensionUnpacked = false;
-            EdgeExtensionPath = EdgeWebRecorderExtensionUtils.GetExtensionPath();
+            EdgeExtensionPath = EdgeWebRecorderExtensionUtils.GetExtensionPath(WebRecorderSettingsHolder);
 
             // Versions are read once at startup; a browser updated while the process runs keeps
             // its old version here.
+            IEVersion = BrowserUtils.GetIEVersion();
             ChromeVersion = BrowserUtils.GetChromeVersion();
             EdgeVersion = BrowserUtils.GetEdgeVersion();
         }
@@ -80,23 +81,6 @@ namespace TelraVan.WebRecorder.Context
         public bool ShouldAskToInstallEdgeExtension()
         {
             return !IsEdgeExtensionInstalled && !WebRecorderSettingsHolder.Configuration.EdgeExtensionDontAskAgain;
-        }
-
-        /// <summary>
-        /// Returns the enum name followed directly by the version with no separator, e.g. Chrome
-        /// with "120.0" gives "Chrome120.0". Any other value gives the name of None.
-        /// </summary>
-        public string GetBrowserVersion(WebRecorderBrowserType browserType)
-        {
-            switch (browserType)
-            {
-                case WebRecorderBrowserType.Chrome:
-                    return WebRecorderBrowserType.Chrome.ToString() + ChromeVersion;
-                case WebRecorderBrowserType.Edge:
-                    return WebRecorderBrowserType.Edge.ToString() + EdgeVersion;
-                default:
-                    return WebRecorderBrowserType.None.ToString();
-            }
         }
     }
 }

@@ -6,7 +6,7 @@ namespace TelraVan.WebRecorder.Context
     /// Stored recording options serialized with Newtonsoft.Json under the upper-case key names
     /// below; renaming a key constant breaks reading of files already written with the old key.
     /// </summary>
-    public class WebRecorderConfigurationData
+    public partial class WebRecorderConfigurationData
     {
         private const string UseExpectedScreenParameterName = "USE_EXPECTED_SCREEN";
         private const string ReadAllRuleFilesParameterName = "READ_ALL_RULE_FILES";
@@ -83,8 +83,10 @@ namespace TelraVan.WebRecorder.Context
             SkipRulesDownload = false;
 
             ScreenshotBehavior = DefaultScreenshotBehavior;
+            UseNavigationFlag = DefaultUseNavigationFlag;
             UseExpectedScreen = true;
             ReadAllRuleFiles = false;
+            DebugModeEnabled = DefaultDebugModeEnabled;
 
             ChromeExtensionDontAskAgain = false;
 

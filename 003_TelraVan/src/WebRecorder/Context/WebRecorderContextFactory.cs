@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace TelraVan.WebRecorder.Context
 {
     /// <summary>
-    /// Both factory methods wrap a dictionary of rules files keyed by file name in a new
-    /// WebRecorderContext.
+    /// Both factory methods load a dictionary of rules files keyed by file name into the current
+    /// WebRecorderContext and return it.
     /// </summary>
     public class WebRecorderContextFactory
     {
@@ -16,7 +16,8 @@ namespace TelraVan.WebRecorder.Context
             // that reader.
             Dictionary<string, RulesFile> rulesFilesByFileName = filesReader.Read(false);
 
-            return new WebRecorderContext(rulesFilesByFileName);
+            new WebRecorderContextOneTimeInitializer().Initialize(rulesFilesByFileName);
+            return WebRecorderContext.CurrentContext;
         }
 
         /// <summary>
@@ -28,7 +29,8 @@ namespace TelraVan.WebRecorder.Context
 
             Dictionary<string, RulesFile> rulesFilesByFileName = filesReader.ReadFromDisk(testRulesFolder);
 
-            return new WebRecorderContext(rulesFilesByFileName);
+            new WebRecorderContextOneTimeInitializer().Initialize(rulesFilesByFileName);
+            return WebRecorderContext.CurrentContext;
         }
     }
 }

@@ -1,5 +1,4 @@
 using TelraVan.Player.Commands;
-using TelraVan.Player.Commands.Parameters;
 
 namespace TelraVan.WebRecorder.Model
 {

@@ -8,7 +8,13 @@ namespace TelraVan.WebRecorder.Model
         NOT_SELECT,
         CLICK_ON_SELECT,
         CLICK_ON_OPTION,
-        SELECTED
+        SELECTED,
+        OPENED,
+        CLOSED,
+        SelectClick_ChangeState,
+        SelectClick_ContinueTypingState,
+        IgnoreClick,
+        NAN = NOT_SELECT
     }
 
     /// <summary>
@@ -51,6 +57,29 @@ namespace TelraVan.WebRecorder.Model
         /// Fallback handling of a web event closes the step.
         /// </summary>
         WebFallback,
-        WebFallbackNotSimilarScreen
+        WebFallbackNotSimilarScreen,
+        None,
+        ApplicationChange,
+        NavigationAction,
+        MissingSrcElement,
+        MissingSrcElementById,
+        TableNameChanged,
+        ChangedFromInTableToNotInTable,
+        ChangedFromNotInTableToInTable,
+        ActionClose,
+        ChangedTableRowNum,
+        TabTitleChanged,
+        SysMsgIsDifferentFromWebFallback,
+        WebImageChanged,
+        DummyStepDueToMousemove,
+        DummyStepDueToSL2WindowOpen,
+        DummyStepDueToChange,
+        DummyStepDueToStop,
+        DummyStepDueToException,
+        NavigationEvent,
+        MouseClickShmooOpened,
+        ShmooAndActionStartsNewStep,
+        SourceWindowDetailsMouseMove,
+        SendYourMouseClickHandle
     }
 }

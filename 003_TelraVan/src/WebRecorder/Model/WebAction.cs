@@ -12,7 +12,7 @@ namespace TelraVan.WebRecorder.Model
     /// One recorded web action, wrapping its WebEvent together with the rule, step and display data
     /// derived from it.
     /// </summary>
-    public class WebAction
+    public class WebAction : RecordedAction
     {
         #region Fields
 

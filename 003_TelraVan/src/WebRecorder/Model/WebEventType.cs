@@ -13,6 +13,15 @@ namespace TelraVan.WebRecorder.Model
         /// Ends the recording.
         /// </summary>
         Stop,
-        FieldGrouping
+        FieldGrouping,
+        SystemMessage = Message,
+        NavigationEnd = WebNavigation,
+        NavigationStart = ExpectedWindow,
+        NavigationStop = Stop,
+        FieldsGrouping = FieldGrouping,
+        Navigate,
+        CLOSE_WINDOW_EVENT = NavigationStart,
+        LAST_WINDOW_EVENT = NavigationStart,
+        STOP_EVENT = NavigationStop
     }
 }

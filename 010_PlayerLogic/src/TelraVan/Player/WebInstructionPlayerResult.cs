@@ -1,6 +1,5 @@
 using PlayerLogic.Interfaces.WebPlayer;
 using WeltaRa.Data.Enums;
-using WeltaRa.IPlayer;
 
 namespace TelraVan.Player
 {

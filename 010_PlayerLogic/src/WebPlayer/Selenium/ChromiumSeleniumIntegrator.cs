@@ -15,13 +15,10 @@ using OpenQA.Selenium.Interactions;
 using OpenQA.Selenium.Remote;
 using TelraVan;
 using TelraVan.Interfaces.Player;
-using TelraVan.Player.Util;
-using TelraVan.Player.Util.Configuration;
 using WeltaRa.IoC;
 using TelraVan.WebRecorder;
 using PlatformConnector.Chrome;
 using PlayerLogic.Interfaces;
-using PlayerLogic.Interfaces.Util;
 using PlayerLogic.Interfaces.WebPlayer;
 using TelraVan.WebRecorder.Context;
 using OpenQA.Selenium.Support.UI;
@@ -376,9 +373,9 @@ namespace PlayerLogic.WebPlayer.Selenium
             {
                 if (elementWrapper.Element != null)
                 {
-                    if (elementWrapper.Element != null && elementWrapper.Element is RemoteWebElement)
+                    if (elementWrapper.Element != null && elementWrapper.Element is WebElement)
                     {
-                        RemoteWebElement element = (RemoteWebElement)elementWrapper.Element;
+                        WebElement element = (WebElement)elementWrapper.Element;
                         Logger.Warn("try to click Element: \n" +
                             " tag : " + element.TagName + "\n" +
                             " Location : " + element.Location.X.ToString() + " , " + element.Location.Y.ToString()

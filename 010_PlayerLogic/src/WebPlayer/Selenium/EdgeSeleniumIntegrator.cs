@@ -88,7 +88,7 @@ namespace PlayerLogic.WebPlayer.Selenium
             chromeOptions.Add("args", args);
             // Edge reads Chromium switches from the ms:edgeOptions capability, given without
             // leading dashes.
-            options.AddAdditionalCapability("ms:edgeOptions", chromeOptions);
+            options.AddArguments(args);
 
             return options;
         }

@@ -73,7 +73,7 @@ namespace PlayerLogic.WebPlayer.Selenium
             // lookup is skipped. The recorded XPath is rewritten to search under the ul for the
             // selected text, and the instruction itself is changed, so later steps see the new
             // XPath and text.
-            if (instruction.DomElementXpath.IsInUlElement() && (instruction.ActionType == PlayableScriptWebActionType.Select) &&
+            if (HtmlStringHelper.IsInUlElement(instruction.DomElementXpath) && (instruction.ActionType == PlayableScriptWebActionType.SELECT) &&
                     !String.IsNullOrEmpty(instruction.SelectedValue) && String.IsNullOrEmpty(instruction.SendKeys))
             {
                 isFindElementById = false;
@@ -105,14 +105,14 @@ namespace PlayerLogic.WebPlayer.Selenium
             });
             // Radio buttons are also tried by the text node that directly follows them, first
             // using the selected value and then the recorded text.
-            if (instruction.DomElementTagName.IsInputRadioButton(instruction.DomElementType))
+            if (HtmlStringHelper.IsInputRadioButton(instruction.DomElementTagName, instruction.DomElementType))
             {
                 findFunctions.Add(() => FindRadioButtonElementByFullText(webAutomationIntegrator, instruction, true, instruction.SelectedValue));
                 findFunctions.Add(() => FindRadioButtonElementByFullText(webAutomationIntegrator, instruction, true, instruction.DomElementText));
             }
             // Text inputs have no meaningful text content, so full-text and text-line searches are
             // only added for other element types.
-            if (!instruction.DomElementTagName.IsInputText(instruction.DomElementType))
+            if (!HtmlStringHelper.IsInputText(instruction.DomElementTagName, instruction.DomElementType))
             {
                 findFunctions.Add(() => FindElementByFullText(webAutomationIntegrator, instruction, true, instruction.DomElementText));
                 findFunctions.Add(() => FindElementByContainingTextLines(webAutomationIntegrator, instruction, true, instruction.DomElementText));
@@ -207,7 +207,7 @@ namespace PlayerLogic.WebPlayer.Selenium
         private bool ValidatedElement(IWebElement currentSeleniumElement, PlayableScriptWebInstruction instruction)
         {
             // Input elements skip all validation and are always accepted.
-            if (!instruction.DomElementTagName.IsInput())
+            if (!HtmlStringHelper.IsInput(instruction.DomElementTagName))
             {
                 if (!string.IsNullOrEmpty(instruction.DomElementText))
                 {

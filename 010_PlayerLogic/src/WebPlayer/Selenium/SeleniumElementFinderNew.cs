@@ -637,7 +637,7 @@ namespace PlayerLogic.WebPlayer.Selenium
                 typeList = TypeList.CHANGE_BY_RULE;
                 isList = true;
             }
-            else if (HtmlStringHelper.IsInUlElement(instruction.DomElementXpath) && instruction.ActionType == PlayableScriptWebActionType.CLICK_ELEMENT
+            else if (HtmlStringHelper.IsInUlElement(instruction.DomElementXpath) && instruction.ActionType == PlayableScriptWebActionType.CLICK
              && !string.IsNullOrEmpty(instruction.SelectedValue) && string.IsNullOrEmpty(instruction.SendKeys))
             {
                 typeList = TypeList.LIST;
@@ -727,7 +727,7 @@ namespace PlayerLogic.WebPlayer.Selenium
             // Options inside a select are replayed as clicks.
             if (instruction.DomElementXpath != null && instruction.DomElementXpath.Contains("/option"))
             {
-                instruction.ActionType = PlayableScriptWebActionType.CLICK_ELEMENT;
+                instruction.ActionType = PlayableScriptWebActionType.CLICK;
             }
 
             // A lone non-breaking space entity counts as no text.

@@ -44,7 +44,7 @@ namespace PlayerLogic.WebPlayer.Selenium
             // This line reads Location outside every try block, so a null SeleniumElement or a
             // driver failure here escapes the method.
             logger.Info("GetLocation, SeleniumElement.Location: " + SeleniumElement.Location.ToString());
-            var remoteWebElement = SeleniumElement as RemoteWebElement;
+            var remoteWebElement = SeleniumElement as WebElement;
 
          
             // The inner catch stops a null-reference failure in the diagnostic logging. Any other

@@ -84,7 +84,7 @@ namespace PlayerLogic.WebPlayer.Selenium
         protected void Init()
         {
             WebDriver.Manage().Window.Maximize();
-            WebDriver.Manage().Timeouts().SetPageLoadTimeout(TimeSpan.FromSeconds(20));
+            WebDriver.Manage().Timeouts().PageLoad = TimeSpan.FromSeconds(20);
             // One-second wait used by FindElement and FindElements.
             waitForElementDriver = new WebDriverWait(WebDriver, TimeSpan.FromSeconds(1));
             JsExecuter = (IJavaScriptExecutor) WebDriver;
@@ -139,13 +139,13 @@ namespace PlayerLogic.WebPlayer.Selenium
                     firstNavigation = false;
                     // Only the first navigation waits up to 10 seconds for the exact URL. A
                     // redirect to another URL makes it time out, and the catch below then logs it.
-                    new WebDriverWait(WebDriver, TimeSpan.FromSeconds(10)).Until(ExpectedConditions.UrlToBe(actionUrl));
+                    new WebDriverWait(WebDriver, TimeSpan.FromSeconds(10)).Until(driver => driver.Url == actionUrl);
                 }
                 else
                 {
                     // On later navigations, sets the driver-wide implicit wait for element
                     // lookups. The URL is not waited for.
-                    WebDriver.Manage().Timeouts().ImplicitlyWait(TimeSpan.FromSeconds(5));
+                    WebDriver.Manage().Timeouts().ImplicitWait = TimeSpan.FromSeconds(5);
                 }
             }
             catch (Exception exception)

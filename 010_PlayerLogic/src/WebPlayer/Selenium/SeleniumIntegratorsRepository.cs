@@ -23,7 +23,7 @@ namespace PlayerLogic.WebPlayer.Selenium
 
             if (string.IsNullOrEmpty(playerSettingsProvider.GetSettings().WebPlayerBrowser))
             {
-                configurationWebPlayerBrowserType = WebRecorderBrowserType.UnKnown;
+                configurationWebPlayerBrowserType = WebRecorderBrowserType.Unknown;
             }
             else
             {
@@ -33,7 +33,7 @@ namespace PlayerLogic.WebPlayer.Selenium
                 }
                 catch
                 {
-                    configurationWebPlayerBrowserType = WebRecorderBrowserType.UnKnown;
+                    configurationWebPlayerBrowserType = WebRecorderBrowserType.Unknown;
                 }
             }
         }
@@ -49,7 +49,7 @@ namespace PlayerLogic.WebPlayer.Selenium
                 case WebRecorderBrowserType.Chrome:
                 case WebRecorderBrowserType.Edge:
                     return GetChromeOrEdgeIntegrator();
-                case WebRecorderBrowserType.UnKnown:
+                case WebRecorderBrowserType.Unknown:
                 default:
                     IWebAutomationIntegrator webAutomationIntegrator = GetIntegrator(instructionBrowserTypeAndVersion);
 

@@ -27,6 +27,7 @@ namespace WebRecorder.Common.Context
 		public bool RunByJs { get; set; }
 		public String ForceNotInTable { get; set; }
 		public String IsExecutable { get; set; }
+		public List<String> Selectors { get; set; }
 
 		/// <summary>
 		/// True only when ForceNotInTable equals "True" in any casing; null or any other text gives

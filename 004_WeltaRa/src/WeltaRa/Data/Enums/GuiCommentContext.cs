@@ -5,6 +5,7 @@ namespace WeltaRa.Data.Enums
         NEXT_STEP,
         NEXT_ACTIVITY,
         PREVIOUS_RESULT,
-        RUNNER_ACTION
+        RUNNER_ACTION,
+        STANDALONE_RECORDER
     }
 }

@@ -5,6 +5,10 @@ namespace WeltaRa.Data.Enums
         NO_SESSION,
         VALID,
         CLOSED_BY_USER,
-        KILLED
+        KILLED,
+        Disconnected,
+        Destroyed,
+        READY,
+        SUCCESS
     }
 }

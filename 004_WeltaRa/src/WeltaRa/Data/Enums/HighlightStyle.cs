@@ -4,6 +4,9 @@ namespace WeltaRa.Data.Enums
     {
         YELLOW,
         GREEN,
-        BLUE        
+        BLUE,
+        FOCUSED,
+        UPDATED,
+        PARTIAL
     }
 }

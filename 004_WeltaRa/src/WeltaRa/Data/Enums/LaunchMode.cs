@@ -76,6 +76,8 @@ namespace WeltaRa.Data.Enums
         CHANGE_REQUEST_ACCELERATOR,
         REQUIREMENT_CENTRIC,
         LMT_IntelligentWithCredentials,
-        LMT_IntelligentPause
+        LMT_IntelligentPause,
+        RECORD,
+        PLAY
     }
 }

@@ -6,5 +6,8 @@ namespace WeltaRa.Data.Enums
         ERROR,
         WARNING,
         INFO,
+        Success,
+        SapErrorMessage,
+        SapAbendMessage
     }
 }

@@ -6,6 +6,8 @@ namespace WeltaRa.Data.Enums
         EMPTY, 
         MATCH, 
         UNEXPECTED, 
-        MIS_MATCHED
+        MIS_MATCHED,
+        TextMatch,
+        TypeMatch
     }
 }

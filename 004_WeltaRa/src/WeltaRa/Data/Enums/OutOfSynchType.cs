@@ -9,6 +9,13 @@ namespace WeltaRa.Data.Enums
         ADDITIONAL_SCREEN,
         AUTOMATIC_SKIP,
         MANUAL_SKIP,
-        RESUME_MANUAL
+        RESUME_MANUAL,
+        RecordedOutOfSynch,
+        RunOutOfSynch,
+        ScreenMatchOutOfSynch,
+        Recovery_Forward,
+        Step_Move_Forward_Gap,
+        In_Step,
+        Can_Not_Match_Step
     }
 }

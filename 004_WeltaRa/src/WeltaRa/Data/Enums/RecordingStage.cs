@@ -11,6 +11,9 @@ namespace WeltaRa.Data.Enums
         BEFORE_RECORDING=0,
         RECORDING,
         AFTER_RECORDING,
-        RECORDING_ABORTED
+        RECORDING_ABORTED,
+        GOT_INIT_DATA,
+        SAP_SESSION_DESTROYED,
+        STOP
     }
 }

@@ -6,6 +6,7 @@ namespace WeltaRa.Data.Enums
         SUCCEEDED = 1,
         FAILED_ZP_RECORD_NOT_DEFINED = 2,
         FAILED_NO_AUTH = 3,
-        S_GUI_NO_AUTH = 4,       
+        S_GUI_NO_AUTH = 4,
+        UserNotAuthorizedToRunTransition
     }
 }

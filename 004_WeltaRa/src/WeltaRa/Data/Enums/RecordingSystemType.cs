@@ -23,6 +23,11 @@ namespace WeltaRa.Data.Enums
         /// <summary>
         /// New systems are appended after 8.
         /// </summary>
-        OMEGA = 8
+        OMEGA = 8,
+        JSE,
+        UNKNOWN,
+        UNREGISTERED_APPLICATION,
+        WINDOWS,
+        S4Hana
     }
 }

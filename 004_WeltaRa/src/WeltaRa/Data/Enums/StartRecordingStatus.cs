@@ -6,6 +6,9 @@ namespace WeltaRa.Data.Enums
         SAP_FAILED,
         ORACLE_FAILED,
         UD_FAILED,
-        GENERAL_FAILURE
+        GENERAL_FAILURE,
+        ADVANCE_BROWSER_RECORDER_CONNECTION_ERROR,
+        RECORDER_ENGINE_INIT_ERROR,
+        NoActivityRecorderProcessDetected
     }
 }

@@ -21,6 +21,12 @@ namespace WeltaRa.Data.Enums
         /// </summary>
         OUT_OF_SYNCH_AUTO_SKIP,
         OUT_OF_SYNCH_MANUAL_SKIP,
-        OUT_OF_SYNCH_ADDITIONAL_STEP
+        OUT_OF_SYNCH_ADDITIONAL_STEP,
+        RecordedOutOfSynch,
+        RunOutOfSynch,
+        ScreenMatchOutOfSynch,
+        AtLeastOnFieldNotSet,
+        AtLeastOnFieldReadOnly,
+        StepPassedManually
     }
 }

@@ -10,6 +10,10 @@ namespace WeltaRa.Data.Enums
         /// </summary>
         RECORD_ALL                = 0,
         RECORD_ORACLE_FORM_ONLY   = 1,
-        RECORD_ALL_EXCEPT_ORACLE  = 2
+        RECORD_ALL_EXCEPT_ORACLE  = 2,
+        BLACK,
+        OFF,
+        On,
+        SuggestPossibleFlow
     }
 }

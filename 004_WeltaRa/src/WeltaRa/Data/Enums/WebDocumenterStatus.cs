@@ -7,6 +7,14 @@ namespace WeltaRa.Data.Enums
     {
         RECORD_ALL                = 0,
         RECORD_ORACLE_WEB_ONLY    = 1,
-        RECORD_ALL_EXCEPT_ORACLE  = 2
+        RECORD_ALL_EXCEPT_ORACLE  = 2,
+        Black_List,
+        White_List,
+        NEW,
+        NEW_BUT_NO_NAVIGATION,
+        NEW_COMP,
+        OFFLINE,
+        Off,
+        Undefined
     }
 }

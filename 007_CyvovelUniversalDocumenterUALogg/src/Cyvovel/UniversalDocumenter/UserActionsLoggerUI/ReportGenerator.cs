@@ -211,7 +211,7 @@ namespace Cyvovel.UniversalDocumenter.UserActionsLoggerUI
             action.DropAction = ConvertToMouseAction(dragAndDropUserAction.dropUserAction);
             action.Location = action.DragAction.Location;
             action.Timestamp = action.DragAction.Timestamp;
-            action.MouseActionType = MouseActionTypeEnum.DRAG_AND_DROP;
+            action.MouseActionType = MouseActionTypeEnum.DragAndDrop;
             action.WindowTitle = action.DragAction.WindowTitle;
             step.Actions.Add(action);
             action.ActionIndex = step.Actions.Count;
@@ -286,7 +286,7 @@ namespace Cyvovel.UniversalDocumenter.UserActionsLoggerUI
             if (lastAction is MouseAction)
             {
               MouseAction action = (MouseAction)lastAction;
-              if (action.MouseActionType == MouseActionTypeEnum.DRAG)
+              if (action.MouseActionType == MouseActionTypeEnum.Drag)
               {
                 // Stored with no drop location yet. If no DROP follows, the marker gets a null
                 // location.
@@ -298,7 +298,7 @@ namespace Cyvovel.UniversalDocumenter.UserActionsLoggerUI
             if (firstAction is MouseAction)
             {
               MouseAction action = (MouseAction)firstAction;
-              if (action.MouseActionType == MouseActionTypeEnum.DROP)
+              if (action.MouseActionType == MouseActionTypeEnum.Drop)
               {
                 ActionLocation dragUpLocation = action.Location;
                 KeyValuePair<MouseAction, ActionLocation> dragDownPair;
@@ -386,12 +386,12 @@ namespace Cyvovel.UniversalDocumenter.UserActionsLoggerUI
 
     private string GetMarkedImageFilePath(string fileName)
     {
-      // Joined with a backslash, so the paths are Windows-only.
-      return _resultsFolder + "\\" + fileName;
+      // Joined with the platform separator (the report was Windows-only with a fixed backslash).
+      return Path.Combine(_resultsFolder, fileName);
     }
     private string GetBaseImageFilePath(string fileName)
     {
-      return UserActionsLogger.LoadFolder + "\\" + fileName;
+      return Path.Combine(UserActionsLogger.LoadFolder, fileName);
     }
 
     private static void CopyResources(string destDirName)
@@ -458,18 +458,18 @@ namespace Cyvovel.UniversalDocumenter.UserActionsLoggerUI
         // Unlisted types, such as drag and drop halves, give an empty name.
         switch (mouseAction.MouseActionType)
         {
-          case MouseActionTypeEnum.CLICK_UP: actionName = "Click"; break;
-          case MouseActionTypeEnum.DRAG_DOWN: actionName = "Left Button Down"; break;
-          case MouseActionTypeEnum.DRAG_UP: actionName = "Left Button Up"; break;
-          case MouseActionTypeEnum.RIGHTCLICK_DOWN: actionName = "Right Button Down"; break;
-          case MouseActionTypeEnum.RIGHTCLICK_UP: actionName = "Right Button Up"; break;
-          case MouseActionTypeEnum.RIGHT_CLICK: actionName = "Right Click"; break;
-          case MouseActionTypeEnum.DOUBLE_CLICK: actionName = "Double Click"; break;
-          case MouseActionTypeEnum.DRAG: actionName = "Drag"; break;
-          case MouseActionTypeEnum.DROP: actionName = "Drop"; break;
-          case MouseActionTypeEnum.RIGHT_DRAG: actionName = "Right Drag"; break;
-          case MouseActionTypeEnum.RIGHT_DROP: actionName = "Right Drop"; break;
-          case MouseActionTypeEnum.DRAG_AND_DROP: actionName = "Drag&Drop"; break;
+          case MouseActionTypeEnum.LeftClick: actionName = "Click"; break;
+          case MouseActionTypeEnum.LeftButtonDown: actionName = "Left Button Down"; break;
+          case MouseActionTypeEnum.LeftButtonUp: actionName = "Left Button Up"; break;
+          case MouseActionTypeEnum.RightButtonDown: actionName = "Right Button Down"; break;
+          case MouseActionTypeEnum.RightButtonUp: actionName = "Right Button Up"; break;
+          case MouseActionTypeEnum.RightClick: actionName = "Right Click"; break;
+          case MouseActionTypeEnum.DoubleClick: actionName = "Double Click"; break;
+          case MouseActionTypeEnum.Drag: actionName = "Drag"; break;
+          case MouseActionTypeEnum.Drop: actionName = "Drop"; break;
+          case MouseActionTypeEnum.RightDrag: actionName = "Right Drag"; break;
+          case MouseActionTypeEnum.RightDrop: actionName = "Right Drop"; break;
+          case MouseActionTypeEnum.DragAndDrop: actionName = "Drag&Drop"; break;
         }
       }
 
@@ -511,19 +511,19 @@ namespace Cyvovel.UniversalDocumenter.UserActionsLoggerUI
       // Mouse types not listed leave Type at its default value.
       switch (action.MouseActionType)
       {
-        case MouseActionTypeEnum.CLICK_UP:
+        case MouseActionTypeEnum.LeftClick:
           drawInformation.Type = DrawActionType.MOUSE;
           break;
-        case MouseActionTypeEnum.DOUBLE_CLICK:
+        case MouseActionTypeEnum.DoubleClick:
           drawInformation.Type = DrawActionType.DOUBLE_CLICK;
           break;
-        case MouseActionTypeEnum.RIGHT_CLICK:
+        case MouseActionTypeEnum.RightClick:
           drawInformation.Type = DrawActionType.RIGHT_CLICK;
           break;
-        case MouseActionTypeEnum.DRAG:
+        case MouseActionTypeEnum.Drag:
           drawInformation.Type = DrawActionType.DRAG;
           break;
-        case MouseActionTypeEnum.DROP:
+        case MouseActionTypeEnum.Drop:
           drawInformation.Type = DrawActionType.DROP;
           break;
       }

@@ -1,0 +1,9 @@
+namespace PlayerLogic.Interfaces.PlayerPlugins
+{
+    /// <summary>
+    /// Plugin that passes every instruction without doing anything.
+    /// </summary>
+    public interface IDummyPlugin : IPlayerPlugin
+    {
+    }
+}

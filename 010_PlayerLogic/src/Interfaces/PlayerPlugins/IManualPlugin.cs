@@ -1,0 +1,9 @@
+namespace PlayerLogic.Interfaces.PlayerPlugins
+{
+    /// <summary>
+    /// Plugin for instructions the user performs by hand.
+    /// </summary>
+    public interface IManualPlugin : IPlayerPlugin
+    {
+    }
+}

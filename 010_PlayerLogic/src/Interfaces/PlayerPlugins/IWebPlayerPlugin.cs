@@ -1,0 +1,9 @@
+namespace PlayerLogic.Interfaces.PlayerPlugins
+{
+    /// <summary>
+    /// Plugin that plays web instructions in a browser.
+    /// </summary>
+    public interface IWebPlayerPlugin : IPlayerPlugin
+    {
+    }
+}

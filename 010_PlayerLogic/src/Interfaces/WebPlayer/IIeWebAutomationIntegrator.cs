@@ -1,0 +1,9 @@
+namespace PlayerLogic.Interfaces.WebPlayer
+{
+    /// <summary>
+    /// Web automation integrator that drives Internet Explorer.
+    /// </summary>
+    public interface IIeWebAutomationIntegrator : IWebAutomationIntegrator
+    {
+    }
+}
