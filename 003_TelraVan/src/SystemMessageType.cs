@@ -13,7 +13,6 @@ namespace TelraVan
         Warning,
         Confirmation,
         Unknown,
-        Info = Information,
         NavigationError
     }
 }

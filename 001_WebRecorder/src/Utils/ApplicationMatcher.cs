@@ -46,9 +46,9 @@ namespace WebRecorder.Utils
 		{
 			switch (rawEvent.BrowserType)
 			{
-				case WebRecorderBrowserType.CHROME:
+				case WebRecorderBrowserType.Chrome:
 					return ChromeAppDisplayName;
-				case WebRecorderBrowserType.EDGE:
+				case WebRecorderBrowserType.Edge:
 					return EdgeAppDisplayName;
 				case WebRecorderBrowserType.IE:
 					return IeAppDisplayName;

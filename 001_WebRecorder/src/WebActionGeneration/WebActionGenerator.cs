@@ -1183,7 +1183,7 @@ namespace WebRecorder.WebActionGeneration
                 logger.Info("GenerateSystemMessageWebAction() - adding " + msgForReportSummary);
                 // Only navigation errors, info and error messages are also reported to localhost;
                 // the other types go only to the summary.
-                bool addToLocalhost = (messageType == SystemMessageType.NavigationError || messageType == SystemMessageType.Info ||
+                bool addToLocalhost = (messageType == SystemMessageType.NavigationError || messageType == SystemMessageType.Information ||
                     messageType == SystemMessageType.Error);
                 PlayerAppContext.GetInstance().WebRecordingMessagesHandler.AddMessage(msgForReportSummary, addToLocalhost);       // log error and info to localhost
 

@@ -9,8 +9,6 @@ namespace TelraVan.WebRecorder
         Chrome = 1,
         IE = 2,
         Edge = 3,
-        CHROME = Chrome,
-        EDGE = Edge,
         FireFox = 4,
         Unknown = 5
     }
