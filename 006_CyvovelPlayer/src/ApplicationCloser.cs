@@ -23,7 +23,7 @@ namespace Cyvovel.Player
         {        
             // The terminate file is created first and closed only after the exit-time update,
             // bracketing the whole shutdown.
-            Infra.Config.PlayerDirectories.getInstance().createTerminateFile();
+            WeltaRa.Config.PlayerDirectories.getInstance().createTerminateFile();
             if (initResult != null)
             {
                 // Run data is finished only when both server and arguments were valid; otherwise
@@ -37,8 +37,8 @@ namespace Cyvovel.Player
                 {
                     logger.Info("Player exiting because arguments are not valid for launch");
                     // A seamless launch still reports failure so the caller learns the run never
-                    // started.
-                    if (initResult.ProgramArgs.IsSeamless)
+                    // started. Arguments that are not valid stop the start before a run is active.
+                    if (initResult.ProgramArgs.IsSeamless && Runner.GuiRunner.ActiveRunner != null)
                     {
                         Runner.Seamless.SeamlessMgr.ReportRunFailed();
                     }
@@ -48,7 +48,7 @@ namespace Cyvovel.Player
             // Runs before Environment.Exit, which ends the process without returning to the
             // caller.
             clickonceUpdater.UpdateBeforeExitApplication();
-            Infra.Config.PlayerDirectories.getInstance().closeTerminateFile();
+            WeltaRa.Config.PlayerDirectories.getInstance().closeTerminateFile();
             logger.Info("Exiting ...");
             Environment.Exit(0);
         }
@@ -103,7 +103,7 @@ namespace Cyvovel.Player
             {
                 try
                 {
-                    logger.Debug(Infra.Statistics.StatisticsMgr.getInstance().Stats.RecorderPerformanceStatistics.ToString());
+                    logger.Debug(WeltaRa.Statistics.StatisticsMgr.getInstance().Stats.RecorderPerformanceStatistics.ToString());
                 }
                 catch (Exception e)
                 {
@@ -115,12 +115,12 @@ namespace Cyvovel.Player
         private void UploadStatistics()
         {
             // Statistics are uploaded only for the player, recorder and unit-test launch modes.
-            if (Infra.Data.Enums.LaunchModeHelper.IsSapPlayer(TelraVan.PlayerAppContext.GetInstance().LaunchMode)
-                || Infra.Data.Enums.LaunchModeHelper.IsRecorder(TelraVan.PlayerAppContext.GetInstance().LaunchMode)
-                || Infra.Data.Enums.LaunchModeHelper.IsUnitTestMode(TelraVan.PlayerAppContext.GetInstance().LaunchMode))
+            if (WeltaRa.Data.Enums.LaunchModeHelper.IsSapPlayer(TelraVan.PlayerAppContext.GetInstance().LaunchMode)
+                || WeltaRa.Data.Enums.LaunchModeHelper.IsRecorder(TelraVan.PlayerAppContext.GetInstance().LaunchMode)
+                || WeltaRa.Data.Enums.LaunchModeHelper.IsUnitTestMode(TelraVan.PlayerAppContext.GetInstance().LaunchMode))
             {
                 Player.Runner.GuiRunner.InitializeRecorderStatistics();
-                var statsXml = StatisticsXmlWriter.getRunStatisticsXml(Infra.Statistics.StatisticsMgr.getInstance().Stats, TelraVan.PlayerAppContext.GetInstance().Test);
+                var statsXml = StatisticsXmlWriter.getRunStatisticsXml(WeltaRa.Statistics.StatisticsMgr.getInstance().Stats, TelraVan.PlayerAppContext.GetInstance().Test);
                 PlayerWebSiteFacade.GetInstance().UploadPlayerStatistics(PlayerWebSiteFacade.GetInstance().GetUid(), statsXml);
             }
         }

@@ -1,8 +1,10 @@
+using Cyvovel.Player.Infrastructure;
 using System;
 using System.Windows.Forms;
 using GalaSoft.MvvmLight.Messaging;
 using EvleVio.Localization;
 using WeltaRa.Api.Ifc;
+using WeltaRa.Api.Impl;
 using WeltaRa.Browser;
 using WeltaRa.Config;
 using WeltaRa.Data.Enums;
@@ -10,13 +12,9 @@ using WeltaRa.IoC;
 using WeltaRa.Statistics;
 using WeltaRa.WebSite;
 using Cyvovel.Player.Defect;
-using Cyvovel.Player.Export;
 using Cyvovel.Player.Gui;
 using Cyvovel.Player.Html;
 using Cyvovel.Player.Recovery;
-using Cyvovel.Player.Recovery.Backup;
-using Cyvovel.Player.Recovery.Cleaner;
-using Cyvovel.Player.Scheduler.SchedulerManager;
 using Cyvovel.Player.Utils;
 using Cyvovel.Player.WebSite;
 using Cyvovel.Player.Runner;
@@ -71,7 +69,7 @@ namespace Cyvovel.Player
             // read them.
             LoadSettingsAndProperties(result.ProgramArgs);
             StartApp();
-            UpdateLoadingProgress(LoadingTaskType.CheckingRunFile);
+            UpdateLoadingProgress(LoadingTaskType.CHECKING_PROXY_SETTINGS);
             UpdateLaunchWindowToCyvovelWebSite();
             proxyGuiInitializer = IocContainer.Container.Resolve<ProxyGuiInitializer>();
             result.IsServerConnectionValid = proxyGuiInitializer.SetDefaultWebProxy();
@@ -80,10 +78,10 @@ namespace Cyvovel.Player
                 return result;
             }
 
-            UpdateLoadingProgress(LoadingTaskType.ConnectingToCyvovelWebSite);
+            UpdateLoadingProgress(LoadingTaskType.CONNECTING_TO_CYVOVEL);
             Messenger.Default.Send<UpdateLaunchProgressBarEvent>(new UpdateLaunchProgressBarEvent(20));
             bool updatedSucceeded = clickonceUpdater.CheckForUpdates();
-            UpdateLoadingProgress(LoadingTaskType.UpdatingPlayer);
+            UpdateLoadingProgress(LoadingTaskType.CHECKING_FOR_UPDATES);
             // A completed update means the user must relaunch, and a second instance must not
             // continue; both stop here with IsInitialized false.
             if (updatedSucceeded || IsApplicationAlreadyRunning())
@@ -101,7 +99,7 @@ namespace Cyvovel.Player
             // The flag was captured at startup, before any run could create new recovery files.
             if (PlayerAppContext.GetInstance().IsRecoveryFilesExist)
             {
-                UpdateLoadingProgress(LoadingTaskType.RecoveringPrevRuns);
+                UpdateLoadingProgress(LoadingTaskType.CHECK_RECOVERY);
                 RecoveryUtils.RecoverFailedRuns();
                 Messenger.Default.Send<UpdateLaunchProgressBarEvent>(new UpdateLaunchProgressBarEvent(40));
             }
@@ -127,6 +125,19 @@ namespace Cyvovel.Player
             }
             else
             {
+                // At the first start no run is active yet: the run of the program arguments is
+                // made active here, and GuiRunner.Run replaces it when the run starts.
+                if (GuiRunner.ActiveRunner == null)
+                {
+                    GuiRunner.ActiveRunner = new GuiRunner(new GuiInitializerContext()
+                    {
+                        LaunchBy = PlayerAppContext.GetInstance().LaunchBy,
+                        LaunchMode = PlayerAppContext.GetInstance().LaunchMode,
+                        Uid = PlayerAppContext.GetInstance().PlayerUid,
+                        StartTime = DateTime.Now,
+                        IsSeamless = true
+                    }, null);
+                }
                 SeamlessMgr.Start(GuiRunner.ActiveRunner.Context.IsErpRecordingSelected,
                                   GuiRunner.ActiveRunner.Context.IsUdRecordingSelected,
                                   GuiRunner.ActiveRunner.Context.IsWebRecordingSelected);
@@ -152,7 +163,7 @@ namespace Cyvovel.Player
         {
             return PlayerAppContext.GetInstance().LaunchMode == LaunchMode.NONE ||
                    PlayerAppContext.GetInstance().LaunchMode == LaunchMode.JUST_PLAYER ||
-                   PlayerAppContext.GetInstance().LaunchMode == LaunchMode.SAP_PLAYER;
+                   PlayerAppContext.GetInstance().LaunchMode == LaunchMode.PLAYER;
         }
 
         private INavigationController CreateNavigationControllerToSubscribeEvents()

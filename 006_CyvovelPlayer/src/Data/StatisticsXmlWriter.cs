@@ -112,7 +112,7 @@ namespace Cyvovel.Player.Data
                                     runResult.ActualMessage.Text ?? "");
                             }
                             writer.WriteAttributeString("step_passed_by_user",
-                                (OldRunStatus.UsrPassed.Equals(step.RunStatus)).ToString() ?? "");
+                                (OldRunStatus.PASSED.Equals(step.RunStatus)).ToString() ?? "");
 
                             // Failure reasons come from run results and recorded stats only, so
                             // the list is empty when nothing went wrong.
@@ -220,7 +220,7 @@ namespace Cyvovel.Player.Data
 
             if (runResult.IsOperationWasFailed)
             {
-                failureReasons.Add(StepFailureReason.OperationFailed);
+                failureReasons.Add(StepFailureReason.OPERATION_FAILED);
             }
             // The three synch checks compare one value, so at most one synch reason is ever added
             // per step.
@@ -240,13 +240,13 @@ namespace Cyvovel.Player.Data
             {
                 // Each reason is added at most once however many inputs share the status, so one
                 // missing field and ten missing fields give the same list.
-                if (status.Equals(FieldFillStatus.NotFound) &&
+                if (status.Equals(FieldFillStatus.NOT_FOUND) &&
                     !failureReasons.Contains(StepFailureReason.AtLeastOnFieldNotSet))
                 {
                     failureReasons.Add(StepFailureReason.AtLeastOnFieldNotSet);
                 }
                 // ReadOnly and Protected fields are merged into a single reason.
-                if (status.Equals(FieldFillStatus.ReadOnly) || status.Equals(FieldFillStatus.Protected))
+                if (status.Equals(FieldFillStatus.READ_ONLY) || status.Equals(FieldFillStatus.READ_ONLY))
                 {
                     if (!failureReasons.Contains(StepFailureReason.AtLeastOnFieldReadOnly))
                     {
@@ -256,11 +256,11 @@ namespace Cyvovel.Player.Data
             }
             if (runResult.ExpectedErrorOutputs.Count > 0)
             {
-                failureReasons.Add(StepFailureReason.ExpectedFieldNotFound);
+                failureReasons.Add(StepFailureReason.EXPECTED_FIELD_NOT_FOUND);
             }
             if (runResult.ExpectedFailedOutputs.Count > 0)
             {
-                failureReasons.Add(StepFailureReason.ExpectedValueNotFound);
+                failureReasons.Add(StepFailureReason.ACTUAL_FIELD_DIFF_EXPECTED);
             }
             if (testStep.Stats.IsManChanged)
             {
@@ -271,7 +271,7 @@ namespace Cyvovel.Player.Data
             if (runResult.MessageStatus.Equals(MessageValidationStatus.TypeMatch) ||
                 runResult.MessageStatus.Equals(MessageValidationStatus.TextMatch))
             {
-                failureReasons.Add(StepFailureReason.MessageMismatchExpectations);
+                failureReasons.Add(StepFailureReason.UNEXPECTED_MESSAGE);
             }
             return failureReasons;
         }

@@ -126,7 +126,7 @@ namespace Cyvovel.Player.Defect
 
                 // True here means no message part has been written yet, despite the name.
                 bool isErrorOrWarning = true;
-                if (result.MessageStatus == MessageValidationStatus.INCORRECT)
+                if (result.MessageStatus == MessageValidationStatus.MIS_MATCHED)
                 {
                     sbDesc.Append("Incorrect message");
                     isErrorOrWarning = false;
@@ -184,7 +184,7 @@ namespace Cyvovel.Player.Defect
 
             if (result != null)
             {
-                if (result.MessageStatus == MessageValidationStatus.INCORRECT)
+                if (result.MessageStatus == MessageValidationStatus.MIS_MATCHED)
                 {
                     sbText.Append("Incorrect message").AppendLine();
                 }

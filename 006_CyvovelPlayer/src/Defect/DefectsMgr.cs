@@ -8,7 +8,6 @@ using System.Text;
 using WeltaRa.Browser;
 using WeltaRa.Data.Enums;
 using WeltaRa.Config;
-using WeltaRa.Exceptions;
 using WeltaRa.Utils;
 using WeltaRa.WebSite;
 using Cyvovel.Player.SapGui;
@@ -100,7 +99,7 @@ namespace Cyvovel.Player.Defect
         private void addDefectTestEvent(GuiCommentContext commentContext, long timestamp, string debugTimestamp)
         {
             var additionalFields = new Dictionary<string, string>();
-            TestEventType type = TestEventType.DEFECT;
+            TestEventType type = TestEventType.ADD_DEFECT;
             // The event uses the same temporary ID as the defect that was just built, and the ID
             // is then decremented. Building and adding the event must therefore stay in this
             // order.

@@ -1,4 +1,3 @@
-using EvleVio.Init;
 using EvleVio.Localization;
 using WeltaRa.Config;
 using Cyvovel.Player.Gui.Done;

@@ -1,6 +1,6 @@
+using Cyvovel.Player.Infrastructure;
 using NLog;
 using EvleVio.Localization;
-using EvleVio.Utils;
 using WeltaRa;
 using WeltaRa.Config;
 using WeltaRa.Data.Enums;
@@ -195,19 +195,19 @@ namespace Cyvovel.Player.Gui
         {
             get
             {
-                if (PlayerAppContext.GetInstance().LaunchMode == LaunchMode.SynchronizerTransportSynchronizer)
+                if (PlayerAppContext.GetInstance().LaunchMode == LaunchMode.IMPORT_TRANSPORTS)
                 {
                     return CyvovelStrings.Transports;
                 }
-                else if (PlayerAppContext.GetInstance().LaunchMode == LaunchMode.SynchronizerCBPSynchronizer || PlayerAppContext.GetInstance().LaunchMode == LaunchMode.SynchronizerCBPABAPCode_Synchronizer)
+                else if (PlayerAppContext.GetInstance().LaunchMode == LaunchMode.IMPORT_BLUEPRINTS || PlayerAppContext.GetInstance().LaunchMode == LaunchMode.EXPORT_BLUEPRINTS)
                 {
                     return CyvovelStrings.Blueprints;
                 }
-                else if (PlayerAppContext.GetInstance().LaunchMode == LaunchMode.SynchronizerCR_Synchronizer)
+                else if (PlayerAppContext.GetInstance().LaunchMode == LaunchMode.IMPORT_CHANGE_REQUESTS)
                 {
                     return CyvovelStrings.ChangeRequests;
                 }
-                else if (PlayerAppContext.GetInstance().LaunchMode == LaunchMode.SynchronizerAccSynchronizer)
+                else if (PlayerAppContext.GetInstance().LaunchMode == LaunchMode.SYNC_ACC)
                 {
                     return CyvovelStrings.SyncAcc;
                 }
@@ -448,7 +448,7 @@ namespace Cyvovel.Player.Gui
             }
             else
             {
-                CurrentStep.RunStatus = OldRunStatus.NotExecuted;
+                CurrentStep.RunStatus = OldRunStatus.NOT_RUN;
                 ShowNextActivity();
             }
         }
@@ -470,7 +470,7 @@ namespace Cyvovel.Player.Gui
             {
                 ActivityMessage = new MessageResult(
                     string.Format("Step will continue from action number {0}.", CurrentStep.DisplayableActionOrderToCuntinueFrom),
-                    MessageType.Info, string.Empty, string.Empty)
+                    MessageType.INFO, string.Empty, string.Empty)
             };
 
             CurrentStep.RunResult.ActivityMessage = null;

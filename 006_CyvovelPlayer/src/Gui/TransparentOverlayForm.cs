@@ -1,7 +1,7 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using WeltaRa.Utils.Image.SingleScreenImageCaptureLogic;
+using static WeltaRa.Utils.Image.SingleScreenImageCaptureLogic;
 using WeltaRa.Utils.win;
 
 namespace Cyvovel.Player.Gui

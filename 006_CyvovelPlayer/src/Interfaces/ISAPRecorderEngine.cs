@@ -74,11 +74,6 @@ namespace Cyvovel.Player.Interfaces
         void FocusRecordedWindow();
 
         /// <summary>  
-        /// Raises the connection window of SAP GUI engine.  
-        /// </summary>
-        DialogResult connectToSystem();
-
-        /// <summary>  
         /// Get the recording validity of SAP GUI recorder engine.  
         /// </summary>
         Cyvovel.Player.Record.RecordingValidity GetRecordingValidity();
@@ -110,74 +105,9 @@ namespace Cyvovel.Player.Interfaces
         /// </summary>
         bool IsDuringFocusRecordedWindow { get; }
 
-        /// <summary>
-        /// Gets information about environment (Application under Test) version, etc.
-        /// </summary>
-        string GetEnvironmentDetails();
-
-        /// <summary>
-        /// Checks if the current SAP GUI screen is an unsync message screen.
-        /// </summary>
-        bool IsUnsyncMessageScreen(TestStep step, bool isInActivity);
 
         
-        /// <summary>
-        /// Checks if current screen is the requested screen. 
-        /// </summary>      
-        StepSyncronizationResult CheckIfStepSynchronized(TestStep step, bool isInActivity, bool checkForRecovery);
-
-
-        /// <summary>
-        /// Fills step data into the current screen.
-        /// </summary>
-        StepRunnerResult FillStepData(TestStep step, bool activateTabs); 
         
-
-        /// <summary>
-        /// Highlights the step fields.
-        /// </summary>
-        void HighlightFields(TestStep step, bool isInActivity); 
-
-        /// <summary>
-        /// Reads values of currently displayed fields (INPUT values only).
-        /// </summary>
-        StepRunnerResult ReadActualInputValues(TestStep step);
-        
-        /// <summary>
-        /// Runs the step operation.
-        /// </summary>
-        StepRunnerResult RunStepOperation(TestStep step); 
-        
-        
-        /// <summary>
-        /// Updates the currently displayed SAP GUI screen.
-        /// </summary>
-        void UpdateActualScreen(TestStep step);
-
-        /// <summary>
-        /// Checks for unexpected message in activity.
-        /// </summary>
-        StepRunnerResult CheckForUnexpectedMsgInActivity(TestStep step, bool addToMsgHistory);
-
-        /// <summary>
-        /// Is Restart Enabled 
-        /// </summary>
-        bool IsRestartEnabled();
-
-        /// <summary>
-        /// Handles confirm messages.
-        /// </summary>
-        void ConfirmMessage();
-
-        /// <summary>
-        /// Stop a running SAP GUI engine. 
-        /// </summary>
-        void Stop();
-
-        /// <summary>
-        /// Invoked after step execute, read the actual output in step. 
-        /// </summary>
-        void ValidateOutputs(TestStep step, StepRunnerResult result);
         /// <summary>
         /// The engine supplies both the defect file prefix and the defect file name. This contract
         /// does not tie one to the other or to the screenshot counter, so callers should take each

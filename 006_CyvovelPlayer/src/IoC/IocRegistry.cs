@@ -75,7 +75,7 @@ namespace Cyvovel.Player.IoC
     {
       services.AddSingleton<IPlayerAppContext, PlayerAppContextProxy>();
       services.AddSingleton<IPlayerSettingsProvider, PlayerSettingsProvider>();
-      services.AddSingleton<IUserDataService, Infra.UserData.UserDataService>();
+      services.AddSingleton<IUserDataService, WeltaRa.UserData.UserDataService>();
       services.AddSingleton<IApplicationUserDataService, ApplicationUserDataService>();
 
       // Session log collector

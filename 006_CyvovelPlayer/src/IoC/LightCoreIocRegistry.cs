@@ -42,7 +42,9 @@ namespace Cyvovel.Player.IoC
 			// its constructor is captured on first resolution and kept for the life of the
 			// process.
 			builder.Register<TelraVan.Interfaces.Recorder.IRecorderMgr,Cyvovel.Player.Record.RecorderMgrWrapper>().ControlledBy<LightCore.Lifecycle.SingletonLifecycle>();
+#if WPF_UI
 			builder.Register<CyvovelPlayer.Wpf.Interfaces.INavigationController,CyvovelPlayer.Wpf.NavigationController>().ControlledBy<LightCore.Lifecycle.SingletonLifecycle>();
+#endif
 			// This and the following run-scoped services are rebuilt per run. Do not cache
 			// instances of them in a process-wide singleton, or the singleton will keep using the
 			// first run's instance.
@@ -53,6 +55,7 @@ namespace Cyvovel.Player.IoC
 			builder.Register<TelraVan.Interfaces.Player.ILocalJsonScriptHandler,TelraVan.Player.Settings.LocalJsonScriptHandler>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<TelraVan.Interfaces.Player.IRemoteJsonScriptHandler,TelraVan.Player.Settings.RemoteJsonScriptHandler>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<TelraVan.Interfaces.Player.IPlayerSettingsFileHandler,TelraVan.Player.Settings.PlayerSettingsFileHandler>().ControlledBy<PlayerRunSingletonLifeCycle>();
+#if WPF_UI
 			builder.Register<CyvovelPlayer.Wpf.Interfaces.IPlayableScriptToModelConverter,CyvovelPlayer.Wpf.Mvvm.ScriptModel.Converters.PlayableScriptToModelConverter>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<CyvovelPlayer.Wpf.Interfaces.IScriptModelStringsBuilder,CyvovelPlayer.Wpf.Mvvm.ScriptModel.ScriptModelStringsBuilder>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<CyvovelPlayer.Wpf.Interfaces.IScriptModelResumeDataBuilder,CyvovelPlayer.Wpf.Mvvm.ScriptModel.ScriptModelResumeDataBuilder>().ControlledBy<PlayerRunSingletonLifeCycle>();
@@ -63,8 +66,10 @@ namespace Cyvovel.Player.IoC
 			// it has been closed, so each run needs its own.
 			builder.Register<CyvovelPlayer.Wpf.Interfaces.ILaunchWindow,CyvovelPlayer.Wpf.LaunchWindow.LaunchWindow>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<CyvovelPlayer.Wpf.Interfaces.IPlayerMainWindow,CyvovelPlayer.Wpf.PlayerMainWindow>().ControlledBy<PlayerRunSingletonLifeCycle>();
+#endif
 			builder.Register<WeltaRa.Interfaces.ICyvovelExpressionsResolver,WeltaRa.ExpressionResolver.Cyvovel.CyvovelExpressionsResolver>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<Cyvovel.Player.Interfaces.ISAPRecorderEngine,Cyvovel.Player.Record.SAP.SAPRecorderEngine>().ControlledBy<PlayerRunSingletonLifeCycle>();
+#if WPF_UI
 			builder.Register<CyvovelPlayer.Wpf.Interfaces.IActualValueResolver,CyvovelPlayer.Wpf.Services.ActualValueResolver>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<CyvovelPlayer.Wpf.Interfaces.IScriptModelService,CyvovelPlayer.Wpf.Services.ScriptModelService>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<CyvovelPlayer.Wpf.Interfaces.IResetRunDataService,CyvovelPlayer.Wpf.Services.ResetRunDataService>().ControlledBy<PlayerRunSingletonLifeCycle>();
@@ -73,39 +78,51 @@ namespace Cyvovel.Player.IoC
 			builder.Register<CyvovelPlayer.Wpf.Interfaces.IStepRunStatusUpdater,CyvovelPlayer.Wpf.Mvvm.Player.ViewModelHelpers.StepRunStatusUpdater>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<CyvovelPlayer.Wpf.Interfaces.IInstructionModelInitializer,CyvovelPlayer.Wpf.Services.InstructionModelInitializer>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<CyvovelPlayer.Wpf.Interfaces.IStepModelInitializer,CyvovelPlayer.Wpf.Services.StepModelInitializer>().ControlledBy<PlayerRunSingletonLifeCycle>();
+#endif
 			builder.Register<PlayerLogic.Interfaces.IScriptRunResultDeserializer,PlayerLogic.ScriptRunResultDeserializer>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<PlayerLogic.Interfaces.IScriptRunReinitializer,PlayerLogic.ScriptRunReinitializer>().ControlledBy<PlayerRunSingletonLifeCycle>();
+#if WPF_UI
 			builder.Register<CyvovelPlayer.Wpf.Interfaces.IPreSaveDataBuilder,CyvovelPlayer.Wpf.Mvvm.Player.PreSaveDataBuilder>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<CyvovelPlayer.Wpf.Mvvm.Player.About.IPlayerAboutViewModel,CyvovelPlayer.Wpf.Mvvm.Player.About.PlayerAboutViewModel>().ControlledBy<PlayerRunSingletonLifeCycle>();
+#endif
 			builder.Register<TelraVan.Interfaces.IStartupUtil,Cyvovel.Player.Utils.StartupUtilWrapper>().ControlledBy<PlayerRunSingletonLifeCycle>();
+#if WPF_UI
 			builder.Register<CyvovelPlayer.Wpf.Interfaces.IPlayerAboutView,CyvovelPlayer.Wpf.Mvvm.Player.About.PlayerAboutView>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<CyvovelPlayer.Wpf.Interfaces.IPlayerSettingsViewModel,CyvovelPlayer.Wpf.Mvvm.Player.Settings.PlayerSettingsViewModel>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			// The number-of-seconds validation is shared within a run, so it should not hold
 			// per-dialog state.
 			builder.Register<CyvovelPlayer.Wpf.Interfaces.INumberOfSecondsValidation,CyvovelPlayer.Wpf.Validations.NumberOfSecondsValidation>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<CyvovelPlayer.Wpf.Interfaces.IPlayerSettingsWindow,CyvovelPlayer.Wpf.Mvvm.Player.Settings.PlayerSettingsWindow>().ControlledBy<PlayerRunSingletonLifeCycle>();
+#endif
 			builder.Register<PlayerLogic.Interfaces.IScriptSaveService,PlayerLogic.ScriptSaveService>().ControlledBy<PlayerRunSingletonLifeCycle>();
+#if WPF_UI
 			builder.Register<CyvovelPlayer.Wpf.Interfaces.IDispatcherService,CyvovelPlayer.Wpf.Services.DispatcherService>().ControlledBy<PlayerRunSingletonLifeCycle>();
+#endif
 			builder.Register<PlayerLogic.Interfaces.IRunResultGenerator,PlayerLogic.RunResultGenerator>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<PlayerLogic.Interfaces.IPlayerExternalActions,PlayerLogic.PlayerExternalActions>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			// These two message boxes have no lifecycle, so each resolve creates a fresh box. This
 			// keeps a closed box from being reused.
+#if WPF_UI
 			builder.Register<CyvovelPlayer.Wpf.Controls.CyvovelMessageBox.ICyvovelMessageBox,CyvovelPlayer.Wpf.Controls.CyvovelMessageBox.CyvovelMessageBox>();
 			builder.Register<CyvovelPlayer.Wpf.Controls.CyvovelMessageBox2.ICyvovelMessageBox2,CyvovelPlayer.Wpf.Controls.CyvovelMessageBox2.CyvovelMessageBox2>();
 			builder.Register<CyvovelPlayer.Wpf.Interfaces.IPlayerInitializer,CyvovelPlayer.Wpf.PlayerInitializer>().ControlledBy<PlayerRunSingletonLifeCycle>();
+#endif
 			// The GUI initializer is registered by concrete class only, so callers must resolve
 			// ProxyGuiInitializer itself, not an interface. It is created once per process.
 			builder.Register<Cyvovel.Player.Gui.ProxyGuiInitializer>().ControlledBy<LightCore.Lifecycle.SingletonLifecycle>();
 			// These dialogs are resolved by concrete class and created anew on every resolve,
 			// because a dialog window is shown once and then discarded.
+#if WPF_UI
 			builder.Register<CyvovelPlayer.Wpf.Controls.SapErrorMessageBox.SapErrorMessageBox>();
 			builder.Register<CyvovelPlayer.Wpf.Controls.ErrorMessageBox.ErrorMessageBox>();
 			builder.Register<CyvovelPlayer.Wpf.Controls.Recovery.RecoverMessageBox>();
 			builder.Register<CyvovelPlayer.Wpf.Controls.UniversalRecorderSettingsDialog>();
+#endif
 			// The recorder settings are a process-wide singleton, so changes made through
 			// UniversalRecorderSettingsDialog persist across runs while the process lives.
 			builder.Register<Cyvovel.UniversalDocumenter.UniversalRecorderSettings>().ControlledBy<LightCore.Lifecycle.SingletonLifecycle>();
 			builder.Register<TelraVan.Interfaces.Recorder.IManualRecorderHandler,Cyvovel.Player.Record.Manual.ManualRecorderEngine>().ControlledBy<PlayerRunSingletonLifeCycle>();
+#if WPF_UI
 			builder.Register<CyvovelPlayer.Wpf.Controls.ManualStepDialog>();
 			builder.Register<CyvovelPlayer.Wpf.Mvvm.Recorder.TestInformationDialog>();
 			builder.Register<CyvovelPlayer.Wpf.Controls.AdditionalMessagesDialog>();
@@ -118,6 +135,7 @@ namespace Cyvovel.Player.IoC
 			builder.Register<CyvovelPlayer.Wpf.Interfaces.IRecorderViewModel,CyvovelPlayer.Wpf.Mvvm.Recorder.RecorderViewModel>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<CyvovelPlayer.Wpf.Interfaces.IRecorderView,CyvovelPlayer.Wpf.Mvvm.Recorder.RecorderView>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<CyvovelPlayer.Wpf.Interfaces.IRecorderInitializer,CyvovelPlayer.Wpf.RecorderInitializer>().ControlledBy<PlayerRunSingletonLifeCycle>();
+#endif
 			// The recorder logic and the recovery logic are singletons. Anything run-scoped
 			// injected into their constructors stays fixed at the instance resolved the first
 			// time.
@@ -125,6 +143,7 @@ namespace Cyvovel.Player.IoC
 			builder.Register<TelraVan.Interfaces.IRecoveryLogic,Cyvovel.Player.Recovery.RecoveryLogic>().ControlledBy<LightCore.Lifecycle.SingletonLifecycle>();
 			// The spy view model outlives runs. Unlike the other recorder view models, its state
 			// is never reset per run.
+#if WPF_UI
 			builder.Register<CyvovelPlayer.Wpf.Mvvm.Recorder.SpyInstruction.SpyInstructionViewModel>().ControlledBy<LightCore.Lifecycle.SingletonLifecycle>();
 			builder.Register<CyvovelPlayer.Wpf.Mvvm.Recorder.ManualStep.ManualStepViewModel>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<CyvovelPlayer.Wpf.Mvvm.Recorder.RecordingOptions.RecordingOptionsViewModel>().ControlledBy<PlayerRunSingletonLifeCycle>();
@@ -132,14 +151,17 @@ namespace Cyvovel.Player.IoC
 			// instance is returned each time it is resolved.
 			builder.Register<CyvovelPlayer.Wpf.Controls.Signature.SignatureDialog>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<CyvovelPlayer.Wpf.Mvvm.Recorder.RecordingOptions.RecordingOptionsView>().ControlledBy<PlayerRunSingletonLifeCycle>();
+#endif
 			// The Chrome event helper is process-wide, so event handling it keeps is shared by all
 			// runs.
 			builder.Register<PlatformConnector.Chrome.ChromeEventHandlerHelper>().ControlledBy<LightCore.Lifecycle.SingletonLifecycle>();
+#if WPF_UI
 			builder.Register<CyvovelPlayer.Wpf.Mvvm.Recorder.Finish.RecorderFinishViewModel>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<CyvovelPlayer.Wpf.Mvvm.Recorder.ManualInstruction.ManualInstructionViewModel>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<CyvovelPlayer.Wpf.Mvvm.Loading.TitleProvider.ILaunchFormTitleProviderFactory,CyvovelPlayer.Wpf.Mvvm.Loading.TitleProvider.LaunchFormTitleProviderFactory>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<CyvovelPlayer.Wpf.Mvvm.Loading.TitleProvider.IPlayerRecorderTitleProvider,CyvovelPlayer.Wpf.Mvvm.Loading.TitleProvider.PlayerRecorderTitleProvider>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<CyvovelPlayer.Wpf.Mvvm.Loading.TitleProvider.ICrSynchronizerTitleProvider,CyvovelPlayer.Wpf.Mvvm.Loading.TitleProvider.CrSynchronizerTitleProvider>().ControlledBy<PlayerRunSingletonLifeCycle>();
+#endif
 			// The web-site facade is a process-wide singleton registered by concrete class.
 			builder.Register<Cyvovel.Player.WebSite.PlayerWebSiteFacade>().ControlledBy<LightCore.Lifecycle.SingletonLifecycle>();
 			// The playback pipeline (script player, runner, navigator, accessor and provider)
@@ -167,6 +189,7 @@ namespace Cyvovel.Player.IoC
 			builder.Register<PlayerLogic.Interfaces.PlayerPlugins.ISapPlayerPlugin,Cyvovel.Player.Record.SAP.SapPlayerPlugin>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<PlayerLogic.Interfaces.PlayerPlugins.IDummyPlugin,PlayerLogic.PlayerPlugins.DummyPlugin>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<PlayerLogic.Interfaces.PlayerPlugins.IParameterPlugin,PlayerLogic.PlayerPlugins.ParameterPlugin>().ControlledBy<PlayerRunSingletonLifeCycle>();
+#if WPF_UI
 			builder.Register<CyvovelPlayer.Wpf.Mvvm.Player.PlayerModel>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<CyvovelPlayer.Wpf.Interfaces.IPlayerViewModel,CyvovelPlayer.Wpf.Mvvm.Player.PlayerViewModel>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			builder.Register<CyvovelPlayer.Wpf.Interfaces.IPlayerView,CyvovelPlayer.Wpf.Mvvm.Player.PlayerView>().ControlledBy<PlayerRunSingletonLifeCycle>();
@@ -181,6 +204,7 @@ namespace Cyvovel.Player.IoC
 			builder.Register<CyvovelPlayer.Wpf.Controls.Commands.GetValuePopupCommandDialog>();
 			builder.Register<CyvovelPlayer.Wpf.Controls.Commands.ShowPopupCommandDialog>();
 			builder.Register<CyvovelPlayer.Wpf.Controls.Configuration.SapSessionSelectionDialog.SapSessionSelectionDialog>();
+#endif
 			builder.Register<PlayerLogic.Interfaces.WebPlayer.IWebPlayer,PlayerLogic.WebPlayer.WebPlayer>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			// The driver deployer and the browser integrators are run-scoped. Each run resolves
 			// its own Chrome, Edge and IE integrator instances.
@@ -205,7 +229,9 @@ namespace Cyvovel.Player.IoC
 			builder.Register<PlayerLogic.WebPlayer.WebActionExecutor>();
 			// The defect data builder and the reporter are run-scoped, so defect data gathered
 			// belongs to the current run only.
+#if WPF_UI
 			builder.Register<CyvovelPlayer.Wpf.Services.Defect.DefectDataBuilder>().ControlledBy<PlayerRunSingletonLifeCycle>();
+#endif
 			builder.Register<PlayerLogic.PlayerDefectReporter>().ControlledBy<PlayerRunSingletonLifeCycle>();
 			// The SAP GUI recorder, player, connection and step-runner services share one run
 			// scope. Within a run they resolve to the same connection manager.

@@ -48,12 +48,23 @@ namespace Cyvovel.Player.Properties {
         }
         
         /// <summary>
+        ///   Loads an image embedded as the PNG file Cyvovel.Player.Properties.Images.&lt;name&gt;.png
+        ///   (the images stand in Properties/Images); each call returns a new Bitmap.
+        /// </summary>
+        private static System.Drawing.Bitmap GetBitmap(string name) {
+            // GDI+ reads a stream-backed image lazily, so the image is copied before the stream closes.
+            using (var stream = typeof(Resources).Assembly.GetManifestResourceStream("Cyvovel.Player.Properties.Images." + name + ".png"))
+            using (var image = new System.Drawing.Bitmap(stream)) {
+                return new System.Drawing.Bitmap(image);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
         internal static System.Drawing.Bitmap butt_76x27_hover {
             get {
-                object obj = ResourceManager.GetObject("butt_76x27_hover", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return GetBitmap("butt_76x27_hover");
             }
         }
         
@@ -62,8 +73,7 @@ namespace Cyvovel.Player.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap butt_76x27_normal {
             get {
-                object obj = ResourceManager.GetObject("butt_76x27_normal", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return GetBitmap("butt_76x27_normal");
             }
         }
         
@@ -72,8 +82,7 @@ namespace Cyvovel.Player.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap butt_76x27_pressed {
             get {
-                object obj = ResourceManager.GetObject("butt_76x27_pressed", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return GetBitmap("butt_76x27_pressed");
             }
         }
         
@@ -82,8 +91,7 @@ namespace Cyvovel.Player.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap ie9_logo {
             get {
-                object obj = ResourceManager.GetObject("ie9_logo", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return GetBitmap("ie9_logo");
             }
         }
         
@@ -92,8 +100,7 @@ namespace Cyvovel.Player.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap old_cyvovelLogo_blue4 {
             get {
-                object obj = ResourceManager.GetObject("old_cyvovelLogo_blue4", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return GetBitmap("old_cyvovelLogo_blue4");
             }
         }
     }

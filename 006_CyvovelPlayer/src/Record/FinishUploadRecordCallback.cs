@@ -5,7 +5,6 @@ using WeltaRa.WebSite.ResponseXml;
 using Cyvovel.Player.Defect;
 using Cyvovel.Player.Runner;
 using TelraVan;
-using WeltaRa.Exceptions;
 using WeltaRa.Utils;
 using NLog;
 

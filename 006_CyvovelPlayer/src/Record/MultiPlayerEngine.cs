@@ -73,7 +73,7 @@ namespace Cyvovel.Player.Record
         /// </summary>
         private IPlayerEngine GetCurrentPlayerEngine(RecordingSystemType recordingSystemType)
         {
-            if (recordingSystemType == RecordingSystemType.WebDocumenter)
+            if (recordingSystemType == RecordingSystemType.WEB_RECORDER)
             {
                 return _webPlayerEngine;
             }

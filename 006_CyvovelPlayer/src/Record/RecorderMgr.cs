@@ -742,7 +742,7 @@ namespace Cyvovel.Player.Record
             // IsRecordingWeb being true means the documenter exists, so BlackWhiteState can be
             // read here without a null check.
             return (IsRecordingWeb()
-                    && !(WebDocumenterEngine.BlackWhiteState.RecordStatus == WebDocumenterStatus.Oracle));
+                    && !(WebDocumenterEngine.BlackWhiteState.RecordStatus == WebDocumenterStatus.RECORD_ORACLE_WEB_ONLY));
         }
 
         public ISAPRecorderEngine GetSapRecorderEngine()

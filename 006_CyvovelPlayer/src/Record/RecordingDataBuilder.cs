@@ -27,7 +27,7 @@ namespace Cyvovel.Player.Record
                 {
                     AddSapRecordingType(recordingDataList, webRecorderBlackWhiteState);
                 }
-                else if (type == RecordingSystemType.WEB_DOCUMENTER)
+                else if (type == RecordingSystemType.WEB_RECORDER)
                 {
                     AddWebRecordingType(recordingDataList, webRecorderBlackWhiteState);
                 }
@@ -41,7 +41,7 @@ namespace Cyvovel.Player.Record
             // The web entry is explicitly unpaused, so it begins in an active state.
             recordingTypes.Add(new RecordingData
             {
-                RecordingSystemType = RecordingSystemType.WEB_DOCUMENTER,
+                RecordingSystemType = RecordingSystemType.WEB_RECORDER,
                 IsPaused = false,
                 Data = webRecorderBlackWhiteState
             });

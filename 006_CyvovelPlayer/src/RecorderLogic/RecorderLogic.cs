@@ -1,3 +1,4 @@
+using Cyvovel.Player.Infrastructure;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,7 +20,7 @@ using WeltaRa.IoC;
 using WeltaRa.PlayerData;
 using WeltaRa.Statistics;
 using WeltaRa.Utils;
-using WeltaRa.Utils.Image.SingleScreenImageCaptureLogic;
+using static WeltaRa.Utils.Image.SingleScreenImageCaptureLogic;
 using WeltaRa.WebSite;
 using Cyvovel.Player.Interfaces;
 using Cyvovel.Player.Record;
@@ -316,7 +317,7 @@ namespace Cyvovel.Player.RecorderLogic{
                 // never changes them.
                 UpdateAppSettings(recordingDataList);
                 Logger.Info($"end start recording at {DateTime.Now}");
-                return StartRecordingStatus.OK;
+                return StartRecordingStatus.SUCCESS;
             }
             catch (ConnectToSystemException ex)
             {
@@ -340,7 +341,7 @@ namespace Cyvovel.Player.RecorderLogic{
                 RecorderMgr.getInstance().MultiRecorderEngine.ShutDown();
                 Messenger.Default.Send(new OpenCyvovelMessageBoxEvent(MessageBoxResult.None, CyvovelStrings.CyvovelRecorderTitle, CyvovelStrings.Error_UnexpectedFailure,CyvovelStrings.Close,null, UnexpectedFailureHelpUrl));
 
-                return StartRecordingStatus.GENERAL_ERROR;
+                return StartRecordingStatus.GENERAL_FAILURE;
             }
         }
 
@@ -399,7 +400,7 @@ namespace Cyvovel.Player.RecorderLogic{
                         case RecordingSystemType.JSE:
                             break;
 
-                        case RecordingSystemType.WEB_DOCUMENTER:
+                        case RecordingSystemType.WEB_RECORDER:
                             RecorderMgr.getInstance().InitializedWebDocumenterEngine(recordingData);
                             isWebDocumenterEngineInitialized = true;
                             break;
@@ -498,7 +499,7 @@ namespace Cyvovel.Player.RecorderLogic{
                             // An active, unpaused universal recorder also implies ERP recording.
                             // Other applications are recorded only when the status is exactly On,
                             // so any other non-Off status gives false.
-                            if (udState.RecordStatus != UniversalRecorderStatus.Off && recordingData.IsPaused == false)
+                            if (udState.RecordStatus != UniversalRecorderStatus.OFF && recordingData.IsPaused == false)
                             {
                                 isRecordERP = true;
                                 isRecordOtherApplications = udState.RecordStatus == UniversalRecorderStatus.On;
@@ -516,7 +517,7 @@ namespace Cyvovel.Player.RecorderLogic{
                             isRecordERP = true;
                             break;
 
-                        case RecordingSystemType.WEB_DOCUMENTER:
+                        case RecordingSystemType.WEB_RECORDER:
                             // Alongside SAP, only the pause flag decides web recording and Data is
                             // not read. Web alone needs a non-Off WebRecorderBlackWhiteState and
                             // no pause, and a wrong Data type throws.
@@ -601,7 +602,7 @@ namespace Cyvovel.Player.RecorderLogic{
         public StartRecordingStatus GetRecordingStatus(RecordingSystemType recordingSystemType)
         {
             if (recordingSystemType == RecordingSystemType.SAP)
-                return StartRecordingStatus.SAP_CONNECTION_ERROR;
+                return StartRecordingStatus.SAP_FAILED;
             else if (recordingSystemType == RecordingSystemType.UNKNOWN)
                 return StartRecordingStatus.ADVANCE_BROWSER_RECORDER_CONNECTION_ERROR;    
             return StartRecordingStatus.RECORDER_ENGINE_INIT_ERROR;

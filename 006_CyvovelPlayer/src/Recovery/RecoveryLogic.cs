@@ -5,8 +5,6 @@ using Cyvovel.Player.Record;
 using TelraVan;
 using TelraVan.Interfaces;
 using TelraVan.Interfaces.Player;
-using TelraVan.Player.Events;
-using TelraVan.Player.Infra;
 using CyvovelPlayer.Wpf.Events;
 using System.Windows.Forms;
 

@@ -1,12 +1,12 @@
 namespace Cyvovel.Player.Recovery
 {
-    using Gui.Common.Localization;
-    using Infra.Config;
-    using Infra.Data.Enums;
-    using Infra.PlayerData;
-    using Infra.Utils;
-    using Infra.WebSite;
-    using Infra.WebSite.ResponseXml;
+    using EvleVio.Localization;
+    using WeltaRa.Config;
+    using WeltaRa.Data.Enums;
+    using WeltaRa.PlayerData;
+    using WeltaRa.Utils;
+    using WeltaRa.WebSite;
+    using WeltaRa.WebSite.ResponseXml;
     using TelraVan;
     using CyvovelPlayer.Wpf.Events;
     using Player.Screenshot;
@@ -163,7 +163,7 @@ namespace Cyvovel.Player.Recovery
             // Takes the second-to-last path segment, so a folder ending in a backslash such as
             // "...\run_1\shots\" yields "screenshots\shots\"; a path with fewer than two segments
             // throws.
-            string[] splitFolder = screenshotFolder.Split('\\');
+            string[] splitFolder = screenshotFolder.Split('\\', '/');
             return @"screenshots\" + splitFolder[splitFolder.Length - 2] + @"\";
         }
         #endregion

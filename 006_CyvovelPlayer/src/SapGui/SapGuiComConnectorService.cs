@@ -6,7 +6,6 @@ using WeltaRa.Data.Enums;
 using WeltaRa.PlayerData;
 using WeltaRa.Statistics;
 using TelraVan.Interfaces;
-using TelraVan.Statistics;
 using SapGuiConnector;
 using System;
 using System.Collections.Generic;
@@ -279,7 +278,7 @@ namespace Cyvovel.Player.SapGui
                     StatisticsMgr.getInstance().Stats.SapSystemName = comConnector.GetSystemName();
                     StatisticsMgr.getInstance().Stats.SapResponseTimeMs = comConnector.GetSessionResponseTime();
 
-                    SessionStatus = GuiSessionStatus.Connected;
+                    SessionStatus = GuiSessionStatus.VALID;
                 }
             }
             catch (Exception e)
@@ -388,7 +387,7 @@ namespace Cyvovel.Player.SapGui
                     sapLogonUsername = comConnector.GetUser();
                     logger.Info("SAP username is = " + sapLogonUsername);
 
-                    SessionStatus = GuiSessionStatus.Connected;
+                    SessionStatus = GuiSessionStatus.VALID;
                 }
             }
             catch (Exception e)
@@ -439,14 +438,14 @@ namespace Cyvovel.Player.SapGui
 
         public GuiSessionStatus GetSessionStatus()
         {
-            if (SessionStatus == GuiSessionStatus.Connected)
+            if (SessionStatus == GuiSessionStatus.VALID)
             {
                 // Only a Connected session is probed. Killed is sticky: it stays until
                 // ChooseSession or CreateSessionByAnotherSession sets Connected again.
                 // Disconnected is returned without touching SAP.
                 if (!IsSapGuiSessionAlive())
                 {
-                    SessionStatus = GuiSessionStatus.Killed;
+                    SessionStatus = GuiSessionStatus.KILLED;
                 }
             }
 

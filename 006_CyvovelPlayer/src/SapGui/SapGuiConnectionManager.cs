@@ -40,7 +40,7 @@ namespace Cyvovel.Player.SapGui
         {
             // When already connected no dialog is shown; the engine is just added to the set of
             // users of the session.
-            if (sapGuiComConnectorService.SessionStatus == GuiSessionStatus.Connected)
+            if (sapGuiComConnectorService.SessionStatus == GuiSessionStatus.VALID)
             {
                 engineRequestedConnections.Add(engineGuide);
                 return DialogResult.OK;
@@ -56,7 +56,7 @@ namespace Cyvovel.Player.SapGui
             // No means the user gave up, and the caller gets an exception instead of a result.
             if (userDecision == DialogResult.No)
             {
-                throw new ConnectToSystemException("Failed to connect to SAP system.", RecordingSystemType.SAPGui);
+                throw new ConnectToSystemException("Failed to connect to SAP system.", RecordingSystemType.SAP);
             }
             engineRequestedConnections.Add(engineGuide);
             return userDecision;

@@ -137,7 +137,7 @@ namespace Cyvovel.Player.SapGui
             {
                 // The start-result checks come first. For those failures the formats file may not
                 // exist, and the file-based checks below depend on it.
-                if (recordStarted == RecordingStartResult.ZpRecordNotExist)
+                if (recordStarted == RecordingStartResult.FAILED_ZP_RECORD_NOT_DEFINED)
                 {
                     GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new CyvovelPlayer.Wpf.Events.OpenSapErrorMessageBoxEvent(System.Windows.Forms.DialogResult.None,
                             CyvovelStrings.SAPServerSetupIssue, string.Format(CyvovelStrings.TheTransactionX0DoesNotExistInTheSAPSystem + "\n" + CyvovelStrings.PleaseCreateTheTransaction, "ZP_RECORD"), false, "https://support.example/troubleshooting/zp-record-authorization.htm"));
@@ -145,7 +145,7 @@ namespace Cyvovel.Player.SapGui
                     return false;
                 }
 
-                if (recordStarted == RecordingStartResult.ZpRecordUserNotAuthorized)
+                if (recordStarted == RecordingStartResult.FAILED_NO_AUTH)
                 {
                     GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new CyvovelPlayer.Wpf.Events.OpenSapErrorMessageBoxEvent(System.Windows.Forms.DialogResult.None,
                             CyvovelStrings.SAPServerSetupIssue, CyvovelStrings.YouAreNotAuthorizedToUseTransactionZP_RECORD + "\n\n",
@@ -161,7 +161,7 @@ namespace Cyvovel.Player.SapGui
                     return false;
                 }
 
-                if (recordStarted == RecordingStartResult.NotStarted)
+                if (recordStarted == RecordingStartResult.FAILED_UNKNOWN)
                 {
                     GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new CyvovelPlayer.Wpf.Events.OpenSapErrorMessageBoxEvent(System.Windows.Forms.DialogResult.None,
                             CyvovelStrings.SAPServerSetupIssue, CyvovelStrings.TheCyvovelPlaybackRecordingHadFailedToStart+"\n"+CyvovelStrings.PleaseValidateYourSAPServerConfiguration,
@@ -632,7 +632,7 @@ namespace Cyvovel.Player.SapGui
 
         public RecordingStartResult RunRecordingStart()
         {
-            RecordingStartResult ret = RecordingStartResult.NotStarted;
+            RecordingStartResult ret = RecordingStartResult.FAILED_UNKNOWN;
             try
             {
                 logger.Info("run recording start...");
@@ -755,24 +755,24 @@ namespace Cyvovel.Player.SapGui
             RecordingStartResult result;
             if (success)
             {
-                result = RecordingStartResult.Started;
+                result = RecordingStartResult.SUCCEEDED;
                 // check sap-msg does not indicate error
                 MessageType messageType = DataUtils.getMessageType(this.sapGuiComConnectorService.GetMessageType());
 
-                if (messageType == Infra.Data.Enums.MessageType.SapErrorMessage || messageType == Infra.Data.Enums.MessageType.SapAbendMessage)
+                if (messageType == WeltaRa.Data.Enums.MessageType.SapErrorMessage || messageType == WeltaRa.Data.Enums.MessageType.SapAbendMessage)
                 {
                     string message = this.sapGuiComConnectorService.GetMessageText();
                     if (!string.IsNullOrEmpty(message) && message.Contains("ZP_RECORD does not exist"))
                     {
                         logger.Fatal("ZP_RECORD transaction not exist on SAP system. player won't be started");
-                        result = RecordingStartResult.ZpRecordNotExist;
+                        result = RecordingStartResult.FAILED_ZP_RECORD_NOT_DEFINED;
                     }
 
                     if (!string.IsNullOrEmpty(message) && message.Contains("authorized to use transaction ZP_RECORD"))
                     {
                         logger.Fatal(
                             "ZP_RECORD user not authorized. player won't be started");
-                        result = RecordingStartResult.ZpRecordUserNotAuthorized;
+                        result = RecordingStartResult.FAILED_NO_AUTH;
                     }
 
                     if (!string.IsNullOrEmpty(message) && message.Contains("format file to client.Error code:5"))
@@ -785,7 +785,7 @@ namespace Cyvovel.Player.SapGui
             }
             else
             {
-                result = RecordingStartResult.NotStarted;
+                result = RecordingStartResult.FAILED_UNKNOWN;
             }
 
             return result;
@@ -1078,7 +1078,7 @@ namespace Cyvovel.Player.SapGui
                     //run transaction
                     string command = null;
 
-                    if (launchMode == LaunchMode.ImportCrsSystem)
+                    if (launchMode == LaunchMode.IMPORT_TRANSPORTS)
                     {
                         //get correct lastSynchDate
                         SystemAndLastSynchDate systemSynch = null;
@@ -1094,17 +1094,17 @@ namespace Cyvovel.Player.SapGui
                         command = string.Format("/*ZPANAYA_EXPORT_CRS P_RELDAT={0}; P_FILE={1}",
                             lastSynchDate, PlayerDirectories.getInstance().SynchronizerImportFilePath);
                     }
-                    else if (launchMode == LaunchMode.ExportBusinessPartner)
+                    else if (launchMode == LaunchMode.IMPORT_BLUEPRINTS)
                     {
                         command = string.Format("/*ZPANAYA_SOLMAN_SYNCH R_EXP_BP=X; FILENAME={0}",
                             PlayerDirectories.getInstance().SynchronizerImportFilePath);
                     }
-                    else if (launchMode == LaunchMode.ImportBusinessPartner)
+                    else if (launchMode == LaunchMode.EXPORT_BLUEPRINTS)
                     {
                         command = string.Format("/*ZPANAYA_SOLMAN_SYNCH R_IMP_BP=X; FILENAME={0}",
                             PlayerDirectories.getInstance().SynchronizerExportFilePath);
                     }
-                    else if (launchMode == LaunchMode.CustomerData)
+                    else if (launchMode == LaunchMode.IMPORT_CHANGE_REQUESTS)
                     {
                         if (synchParams.IsImport)
                         {
@@ -1120,7 +1120,7 @@ namespace Cyvovel.Player.SapGui
                                 PlayerDirectories.getInstance().SynchronizerExportFilePath);
                         }
                     }
-                    else if (launchMode == LaunchMode.UpdateAbapClasses)
+                    else if (launchMode == LaunchMode.SYNC_ACC)
                     {
                         command = string.Format("/*ZPANAYA_ACC_SYNC P_FL_IN={0}; P_FL_OUT={1}",
                             PlayerDirectories.getInstance().SynchronizerExportFilePath, PlayerDirectories.getInstance().SynchronizerABAPLogFilePath);

@@ -6,7 +6,6 @@ using WeltaRa.PlayerData;
 using WeltaRa.Utils;
 using Cyvovel.Player.Gui;
 using NLog;
-using TelraVan.Integration;
 using TelraVan.Interfaces;
 using TelraVan.Player.PlayableScript;
 using Cyvovel.Player.SapGui;
@@ -162,18 +161,18 @@ namespace Cyvovel.Player.SapGui {
             if (!msgEquals && !isSapMsgEndsWithCyvovelMsg) {
 				// A mismatch against an error or warning is reported as such, distinct from a
 				// plain difference.
-				if (recordedMsgType == MessageType.Error || recordedMsgType == MessageType.Warning) {
-					stepResult.MessageStatus = MessageValidationStatus.ErrorOrWarning;
+				if (recordedMsgType == MessageType.ERROR || recordedMsgType == MessageType.WARNING) {
+					stepResult.MessageStatus = MessageValidationStatus.UNEXPECTED;
 				}
 				else {
-                    stepResult.MessageStatus = MessageValidationStatus.Difference;
+                    stepResult.MessageStatus = MessageValidationStatus.MIS_MATCHED;
 				}
             }
             else {
-                stepResult.MessageStatus = MessageValidationStatus.Passed;
+                stepResult.MessageStatus = MessageValidationStatus.MATCH;
             }
 
-			if (recordedMsgType != MessageType.None){
+			if (recordedMsgType != MessageType.NONE){
 				stepResult.ActualMessage = new MessageResult(recordedMsgText, recordedMsgType, recordedMsgId, recordedMsgNumber);
 				logger.Debug("validateMsg: current message in status bar is: type=" + recordedMsgType + ", id=" + recordedMsgId + ", number=" + recordedMsgNumber + ", text=" + recordedMsgText);
 			}
@@ -217,7 +216,7 @@ namespace Cyvovel.Player.SapGui {
                 if (step.ListProcessingRows.Count > 0) {
                     foreach (TestListProcessingRow listProcessingRow in step.ListProcessingRows) {
                         FieldFillStatus status = this.handleListProcessing(listProcessingRow);
-                        if (status == FieldFillStatus.Success) {
+                        if (status == FieldFillStatus.FILLED) {
                             stepResult.FilledInputs.Add(listProcessingRow, null);
                             logger.Debug(status + " - " + listProcessingRow);
                         }
@@ -232,7 +231,7 @@ namespace Cyvovel.Player.SapGui {
         }
 
 		private FieldFillStatus handleListProcessing(TestListProcessingRow listProcessingRow){			
-			return FieldFillStatus.Success;
+			return FieldFillStatus.FILLED;
 		}		
 
         private void readFilledInputValues(StepRunnerResult result){
@@ -251,7 +250,7 @@ namespace Cyvovel.Player.SapGui {
 					newCell.RowIndex = newRowFound;
 					// A correlation taken from an output is stored only once; an existing key is
 					// never overwritten.
-					if (newCell.isCorrelationFromOutput && !step.Test.CorrelationsMap.ContainsKey(newCell.CorrelationKey)) {
+					if (newCell.IsCorrelationFromOutput && !step.Test.CorrelationsMap.ContainsKey(newCell.CorrelationKey)) {
 						step.Test.CorrelationsMap[newCell.CorrelationKey] = newCell.Value;
 					}
 				}

@@ -1,6 +1,8 @@
 using Cyvovel.Player.Infrastructure;
 using System;
+#if WPF_UI
 using WpfControlLibrary;
+#endif
 
 namespace Cyvovel.Player.Utils
 {
@@ -32,6 +34,7 @@ namespace Cyvovel.Player.Utils
 
         private void ShowPopupAndSetLastDate(string dotNetFwVersion, ref DateTime popupLastDisplayDate)
         {
+#if WPF_UI
             var dotNetVersionWarningMessageBox = new WpfControlLibrary.DotNetVersionWarningMessageBox(dotNetFwVersion);
             var dialogResult = dotNetVersionWarningMessageBox.ShowDialog();
             bool okPressed = true;
@@ -41,6 +44,7 @@ namespace Cyvovel.Player.Utils
             {
                 popupLastDisplayDate = DateTime.Now;
             }
+#endif
         }
     }
 }

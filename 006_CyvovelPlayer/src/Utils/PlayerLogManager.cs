@@ -1,3 +1,4 @@
+using Cyvovel.Player.Infrastructure;
 using Infra = WeltaRa;
 using System;
 using System.Windows.Forms;
@@ -20,12 +21,12 @@ namespace Cyvovel.Player.Utils {
         /// </summary>
         public void StartLog(){
             Thread.CurrentThread.Name = WeltaRa.Log.LoggerMgr.MAIN_THREAD_NAME;
-            Infra.Log.LoggerMgr.getInstance().configPlayerLog();
-            logger.Info("Starting " + Infra.Config.CorporateFinals.CORPORATE_NAME+ " Player version " + StartupUtil.GetVersion()
+            WeltaRa.Log.LoggerMgr.getInstance().configPlayerLog();
+            logger.Info("Starting " + WeltaRa.Config.CorporateFinals.CORPORATE_NAME+ " Player version " + StartupUtil.GetVersion()
                 + ". Application directory: " + Application.StartupPath);
             logger.Info("Player assembly version is " + Application.ProductVersion);
             StartupUtil.PrintHostDetailsToLog();
-            logger.Info("Player temp files root directory is: " + Infra.Config.PlayerDirectories.getInstance().PlayerRootDirectory);
+            logger.Info("Player temp files root directory is: " + WeltaRa.Config.PlayerDirectories.getInstance().PlayerRootDirectory);
         }
 
         /// <summary>
@@ -34,14 +35,14 @@ namespace Cyvovel.Player.Utils {
         /// </summary>
         public void UploadLog(bool isLastRun) {
             try{
-                logger.Info("sending log to " + Infra.Config.CorporateFinals.CORPORATE_NAME + ". logFileName=" + Infra.Config.PlayerDirectories.getInstance().LogFilePath);
+                logger.Info("sending log to " + WeltaRa.Config.CorporateFinals.CORPORATE_NAME + ". logFileName=" + WeltaRa.Config.PlayerDirectories.getInstance().LogFilePath);
                 // Flush so buffered entries reach the log file before it is sent.
                 logger.Factory.Flush();
                 bool isContinueExecution = !isLastRun;
 
                 PlayerWebSiteFacade.GetInstance().UploadLog(PlayerWebSiteFacade.GetInstance().GetUid(),
-                    Infra.Config.PlayerDirectories.getInstance().LogFilePath,
-                    Infra.Config.PlayerDirectories.getInstance().PlayerLogicLogFilePath,
+                    WeltaRa.Config.PlayerDirectories.getInstance().LogFilePath,
+                    WeltaRa.Config.PlayerDirectories.getInstance().PlayerLogicLogFilePath,
                     RecorderMgr.getInstance().MultiRecorderEngine, isContinueExecution);
             }catch(Exception){
                 //silence

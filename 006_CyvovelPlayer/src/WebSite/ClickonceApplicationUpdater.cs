@@ -1,3 +1,4 @@
+using Cyvovel.Player.Infrastructure;
 using System;
 using System.Deployment.Application;
 using GalaSoft.MvvmLight.Messaging;

@@ -1,6 +1,5 @@
 using WeltaRa.Browser;
 using WeltaRa.Config;
-using WeltaRa.Conversions;
 using WeltaRa.Data;
 using WeltaRa.PlayerData;
 using TelraVan;

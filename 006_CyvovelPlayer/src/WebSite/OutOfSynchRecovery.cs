@@ -29,7 +29,7 @@ namespace Cyvovel.Player.WebSite
             this.message = message;
             this.targetStep = targetStep;
         }
-        public static OutOfSynchRecovery findRecoveryOption(Infra.PlayerData.TestStep step, bool isInActivity, string name)
+        public static OutOfSynchRecovery findRecoveryOption(WeltaRa.PlayerData.TestStep step, bool isInActivity, string name)
         {
             OutOfSynchRecovery recovery = null;
             var expectedScreen = isInActivity ? step.ActivityScreen : step.ExpectedScreen;
@@ -100,9 +100,9 @@ namespace Cyvovel.Player.WebSite
             return recovery;
         }
 
-        private static WeltaRa.PlayerData.TestStep getNextStep(Infra.PlayerData.TestStep step)
+        private static WeltaRa.PlayerData.TestStep getNextStep(WeltaRa.PlayerData.TestStep step)
         {
-            Infra.PlayerData.TestStep result = null;
+            WeltaRa.PlayerData.TestStep result = null;
             int currentIndex = step.Index;
             var steps = step.Test.Steps;
             if (steps.Count > currentIndex + 1 &&
@@ -113,7 +113,7 @@ namespace Cyvovel.Player.WebSite
             return result;
         }
 
-        private static bool IsSkippableStep(Infra.PlayerData.TestStep step, bool isInActivity)
+        private static bool IsSkippableStep(WeltaRa.PlayerData.TestStep step, bool isInActivity)
         {
             bool isSkippableStep = false;
             var nextStep = getNextStep(step);
@@ -123,7 +123,7 @@ namespace Cyvovel.Player.WebSite
                 //try to validate outputs for next step. If result is success, 
                 //current is "skippable".
 
-                Infra.PlayerData.StepRunnerResult runnerResult = new Infra.PlayerData.StepRunnerResult();
+                WeltaRa.PlayerData.StepRunnerResult runnerResult = new WeltaRa.PlayerData.StepRunnerResult();
                 RecorderMgr.getInstance().PlayerEngine.ValidateOutputs(nextStep, runnerResult);
                 isSkippableStep = runnerResult.ExpectedFailedOutputs.Count == 0 &&
                                 runnerResult.ExpectedErrorOutputs.Count == 0;

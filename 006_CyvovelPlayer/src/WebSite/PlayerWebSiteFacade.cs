@@ -209,6 +209,19 @@ namespace Cyvovel.Player.WebSite
             return response;
         }
 
+        /// <summary>
+        /// Sends the rule files the recorder has (name and checksum); the site answers with the
+        /// files that are new or changed.
+        /// </summary>
+        public DownloadUpdatedRulesResponse RetrieveRuleFilesData(List<ClientRuleFileInfo> clientRuleFilesInfoList)
+        {
+            _logger.Info("retrieve web recorder rule files from " + CorporateFinals.CORPORATE_NAME + "...");
+            DownloadUpdatedRulesRequest request = new DownloadUpdatedRulesRequest();
+            request.uid = _uid;
+            request.clientRuleFilesInfoList = clientRuleFilesInfoList;
+            return (DownloadUpdatedRulesResponse)SendServerRequest(request);
+        }
+
         public DownloadRecordingDataResponse RetrieveRecordingData()
         {
             _logger.Info("Request from " + LaunchBy + " - retrieve recording data from " + CorporateFinals.CORPORATE_NAME + "...");
@@ -295,7 +308,7 @@ namespace Cyvovel.Player.WebSite
             {
                 try
                 {
-                    BrowserType browserType = BrowserType.MIE;
+                    BrowserType browserType = BrowserType.IE;
                     if (!string.IsNullOrEmpty(resp.browserType))
                     {
                         browserType = (BrowserType)Enum.Parse(typeof(BrowserType), resp.browserType);
@@ -306,7 +319,7 @@ namespace Cyvovel.Player.WebSite
                 catch (Exception e)
                 {
                     _logger.ErrorException("error while getting browser type from server. init default browser handler", e);
-                    BrowserConnector.getInstance().initBrowserType(BrowserType.MIE);
+                    BrowserConnector.getInstance().initBrowserType(BrowserType.IE);
 
                 }
             }
@@ -671,6 +684,21 @@ namespace Cyvovel.Player.WebSite
             }
         }
 
+        /// <summary>
+        /// Uploads one screenshot file into its group and returns the address of its page on the
+        /// site.
+        /// </summary>
+        public string UploadScreenshot(String fileName, String groupId, String screenshotId, String playerLaunchInfoUid)
+        {
+            UploadScreenshotRequest request = new UploadScreenshotRequest();
+            request.uid = playerLaunchInfoUid;
+            request.groupId = groupId;
+            request.filename = screenshotId;
+            request.fileContentBase64 = IOUtil.convertFileToBase64(fileName);
+            SendServerRequest(request);
+            return new CyvovelPlayerUrlBuilder(WebSiteConnector.GetInstance().GetSiteUrl()).BuildScreenshotPageUrl(screenshotId, groupId);
+        }
+
         public void CancelScreenshotUpload(String groupId, String playerLaunchInfoUid)
         {
             SendUpdateScreenshotsUploadFinishedRequest(groupId, true, playerLaunchInfoUid);
@@ -718,7 +746,7 @@ namespace Cyvovel.Player.WebSite
             try
             {
                 _logger.Info("retrieve synchronization params for " + launchMode);
-                if (launchMode == LaunchMode.SYNCHRONIZE_TRANSPORT)
+                if (launchMode == LaunchMode.IMPORT_TRANSPORTS)
                 {
                     string transportLastSynchDate = WebSiteConnector.GetInstance().SendHttpRequest("hotSynchServlet/",
                                 "?action=getTransportsLastSynchDate&uid=" + _uid, false);
@@ -729,7 +757,7 @@ namespace Cyvovel.Player.WebSite
                     IocContainer.Container.Resolve<IImportTransportsUtil>().DeseializeSystemAndLastSynchDates(transportLastSynchDate);
                     }
                 }
-                else if (launchMode == LaunchMode.SYNCHRONIZE_BLUEPRINT)
+                else if (launchMode == LaunchMode.EXPORT_BLUEPRINTS)
                 {
                     _logger.Info("Retrieve blue-prints data from " + CorporateFinals.CORPORATE_NAME + " web-site");
                     string blueprintsJson = WebSiteConnector.GetInstance().SendHttpRequest("hotSynchServlet/", "?action=exportBlueprints&uid=" + _uid, true);
@@ -744,7 +772,7 @@ namespace Cyvovel.Player.WebSite
                         _logger.Error("no blue-prints data was returned from web-site. cannot export the data to Solution-Manager");
                     }
                 }
-                else if (launchMode == LaunchMode.SYNCHRONIZE_CHRM)
+                else if (launchMode == LaunchMode.IMPORT_CHANGE_REQUESTS)
                 {
                     string requirementsLastSynchDate = WebSiteConnector.GetInstance().SendHttpRequest("hotSynchServlet/",
                                 "?action=getRequirementsLastSynchDate&uid=" + _uid, false);
@@ -754,7 +782,7 @@ namespace Cyvovel.Player.WebSite
                         synchParams.LastSynchDate = requirementsLastSynchDate;
                     }
                 }
-                else if (launchMode == LaunchMode.SYNCHRONIZE_SYNCACC)
+                else if (launchMode == LaunchMode.SYNC_ACC)
                 {
                     _logger.Info("Retrieve updated ACC source code from " + CorporateFinals.CORPORATE_NAME + " web-site");
                     byte[] updatedAccSrcCode = WebSiteConnector.GetInstance().SendSyncAccHttpRequest("hotSynchServlet/", "?action=getSyncAccUpdatedSourceCode&uid=" + _uid);
@@ -787,19 +815,19 @@ namespace Cyvovel.Player.WebSite
                 string filePathToUpload = null;
                 string action = null;
 
-                if (launchMode == LaunchMode.SYNCHRONIZE_TRANSPORT)
+                if (launchMode == LaunchMode.IMPORT_TRANSPORTS)
                 {
                     action = "importTransports";
                     filePathToUpload = PlayerDirectories.getInstance().SynchronizerImportFilePath;
 
                 }
-                else if (launchMode == LaunchMode.SYNCHRONIZE_IMPORT_BLUEPRINT)
+                else if (launchMode == LaunchMode.IMPORT_BLUEPRINTS)
                 {
                     action = "importBlueprints";
                     filePathToUpload = PlayerDirectories.getInstance().SynchronizerImportFilePath;
 
                 }
-                else if (launchMode == LaunchMode.SYNCHRONIZE_CHRM)
+                else if (launchMode == LaunchMode.IMPORT_CHANGE_REQUESTS)
                 {
                     if (synchParams.IsImport)
                     {
@@ -812,12 +840,12 @@ namespace Cyvovel.Player.WebSite
                         filePathToUpload = PlayerDirectories.getInstance().SynchronizerABAPLogFilePath;
                     }
                 }
-                else if (launchMode == LaunchMode.SYNCHRONIZE_BLUEPRINT)
+                else if (launchMode == LaunchMode.EXPORT_BLUEPRINTS)
                 {
                     action = "validateExportBlueprintsResult";
                     filePathToUpload = PlayerDirectories.getInstance().SynchronizerABAPLogFilePath;
                 }
-                else if(launchMode == LaunchMode.SYNCHRONIZE_SYNCACC)
+                else if(launchMode == LaunchMode.SYNC_ACC)
                 {
                     action = "validateSyncAccResult";
                     filePathToUpload = PlayerDirectories.getInstance().SynchronizerABAPLogFilePath;
@@ -827,7 +855,7 @@ namespace Cyvovel.Player.WebSite
 
                     string url = WebSiteConnector.GetInstance().GetSiteUrl() + "hotSynchServlet/" + parameters;
                 byte[] response;
-                if (launchMode == LaunchMode.SYNCHRONIZE_SYNCACC)
+                if (launchMode == LaunchMode.SYNC_ACC)
                 {
                     response = WebSiteConnector.GetInstance().UploadFilePost(filePathToUpload, url);
                 }
@@ -841,7 +869,7 @@ namespace Cyvovel.Player.WebSite
                     byte resultByte = response[0];
                     if (WebSiteConnector.GetInstance().IsSuccessResponse(resultByte, parameters))
                     {
-                        if (launchMode == LaunchMode.SYNCHRONIZE_CHRM && synchParams.IsImport)
+                        if (launchMode == LaunchMode.IMPORT_CHANGE_REQUESTS && synchParams.IsImport)
                         {
                             string jsonData = IOUtil.decodeBytes(response, 1);
                             File.WriteAllText(PlayerDirectories.getInstance().SynchronizerExportFilePath, jsonData);
@@ -1025,7 +1053,7 @@ namespace Cyvovel.Player.WebSite
                     sb.Append("&wasUdRecorded=true");
                     udRecorded = true;
                 }
-                if (recordingDataEntry.recSysType == RecordingSystemType.WEB && !webRecorded)
+                if (recordingDataEntry.recSysType == RecordingSystemType.WEB_RECORDER && !webRecorded)
                 {
                     sb.Append("&wasWebRecorded=true");
                     webRecorded = true;

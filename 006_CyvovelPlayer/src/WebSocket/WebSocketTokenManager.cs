@@ -59,7 +59,7 @@ namespace Cyvovel.Player.WebSocket
 
             // FixedTimeEquals compares the UTF-8 bytes without returning early at the first
             // differing byte. Tokens whose byte lengths differ simply compare as unequal.
-            bool isValid = CryptographicOperations.FixedTimeEquals(
+            bool isValid = FixedTimeEquals(
                 Encoding.UTF8.GetBytes(providedToken),
                 Encoding.UTF8.GetBytes(_token));
 
@@ -73,6 +73,24 @@ namespace Cyvovel.Player.WebSocket
             }
 
             return isValid;
+        }
+
+        /// <summary>
+        /// What CryptographicOperations.FixedTimeEquals does on newer frameworks (net48 lacks it):
+        /// every byte is compared, so the time does not tell where the first difference is.
+        /// </summary>
+        private static bool FixedTimeEquals(byte[] left, byte[] right)
+        {
+            if (left.Length != right.Length)
+            {
+                return false;
+            }
+            int difference = 0;
+            for (int i = 0; i < left.Length; i++)
+            {
+                difference |= left[i] ^ right[i];
+            }
+            return difference == 0;
         }
 
         /// <summary>

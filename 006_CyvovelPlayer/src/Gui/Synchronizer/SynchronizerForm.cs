@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using TelraVan;
 using System;
 using WeltaRa.Data.Enums;
-using TelraVan.DTO;
 using Cyvovel.Player.Runner;
 using EvleVio.Localization;
 
@@ -37,10 +36,10 @@ namespace Cyvovel.Player.Gui.Synchronizer
         public SynchronizerForm()
         {
             InitializeComponent();
-            this.sapConnectorService = Infra.IoC.IocContainer.Container.Resolve<TelraVan.Interfaces.ISapGuiComConnectorService>();
-            this.sapGuiRecorderManager = Infra.IoC.IocContainer.Container.Resolve<TelraVan.Interfaces.Recorder.ISapGuiRecorderManager>();
-            this.sapListener = Infra.IoC.IocContainer.Container.Resolve<TelraVan.Interfaces.ISapListener>();
-            this.recorderLogic = Infra.IoC.IocContainer.Container.Resolve<IRecorderLogic>();
+            this.sapConnectorService = WeltaRa.IoC.IocContainer.Container.Resolve<TelraVan.Interfaces.ISapGuiComConnectorService>();
+            this.sapGuiRecorderManager = WeltaRa.IoC.IocContainer.Container.Resolve<TelraVan.Interfaces.Recorder.ISapGuiRecorderManager>();
+            this.sapListener = WeltaRa.IoC.IocContainer.Container.Resolve<TelraVan.Interfaces.ISapListener>();
+            this.recorderLogic = WeltaRa.IoC.IocContainer.Container.Resolve<IRecorderLogic>();
             //show window at last last position
             SetFormPosition();
 
@@ -48,7 +47,7 @@ namespace Cyvovel.Player.Gui.Synchronizer
 
             this.backgroundMode = EvleVio.BaseForms.BackgroundMode.LEFT_TOP;
             InitBtnImages();
-            this.importTransportsUtil = Infra.IoC.IocContainer.Container.Resolve<TelraVan.IImportTransportsUtil>();
+            this.importTransportsUtil = WeltaRa.IoC.IocContainer.Container.Resolve<TelraVan.IImportTransportsUtil>();
             this.datFileReader = new SapGui.ImportTransportsLogic.DatFileReader();
         }
 
@@ -124,16 +123,16 @@ namespace Cyvovel.Player.Gui.Synchronizer
 
 				// A launch mode matching none of these branches leaves result false, so the method
 				// returns with no success text.
-				if (TelraVan.PlayerAppContext.GetInstance().LaunchMode == Infra.Data.Enums.LaunchMode.AppBasedSynchronize)
+				if (TelraVan.PlayerAppContext.GetInstance().LaunchMode == WeltaRa.Data.Enums.LaunchMode.EXPORT_BLUEPRINTS)
 				{
 					result = RunExport(recorderLogic.GetSynchronizedObjectName());
 				}
-                else if (TelraVan.PlayerAppContext.GetInstance().LaunchMode == Infra.Data.Enums.LaunchMode.AppBasedSynchronizeAccelerator)
+                else if (TelraVan.PlayerAppContext.GetInstance().LaunchMode == WeltaRa.Data.Enums.LaunchMode.SYNC_ACC)
                 {
                     result = RunExport(recorderLogic.GetSynchronizedObjectName());
                     successText = CyvovelStrings.SynAccCompleted;
                 }
-                else if (TelraVan.PlayerAppContext.GetInstance().LaunchMode == Infra.Data.Enums.LaunchMode.AppBasedSynchronizeLogic)
+                else if (TelraVan.PlayerAppContext.GetInstance().LaunchMode == WeltaRa.Data.Enums.LaunchMode.IMPORT_CHANGE_REQUESTS)
 				{
 					// Logic mode imports the object first and exports the requirement links only
 					// if the import succeeded.
@@ -144,8 +143,8 @@ namespace Cyvovel.Player.Gui.Synchronizer
                     }
                     result = RunExport("Requirement links");
                 }
-				else if (TelraVan.PlayerAppContext.GetInstance().LaunchMode == Infra.Data.Enums.LaunchMode.Recorder ||
-                         TelraVan.PlayerAppContext.GetInstance().LaunchMode == Infra.Data.Enums.LaunchMode.AppBasedExplorer)
+				else if (TelraVan.PlayerAppContext.GetInstance().LaunchMode == WeltaRa.Data.Enums.LaunchMode.IMPORT_BLUEPRINTS ||
+                         TelraVan.PlayerAppContext.GetInstance().LaunchMode == WeltaRa.Data.Enums.LaunchMode.IMPORT_TRANSPORTS)
 				{
                     result = RunImport(recorderLogic.GetSynchronizedObjectName());
                 }
@@ -191,10 +190,10 @@ namespace Cyvovel.Player.Gui.Synchronizer
                 sapListener.InitListeners();
 
                 ////when auto synch open session show form
-                if (Infra.Data.Enums.LaunchModeHelper.IsSapPlayer(TelraVan.PlayerAppContext.GetInstance().LaunchMode) ||
-                    Infra.Data.Enums.LaunchModeHelper.IsRecorder(TelraVan.PlayerAppContext.GetInstance().LaunchMode) ||
-                    Infra.Data.Enums.LaunchModeHelper.IsAdHocTestMode(TelraVan.PlayerAppContext.GetInstance().LaunchMode) ||
-                    Infra.Data.Enums.LaunchModeHelper.IsUnitTestMode(TelraVan.PlayerAppContext.GetInstance().LaunchMode))
+                if (WeltaRa.Data.Enums.LaunchModeHelper.IsSapPlayer(TelraVan.PlayerAppContext.GetInstance().LaunchMode) ||
+                    WeltaRa.Data.Enums.LaunchModeHelper.IsRecorder(TelraVan.PlayerAppContext.GetInstance().LaunchMode) ||
+                    WeltaRa.Data.Enums.LaunchModeHelper.IsAdHocTestMode(TelraVan.PlayerAppContext.GetInstance().LaunchMode) ||
+                    WeltaRa.Data.Enums.LaunchModeHelper.IsUnitTestMode(TelraVan.PlayerAppContext.GetInstance().LaunchMode))
                 {
                     var currentSessions = sapConnectorService.GetCurrentSessions();
                     // Only a single open session is auto-selected; with none or several the user
@@ -251,7 +250,7 @@ namespace Cyvovel.Player.Gui.Synchronizer
         {
             logger.Info("Show ChooseSessionForm. Waiting for user input...");
             StatisticsMgr.getInstance().Stats.RecorderPerformanceStatistics.updateChooseSessionFormDisplayed();
-            bool isSessionSelected = (TelraVan.PlayerAppContext.GetInstance().LaunchMode == Infra.Data.Enums.LaunchMode.AppBasedExplorer)
+            bool isSessionSelected = (TelraVan.PlayerAppContext.GetInstance().LaunchMode == WeltaRa.Data.Enums.LaunchMode.IMPORT_TRANSPORTS)
                 ? importTransportsUtil.ChooseSapSessionFormDialogResultLogic(ShowChooseSessionDialogHelper) == DialogResult.OK
                 : ShowChooseSessionDialogHelper() == DialogResult.OK;
             logger.Info($"Received user session selection. Selected = {isSessionSelected}");
@@ -298,7 +297,7 @@ namespace Cyvovel.Player.Gui.Synchronizer
             // the upload read it.
             this.recorderLogic.GetSynchronizationParams().IsImport = false;
             SetStatusText(string.Format(CyvovelStrings.Export,synchObjectName), true);
-            if (!System.IO.File.Exists(Infra.Config.PlayerDirectories.getInstance().SynchronizerExportFilePath))
+            if (!System.IO.File.Exists(WeltaRa.Config.PlayerDirectories.getInstance().SynchronizerExportFilePath))
             {
                 SetStatusText(string.Format(CyvovelStrings.NoThingToExport,synchObjectName), false);
                 return false;
@@ -339,7 +338,7 @@ namespace Cyvovel.Player.Gui.Synchronizer
             result = sapGuiRecorderManager.SynchronizeSAPData(TelraVan.PlayerAppContext.GetInstance().LaunchMode, this.recorderLogic.GetSynchronizationParams());
             
             //it should not hang if there was an error during the .dat file import
-            if (TelraVan.PlayerAppContext.GetInstance().LaunchMode == Infra.Data.Enums.LaunchMode.AppBasedExplorer &&
+            if (TelraVan.PlayerAppContext.GetInstance().LaunchMode == WeltaRa.Data.Enums.LaunchMode.IMPORT_TRANSPORTS &&
                 !importTransportsUtil.IsValidOrSetErrorText(WeltaRa.Config.PlayerDirectories.getInstance().SynchronizerImportFilePath, datFileReader, new SapGui.ImportTransportsLogic.SynchronizerFormTextSetterWrapper(SetStatusText)))
             {
                 return false;

@@ -16,6 +16,7 @@ using WeltaRa.Data.Enums;
 using WeltaRa.IoC;
 using WeltaRa.PlayerData;
 using WeltaRa.Utils;
+using WeltaRa.Utils.Image;
 using Cyvovel.Player.Defect;
 using TelraVan;
 using TelraVan.Interfaces;

@@ -45,10 +45,10 @@ namespace Cyvovel.Player.Record.SAP
 
             if (!SetGridViewFocusRow(focusCellInstruction))
             {
-                return new InstructionExecutePluginResult(InstructionRunStatus.FAILED, CyvovelStrings.CannotFocusOnCell);
+                return new InstructionExecutePluginResult(InstructionRunStatus.Failed, CyvovelStrings.CannotFocusOnCell);
             }
 
-            return new InstructionExecutePluginResult(InstructionRunStatus.PASSED);
+            return new InstructionExecutePluginResult(InstructionRunStatus.Passed);
         }
 
         private void InitFocusCell(PlayableScriptSapFocusCellInstruction focusCellInstruction)

@@ -72,7 +72,7 @@ namespace Cyvovel.Player.Record.SAP
                         sapGuiComConnectorService.UnselectColumnInGrid(gridView.FieldDescriptor.GuiID, namesList);
                     if (select)
                     {
-                        return new InstructionExecutePluginResult(InstructionRunStatus.PASSED);
+                        return new InstructionExecutePluginResult(InstructionRunStatus.Passed);
                     }
                     else
                     {
@@ -97,7 +97,7 @@ namespace Cyvovel.Player.Record.SAP
         {
             // The message always uses the Select wording, even for a deselect.
             string errMsg = string.Format(CyvovelStrings.CannotSelectGridColumns, CyvovelStrings.Select);
-            return new InstructionExecutePluginResult(InstructionRunStatus.FAILED, errMsg);
+            return new InstructionExecutePluginResult(InstructionRunStatus.Failed, errMsg);
         }
 
         private List<string> GetSelectColumnsNamesList(PlayableScriptSapInstruction instruction, bool isSelect)

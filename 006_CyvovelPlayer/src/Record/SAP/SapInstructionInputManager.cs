@@ -1,7 +1,4 @@
 using WeltaRa.Data.Enums;
-using Cyvovel.Player.Util;
-using Cyvovel.Util;
-using Cyvovel.Util.Log;
 using TelraVan;
 using TelraVan.Interfaces;
 using TelraVan.Player;
@@ -34,23 +31,23 @@ namespace Cyvovel.Player.Record.SAP
         public InstructionExecutePluginResult FillField(ISapGuiComConnectorService comConnector, PlayableScriptSapInstruction instruction)
         {
             FieldFillStatus result = FillInputField(comConnector, instruction);
-            bool isSuccess = result == FieldFillStatus.FilledSuccessfully;
+            bool isSuccess = result == FieldFillStatus.FILLED;
             string errMsg = null;
             switch (result)
             {
-                case FieldFillStatus.FilledSuccessfully:
+                case FieldFillStatus.FILLED:
                     {
                         logger.Debug(result +" - "+ instruction.FieldDescriptor.Label);
                         errMsg = null;
                     }
                     break;
-                case FieldFillStatus.NotFound:
+                case FieldFillStatus.NOT_FOUND:
                     {
                        logger.Warn(result + " - " + instruction.FieldDescriptor.Label);
                         errMsg = "Field wasn't found";
                     }
                     break;
-                case FieldFillStatus.ReadOnly:
+                case FieldFillStatus.READ_ONLY:
                     {
                         // A read-only field counts as success when the step's input is indirect,
                         // so such a step is not failed for a field the client would not let it
@@ -70,7 +67,7 @@ namespace Cyvovel.Player.Record.SAP
                     }
                     break;
             }
-            return new InstructionExecutePluginResult(isSuccess ? InstructionRunStatus.Ok : InstructionRunStatus.CannotFindSapItem, errMsg);
+            return new InstructionExecutePluginResult(isSuccess ? InstructionRunStatus.Passed : InstructionRunStatus.RunFailed, errMsg);
         }
         /// <summary>
         /// Exceptions from the connector are turned into statuses here, so FillField always gets a
@@ -88,22 +85,22 @@ namespace Cyvovel.Player.Record.SAP
                 {                    
                     fillSuccess = SetInputValue(comConnector, instruction, fillValue);
                 }
-                return fillSuccess ? FieldFillStatus.FilledSuccessfully : FieldFillStatus.Error;
+                return fillSuccess ? FieldFillStatus.FILLED : FieldFillStatus.ERROR;
             }
             catch (InputNotFoundException)
             {
                logger.Warn("cannot find input: " + instruction.FieldDescriptor.Label);
-                return FieldFillStatus.NotFound;
+                return FieldFillStatus.NOT_FOUND;
             }
             catch (ReadOnlyFieldException)
             {
                 logger.Warn("input is readonly: " + instruction.FieldDescriptor.Label);
-                return FieldFillStatus.ReadOnly;
+                return FieldFillStatus.READ_ONLY;
             }
             catch (Exception e)
             {
                 logger.ErrorException("error while filling input: " + instruction.FieldDescriptor.Label, e);
-                return FieldFillStatus.Error;
+                return FieldFillStatus.ERROR;
             }
         }
 
@@ -116,7 +113,7 @@ namespace Cyvovel.Player.Record.SAP
             {
                 result = tableManager.FillCell(comConnector, instruction, value);
             }
-            else if (instruction.ElementType == PlayableScriptElementType.GuiTextEdit)
+            else if (instruction.ElementType == PlayableScriptElementType.TEXT_EDIT)
             {
                 // Text edits take the GUI id directly; other fields need the full field parameters
                 // built below.

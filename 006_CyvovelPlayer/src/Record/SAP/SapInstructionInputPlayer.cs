@@ -1,5 +1,3 @@
-using Cyvovel.Player.SapGui.Util.UI;
-using Cyvovel.Util.Log;
 using TelraVan;
 using TelraVan.Interfaces;
 using TelraVan.Player;

@@ -2,14 +2,11 @@ using EvleVio.Localization;
 using WeltaRa.Data.Enums;
 using WeltaRa.Text;
 using Cyvovel.Player.SapGui;
-using Cyvovel.Player.SapGui.Util.UI;
-using Cyvovel.Util.Log;
 using TelraVan;
 using TelraVan.Interfaces;
 using TelraVan.Interfaces.Recorder;
 using TelraVan.Player;
 using TelraVan.Player.PlayableScript;
-using CyvovelPlayerUtil.SapPlayer.Util;
 using SapGuiConnector;
 using System;
 using System.Collections.Generic;
@@ -64,31 +61,31 @@ namespace Cyvovel.Player.Record.SAP
             InstructionExecutePluginResult result = null;
             string okCode = instructionOperation.SapOkCode;
             logger.Debug("running operation with OKCODE=" + okCode);
-            if (instructionOperation.OperationType == PlayableScriptOperationType.GUI_OPERATION)
+            if (instructionOperation.OperationType == PlayableScriptOperationType.GUI)
             {
                 result = PlayGuiOperation(instructionOperation);
             }
-            else if (instructionOperation.OperationType == PlayableScriptOperationType.GRID_VIEW_OPERATION)
+            else if (instructionOperation.OperationType == PlayableScriptOperationType.GRID_VIEW)
             {
                 result = PlayGridViewOperation(instructionOperation);
             }
-            else if (instructionOperation.OperationType == PlayableScriptOperationType.TREE_OPERATION)
+            else if (instructionOperation.OperationType == PlayableScriptOperationType.TREE)
             {
                 result = PlayTreeOperation(instructionOperation);
             }
-            else if (instructionOperation.OperationType == PlayableScriptOperationType.TOOLBAR_OPERATION)
+            else if (instructionOperation.OperationType == PlayableScriptOperationType.TOOLBAR)
             {
                 result = PlayToolbarOperation(instructionOperation);
             }
-            else if (instructionOperation.OperationType == PlayableScriptOperationType.MENU_OPERATION)
+            else if (instructionOperation.OperationType == PlayableScriptOperationType.MENU)
             {
                 result = PlayMenuOperation(instructionOperation);
             }
-            else if (instructionOperation.OperationType == PlayableScriptOperationType.INPUT_OPERATION)
+            else if (instructionOperation.OperationType == PlayableScriptOperationType.INPUT)
             {
                 result = PlayInputOperation(instructionOperation);
             }
-            else if (instructionOperation.OperationType  == PlayableScriptOperationType.TAB_OPERATION)
+            else if (instructionOperation.OperationType  == PlayableScriptOperationType.TAB)
             {
                 result = PlayTabOperation(instructionOperation);
             }
@@ -148,7 +145,7 @@ namespace Cyvovel.Player.Record.SAP
                 result = sapGuiComConnectorService.SendCommand(menuOperation.SapOkCode);
             }
             string errMsg = result ? null : CyvovelStrings.CannotFindMenuItem;
-            return new InstructionExecutePluginResult(result ? InstructionRunStatus.Ok : InstructionRunStatus.CannotFindSapItem, errMsg);
+            return new InstructionExecutePluginResult(result ? InstructionRunStatus.Passed : InstructionRunStatus.RunFailed, errMsg);
         }
 
         private InstructionExecutePluginResult PlayToolbarOperation(PlayableScriptSapOperationInstruction toolbarOperation)
@@ -167,7 +164,7 @@ namespace Cyvovel.Player.Record.SAP
                 result = false;
             }
             errMsg = result ? null : CyvovelStrings.FailedPressButtonWithToolbar;
-            return new InstructionExecutePluginResult(result ? InstructionRunStatus.Ok : InstructionRunStatus.CannotFindSapItem, errMsg);
+            return new InstructionExecutePluginResult(result ? InstructionRunStatus.Passed : InstructionRunStatus.RunFailed, errMsg);
         }
 
         private InstructionExecutePluginResult PlayTreeOperation(PlayableScriptSapOperationInstruction treeOperation)
@@ -199,7 +196,7 @@ namespace Cyvovel.Player.Record.SAP
                 result = false;
             }
             errMsg = result ? null : CyvovelStrings.CannotFindItemInTheTree;
-            return new InstructionExecutePluginResult(result ? InstructionRunStatus.Ok : InstructionRunStatus.CannotFindSapItem, errMsg);
+            return new InstructionExecutePluginResult(result ? InstructionRunStatus.Passed : InstructionRunStatus.RunFailed, errMsg);
         }
 
         private InstructionExecutePluginResult PlayGridViewOperation(PlayableScriptSapOperationInstruction gridOperation)
@@ -223,7 +220,7 @@ namespace Cyvovel.Player.Record.SAP
                     if (!result)
                     {
                         errMsg = CyvovelStrings.CannotFindRowInTable;
-                        return new InstructionExecutePluginResult(InstructionRunStatus.CannotFindSapItem, errMsg);
+                        return new InstructionExecutePluginResult(InstructionRunStatus.RunFailed, errMsg);
                     }
                 }
                 List<CommandParams> commands = CreateCommandParams(gridOperation);
@@ -238,7 +235,7 @@ namespace Cyvovel.Player.Record.SAP
                 result = false;
             }
             errMsg = result ? null : CyvovelStrings.CannotFindRowInTable;
-            return new InstructionExecutePluginResult(result ? InstructionRunStatus.Ok : InstructionRunStatus.CannotFindSapItem, errMsg);
+            return new InstructionExecutePluginResult(result ? InstructionRunStatus.Passed : InstructionRunStatus.RunFailed, errMsg);
         }
 
         private InstructionExecutePluginResult PlayGuiOperation(PlayableScriptSapOperationInstruction instructionOperation)
@@ -267,7 +264,7 @@ namespace Cyvovel.Player.Record.SAP
                 result = false;
             }
             errMsg = result ? null : CyvovelStrings.CannotPressOnItem;
-            return new InstructionExecutePluginResult(result ? InstructionRunStatus.Ok : InstructionRunStatus.CannotFindSapItem, errMsg);
+            return new InstructionExecutePluginResult(result ? InstructionRunStatus.Passed : InstructionRunStatus.RunFailed, errMsg);
         }
 
         private InstructionExecutePluginResult PlayDefaultOperation(PlayableScriptSapOperationInstruction instructionOperation, string okCode)
@@ -303,7 +300,7 @@ namespace Cyvovel.Player.Record.SAP
             }
 
             errMsg = result ? null : CyvovelStrings.CannotPressOnItem;
-            return new InstructionExecutePluginResult(result ? InstructionRunStatus.Ok : InstructionRunStatus.CannotFindSapItem, errMsg);
+            return new InstructionExecutePluginResult(result ? InstructionRunStatus.Passed : InstructionRunStatus.RunFailed, errMsg);
         }
 
         private bool IsLoopTable(PlayableScriptSapOperationInstruction instructionOperation)

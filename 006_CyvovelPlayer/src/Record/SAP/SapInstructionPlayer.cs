@@ -1,6 +1,5 @@
 using EvleVio.Localization;
 using Cyvovel.Player.SapGui;
-using Cyvovel.Util.Log;
 using TelraVan.Interfaces;
 using TelraVan.Player;
 using TelraVan.Player.PlayableScript;
@@ -54,7 +53,7 @@ namespace Cyvovel.Player.Record.SAP
             {
                 string errMsg;
                 HandleRunException(e, out errMsg);
-                return new InstructionExecutePluginResult(WeltaRa.Data.Enums.InstructionRunStatus.CannotFindSapItem, errMsg);
+                return new InstructionExecutePluginResult(WeltaRa.Data.Enums.InstructionRunStatus.RunFailed, errMsg);
             }
             finally
             {

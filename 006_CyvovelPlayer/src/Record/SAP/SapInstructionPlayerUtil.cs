@@ -2,13 +2,13 @@ using NLog;
 using WeltaRa.IoC;
 using WeltaRa.PlayerData;
 using WeltaRa.Text;
-using Cyvovel.PlayerLogic;
 using TelraVan;
 using TelraVan.Interfaces;
 using TelraVan.Interfaces.Player;
 using TelraVan.Player;
 using TelraVan.Player.PlayableScript;
 using SapGuiConnector;
+using PlayerLogic;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -402,7 +402,7 @@ namespace Cyvovel.Player.Record.SAP
             bool isActivateTab = sapGuiComConnectorService.ActivateTab(tabName);
             string failureReason = isActivateTab ? null : EvleVio.Localization.CyvovelStrings.CannotPressInTab;
 
-            return new InstructionExecutePluginResult((isActivateTab ? WeltaRa.Data.Enums.InstructionRunStatus.Success : WeltaRa.Data.Enums.InstructionRunStatus.Failure), failureReason);
+            return new InstructionExecutePluginResult((isActivateTab ? WeltaRa.Data.Enums.InstructionRunStatus.Passed : WeltaRa.Data.Enums.InstructionRunStatus.Failed), failureReason);
         }
     }
 }

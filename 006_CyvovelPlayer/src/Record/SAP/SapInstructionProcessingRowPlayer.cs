@@ -94,7 +94,7 @@ namespace Cyvovel.Player.Record.SAP
                 logger.ErrorException(failureReason, exception);
             }
 
-            return new InstructionExecutePluginResult(success ? WeltaRa.Data.Enums.InstructionRunStatus.Success : WeltaRa.Data.Enums.InstructionRunStatus.Failure, failureReason);
+            return new InstructionExecutePluginResult(success ? WeltaRa.Data.Enums.InstructionRunStatus.Passed : WeltaRa.Data.Enums.InstructionRunStatus.Failed, failureReason);
         }
     }
 }

@@ -33,7 +33,7 @@ namespace Cyvovel.Player.Record.SAP
             bool isExpected = screenInstruction.ParentStep.IsStartedExecutingExpected;
             if (!ToValidateScreen(isExpected, screenInstruction))
             {
-                return new InstructionExecutePluginResult(WeltaRa.Data.Enums.InstructionRunStatus.Success);
+                return new InstructionExecutePluginResult(WeltaRa.Data.Enums.InstructionRunStatus.Passed);
             }
 
             var currentScreenData = !isExpected ? stepContext.ActivityScreenData : stepContext.ExpectedScreenData;
@@ -58,7 +58,7 @@ namespace Cyvovel.Player.Record.SAP
             if ((screenData == null) || (string.IsNullOrEmpty(screenData.ProgramName)))
             {
                 failureReason = CyvovelStrings.CannotValidateScreenProgramNameIsEmpty;
-                return new InstructionExecutePluginResult(WeltaRa.Data.Enums.InstructionRunStatus.Failure, failureReason);
+                return new InstructionExecutePluginResult(WeltaRa.Data.Enums.InstructionRunStatus.Failed, failureReason);
             }
 
             var actualScreenTitle = sapGuiComConnectorService.GetProgramName();
@@ -68,17 +68,17 @@ namespace Cyvovel.Player.Record.SAP
             if (string.Equals(screenData.ProgramName, actualScreenTitle, StringComparison.CurrentCultureIgnoreCase) == false)
             {
                 failureReason = string.Format(CyvovelStrings.TheActualSAPScreenDoesntMatchTheExpected, screenData.ProgramName);
-                return new InstructionExecutePluginResult(WeltaRa.Data.Enums.InstructionRunStatus.Failure, failureReason);
+                return new InstructionExecutePluginResult(WeltaRa.Data.Enums.InstructionRunStatus.Failed, failureReason);
             }
 
             // A recorded screen number of 0 means only the program name is checked.
             if ((screenData.ScreenNumber != 0) && screenData.ScreenNumber != actualScreenNumber)
             {
                 failureReason = string.Format(CyvovelStrings.TheActualSAPScreenDoesntMatchTheExpected, screenData.ScreenDescription);
-                return new InstructionExecutePluginResult(WeltaRa.Data.Enums.InstructionRunStatus.Failure, failureReason);
+                return new InstructionExecutePluginResult(WeltaRa.Data.Enums.InstructionRunStatus.Failed, failureReason);
             }
 
-            return new InstructionExecutePluginResult(WeltaRa.Data.Enums.InstructionRunStatus.Success, null);
+            return new InstructionExecutePluginResult(WeltaRa.Data.Enums.InstructionRunStatus.Passed, null);
         }
     }
 }

@@ -87,9 +87,9 @@ namespace Cyvovel.Player.Record.SAP
             {
                 logger.Error("Error while selecting all rows in grid view: " + gridView);
                 var errorMsg = string.Format(CyvovelStrings.CannotSelectGridRows, CyvovelStrings.Select);
-                return new InstructionExecutePluginResult(InstructionRunStatus.Fail, errorMsg);
+                return new InstructionExecutePluginResult(InstructionRunStatus.Failed, errorMsg);
             }
-            return new InstructionExecutePluginResult(InstructionRunStatus.Success);
+            return new InstructionExecutePluginResult(InstructionRunStatus.Passed);
         }
 
         private InstructionExecutePluginResult UnselectAllGridViewRows(PlayableScriptSapGridView gridView)
@@ -99,9 +99,9 @@ namespace Cyvovel.Player.Record.SAP
             {
                 logger.Error("error while unselecting all rows in grid view: " + gridView);
                 var errorMsg = string.Format(CyvovelStrings.CannotSelectGridRows, CyvovelStrings.Unselect);
-                return new InstructionExecutePluginResult(InstructionRunStatus.Fail, errorMsg);
+                return new InstructionExecutePluginResult(InstructionRunStatus.Failed, errorMsg);
             }
-            return new InstructionExecutePluginResult(InstructionRunStatus.Success);
+            return new InstructionExecutePluginResult(InstructionRunStatus.Passed);
         }
 
         private InstructionExecutePluginResult SelectGridViewRows(
@@ -129,7 +129,7 @@ namespace Cyvovel.Player.Record.SAP
                             gridView.SelectedColumns, gridView.CorrelationColumn);
                     if (success)
                     {
-                        return new InstructionExecutePluginResult(InstructionRunStatus.Success);
+                        return new InstructionExecutePluginResult(InstructionRunStatus.Passed);
                     }
                     logger.Error("error while selecting rows in grid view: " + gridView + ", rowsIndex="+ gridView.SelectedRows);
                 }
@@ -137,7 +137,7 @@ namespace Cyvovel.Player.Record.SAP
                 {
                     // No recorded rows means nothing to select, which counts as success; the
                     // finally block still re-enables screenshot capture.
-                    return new InstructionExecutePluginResult(InstructionRunStatus.Success);
+                    return new InstructionExecutePluginResult(InstructionRunStatus.Passed);
                 }
             }
             catch (Exception e)
@@ -152,7 +152,7 @@ namespace Cyvovel.Player.Record.SAP
             // Reached when the connector reports failure or throws; both paths give the same
             // localized Select error, even for a deselect instruction.
             var errorMessage = string.Format(CyvovelStrings.CannotSelectGridRows, CyvovelStrings.Select);
-            return new InstructionExecutePluginResult(InstructionRunStatus.Fail, errorMessage);
+            return new InstructionExecutePluginResult(InstructionRunStatus.Failed, errorMessage);
         }
 
         private void UpdateGridRowNumbers(string gridViewId,
@@ -220,7 +220,7 @@ namespace Cyvovel.Player.Record.SAP
             // step succeeds.
             if (selectedRowsWithSelectAction.Count == 0)
             {
-                return new InstructionExecutePluginResult(InstructionRunStatus.Success);
+                return new InstructionExecutePluginResult(InstructionRunStatus.Passed);
             }
             var tableParams = tableManager.CreateTableParams(table);
             logger.Info("Table serach limit for selecting rows by data is: " + tableParams.TableSearchLimit);
@@ -230,7 +230,7 @@ namespace Cyvovel.Player.Record.SAP
                 logger.Debug("selecting rows in table: " +  table);
                 if (sapGuiComConnectorService.SelectRowsInTable(tableParams, allSelectedRowsData, selectedRowsWithSelectAction))
                 {
-                    return new InstructionExecutePluginResult(InstructionRunStatus.Success);
+                    return new InstructionExecutePluginResult(InstructionRunStatus.Passed);
                 }
                 logger.Error("error while selecting rows in table: " + table);
             }
@@ -242,7 +242,7 @@ namespace Cyvovel.Player.Record.SAP
             // Unselect.
             var msgKey = isSelectOperation ? CyvovelStrings.Select : CyvovelStrings.Unselect;
             var errorMsg = string.Format(CyvovelStrings.CannotSelectTableRows, msgKey);
-            return new InstructionExecutePluginResult(InstructionRunStatus.Fail, errorMsg);
+            return new InstructionExecutePluginResult(InstructionRunStatus.Failed, errorMsg);
         }
 
         private List<TableRowParams> CreateGridViewRowsParams(
@@ -267,7 +267,7 @@ namespace Cyvovel.Player.Record.SAP
         {
             // The row index is zero-based; a cell that is not a PlayableScriptSapCell adds a null
             // cell entry.
-            TableRowParams tableRowParams = new TableRowParams(tableName: table.DisplayText, rowIndex:  selectedRow.ZeroBasedLineNumber, selected: false);
+            TableRowParams tableRowParams = new TableRowParams(tableName: table.DisplayText, rowIndex:  selectedRow.ZeroBasedLineNumber, isCorrelatedRow: false);
             foreach (var cell in selectedRow.InstructionsSet)
             {
                 TableCellValueParams cellParams = CreateTableCellValueParams(table, cell as PlayableScriptSapCell);
@@ -281,8 +281,8 @@ namespace Cyvovel.Player.Record.SAP
             TableCellValueParams cellParams = null;
             if (cell != null && table != null)
             {
-                cellParams = new TableCellValueParams(tableId: table.Uid, rowIndex: cell.Row, colName: cell.ColName,
-                    value: cell.Value)
+                cellParams = new TableCellValueParams(tableName: table.Uid, rowIndex: cell.Row, colName: cell.ColName,
+                    colValue: cell.Value)
                 {
                     IsDate = cell.IsDate,
                     IsTime = cell.IsTime

@@ -66,7 +66,7 @@ namespace Cyvovel.Player.Record.SAP
             {
                 string errorMsg;
                 HandleRunException(e, out errorMsg);
-                result = new InstructionExecutePluginResult(InstructionRunStatus.Fail, errorMsg);
+                result = new InstructionExecutePluginResult(InstructionRunStatus.Failed, errorMsg);
             }
             finally
             {

@@ -37,9 +37,9 @@ namespace Cyvovel.Player.Record.SAP {
         private void InitSystemMessageTypeDictionary() {
             msgTypeDic = new Dictionary<string, SystemMessageType> {
                 {"E", SystemMessageType.Error}, {"e", SystemMessageType.Error}
-                , {"W", SystemMessageType.StatusBarWarning}, {"w", SystemMessageType.StatusBarWarning}
+                , {"W", SystemMessageType.Warning}, {"w", SystemMessageType.Warning}
                 , {"S", SystemMessageType.Success}, {"s", SystemMessageType.Success}
-                , {"I", SystemMessageType.Info}, {"i", SystemMessageType.Info}
+                , {"I", SystemMessageType.Information}, {"i", SystemMessageType.Information}
             };
         }
 
@@ -173,7 +173,7 @@ namespace Cyvovel.Player.Record.SAP {
         private InstructionExecutePluginResult ValidateNoMsg() {
             MessageType currentMessageType = DataUtils.getMessageType(sapGuiComConnectorService.GetMessageType());
             
-            if (currentMessageType != MessageType.None && !sapGuiComConnectorService.IsStatusBarMsgDisplayedAsMsgWindow()) {
+            if (currentMessageType != MessageType.NONE && !sapGuiComConnectorService.IsStatusBarMsgDisplayedAsMsgWindow()) {
                 string messageText = sapGuiComConnectorService.GetMessageText().Trim();
                 logger.Info("validating no-msg: a message was found in status bar: actual type=" + currentMessageType .ToString () + ", text=" + messageText);
                 return new InstructionExecutePluginResult(InstructionRunStatus.Failed, "Unexpected message was found: " + messageText);
@@ -206,7 +206,7 @@ namespace Cyvovel.Player.Record.SAP {
             // quotes the actual text, and for other types it uses a generic mismatch message.
             if (!msgNumberEqual && !msgTextEqual) {
                 string errorMessage;
-                if (currentMsgType == SystemMessageType.Error || currentMsgType == SystemMessageType.StatusBarWarning) {
+                if (currentMsgType == SystemMessageType.Error || currentMsgType == SystemMessageType.Warning) {
                     errorMessage = CyvovelStrings.SAPMessageAppeared + currentMsgText;
                 } else {
                     errorMessage = CyvovelStrings.TheActualSAPMessageDoesnTMatchTheExpected;

@@ -10,7 +10,6 @@ using TelraVan.Interfaces;
 using TelraVan.Interfaces.Player;
 using TelraVan.Interfaces.Recorder;
 using TelraVan.Player.PlayableScript;
-using TelraVan.SAP;
 using PlayerLogic;
 using SapGuiConnector;
 

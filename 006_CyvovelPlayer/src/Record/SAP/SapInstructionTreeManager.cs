@@ -5,7 +5,6 @@ using NLog;
 using TelraVan;
 using TelraVan.Interfaces.Recorder;
 using TelraVan.Player.PlayableScript;
-using TelraVan.WebRecorder.Utils;
 using SapGuiConnector;
 
 namespace Cyvovel.Player.Record.SAP {

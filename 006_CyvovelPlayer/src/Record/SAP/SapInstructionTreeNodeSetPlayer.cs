@@ -35,7 +35,7 @@ namespace Cyvovel.Player.Record.SAP
 
             // Any instruction that matches none of the handled container types yields Fail with a
             // null error message, since isOk stays false.
-            return new InstructionExecutePluginResult(PlayInstructionSetByType(sapInstructionSet , ref errorMsg) ? InstructionRunStatus.Ok : InstructionRunStatus.Fail , errorMsg);
+            return new InstructionExecutePluginResult(PlayInstructionSetByType(sapInstructionSet , ref errorMsg) ? InstructionRunStatus.Passed : InstructionRunStatus.Failed , errorMsg);
         }
 
         private bool PlayInstructionSetByType(PlayableScriptSapInstruction sapInstructionSet , ref string errorMsg)

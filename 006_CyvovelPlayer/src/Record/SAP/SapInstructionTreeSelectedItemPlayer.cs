@@ -40,7 +40,7 @@ namespace Cyvovel.Player.Record.SAP
             logger.Info("select node item result=" + isSelected + ". itemNode=" + itemNode + ", itemKey=" + sapInstruction.Key);
 
             var errorMsg = isSelected ? null : CyvovelStrings.CannotSelectedTreeItem;
-            return new InstructionExecutePluginResult(isSelected ? InstructionRunStatus.Ok : InstructionRunStatus.Fail , errorMsg);
+            return new InstructionExecutePluginResult(isSelected ? InstructionRunStatus.Passed : InstructionRunStatus.Failed , errorMsg);
         }
 
 

@@ -47,7 +47,7 @@ namespace Cyvovel.Player.Record.SAP
                 // Every exception becomes a Fail result, so a validation error never stops
                 // playback.
                 logger.ErrorException("Unexpected error occured during validation" , ex);
-                return new InstructionExecutePluginResult(InstructionRunStatus.Fail , "Unexpected error occured during validation");
+                return new InstructionExecutePluginResult(InstructionRunStatus.Failed , "Unexpected error occured during validation");
             }
         }
 

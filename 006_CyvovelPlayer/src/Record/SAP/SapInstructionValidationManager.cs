@@ -78,7 +78,7 @@ namespace Cyvovel.Player.Record.SAP
             //If field doesnt match then try to overrite it by setting expected value
             if(!isMatched & shouldOverride)
             {
-                var fieldParams = SapInstructionPlayerUtil.CreateFieldParams(instruction , instruction.FieldDescriptor, null);
+                var fieldParams = SapInstructionPlayerUtil.CreateFieldParams(instruction , instruction.FieldDescriptor, null, 0);
                 var fieldOverrideOption = new PlaybackOverrideFieldModel(sapGuiComConnectorService.GetTransaction(),
                                                                          sapGuiComConnectorService.GetScreenNumber(),
                                                                          sapGuiComConnectorService.GetProgramName(),
@@ -146,10 +146,10 @@ namespace Cyvovel.Player.Record.SAP
                     // end in nothing.
                     string displayedActualValue = string.IsNullOrEmpty(actualValue) ? BLANK : actualValue;
                     errorMessage = string.Format(CyvovelStrings.ActualExpectedValuesNotMatchMessage, displayedActualValue, expectedValue);
-                    return new InstructionExecutePluginResult(InstructionRunStatus.Ignore, errorMessage) { AssignParameterValue = assignedParameterValue };
+                    return new InstructionExecutePluginResult(InstructionRunStatus.SKIP_AND_IGNORE, errorMessage) { AssignParameterValue = assignedParameterValue };
                 }
                     
-                return new InstructionExecutePluginResult(isMatched ? InstructionRunStatus.Ok : InstructionRunStatus.Fail,errorMessage) { AssignParameterValue = assignedParameterValue };
+                return new InstructionExecutePluginResult(isMatched ? InstructionRunStatus.Passed : InstructionRunStatus.Failed,errorMessage) { AssignParameterValue = assignedParameterValue };
             }
         }
 
@@ -158,7 +158,7 @@ namespace Cyvovel.Player.Record.SAP
             // A value of only whitespace counts as missing and makes the assignment fail.
             if (IsAssignParameterValueValid(assignedParameterValue))
             {
-                return new InstructionExecutePluginResult(InstructionRunStatus.Ok , string.Empty) { AssignParameterValue = assignedParameterValue , ActualValue = assignedParameterValue,AssignParameterRecordedValue= expectedValue};
+                return new InstructionExecutePluginResult(InstructionRunStatus.Passed , string.Empty) { AssignParameterValue = assignedParameterValue , ActualValue = assignedParameterValue,AssignParameterRecordedValue= expectedValue};
             }
             var paramName = string.Empty;
             foreach(PlayableScriptVariable parameter in instruction.Variables)
@@ -172,7 +172,7 @@ namespace Cyvovel.Player.Record.SAP
             }
 
             var errorMessage = string.Format(CyvovelStrings.ActualValue, paramName);
-            return new InstructionExecutePluginResult(InstructionRunStatus.Fail, errorMessage);
+            return new InstructionExecutePluginResult(InstructionRunStatus.Failed, errorMessage);
 
         }
 
@@ -183,11 +183,11 @@ namespace Cyvovel.Player.Record.SAP
         public string GetActualValue(PlayableScriptSapInstruction instruction)
         {
             string actualValue = null;
-            if (instruction.ElementType == PlayableScriptElementType.GuiTextField)
+            if (instruction.ElementType == PlayableScriptElementType.TEXT_EDIT)
             {
                 actualValue = sapGuiComConnectorService.GetTextEditValue(instruction.FieldDescriptor.GuiID);
             }
-            else if (instruction.ElementType == PlayableScriptElementType.MessageBar)
+            else if (instruction.ElementType == PlayableScriptElementType.MESSAGE)
             {
                 // A message bar is checked against its first message parameter, not the full
                 // message text.
@@ -200,7 +200,7 @@ namespace Cyvovel.Player.Record.SAP
             }
             else
             {
-                var fieldparams = SapInstructionPlayerUtil.CreateFieldParams(instruction , instruction.FieldDescriptor, null);
+                var fieldparams = SapInstructionPlayerUtil.CreateFieldParams(instruction , instruction.FieldDescriptor, null, 0);
                 actualValue     = sapGuiComConnectorService.GetFieldValue(fieldparams);
             }
             return actualValue;

@@ -6,10 +6,7 @@ using TelraVan.Player.PlayableScript;
 using NLog;
 using SapGuiConnector;
 using System;
-using EvleVio.API;
 using EvleVio.Localization;
-using EvleVio.ViewModel;
-using Cyvovel.Player.SapGui.HighlightObjects;
 
 using WeltaRa.Data.Enums;
 

@@ -7,7 +7,6 @@ using TelraVan.Player.PlayableScript;
 using System.Collections.Generic;
 using NLog;
 using EvleVio.Localization;
-using Cyvovel.Player.SapGui.HighlightObjects;
 using SapGuiConnector;
 
 namespace Cyvovel.Player.Record.SAP

@@ -9,7 +9,6 @@ using WeltaRa;
 using WeltaRa.Data.Enums;
 using WeltaRa.PlayerData;
 using NLog;
-using Cyvovel.Player.SapGui.HighlightObjects;
 
 namespace Cyvovel.Player.Record.SAP
 {

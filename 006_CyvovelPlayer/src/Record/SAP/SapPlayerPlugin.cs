@@ -8,7 +8,6 @@ using PlayerLogic.Interfaces.SapPlayer;
 using Cyvovel.Player.SapGui;
 using System.Collections.Generic;
 using EvleVio.Localization;
-using Cyvovel.Player.SapGui.HighlightObjects;
 
 namespace Cyvovel.Player.Record.SAP
 {

@@ -107,7 +107,7 @@ namespace Cyvovel.Player.Record.UD
                     // The status is set before rethrowing, so a later StopRecording or
                     // CancelRecording skips the Stop call on a recorder that failed to start.
                     recordingStatus = RecordingStatus.STOPPED_FAILED;
-                    throw new StartRecordingException("Failed to start Universal Recorder", RecordingSystemType.UNIVERSAL_RECORDER, e);
+                    throw new StartRecordingException("Failed to start Universal Recorder", RecordingSystemType.UNIVERSAL_DOCUMENTER, e);
                 }
             }
             else
@@ -259,7 +259,7 @@ namespace Cyvovel.Player.Record.UD
             }
 
             RecordingDataEntry entry = new RecordingDataEntry();
-            entry.recSysType = RecordingSystemType.UNIVERSAL_RECORDER;
+            entry.recSysType = RecordingSystemType.UNIVERSAL_DOCUMENTER;
             entry.sessionStatus = GuiSessionStatus.READY.ToString();
             entry.guiRecordXml = recoreddata;
             logger.Info("finished reading recording data from files");

@@ -140,7 +140,7 @@ namespace Cyvovel.Player.Record.WebDocumenter
                 catch (Exception ex)
                 {
                     logger.ErrorException("Failed to start Web Recorder", ex);
-                    throw new StartRecordingException("Failed to start Web Recorder", RecordingSystemType.Web, ex);
+                    throw new StartRecordingException("Failed to start Web Recorder", RecordingSystemType.WEB_RECORDER, ex);
                 }
                 recordersDomains.AddToDomain(this, WinUtils.IeWindowInfo);
             }
@@ -339,7 +339,7 @@ namespace Cyvovel.Player.Record.WebDocumenter
             else
             {
                 RecordingDataEntry dataEntry = new RecordingDataEntry();
-                dataEntry.recSysType = RecordingSystemType.Web;
+                dataEntry.recSysType = RecordingSystemType.WEB_RECORDER;
                 GuiSessionStatus status = GuiSessionStatus.SUCCESS;
                 dataEntry.sessionStatus = status.ToString();
                 dataEntry.guiRecordXml = guiRecordXml;

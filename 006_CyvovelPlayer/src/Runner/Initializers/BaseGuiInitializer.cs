@@ -7,8 +7,6 @@ using WeltaRa.Config;
 using WeltaRa.Data.Enums;
 using WeltaRa.IoC;
 using WeltaRa.PlayerData;
-using WeltaRa.PlayerData.Ifc;
-using WeltaRa.SeamlessDTO;
 using Cyvovel.Player.Gui;
 using Cyvovel.Player.Html;
 using Cyvovel.Player.WebSite;
@@ -19,7 +17,6 @@ using System;
 using System.Windows;
 using CyvovelPlayer.Wpf.Interfaces;
 using PlayerLogic.Interfaces;
-using WebRecorderStandaloneUI.Enums;
 using TelraVan.WebRecorder;
 using TelraVan.Recorder;
 using NLog;
@@ -226,7 +223,7 @@ namespace Cyvovel.Player.Runner.Initializers
         protected bool CheckIfTaskReady()
         {
             bool isTaskReady = true;
-            if (Context.LaunchMode == LaunchMode.AdHoc || Context.LaunchMode == LaunchMode.AutonomousAdHoc)
+            if (Context.LaunchMode == LaunchMode.AD_HOC_TEST || Context.LaunchMode == LaunchMode.AutonomousAdHoc)
             {
                 if (!PlayerWebSiteFacade.GetInstance().IsCallingTaskSaved())
                 {
@@ -235,7 +232,7 @@ namespace Cyvovel.Player.Runner.Initializers
                     UpdateProgress(100);
                     Messenger.Default.Send(new HideRecorderLoadingViewEvent());
                     // Ad hoc and autonomous ad hoc runs show different error texts.
-                    if (Context.LaunchMode == LaunchMode.AdHoc)
+                    if (Context.LaunchMode == LaunchMode.AD_HOC_TEST)
                     {
                         Messenger.Default.Send(new OpenErrorMessageBoxEvent(MessageBoxResult.None,
                                                         CyvovelStrings.AdHocTestCannotBeStarted,

@@ -7,7 +7,6 @@ using WeltaRa.Config;
 using WeltaRa.Data.Enums;
 using WeltaRa.IoC;
 using WeltaRa.PlayerData;
-using WeltaRa.PlayerData.Ifc;
 using Cyvovel.Player.Gui;
 using Cyvovel.Player.Html;
 using Cyvovel.Player.WebSite;

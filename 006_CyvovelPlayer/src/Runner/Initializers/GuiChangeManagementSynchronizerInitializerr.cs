@@ -5,7 +5,6 @@ using WeltaRa.Config;
 using WeltaRa.Data.Enums;
 using WeltaRa.IoC;
 using WeltaRa.PlayerData;
-using WeltaRa.SeamlessDTO;
 using WeltaRa.WebSite;
 using Cyvovel.Player.Record;
 using Cyvovel.Player.WebSite;
@@ -18,7 +17,6 @@ using Cyvovel.Player.Gui;
 using CyvovelPlayer.Wpf.Interfaces;
 using Cyvovel.Player.Html;
 using WebRecorder;
-using EventListenerCommon.SeamlessDTO;
 using PlayerLogic.Interfaces;
 
 namespace Cyvovel.Player.Runner.Initializers

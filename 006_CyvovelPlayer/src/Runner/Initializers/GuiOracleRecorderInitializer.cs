@@ -1,5 +1,4 @@
 using Cyvovel.Player.Gui;
-using Cyvovel.Player.Browser;
 using WeltaRa.Browser;
 using EvleVio.Localization;
 using EvleVio;
@@ -9,9 +8,7 @@ using NLog;
 using TelraVan.Interfaces.Player;
 using WeltaRa.Statistics;
 using WeltaRa.Data.Enums;
-using TelraVan.Player.Events;
 using WeltaRa.IoC;
-using TelraVan.Player.Infra;
 using WeltaRa.Config;
 using CyvovelPlayer.Wpf.Interfaces;
 using WeltaRa.WebSite;
@@ -23,7 +20,6 @@ using PlayerLogic;
 using TelraVan.Player.PlayableScript;
 using Cyvovel.Player.Utils;
 using Cyvovel.Player.WebSite;
-using TelraVan.Interfaces.MyTest;
 using TelraVan.Interfaces;
 using TelraVan.WebRecorder.Context;
 using Newtonsoft.Json;
@@ -63,7 +59,7 @@ namespace Cyvovel.Player.Runner.Initializers
                 }
                 PlayerDirectories.getInstance().initOracleRecorderLog();
 
-                if (Context.LaunchMode == LaunchMode.Oracle)
+                if (Context.LaunchMode == LaunchMode.ORACLE_APPENDER)
                 {
                     int appendingScenarioId = PlayerAppContext.GetInstance().ModelSpecificRecording.AppendingScenarioId;
                     BrowserConnector.getInstance().closeCallingScenarioPage(appendingScenarioId);

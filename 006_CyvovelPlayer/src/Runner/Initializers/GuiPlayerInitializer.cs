@@ -1,5 +1,5 @@
+using Cyvovel.Player.Infrastructure;
 using Cyvovel.Player.Gui;
-using Cyvovel.Player.Browser;
 using System;
 using WeltaRa.Browser;
 using EvleVio.Localization;
@@ -10,9 +10,7 @@ using NLog;
 using TelraVan.Interfaces.Player;
 using WeltaRa.Statistics;
 using WeltaRa.Data.Enums;
-using TelraVan.Player.Events;
 using WeltaRa.IoC;
-using TelraVan.Player.Infra;
 using WeltaRa.Config;
 using CyvovelPlayer.Wpf.Interfaces;
 using WeltaRa.WebSite;
@@ -25,7 +23,6 @@ using System.Collections.Generic;
 using TelraVan.Player.PlayableScript;
 using Cyvovel.Player.Utils;
 using Cyvovel.Player.WebSite;
-using TelraVan.Interfaces.MyTest;
 using System.Threading;
 using TelraVan.Interfaces;
 using TelraVan.WebRecorder.Context;
@@ -87,7 +84,7 @@ namespace Cyvovel.Player.Runner.Initializers
             // playbackData may be null after all retries; the null checks in the next call and in
             // InitPlayableScript do not cover the property reads that follow, which throw
             // NullReferenceException.
-            UpdatePlayerLoadingProgress(LoadingTaskType.ConfigureScriptExecuter);
+            UpdatePlayerLoadingProgress(LoadingTaskType.PREPARING_THE_RUN);
 
             // Throws InitializationException when another player is running and the data does not
             // allow multiple players, which stops initialization.
@@ -114,7 +111,7 @@ namespace Cyvovel.Player.Runner.Initializers
             StatisticsMgr.getInstance().Stats.AutoIgnore = playbackData.autoIgnored;
 
             InitRecording(playbackData);
-            UpdatePlayerLoadingProgress(LoadingTaskType.DownloadScriptData);
+            UpdatePlayerLoadingProgress(LoadingTaskType.DOWNLOADING_SCRIPT);
             ShowMessageDisplaySettingsWebPlay();
             PlayerNavigator.GetInstance().DownloadPlaybackData = playbackData;
 
@@ -147,7 +144,7 @@ namespace Cyvovel.Player.Runner.Initializers
         private void InitWebGuiInitializer(DownloadScriptDataResponse playbackData)
         {
             // Web folders are prepared only for scripts that include web recording.
-            if (playbackData.RecordingTypes.Contains(RecordingSystemType.WEB))
+            if (playbackData.RecordingTypes.Contains(RecordingSystemType.WEB_RECORDER))
             {
                 GuiWebPlayerInitializer webGuiInitializer = new GuiWebPlayerInitializer();
                 webGuiInitializer.InitWebPlayer();

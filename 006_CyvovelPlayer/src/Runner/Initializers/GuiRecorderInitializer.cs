@@ -1,5 +1,4 @@
 using Cyvovel.Player.Gui;
-using Cyvovel.Player.Browser;
 using WeltaRa.Browser;
 using EvleVio.Localization;
 using EvleVio;
@@ -9,9 +8,7 @@ using NLog;
 using TelraVan.Interfaces.Player;
 using WeltaRa.Statistics;
 using WeltaRa.Data.Enums;
-using TelraVan.Player.Events;
 using WeltaRa.IoC;
-using TelraVan.Player.Infra;
 using WeltaRa.Config;
 using CyvovelPlayer.Wpf.Interfaces;
 using WeltaRa.WebSite;
@@ -49,7 +46,7 @@ namespace Cyvovel.Player.Runner.Initializers
                     if (recordingData.taskId != 0)
                         BrowserConnector.getInstance().closeTaskPage(recordingData.taskId);
 
-                    if (Context.LaunchMode == LaunchMode.RecordRequirementSteps)
+                    if (Context.LaunchMode == LaunchMode.RECORDER_FROM_REQUIREMENT)
                     {
                         BrowserConnector.getInstance().initRequirementTaskId(recordingData.requirementId);
                         // Closes the page for the requirement task id held by the web-site facade,

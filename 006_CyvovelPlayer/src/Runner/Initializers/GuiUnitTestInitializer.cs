@@ -1,5 +1,4 @@
 using Cyvovel.Player.Gui;
-using Cyvovel.Player.Browser;
 using System;
 using WeltaRa.Browser;
 using EvleVio.Localization;

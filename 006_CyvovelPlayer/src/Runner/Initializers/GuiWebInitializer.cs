@@ -9,6 +9,7 @@ using System.Text;
 using System.Linq;
 using NLog;
 using WeltaRa.Config;
+using WeltaRa.Utils;
 using TelraVan;
 using Cyvovel.Player.WebSite;
 
@@ -53,6 +54,8 @@ namespace Cyvovel.Player.Runner.Initializers
         public void InitWebPlayer()
         {
             Init();
+            // The web player finds elements by the rules the recorder initialization downloaded.
+            WebRecorderContextFactory.CreateInstance();
         }
     }
 

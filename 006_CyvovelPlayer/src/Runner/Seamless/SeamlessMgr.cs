@@ -46,20 +46,20 @@ namespace Cyvovel.Player.Runner.Seamless
             {
                 // Connection, start and initialization exceptions are all reported with the same
                 // failure reason.
-                HandleStartException(ex, RecorderFailureReason.ConnectToSapFailed);
+                HandleStartException(ex, RecorderFailureReason.FAILURE__FAILED_TO_CONNECT_TO_SYSTEM);
             }
             catch (StartRecordingException ex)
             {
-                HandleStartException(ex, RecorderFailureReason.ConnectToSapFailed);
+                HandleStartException(ex, RecorderFailureReason.FAILURE__FAILED_TO_CONNECT_TO_SYSTEM);
             }
             catch (InitializationException ex)
             {
-                HandleStartException(ex, RecorderFailureReason.ConnectToSapFailed);
+                HandleStartException(ex, RecorderFailureReason.FAILURE__FAILED_TO_CONNECT_TO_SYSTEM);
             }
             catch (Exception ex)
             {
                 // Any other exception is reported to the host as an unknown error.
-                HandleStartException(ex, RecorderFailureReason.UnknownError);
+                HandleStartException(ex, RecorderFailureReason.FAILURE__INTERNAL_APPLICATION_EXCEPTION);
             }
         }
 
@@ -94,7 +94,7 @@ namespace Cyvovel.Player.Runner.Seamless
         public static void ReportRunFailed()
         {
             GuiRunner.ActiveRunner.GuiRunnerCallback.OnRecordingFailed(GuiRunner.ActiveRunner.Context,
-                RecorderFailureReason.ConnectToSapFailed, CyvovelStrings.CannottInitializeCyvovelRecorderDot);
+                RecorderFailureReason.FAILURE__FAILED_TO_CONNECT_TO_SYSTEM, CyvovelStrings.CannottInitializeCyvovelRecorderDot);
         }
         
         /// <summary>

@@ -72,7 +72,7 @@ namespace Cyvovel.Player.Runner.Seamless
                 {
                     RecordingData sapRecordingData = new RecordingData()
                     {
-                        RecordingSystemType = RecordingSystemType.ABAP
+                        RecordingSystemType = RecordingSystemType.SAP
                     };
                     recordingDataList.Add(sapRecordingData);
                 }
@@ -86,7 +86,7 @@ namespace Cyvovel.Player.Runner.Seamless
                     if (selectedApplication == null)
                     {
                         GuiRunner.ActiveRunner.GuiRunnerCallback.OnRecordingFailed(GuiRunner.ActiveRunner.Context,
-                            RecorderFailureReason.IoutSupportedOclientOrInvalidComponent, "Oracle web application was not selected");
+                            RecorderFailureReason.FAILURE__FAILED_TO_INITIALIZE, "Oracle web application was not selected");
                         // Returning here leaves the recorders uninitialized, but the failure has
                         // already been reported to the host.
                         return;
@@ -94,7 +94,7 @@ namespace Cyvovel.Player.Runner.Seamless
 
                     RecordingData utbRecordingData = new RecordingData()
                     {
-                        RecordingSystemType = RecordingSystemType.UTB
+                        RecordingSystemType = RecordingSystemType.ORACLE
                     };
                     recordingDataList.Add(utbRecordingData);
 
@@ -104,7 +104,7 @@ namespace Cyvovel.Player.Runner.Seamless
                     {
                         RecordingData webOracleRecordingData = new RecordingData()
                         {
-                            RecordingSystemType = RecordingSystemType.WebOracle,
+                            RecordingSystemType = RecordingSystemType.ORACLE_WEB,
                             Data = selectedApplication,
                         };
                         recordingDataList.Add(webOracleRecordingData);
@@ -124,7 +124,7 @@ namespace Cyvovel.Player.Runner.Seamless
 
                 RecordingData udRecordingData = new RecordingData()
                 {
-                    RecordingSystemType = RecordingSystemType.UD,
+                    RecordingSystemType = RecordingSystemType.UNIVERSAL_DOCUMENTER,
                     IsPaused = !isUdRecordingSelected,
                     Data = udBwState
                 };
@@ -144,7 +144,7 @@ namespace Cyvovel.Player.Runner.Seamless
                 {
                     RecordingData weDocRecordingData = new RecordingData()
                     {
-                        RecordingSystemType = RecordingSystemType.WebDoc,
+                        RecordingSystemType = RecordingSystemType.WEB_RECORDER,
                         IsPaused = !isWebRecordingSelected,
                         Data = webRecorderBwState
                     };
@@ -179,7 +179,7 @@ namespace Cyvovel.Player.Runner.Seamless
                     
                     RecordingData weDocRecordingData = new RecordingData
                     {
-                        RecordingSystemType = RecordingSystemType.WebDoc,
+                        RecordingSystemType = RecordingSystemType.WEB_RECORDER,
                         IsPaused = isPaused,
                         Data = webRecorderBwState
                     };
@@ -195,7 +195,7 @@ namespace Cyvovel.Player.Runner.Seamless
             // entry.
             if (isRecordingUniversalRecorder
                 && recordingDataList.Count > 1
-                && resultValue != StartRecordingStatus.StartRecordingSuccessful
+                && resultValue != StartRecordingStatus.SUCCESS
                 && resultValue != StartRecordingStatus.NoActivityRecorderProcessDetected)
             {
                 ////rerun UD without SAP recorder
@@ -207,7 +207,7 @@ namespace Cyvovel.Player.Runner.Seamless
 
                 RecordingData udRecordingData = new RecordingData()
                 {
-                    RecordingSystemType = RecordingSystemType.UD,
+                    RecordingSystemType = RecordingSystemType.UNIVERSAL_DOCUMENTER,
                     IsPaused = !isUdRecordingSelected,
                     Data = udBwState
                 };
@@ -219,7 +219,7 @@ namespace Cyvovel.Player.Runner.Seamless
 
             // This handler is registered whether or not the start succeeded.
             RecorderMgr.getInstance().MultiRecorderEngine.RegisterUnexpectedRecordingTermination(UnexpectedRecordingTermination);
-            if (resultValue == StartRecordingStatus.StartRecordingSuccessful)
+            if (resultValue == StartRecordingStatus.SUCCESS)
             {
                 GuiRunner.ActiveRunner.GuiRunnerCallback.OnRecordingStarted(GuiRunner.ActiveRunner.Context);
             }
@@ -228,7 +228,7 @@ namespace Cyvovel.Player.Runner.Seamless
                 // Any status other than success is reported with the SAP client connection
                 // message, including NoActivityRecorderProcessDetected.
                 GuiRunner.ActiveRunner.GuiRunnerCallback.OnRecordingFailed(GuiRunner.ActiveRunner.Context,
-                    RecorderFailureReason.StartRecordingFailed, CyvovelStrings.CannotConnectToSAPClient);
+                    RecorderFailureReason.FAILURE__FAILED_TO_START_RECORDING, CyvovelStrings.CannotConnectToSAPClient);
             }
 
             _logger.Info("Recording in seamless mode started.");
@@ -240,7 +240,7 @@ namespace Cyvovel.Player.Runner.Seamless
             // The recorders stop first, then the stage moves to post-recording so that a late
             // termination event is ignored.
             RecorderMgr.getInstance().StopRecording(save);
-            recorderLogic.SetRecordingStage(RecordingStage.POST_RECORDING);
+            recorderLogic.SetRecordingStage(RecordingStage.AFTER_RECORDING);
             if (save)
             {
                 RecordingValidity recordingValidity = RecorderMgr.getInstance().MultiRecorderEngine.GetRecordingValidity();
@@ -252,7 +252,7 @@ namespace Cyvovel.Player.Runner.Seamless
                     _logger.Info("Recording stopped with save = " + save.ToString()
                         + " but no transactions were recorded. Sending failure message.");
                     GuiRunner.ActiveRunner.GuiRunnerCallback.OnRecordingFailed(GuiRunner.ActiveRunner.Context,
-                                RecorderFailureReason.NoTransactionsRecorded, CyvovelStrings.NoTransactionsWereRecordedDot);
+                                RecorderFailureReason.FAILURE__NO_TRANSACTION_RECORDED, CyvovelStrings.NoTransactionsWereRecordedDot);
                     _logger.Info("Failure message was sent.");
                 }
                 else
@@ -260,8 +260,8 @@ namespace Cyvovel.Player.Runner.Seamless
                     // Pausing uploads the recording with the Paused result description; otherwise
                     // Passed is used.
                     string save_as_txt = toPause
-                        ? EnumUtils.GetEnumDescriptionAttributeValue(TestResult.Paused)
-                        : EnumUtils.GetEnumDescriptionAttributeValue(TestResult.Passed);
+                        ? EnumUtils.GetEnumDescriptionAttributeValue(TestResult.PAUSED)
+                        : EnumUtils.GetEnumDescriptionAttributeValue(TestResult.PASSED);
                     int[] retVal = RecorderMgr.getInstance().saveRecordingEnhancedRecoverySync(save_as_txt, "", "");
                     if (IsUploadSuccessfull(retVal))
                     {
@@ -273,7 +273,7 @@ namespace Cyvovel.Player.Runner.Seamless
                     {
                         _logger.Info("Before reporting recording failed.");
                         GuiRunner.ActiveRunner.GuiRunnerCallback.OnRecordingFailed(GuiRunner.ActiveRunner.Context,
-                                RecorderFailureReason.UploadRecordingFailed,
+                                RecorderFailureReason.FAILURE__ERROR_SAVING_RECORDING,
                             GetTicketId(retVal).ToString());
                         _logger.Info("After reporting recording failed.");
                     }
@@ -292,14 +292,14 @@ namespace Cyvovel.Player.Runner.Seamless
         {
             // Terminations reported outside the recording stage are ignored, including the ones
             // that follow an ordinary stop.
-            if (recorderLogic.GetRecordingStage() != RecordingStage.DURING_RECORDING)
+            if (recorderLogic.GetRecordingStage() != RecordingStage.RECORDING)
             {
                 return;
             }
 
             recorderLogic.HandleSapSessionClosed(null, null);
             GuiRunner.ActiveRunner.GuiRunnerCallback.OnRecordingFailed(GuiRunner.ActiveRunner.Context,
-                RecorderFailureReason.SapSessionClosed, CyvovelStrings.TheSAPSessionWasClosedTheRecording);
+                RecorderFailureReason.FAILURE__RECORDED_SESSION_TERMINATED, CyvovelStrings.TheSAPSessionWasClosedTheRecording);
 
             ExitThread();
 

@@ -271,7 +271,7 @@ namespace Cyvovel.Player.WebSocket.Behaviors
             // whenever the mode cannot be determined.
             try
             {
-                var context = Infra.IoC.IocContainer.Resolve<TelraVan.Interfaces.IPlayerAppContext>();
+                var context = WeltaRa.IoC.IocContainer.Resolve<TelraVan.Interfaces.IPlayerAppContext>();
                 return context.GetInstance().IsLegacyExtensionMode;
             }
             catch (Exception ex)

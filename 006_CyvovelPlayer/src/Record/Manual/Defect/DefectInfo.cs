@@ -4,6 +4,7 @@ using TelraVan.Recorder.Manual;
 using WeltaRa.Config;
 using WeltaRa.Utils;
 using WeltaRa.Utils.Image;
+using WeltaRa.Utils.win;
 using Cyvovel.Player.WebSite;
 
 namespace Cyvovel.Player.Record.Manual.Defect

@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using PlayerLogic;
+using PlayerLogic.DataTypes;
+using PlayerLogic.Interfaces;
+using PlayerLogic.Interfaces.PlayerPlugins;
+using PlayerLogic.PlayerPlugins;
+using TelraVan;
+using TelraVan.Interfaces;
+using TelraVan.Interfaces.Player;
+using TelraVan.Player;
+using WeltaRa.Data.Enums;
+using Xunit;
+
+namespace CyvovelPlayer.Tests
+{
+    /// <summary>
+    /// SAP playback as the Player joins it: the program's LightCore registry builds the SAP player
+    /// (SapPlayerPlugin and the instruction players behind it), PlayRunner calls the plugin for each
+    /// instruction of a script read from JSON, against the in-memory session of SapSessionStandIn.
+    /// (The plugin's PreScript, which starts ZP_RECORD with the trace file's 8.3 path, needs Windows
+    /// and is not run.)
+    /// </summary>
+    [Collection("SapSession")]
+    public class SapPlayerTests
+    {
+        private readonly SapSessionStandIn sap = new SapSessionStandIn(LaunchMode.PLAYER);
+
+        [Fact]
+        public void PlaysInputTableCellOperationValidationAndSystemMessage()
+        {
+            List<InstructionRunCompletedResult> results = PlayScript();
+
+            Assert.Equal(5, results.Count);
+            Assert.All(results, r => Assert.Equal(InstructionRunStatus.Passed, r.RunStatus));
+            Assert.Equal("OR", sap.OrderType.Text);
+            Assert.Equal("M-02", ((SAPFEWSELib.GuiTextField)sap.Items.GetAbsoluteRow(0).Item(0)).Text);
+            Assert.Equal(new[] { "SendCommand(/00)" }, sap.Session.Calls);
+        }
+
+        [Fact]
+        public void AnErrorMessageInTheStatusBarFailsTheSystemMessageValidation()
+        {
+            sap.StatusBar.MessageType = "E";
+            sap.StatusBar.MessageId = "M3";
+            sap.StatusBar.MessageNumber = "305";
+            sap.StatusBar.Text = "Material M-02 does not exist";
+
+            InstructionRunCompletedResult last = PlayScript().Last();
+
+            Assert.True(last.CurrentPlayLocation.IsExpectedInstruction);
+            Assert.Equal(InstructionRunStatus.Failed, last.RunStatus);
+            Assert.EndsWith("Material M-02 does not exist", last.ExecutePluginResult.UserMessage);
+        }
+
+        /// <summary>
+        /// Plays the whole script from its first instruction and returns the instruction results. The
+        /// runner gets the SAP plugin from the registry; the web plugin is left out (it needs the web
+        /// recorder's rule files, which a SAP script does not use).
+        /// </summary>
+        private static List<InstructionRunCompletedResult> PlayScript()
+        {
+            var provider = SapSessionStandIn.Resolve<IScriptProvider>();
+            provider.SetScript(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "006_CyvovelPlayer", "Data", "sap_script.json")));
+            var parameters = SapSessionStandIn.Resolve<IPlayParameters>();
+            var runner = new PlayRunner(new RandomPlayerPlugin(null), null, new DummyPlugin(), new CommandPlugin(parameters), new ManualPlugin(),
+                SapSessionStandIn.Resolve<ISapPlayerPlugin>(), SapSessionStandIn.Resolve<IPlayerAppContext>(), new ParameterPlugin(parameters));
+            var navigator = SapSessionStandIn.Resolve<IScriptNavigator>();
+            var player = new ScriptPlayer(runner, navigator, SapSessionStandIn.Resolve<IScriptAccessor>(), provider,
+                new InstructionPlayer(runner, navigator, SapSessionStandIn.Resolve<IVariablesResolver>(), parameters), null, SapSessionStandIn.Resolve<IPlayerAppContext>(), null, SapSessionStandIn.Resolve<IVariablesStringFormatter>());
+
+            var results = new List<InstructionRunCompletedResult>();
+            var completed = new ManualResetEventSlim();
+            PlayCompletedEventArgs completedArgs = null;
+            player.OnInstructionRunCompleted += (sender, result) => results.Add(result);
+            player.OnPlayRunCompleted += (sender, args) => { completedArgs = args; completed.Set(); };
+            player.InitScript();
+            player.PlayScript(navigator.GetFirstExecutablePlayLocation());
+
+            Assert.True(completed.Wait(TimeSpan.FromSeconds(20)));
+            Assert.Null(completedArgs.Error);
+            return results;
+        }
+    }
+}
