@@ -1,6 +1,6 @@
 // Stand-in for the LightCore IoC container (not served by any registry): a small working
 // replacement with only the members the Player calls - ContainerBuilder, Register, ControlledBy,
-// Build, IContainer.Resolve, ILifecycle and SingletonLifecycle.
+// Build, IContainer.Resolve (also with arguments), ILifecycle and SingletonLifecycle.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,6 +11,7 @@ namespace LightCore
     public interface IContainer
     {
         T Resolve<T>();
+        T Resolve<T>(params object[] arguments);
         object Resolve(Type contractType);
     }
 
@@ -72,6 +73,17 @@ namespace LightCore
         public T Resolve<T>()
         {
             return (T)Resolve(typeof(T));
+        }
+
+        /// <summary>
+        /// Creates the registered type through its constructor that takes exactly the given arguments;
+        /// nothing else is resolved and no lifecycle applies.
+        /// </summary>
+        public T Resolve<T>(params object[] arguments)
+        {
+            var implementationType = registrations.TryGetValue(typeof(T), out var registration) ? registration.ImplementationType : typeof(T);
+            var constructor = implementationType.GetConstructors().First(c => c.GetParameters().Length == arguments.Length);
+            return (T)constructor.Invoke(arguments);
         }
 
         public object Resolve(Type contractType)
