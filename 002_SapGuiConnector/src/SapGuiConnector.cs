@@ -582,3 +582,251 @@ namespace SapGuiConnector
 
     }
 }
+
+
+// SAP GUI Scripting's COM types as SAP's SAPFEWSELib interop embeds them. Built only with the symbol
+// SAPFEWSELIB_INTEROP (not defined here): in this build the stand-in stubs/SAPFEWSELib declares them, so that
+// its session and control classes implement the very interfaces the connector casts to.
+#if SAPFEWSELIB_INTEROP
+namespace SAPFEWSELib
+{
+    /// <summary>
+    /// This is a dispatch-only COM interface declared locally as a type-equivalent copy. The
+    /// DispIds must match the server's, because calls are routed by them rather than by member
+    /// names.
+    /// </summary>
+    [Guid("64738F6D-ABCA-458B-BC82-E37408AD9CEE")]
+    [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    [TypeIdentifier]
+    public interface ISapControlTarget
+    {
+        [DispId(32001)]
+        string Name
+        {
+            [DispId(32001)]
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            get;
+        }
+        [DispId(32015)]
+        string Type
+        {
+            [DispId(32015)]
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            get;
+        }
+        [DispId(32032)]
+        int TypeAsNumber
+        {
+            [DispId(32032)]
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            get;
+        }
+        [DispId(32025)]
+        string Id
+        {
+            [DispId(32025)]
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            get;
+        }
+        [DispId(32038)]
+        GuiComponent Parent
+        {
+            [DispId(32038)]
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            get;
+        }
+        [DispId(32000)]
+        string Text
+        {
+            [DispId(32000)]
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            get;
+            [DispId(32000)]
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            set;
+        }
+        [DispId(32003)]
+        int Left
+        {
+            [DispId(32003)]
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            get;
+        }
+        [DispId(32004)]
+        int Top
+        {
+            [DispId(32004)]
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            get;
+        }
+        [DispId(32005)]
+        int Width
+        {
+            [DispId(32005)]
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            get;
+        }
+        [DispId(32006)]
+        int Height
+        {
+            [DispId(32006)]
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            get;
+        }
+        [DispId(32046)]
+        int ScreenLeft
+        {
+            [DispId(32046)]
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            get;
+        }
+        [DispId(32047)]
+        int ScreenTop
+        {
+            [DispId(32047)]
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            get;
+        }
+        [DispId(32009)]
+        bool Changeable
+        {
+            [DispId(32009)]
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            get;
+        }
+        [DispId(32050)]
+        GuiComponent ParentFrame
+        {
+            [DispId(32050)]
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            get;
+        }
+        // Simplified copy of the interface for not necessary members
+
+        [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall,
+        MethodCodeType = MethodCodeType.Runtime)]
+        [DispId(32024)]
+
+        void SetFocus();
+        [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall,
+        MethodCodeType = MethodCodeType.Runtime)]
+        [DispId(32039)]
+        bool Visualize(bool On, [Optional, MarshalAs(UnmanagedType.Struct)] object InnerObject);
+    }
+
+    /// <summary>
+    /// The delegate signatures must match the COM event sink exactly so session events marshal into
+    /// the handlers.
+    /// </summary>
+    [TypeIdentifier("5ea428a0-f2b8-45e7-99fa-0e994e82b5bc", "SAPFEWSELib.ISapSessionEvents_ChangeEventHandler")]
+    public delegate void ISapSessionEvents_ChangeEventHandler([MarshalAs(UnmanagedType.Interface)] GuiSession Session, [MarshalAs(UnmanagedType.Interface)] GuiComponent Component, [MarshalAs(UnmanagedType.Struct)] object CommandArray);
+    [TypeIdentifier("5ea428a0-f2b8-45e7-99fa-0e994e82b5bc", "SAPFEWSELib.ISapSessionEvents_ContextMenuEventHandler")]
+    public delegate void ISapSessionEvents_ContextMenuEventHandler([MarshalAs(UnmanagedType.Interface)] GuiSession Session, [MarshalAs(UnmanagedType.Interface)] GuiVComponent Component);
+    [TypeIdentifier("5ea428a0-f2b8-45e7-99fa-0e994e82b5bc", "SAPFEWSELib.ISapSessionEvents_EndRequestEventHandler")]
+    public delegate void ISapSessionEvents_EndRequestEventHandler([MarshalAs(UnmanagedType.Interface)] GuiSession Session);
+    [TypeIdentifier("5ea428a0-f2b8-45e7-99fa-0e994e82b5bc", "SAPFEWSELib.ISapSessionEvents_FocusChangedEventHandler")]
+    public delegate void ISapSessionEvents_FocusChangedEventHandler([MarshalAs(UnmanagedType.Interface)] GuiSession Session, [MarshalAs(UnmanagedType.Interface)] GuiVComponent NewFocusedControl);
+    [TypeIdentifier("5ea428a0-f2b8-45e7-99fa-0e994e82b5bc", "SAPFEWSELib.ISapSessionEvents_StartRequestEventHandler")]
+    public delegate void ISapSessionEvents_StartRequestEventHandler([MarshalAs(UnmanagedType.Interface)] GuiSession Session);
+
+    [Guid("0EF96048-1AA9-4371-9853-E69649363447")]
+    [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    [TypeIdentifier]
+    public interface ISapSessionTarget
+    {
+        [DispId(32025)]
+        string Id
+        {
+            [DispId(32025)]
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            get;
+        }
+
+        [DispId(32038)]
+        GuiComponent Parent
+        {
+            [DispId(32038)]
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            get;
+        }
+        [DispId(32800)]
+        GuiFrameWindow ActiveWindow
+        {
+            [DispId(32800)]
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            get;
+        }
+        [DispId(32802)]
+        GuiSessionInfo Info
+        {
+            [DispId(32802)]
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            get;
+        }
+        /// <summary>
+        /// Record is read and written by InitSession and ClearSession to switch the session into
+        /// recording mode and back.
+        /// </summary>
+        [DispId(32804)]
+        bool Record
+        {
+            [DispId(32804)]
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            get;
+            [DispId(32804)]
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            set;
+        }
+        [DispId(32813)]
+        int TestToolMode
+        {
+            [DispId(32813)]
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            get;
+            [DispId(32813)]
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            set;
+        }
+
+        // Simplified copy of the interface for not necessary members
+        [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall,
+        MethodCodeType = MethodCodeType.Runtime)]
+        [DispId(32029)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        GuiComponent FindById([MarshalAs(UnmanagedType.BStr)] string Id, [Optional, MarshalAs(UnmanagedType.Struct)] object Raise);
+
+        [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall,
+        MethodCodeType = MethodCodeType.Runtime)]
+        [DispId(32805)]
+        void SendCommand([MarshalAs(UnmanagedType.BStr)] string Command);
+
+        [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall,
+        MethodCodeType = MethodCodeType.Runtime)]
+        [DispId(32812)]
+        void CreateSession();
+
+        [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall,
+        MethodCodeType = MethodCodeType.Runtime)]
+        [DispId(32809)]
+        void StartTransaction([MarshalAs(UnmanagedType.BStr)] string Transaction);
+        [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall,
+        MethodCodeType = MethodCodeType.Runtime)]
+        [DispId(32810)]
+        void EndTransaction();
+        [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall,
+        MethodCodeType = MethodCodeType.Runtime)]
+        [DispId(32817)]
+        [return: MarshalAs(UnmanagedType.BStr)]
+        string GetVKeyDescription(int VKey);
+        [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall,
+        MethodCodeType = MethodCodeType.Runtime)]
+        [DispId(32818)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        GuiCollection FindByPosition(int x, int y, [Optional, MarshalAs(UnmanagedType.Struct)] object Raise);
+    }
+
+
+}
+#endif

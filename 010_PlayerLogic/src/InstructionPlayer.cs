@@ -64,7 +64,7 @@ namespace PlayerLogic
             if (isNotPlayableScriptWebValidateAndCaptureParameterFromElement)
             {
                 var resolveResult = variablesResolver.Resolve(instruction);
-                var hasErrorInResolve = resolveResult.Status == ExpressionResultStatus.Error;
+                var hasErrorInResolve = resolveResult.Status == ExpressionResultStatus.FAILED;
                 if (hasErrorInResolve)
                 {
                     logger.Warn($"Error occurred while trying to resolve instruction variables. instruction - {instruction}");

@@ -30,6 +30,7 @@ namespace PlayerLogic
                         {PlayableScriptPluginType.SAP,      sapPlayerPlugin},
                         {PlayableScriptPluginType.WEB,      webPlayerPlugin},
                         {PlayableScriptPluginType.MANUAL ,  manualPlugin},
+                        {PlayableScriptPluginType.NONE ,    manualPlugin},
                         {PlayableScriptPluginType.COMMAND , commandPlugin},
                         {PlayableScriptPluginType.RANDOM ,  randomPlugin},
                         {PlayableScriptPluginType.DUMMY,   dummyPlugin},

@@ -395,7 +395,7 @@ namespace PlayerLogic
 
         private bool ShouldContinueAutoPlayingByRunStatus(InstructionRunCompletedResult instructionRunCompletedResult)
         {
-            // A Windows error or a soft error does not stop auto play. Only Done and these two
+            // A Windows error or a soft error does not stop auto play. Only Passed and these two
             // statuses continue.
             return instructionRunCompletedResult.RunStatus == InstructionRunStatus.Passed || instructionRunCompletedResult.RunStatus == InstructionRunStatus.WinError
                 || instructionRunCompletedResult.RunStatus == InstructionRunStatus.SoftError;

@@ -73,7 +73,9 @@ namespace WebRecorderStandaloneUI
         }
 
         /// <summary>
-        /// Stops listening; the web recorder is stopped only when this controller started it.
+        /// Stops listening; the web recorder is stopped only when this controller started it, and
+        /// before listening ends, so the actions of the last step (released by the stop) still
+        /// become rows.
         /// </summary>
         public void Stop()
         {
@@ -81,12 +83,12 @@ namespace WebRecorderStandaloneUI
             {
                 return;
             }
-            WebRecorder.ActionInStepQueue.ProcessEntityEvent -= HandleNewAction;
             if (isRecorderStartedHere)
             {
                 WebRecorder.Stop(true, true);
                 isRecorderStartedHere = false;
             }
+            WebRecorder.ActionInStepQueue.ProcessEntityEvent -= HandleNewAction;
         }
 
         /// <summary>

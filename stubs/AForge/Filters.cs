@@ -10,9 +10,9 @@ namespace AForge.Imaging.Filters
     /// </summary>
     public class Grayscale
     {
-        public readonly double RedCoefficient;
-        public readonly double GreenCoefficient;
-        public readonly double BlueCoefficient;
+        private readonly double RedCoefficient;
+        private readonly double GreenCoefficient;
+        private readonly double BlueCoefficient;
 
         public Grayscale(double cr, double cg, double cb)
         {
@@ -34,8 +34,6 @@ namespace AForge.Imaging.Filters
     /// </summary>
     public class OtsuThreshold
     {
-        public int ThresholdValue { get; private set; }
-
         public Bitmap Apply(Bitmap image)
         {
             byte[] gray = GrayImage.Read(image, 0.2125, 0.7154, 0.0721);
@@ -72,7 +70,6 @@ namespace AForge.Imaging.Filters
                 countBelow += histogram[t];
                 sumBelow += t * (double)histogram[t];
             }
-            ThresholdValue = threshold;
 
             var result = new byte[total];
             for (int i = 0; i < total; i++)

@@ -7,8 +7,7 @@ namespace CyvovelAI.Interfaces
     /// </summary>
     public enum AiAccessLevel
     {
-        Disabled,
-        Full
+        Disabled
     }
 
     /// <summary>
@@ -17,7 +16,5 @@ namespace CyvovelAI.Interfaces
     public interface IUserAiAccessLevel
     {
         void SetAccessLevel(AiAccessLevel accessLevel);
-
-        bool HasFullAccess { get; }
     }
 }

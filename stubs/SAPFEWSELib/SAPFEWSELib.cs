@@ -5,8 +5,8 @@
 // the actions called on them. They have no SAP behaviour of their own. Lookups (FindById,
 // FindAllByName...) only search the children the caller added; events fire only when the caller
 // raises them (Raise... methods). The ISapControlTarget/ISapSessionTarget interfaces and the session
-// event delegates were local copies in 002 SapGuiConnector.cs; they live here so the stand-in's
-// classes can implement them.
+// event delegates are also in 002 SapGuiConnector.cs as embedded interop copies, out of this build
+// (#if SAPFEWSELIB_INTEROP); they are declared here so the stand-in's classes can implement them.
 using System;
 using System.Collections;
 using System.Collections.Generic;

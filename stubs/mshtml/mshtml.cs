@@ -35,8 +35,6 @@ namespace mshtml
 
     public interface IHTMLElementCollection : IEnumerable
     {
-        int length { get; set; }
-        object item(object name = null, object index = null);
     }
 
     public interface FramesCollection

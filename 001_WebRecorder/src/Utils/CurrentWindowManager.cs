@@ -121,7 +121,9 @@ namespace WebRecorder.Utils
         }
 
         /// <summary>
-        /// Chrome and Edge share a window class, so the process tells them apart.
+        /// Chrome and Edge share their window class with other Chromium programs, so the process
+        /// tells them apart. Edge pages are handled as Chrome pages: the event handler factory and
+        /// the select handling know Chrome, Firefox and IE only.
         /// </summary>
         private static WebRecorderBrowserType GetBrowserType(IntPtr browserHwnd)
         {
@@ -139,11 +141,8 @@ namespace WebRecorder.Utils
                     uint processId;
                     GetWindowThreadProcessId(browserHwnd, out processId);
                     string processName = Process.GetProcessById((int)processId).ProcessName;
-                    if (processName.Equals("msedge", StringComparison.OrdinalIgnoreCase))
-                    {
-                        return WebRecorderBrowserType.Edge;
-                    }
-                    return processName.Equals("chrome", StringComparison.OrdinalIgnoreCase) ? WebRecorderBrowserType.Chrome : WebRecorderBrowserType.Unknown;
+                    return processName.Equals("chrome", StringComparison.OrdinalIgnoreCase) || processName.Equals("msedge", StringComparison.OrdinalIgnoreCase)
+                        ? WebRecorderBrowserType.Chrome : WebRecorderBrowserType.Unknown;
                 default:
                     return WebRecorderBrowserType.Unknown;
             }

@@ -85,7 +85,7 @@ namespace Cyvovel.Player.Html
                 string updatedText = text;
 
                 // insert the field status icon to the text
-                if (status == WeltaRa.Data.Enums.FieldFillStatus.FILLED)
+                if (status == Infra.Data.Enums.FieldFillStatus.SUCCESS)
                 {
                     string statusIcon = FIELD_FILLED_ICON_HTML;
                     string actualValueHtml = addActual ? getActualValueHtml(actualValue) : null;
@@ -105,7 +105,7 @@ namespace Cyvovel.Player.Html
                     // Every failure defaults to the generic "cannot be inserted" icon. Not-found
                     // and read-only have their own icons.
                     string statusIcon = FIELD_ERROR_ICON_HTML;
-                    if (FieldFillStatus.NOT_FOUND == status)
+                    if (FieldFillStatus.ERROR_FIELD_NOT_FOUND == status)
                     {
                         if (input is TestTree)
                         {
@@ -116,7 +116,7 @@ namespace Cyvovel.Player.Html
                             statusIcon = FIELD_NOT_FOUND_ICON_HTML;
                         }
                     }
-                    else if (FieldFillStatus.READ_ONLY == status)
+                    else if (FieldFillStatus.ERROR_FIELD_READ_ONLY == status)
                     {
                         statusIcon = FIELD_READ_ONLY_ICON_HTML;
                     }
@@ -791,7 +791,7 @@ namespace Cyvovel.Player.Html
 
                 // Warnings are skipped here because they are listed from WarningMessagesHistory
                 // below. Showing them in both places would print them twice.
-                if(runResult.ActivityMessage != null && runResult.ActivityMessage.Type != MessageType.WARNING)
+                if(runResult.ActivityMessage != null && runResult.ActivityMessage.Type != MessageType.Warning)
                 {
                     builder.Append(getHtmlTextForUnexpectedMessage(runResult.ActivityMessage));
                 }
@@ -817,7 +817,7 @@ namespace Cyvovel.Player.Html
                 MessageValidationStatus status = runResult.MessageStatus;
 
                 // if there is a msg - update according to its state, remove old formatting
-                if (MessageValidationStatus.MATCH == status)
+                if (MessageValidationStatus.SUCCESS == status)
                 {
                     builder.Append(MSG_MATCHED_ICON_HTML);
                     // ActualMessage must not be null when the status is SUCCESS. Each captured
@@ -831,11 +831,11 @@ namespace Cyvovel.Player.Html
                         }
                     }
                 }
-                else if(MessageValidationStatus.MIS_MATCHED == status)
+                else if(MessageValidationStatus.FAILURE == status)
                 {
                     builder.Append(MSG_MISMATCHED_ICON_HTML);
                 }
-                else if (showCurrentUnexpected && MessageValidationStatus.UNEXPECTED == status && runResult.ActualMessage.Type != MessageType.WARNING)
+                else if (showCurrentUnexpected && MessageValidationStatus.UNEXPECTED == status && runResult.ActualMessage.Type != MessageType.Warning)
                 {
                     builder.Append(getHtmlTextForUnexpectedMessage(runResult.ActualMessage));
                 }
@@ -861,11 +861,11 @@ namespace Cyvovel.Player.Html
             string unexpectedMessage = "";
             if (msgResult != null)
             {
-                if (MessageType.ERROR == msgResult.Type)
+                if (MessageType.Error == msgResult.Type)
                 {
                     unexpectedMessage = MSG_UNEXEPECTED_ERROR_HTML_PREFIX + System.Net.WebUtility.HtmlEncode(msgResult.Text) + MSG_UNEXEPECTED_SUFFIX + MSG_HTML_SPACING;
                 }
-                else if (MessageType.WARNING == msgResult.Type)
+                else if (MessageType.Warning == msgResult.Type)
                 {
                     unexpectedMessage = MSG_UNEXEPECTED_WARNING_HTML_PREFIX + System.Net.WebUtility.HtmlEncode(msgResult.Text) + MSG_UNEXEPECTED_SUFFIX + MSG_HTML_SPACING;
                 }
@@ -964,7 +964,7 @@ namespace Cyvovel.Player.Html
             {
                 foreach (TestComponent input in eachStep.AllInputs)
                 {
-                    removeInputValues(input, FieldFillStatus.FILLED);
+                    removeInputValues(input, FieldFillStatus.SUCCESS);
                 }
             }
         }

@@ -26,8 +26,8 @@ namespace Cyvovel.Player.Infrastructure
         private const string DotNetFrameworkRegistryKey = @"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full";
 
         /// <summary>
-        /// Arguments handed over in place of the command line (program at [0]), by a host that
-        /// runs the Player in its own process; null reads the command line.
+        /// Arguments handed over in place of the command line (program at [0]) by code that runs
+        /// the start inside its own process (the tests); null reads the command line.
         /// </summary>
         public static string[] Arguments { get; set; }
 

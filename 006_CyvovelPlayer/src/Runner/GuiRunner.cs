@@ -70,7 +70,8 @@ namespace Cyvovel.Player.Runner
 
         /// <summary>
         /// Synchronizer modes, unit and ad hoc tests and Oracle recordings have their own
-        /// initializers; the player modes (and a launch with no mode) play; every other mode records.
+        /// initializers; the player modes (and NONE and JUST_PLAYER, which the start shows in the
+        /// player window) play; every other mode records.
         /// </summary>
         private static IGuiInitializer CreateInitializer(LaunchMode launchMode)
         {
@@ -86,7 +87,7 @@ namespace Cyvovel.Player.Runner
             {
                 return new GuiOracleRecorderInitializer();
             }
-            if (launchMode.IsPlayer() || launchMode == LaunchMode.NONE)
+            if (launchMode.IsPlayer() || launchMode == LaunchMode.NONE || launchMode == LaunchMode.JUST_PLAYER)
             {
                 return new GuiPlayerInitializer();
             }

@@ -31,7 +31,7 @@ namespace CyvovelPlayer.Tests
         /// <summary>
         /// Typing into the user field, then a click on Log in, then stop: the typing closes a step
         /// together with the "Go to" of the first event, and the click (after a navigating rule)
-        /// starts the next step, which the stop closes.
+        /// starts the next step, led by the sleep its rule asks for; the stop closes it.
         /// </summary>
         [Fact]
         public void RawTypingAndClickGoThroughTheRecorderAndComeOutAsStepsWithTheRuleDisplayText()
@@ -67,7 +67,7 @@ namespace CyvovelPlayer.Tests
             Assert.Equal(new[]
             {
                 new[] { "Go to: \"" + PageUrl + "\"", "Type alice in User name" },
-                new[] { "Click on Log in" }
+                new[] { "Sleep for 1 seconds", "Click on Log in" }
             }, displayed);
             Assert.Equal("rule-type-text-input", steps[0].WebActions[1].UsedRule);
             Assert.Equal("//input[@id='user' and @type='text']", steps[0].WebActions[1].DomElementTagComparisonXpath);
@@ -127,6 +127,25 @@ namespace CyvovelPlayer.Tests
 
             Assert.Equal("rule-click-any-link", result.Rule.RuleId);
             Assert.Equal("Click on Help", builder.FormatEvidenceMessage(result.Rule.DisplayString, result.MessageParameters));
+        }
+
+        /// <summary>
+        /// The platform connector marks the click that opens a select and the event with the chosen
+        /// value; the raw events processor holds the first for its URL and records only the second.
+        /// </summary>
+        [Fact]
+        public void SelectClickIsHeldAndTheChosenValueIsRecordedWithItsUrl()
+        {
+            var processor = new WebRecorder.WebEventGeneration.RawEventsProcessor(new WebRecorderUtils.ScreenshotsManager());
+            var open = new WebRawEvent { RawEventType = EventListenerConsts.LEFT_CLICK, DomElementTagName = "SELECT", Url = PageUrl,
+                SelectElementStatus = MouseClickOnSelectStatus.SelectClick_ChangeState };
+            var chosen = new WebRawEvent { RawEventType = EventListenerConsts.LEFT_CLICK, DomElementTagName = "SELECT", Url = "about:blank",
+                SelectElementStatus = MouseClickOnSelectStatus.SelectClick_ContinueTypingState };
+
+            Assert.Empty(processor.ProcessNewRawEvent(open));
+            WebEvent recorded = Assert.Single(processor.ProcessNewRawEvent(chosen));
+            Assert.Same(chosen, recorded.RawEvent);
+            Assert.Equal(PageUrl, recorded.RawEvent.Url);
         }
 
         private static WebRawEvent KeyUp(string typedValue, string winEventIdentifier)

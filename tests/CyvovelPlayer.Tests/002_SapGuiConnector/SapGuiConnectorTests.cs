@@ -118,7 +118,7 @@ namespace CyvovelPlayer.Tests
             SapGuiCOMConnector connector = Attach(true);
             connector.InitSessionRecordingFlags();
             Assert.True(ses.Record);
-            string path = Path.Combine(Path.GetTempPath(), "h002-recording-" + Guid.NewGuid() + ".xml");
+            string path = Path.Combine(Path.GetTempPath(), "sap-recording-" + Guid.NewGuid() + ".xml");
             try
             {
                 connector.GetRecorder().InitRecorderFile(path, "1", "group-1", "player-1", null);

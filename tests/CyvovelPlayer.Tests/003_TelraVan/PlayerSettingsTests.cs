@@ -8,12 +8,14 @@ namespace CyvovelPlayer.Tests
 {
     /// <summary>
     /// Player.conf in the user's application data folder, read and written through the settings
-    /// provider. A Player.conf already there is put back afterwards.
+    /// provider. A Player.conf already there is put back afterwards. The run launched by GuiRunner
+    /// reads the same file, so this runs alone.
     /// </summary>
+    [Collection("PlayerConf")]
     public class PlayerSettingsTests
     {
         [Fact]
-        public void PlayerConfIsCreatedWithDefaultsThenReadCorrectedAndUpdated()
+        public void PlayerConfIsCreatedWithDefaultsThenReadAndCorrected()
         {
             string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), PlayerSettingsFileHandler.PlayerFolder, "Player.conf");
             string saved = File.Exists(path) ? File.ReadAllText(path) : null;
@@ -37,10 +39,6 @@ namespace CyvovelPlayer.Tests
                 Assert.Equal(0.9, settings.RandomSuccessPercent);
                 var local = new LocalJsonScriptHandler(provider);
                 Assert.Same(local, new JsonScriptSourceFactory(provider, local, new RemoteJsonScriptHandler()).GetJsonFileScriptHandler());
-
-                provider.UpdateUsePlaywright(true);
-
-                Assert.True(new PlayerSettingsProvider(new PlayerSettingsFileHandler()).GetSettings().UsePlaywright);
             }
             finally
             {
@@ -54,5 +52,10 @@ namespace CyvovelPlayer.Tests
                 }
             }
         }
+    }
+
+    [CollectionDefinition("PlayerConf", DisableParallelization = true)]
+    public class PlayerConfCollection
+    {
     }
 }

@@ -69,4 +69,13 @@ namespace CyvovelPlayer.Tests
             }
         }
     }
+
+    /// <summary>
+    /// Tests that set the WebRecorderContext singleton or use the web recorder folder, which the
+    /// recorder initializer of a GuiRunner launch cleans, run alone.
+    /// </summary>
+    [CollectionDefinition("WebRecorderContext", DisableParallelization = true)]
+    public class WebRecorderContextCollection
+    {
+    }
 }

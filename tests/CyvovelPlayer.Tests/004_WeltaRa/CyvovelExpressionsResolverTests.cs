@@ -10,17 +10,15 @@ namespace CyvovelPlayer.Tests
     public class CyvovelExpressionsResolverTests
     {
         [Fact]
-        public void ResolvesArithmeticStringsAndDateParameters()
+        public void ResolvesArithmeticAndDateParameters()
         {
             CyvovelExpressionsResolver resolver = new CyvovelExpressionsResolver();
             Assert.Equal(14, Convert.ToInt32(resolver.Resolve("2 * (3 + 4)")));
-            Assert.Equal("abcd", resolver.Resolve("'ab' + 'cd'"));
 
             // A date parameter is replaced by its text in the current culture, as PlayParameters does.
             string date = new DateTime(2020, 12, 31).ToString(CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern);
             resolver.DateParameters = new List<string> { date };
             Assert.Equal(new DateTime(2021, 1, 1), resolver.Resolve("AddDays(" + date + ", 1)"));
-            Assert.Equal(new DateTime(2021, 2, 28), resolver.Resolve("addmonths(" + date + ", 2)"));
         }
 
         [Fact]

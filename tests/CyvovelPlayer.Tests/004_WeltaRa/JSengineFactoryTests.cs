@@ -1,26 +1,42 @@
-using System;
-using WeltaRa.Interfaces;
-using WeltaRa.Utils;
+using System.Collections.Generic;
+using PlayerLogic;
+using PlayerLogic.Commands;
+using TelraVan.Player.PlayableScript;
+using WeltaRa.Data.Enums;
 using Xunit;
 
 namespace CyvovelPlayer.Tests
 {
+    /// <summary>
+    /// The JavaScript engine as a script-block command of a test runs it.
+    /// </summary>
     public class JSengineFactoryTests
     {
         [Fact]
-        public void ScriptReadsAndChangesValuesAndFailsAsApplicationException()
+        public void ScriptBlockChangesPlayParameters_AndAFailingScriptFailsTheCommand()
         {
-            IScriptEngine engine = JSengineFactory.Instance.createScriptEngine();
-            engine.SetValue("cyvovelVars_count", 5.0);
-            engine.SetValue("cyvovelVars_name", "order");
-            engine.SetValue("suffix", new Func<string, string>(s => s + "-1"));
+            var parameters = new PlayParameters();
+            parameters.AddParameter("count", "5");
+            parameters.AddParameter("name", "order");
 
-            engine.Execute("cyvovelVars_count = cyvovelVars_count * 2; cyvovelVars_name = suffix(cyvovelVars_name);");
+            Assert.Equal(InstructionRunStatus.Passed, RunScriptBlock(parameters,
+                "cyvovelVars.count = cyvovelVars.count * 2; cyvovelVars.name = cyvovelVars.name + '-1';").Status);
+            Assert.Equal("10", parameters.GetParameter("count").Value);
+            Assert.Equal("order-1", parameters.GetParameter("name").Value);
 
-            Assert.Equal("10", engine.GetValue("cyvovelVars_count").ToString());
-            Assert.Equal("order-1", engine.GetValue("cyvovelVars_name"));
-            Assert.Throws<ApplicationException>(() => engine.Execute("cyvovelVars_count = ;"));
-            Assert.Throws<ApplicationException>(() => engine.Execute("undefinedFunction()"));
+            // Script errors, at parse or at run time, fail the command instead of escaping it.
+            Assert.Equal(InstructionRunStatus.RunFailed, RunScriptBlock(parameters, "cyvovelVars.count = ;").Status);
+            Assert.Equal(InstructionRunStatus.RunFailed, RunScriptBlock(parameters, "undefinedFunction()").Status);
+        }
+
+        private static TelraVan.Player.InstructionExecutePluginResult RunScriptBlock(PlayParameters parameters, string script)
+        {
+            var instruction = new PlayableScriptCommandInstruction
+            {
+                CommandType = "SCRIPT_BLOCK",
+                Variables = new List<PlayableScriptVariable> { new PlayableScriptVariable { Name = "JSScript", Type = "STRING", Value = script } }
+            };
+            return CommandsFactory.ExecuteCommand(parameters, instruction);
         }
     }
 }

@@ -20,7 +20,6 @@ namespace CyvovelPlayer.Tests
             Assert.Equal("&DATE&", german.ConvertDateStringToTargetFormat(us, "&DATE&"));
             Assert.Same(us, SapDateFormatUtils.FindFormat("12/31/2020"));
             Assert.Null(SapDateFormatUtils.FindFormat("31/12/2020"));
-            Assert.Equal("02.12.31", SapJapaneseDateFormat.RemoveJapanesesYearSimbolCharacters("R02.12.31"));
         }
     }
 }

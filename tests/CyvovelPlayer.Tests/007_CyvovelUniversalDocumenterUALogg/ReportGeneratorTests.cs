@@ -21,6 +21,9 @@ namespace CyvovelPlayer.Tests
     /// </summary>
     public class ReportGeneratorTests
     {
+        /// <summary>The actions' times, 100 ms apart, so that two clicks make a double click on any machine.</summary>
+        private DateTime clock = new DateTime(2024, 1, 1, 10, 0, 0);
+
         [Fact]
         public void GenerateModelXML_WritesStepsWithActionsAndMarkedImages()
         {
@@ -87,14 +90,14 @@ namespace CyvovelPlayer.Tests
             }
         }
 
-        private static MouseUserAction Mouse(MouseActionTypeEnum type, int x, int y, WindowInfo window)
+        private MouseUserAction Mouse(MouseActionTypeEnum type, int x, int y, WindowInfo window)
         {
-            return new MouseUserAction { EMouseUserActionType = type, X = x, Y = y, WindowInfo = window, TimeStamp = DateTime.Now, IsEnabled = true };
+            return new MouseUserAction { EMouseUserActionType = type, X = x, Y = y, WindowInfo = window, TimeStamp = clock = clock.AddMilliseconds(100), IsEnabled = true };
         }
 
-        private static SingleKeyUserAction Key(Keys key, string value, WindowInfo window)
+        private SingleKeyUserAction Key(Keys key, string value, WindowInfo window)
         {
-            return new SingleKeyUserAction { KeyCode = key, Value = value, WindowInfo = window, TimeStamp = DateTime.Now, IsEnabled = true };
+            return new SingleKeyUserAction { KeyCode = key, Value = value, WindowInfo = window, TimeStamp = clock = clock.AddMilliseconds(100), IsEnabled = true };
         }
 
         private static Bitmap Screen()

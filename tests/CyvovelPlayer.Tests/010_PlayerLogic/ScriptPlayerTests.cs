@@ -83,9 +83,12 @@ namespace CyvovelPlayer.Tests
         public void FailingCommandsStopTheRun()
         {
             provider.GetScript();
-            // An expression that does not resolve is an Error before the command runs; play stops there.
+            // An expression that does not resolve is an Error before the command runs, and leaves no value; play
+            // stops there. The step's disabled instruction (no plugin type) does not keep the step from starting.
             List<InstructionRunCompletedResult> results = Play(player => player.PlayScript(new PlayLocation(1, 3, 1)));
             Assert.Equal(InstructionRunStatus.Error, results.Single().RunStatus);
+            Assert.False(results.Single().IsExceptionOccurred);
+            Assert.Null(accessor.GetInstruction(new PlayLocation(1, 3, 1)).Variables[0].FinalValue);
 
             // A failed validation and an unknown command stop the run as RunFailed.
             results = Play(player => player.PlayByInstruction(new PlayLocation(1, 3, 2)));

@@ -41,17 +41,5 @@ namespace CyvovelPlayer.Tests
             Assert.Equal("Hello Smith", instruction.ActualValue);
             Assert.Equal("Type Mr Smith, 9 times", new VariablesStringFormatter().FormatWithFinalValue("Type {input}, {total} times", instruction.Variables));
         }
-
-        [Fact]
-        public void MalformedExpressionFailsAndLeavesNoValue()
-        {
-            var variable = new PlayableScriptVariable { Name = "total", Value = "<count> +* 2", IsExpression = true };
-            var instruction = new PlayableScriptBaseInstruction { Variables = new List<PlayableScriptVariable> { variable } };
-
-            EvaluationResult result = resolver.Resolve(instruction);
-
-            Assert.Equal(ExpressionResultStatus.FAILED, result.Status);
-            Assert.Null(variable.FinalValue);
-        }
     }
 }

@@ -29,8 +29,10 @@ namespace CyvovelPlayer.Tests
     /// in Debian's headless chromium through Selenium and chromedriver. Only the browser start is
     /// the test's own (the player's Start is Windows-bound: driver download, WMI, user32); clicks
     /// and typing need Windows too (user32 focus and zoom before every action), so the
-    /// instructions here capture the element's value.
+    /// instructions here capture the element's value. The rules live in the process-wide
+    /// WebRecorderContext, shared with the recorder's tests.
     /// </summary>
+    [Collection("WebRecorderContext")]
     public class WebPlayerTests : IDisposable
     {
         private const string Page = @"<html><head><title>Orders</title></head><body>
@@ -54,7 +56,7 @@ namespace CyvovelPlayer.Tests
 
             ChromeDriverService service = ChromeDriverService.CreateDefaultService("/usr/bin", "chromedriver");
             var options = new ChromeOptions { BinaryLocation = "/usr/bin/chromium" };
-            options.AddArguments("--headless", "--no-sandbox", "--disable-gpu", "--disable-background-networking", "--disable-component-update",
+            options.AddArguments("--headless", "--no-sandbox", "--disable-dev-shm-usage", "--disable-gpu", "--disable-background-networking", "--disable-component-update",
                 "--disable-sync", "--no-first-run", "--user-data-dir=" + userDataDir);
             driver = new ChromeDriver(service, options);
             driver.Navigate().GoToUrl(url + "/");

@@ -1,7 +1,10 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Cyvovel.Model;
 using TelraVan.WebRecorder;
+using TelraVan.WebRecorder.Context;
 using TelraVan.WebRecorder.Model;
 using WebRecorderStandaloneUI;
 using Xunit;
@@ -9,17 +12,20 @@ using Xunit;
 namespace CyvovelPlayer.Tests
 {
     /// <summary>
-    /// The debugger form's controller turns each action the web recorder put into a step into a grid
-    /// row, and keeps the row's screenshot and page HTML for the row's links.
+    /// The debugger form's controller listens to the web recorder's action-in-step queue and turns each
+    /// action into a grid row, keeping the row's screenshot and page HTML for the row's links. Starting
+    /// the recorder reads the rules of the process-wide WebRecorderContext, hence the collection.
     /// </summary>
+    [Collection("WebRecorderContext")]
     public class WebRecorderDebuggerControllerTests
     {
         [Fact]
-        public void HandleNewAction_RaisesRowAndKeepsItsScreenshotAndHtml()
+        public void ActionFromTheRecordersQueue_BecomesARowWithItsScreenshotAndHtml()
         {
-            var controller = new WebRecorderDebuggerController();
-            object[] row = null;
-            controller.HandleNewRow += r => row = r;
+            WebRecorderContextFactory.CreateInstanceFromDisk(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "001_WebRecorder", "Data"));
+            var controller = new WebRecorderDebuggerController { WebRecorder = new WebRecorder.WebRecorder(new PlatformConnector.Chrome.ChromeEventHandlerHelper()) };
+            var rows = new List<object[]>();
+            controller.HandleNewRow += row => { lock (rows) rows.Add(row); };
             var action = new WebAction
             {
                 Evidence = "Click on \"Save\"",
@@ -35,18 +41,20 @@ namespace CyvovelPlayer.Tests
                 }
             };
 
-            controller.HandleNewAction(new Triple<WebAction, int, string>(action, 3, "NewPage"));
+            // The form has added its "Starting" row (grid row 0); the controller starts the recorder.
+            controller.Start();
+            Assert.True(controller.WebRecorder.IsRecording);
+            controller.WebRecorder.ActionInStepQueue.Enqueue(new Triple<WebAction, int, string>(action, 3, "NewPage"));
+            // Stops the recorder it started, once the queue has handled the action.
+            controller.Stop();
+            Assert.False(controller.WebRecorder.IsRecording);
 
-            Assert.Equal(new object[] { 3, "NewPage", "Click on \"Save\"", "HTML", "GENERAL_17" }, row);
-            Assert.Equal("/tmp/Screenshot_1.png", controller.GetScreenshot(0).Path);
-            string htmlFile = Directory.GetFiles(controller.GetHtmlFolder(0)).Single();
+            Assert.Equal(new object[] { 3, "NewPage", "Click on \"Save\"", "HTML", "GENERAL_17" }, rows.Single());
+            Assert.Null(controller.GetScreenshot(0));
+            Assert.Equal("/tmp/Screenshot_1.png", controller.GetScreenshot(1).Path);
+            string htmlFile = Directory.GetFiles(controller.GetHtmlFolder(1)).Single();
             Assert.Contains("<button id=\"save\">Save</button>", File.ReadAllText(htmlFile));
-            Directory.Delete(controller.GetHtmlFolder(0), true);
-
-            // Rows the form adds itself ("Stop Listening") have no action behind them.
-            controller.FinishStopping();
-            Assert.Null(controller.GetScreenshot(1));
-            Assert.Equal("", controller.GetHtmlFolder(1));
+            Directory.Delete(controller.GetHtmlFolder(1), true);
         }
     }
 }

@@ -9,7 +9,7 @@ namespace TelraVan.WebRecorder.Context
         public const string INPUT_PARAMETER = "input";
         public const string URL_PARAMETER = "url";
         public const string URL_FOR_DISPALY_PARAMETER = "urlForDisplay";
-        public const string SLEEP_COMMAND_PARAMETER = "sleepSeconds";
+        public const string SLEEP_COMMAND_PARAMETER = "Seconds";
         public const string SYSTEM_MESSAGE_TYPE_PARAMETER = "systemMessageType";
         public const string XPATH_PARAM_PARAMETER = "xpathParam";
 

@@ -14,13 +14,13 @@ namespace TelraVan.WebRecorder.Model
         /// Fixed at 999, so adding members before it will not shift it.
         /// </summary>
         Unknown = 999,
-        NONE = NotDummy,
         FailureOccured,
         SCREENSHOT_FAILURES_AND_OR_OTHER_EXCEPTION,
         MOUSE_MOVE,
         CHANGE,
         SILVER_LIGHT,
         EXCEPTION_OCCURRED,
-        STOP
+        STOP,
+        NONE = NotDummy
     }
 }

@@ -11,9 +11,13 @@ namespace TelraVan.WebRecorder.Model
         SELECTED,
         OPENED,
         CLOSED,
-        SelectClick_ChangeState,
-        SelectClick_ContinueTypingState,
         IgnoreClick,
+        /// <summary>
+        /// The raw events processor holds the click that opens a select (CLOSED) for its URL and
+        /// records the event with the chosen value (OPENED).
+        /// </summary>
+        SelectClick_ChangeState = CLOSED,
+        SelectClick_ContinueTypingState = OPENED,
         NAN = NOT_SELECT
     }
 

@@ -9,8 +9,6 @@ namespace WeltaRa.Statistics
         public PlayerStatistics()
         {
             RecorderPerformanceStatistics = new RecorderPerformanceStatistics();
-            DotNetFwVersion = global::System.Environment.Version.ToString();
-            WindowsVersion = global::System.Environment.OSVersion.ToString();
         }
 
         public RecorderPerformanceStatistics RecorderPerformanceStatistics { get; private set; }

@@ -348,8 +348,8 @@ namespace WeltaRa.WebSite
         /// <summary>
         /// This is installed process-wide as the certificate callback, so it runs for every TLS
         /// connection from this process, on whichever thread performs the handshake. Any policy
-        /// error shows a blocking message box, then shuts down WPF and WinForms and exits with code
-        /// 0. The method returns true only when there are no errors.
+        /// error shows a blocking message box, then shuts down WinForms and exits with code 0. The
+        /// method returns true only when there are no errors.
         /// </summary>
         private bool ValidateServerCertificate(SslPolicyErrors sslPolicyErrors, X509Chain chain)
         {

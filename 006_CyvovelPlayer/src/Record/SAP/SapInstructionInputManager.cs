@@ -25,7 +25,7 @@ namespace Cyvovel.Player.Record.SAP
         }
 
         /// <summary>
-        /// Every failure reports CannotFindSapItem; only the message tells not-found, read-only and
+        /// Every failure reports Failed; only the message tells not-found, read-only and
         /// other errors apart.
         /// </summary>
         public InstructionExecutePluginResult FillField(ISapGuiComConnectorService comConnector, PlayableScriptSapInstruction instruction)
@@ -67,7 +67,7 @@ namespace Cyvovel.Player.Record.SAP
                     }
                     break;
             }
-            return new InstructionExecutePluginResult(isSuccess ? InstructionRunStatus.Passed : InstructionRunStatus.RunFailed, errMsg);
+            return new InstructionExecutePluginResult(isSuccess ? InstructionRunStatus.Passed : InstructionRunStatus.Failed, errMsg);
         }
         /// <summary>
         /// Exceptions from the connector are turned into statuses here, so FillField always gets a

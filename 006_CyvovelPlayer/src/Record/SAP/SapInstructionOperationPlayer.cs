@@ -15,7 +15,7 @@ namespace Cyvovel.Player.Record.SAP
 {
     /// <summary>
     /// Plays recorded operations such as buttons, menus, toolbars, tabs, trees and grids, and
-    /// returns Ok or CannotFindSapItem with a readable reason.
+    /// returns Passed or Failed with a readable reason.
     /// </summary>
     public class SapInstructionOperationPlayer : ISapInstructionOperationPlayer
     {
@@ -145,7 +145,7 @@ namespace Cyvovel.Player.Record.SAP
                 result = sapGuiComConnectorService.SendCommand(menuOperation.SapOkCode);
             }
             string errMsg = result ? null : CyvovelStrings.CannotFindMenuItem;
-            return new InstructionExecutePluginResult(result ? InstructionRunStatus.Passed : InstructionRunStatus.RunFailed, errMsg);
+            return new InstructionExecutePluginResult(result ? InstructionRunStatus.Passed : InstructionRunStatus.Failed, errMsg);
         }
 
         private InstructionExecutePluginResult PlayToolbarOperation(PlayableScriptSapOperationInstruction toolbarOperation)
@@ -164,7 +164,7 @@ namespace Cyvovel.Player.Record.SAP
                 result = false;
             }
             errMsg = result ? null : CyvovelStrings.FailedPressButtonWithToolbar;
-            return new InstructionExecutePluginResult(result ? InstructionRunStatus.Passed : InstructionRunStatus.RunFailed, errMsg);
+            return new InstructionExecutePluginResult(result ? InstructionRunStatus.Passed : InstructionRunStatus.Failed, errMsg);
         }
 
         private InstructionExecutePluginResult PlayTreeOperation(PlayableScriptSapOperationInstruction treeOperation)
@@ -196,7 +196,7 @@ namespace Cyvovel.Player.Record.SAP
                 result = false;
             }
             errMsg = result ? null : CyvovelStrings.CannotFindItemInTheTree;
-            return new InstructionExecutePluginResult(result ? InstructionRunStatus.Passed : InstructionRunStatus.RunFailed, errMsg);
+            return new InstructionExecutePluginResult(result ? InstructionRunStatus.Passed : InstructionRunStatus.Failed, errMsg);
         }
 
         private InstructionExecutePluginResult PlayGridViewOperation(PlayableScriptSapOperationInstruction gridOperation)
@@ -220,7 +220,7 @@ namespace Cyvovel.Player.Record.SAP
                     if (!result)
                     {
                         errMsg = CyvovelStrings.CannotFindRowInTable;
-                        return new InstructionExecutePluginResult(InstructionRunStatus.RunFailed, errMsg);
+                        return new InstructionExecutePluginResult(InstructionRunStatus.Failed, errMsg);
                     }
                 }
                 List<CommandParams> commands = CreateCommandParams(gridOperation);
@@ -235,7 +235,7 @@ namespace Cyvovel.Player.Record.SAP
                 result = false;
             }
             errMsg = result ? null : CyvovelStrings.CannotFindRowInTable;
-            return new InstructionExecutePluginResult(result ? InstructionRunStatus.Passed : InstructionRunStatus.RunFailed, errMsg);
+            return new InstructionExecutePluginResult(result ? InstructionRunStatus.Passed : InstructionRunStatus.Failed, errMsg);
         }
 
         private InstructionExecutePluginResult PlayGuiOperation(PlayableScriptSapOperationInstruction instructionOperation)
@@ -264,7 +264,7 @@ namespace Cyvovel.Player.Record.SAP
                 result = false;
             }
             errMsg = result ? null : CyvovelStrings.CannotPressOnItem;
-            return new InstructionExecutePluginResult(result ? InstructionRunStatus.Passed : InstructionRunStatus.RunFailed, errMsg);
+            return new InstructionExecutePluginResult(result ? InstructionRunStatus.Passed : InstructionRunStatus.Failed, errMsg);
         }
 
         private InstructionExecutePluginResult PlayDefaultOperation(PlayableScriptSapOperationInstruction instructionOperation, string okCode)
@@ -300,7 +300,7 @@ namespace Cyvovel.Player.Record.SAP
             }
 
             errMsg = result ? null : CyvovelStrings.CannotPressOnItem;
-            return new InstructionExecutePluginResult(result ? InstructionRunStatus.Passed : InstructionRunStatus.RunFailed, errMsg);
+            return new InstructionExecutePluginResult(result ? InstructionRunStatus.Passed : InstructionRunStatus.Failed, errMsg);
         }
 
         private bool IsLoopTable(PlayableScriptSapOperationInstruction instructionOperation)

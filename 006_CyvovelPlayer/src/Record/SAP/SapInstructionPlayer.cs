@@ -53,7 +53,7 @@ namespace Cyvovel.Player.Record.SAP
             {
                 string errMsg;
                 HandleRunException(e, out errMsg);
-                return new InstructionExecutePluginResult(WeltaRa.Data.Enums.InstructionRunStatus.RunFailed, errMsg);
+                return new InstructionExecutePluginResult(WeltaRa.Data.Enums.InstructionRunStatus.Failed, errMsg);
             }
             finally
             {

@@ -85,7 +85,7 @@ namespace Cyvovel.Player.SapGui.ImportTransportsLogic
         /// </summary>
         public bool ToCloseAndExit(bool isCloseOnCancelOrSuccess, LaunchMode launchMode)
         {
-            return isCloseOnCancelOrSuccess && (launchMode == LaunchMode.SAP_PLAYER);
+            return isCloseOnCancelOrSuccess && (launchMode == LaunchMode.PLAYER);
         }
     }
 

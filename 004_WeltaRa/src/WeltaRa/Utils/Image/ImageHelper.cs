@@ -71,29 +71,6 @@ namespace WeltaRa.Utils.Image
             return preview;
         }
 
-        /// <summary>
-        /// The primary screen, or all screens together, as base64 PNG.
-        /// </summary>
-        public static string GetScreenshotImageAsBase64(bool captureAllScreens)
-        {
-            Rectangle bounds = captureAllScreens ? SystemInformation.VirtualScreen : Screen.PrimaryScreen.Bounds;
-            using (Bitmap screenshot = CaptureRectangle(bounds))
-            {
-                return ToBase64Png(screenshot);
-            }
-        }
-
-        /// <summary>
-        /// The screen the mouse is on, as base64 PNG.
-        /// </summary>
-        public static string GetCurrentMonitorScreenshotAsBase64()
-        {
-            using (Bitmap screenshot = CaptureWholeScreen(Screen.FromPoint(Cursor.Position)))
-            {
-                return ToBase64Png(screenshot);
-            }
-        }
-
         private static Bitmap CaptureRectangle(Rectangle bounds)
         {
             var bitmap = new Bitmap(bounds.Width, bounds.Height, PixelFormat.Format32bppArgb);
@@ -102,15 +79,6 @@ namespace WeltaRa.Utils.Image
                 graphics.CopyFromScreen(bounds.Location, Point.Empty, bounds.Size);
             }
             return bitmap;
-        }
-
-        private static string ToBase64Png(Bitmap image)
-        {
-            using (var stream = new MemoryStream())
-            {
-                image.Save(stream, ImageFormat.Png);
-                return Convert.ToBase64String(stream.ToArray());
-            }
         }
     }
 }
