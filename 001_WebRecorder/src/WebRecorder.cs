@@ -1,5 +1,8 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Forms;
 using NLog;
 using TelraVan.Interfaces;
 using TelraVan.Player.PlayableScript;
@@ -32,6 +35,9 @@ namespace WebRecorder
     {
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
 
+        private const int WH_MOUSE_LL = 14;
+        private const uint WM_QUIT = 0x0012;
+
         private readonly ScreenshotsManager screenshotsManager = new ScreenshotsManager();
         private readonly ChromeEventHandlerHelper chromeEventHandlerHelper;
         private readonly MshtmlUtils mshtmlUtils = new MshtmlUtils();
@@ -46,9 +52,17 @@ namespace WebRecorder
         private WebStepGenerator webStepGenerator;
         private WebEntityQueue<RecordedAction> actionQueue;
         /// <summary>
-        /// Created on the first simulated click after Start, for the raw event queue of that start.
+        /// Created when the mouse hook is installed or on the first simulated click after Start, for
+        /// the raw event queue of that start.
         /// </summary>
         private MouseEventManager mouseEventManager;
+        /// <summary>
+        /// While recording, the low level mouse hook is called through this thread's message loop.
+        /// The hook procedure is kept here so it is not collected while the hook is installed.
+        /// </summary>
+        private Thread hookThread;
+        private uint hookThreadId;
+        private HookProc mouseHookProc;
         private WebRecorderBlackWhiteState blackWhiteState;
         private string dateFormat;
         private bool useAiAsRecordingFallback;
@@ -135,6 +149,7 @@ namespace WebRecorder
             StepQueue.ConsumeAsync();
             ActionInStepQueue.ConsumeAsync();
             webRawEventQueue.ConsumeAsync();
+            StartMouseHook();
             IsRecording = true;
         }
 
@@ -147,6 +162,7 @@ namespace WebRecorder
             StepQueue.ConsumeAsync();
             ActionInStepQueue.ConsumeAsync();
             webRawEventQueue.ConsumeAsync();
+            StartMouseHook();
             IsRecording = true;
         }
 
@@ -165,6 +181,13 @@ namespace WebRecorder
             if (webRawEventQueue == null)
             {
                 return;
+            }
+
+            if (hookThread != null)
+            {
+                ExternalImports.PostThreadMessage(hookThreadId, WM_QUIT, IntPtr.Zero, IntPtr.Zero);
+                hookThread.Join(5000);
+                hookThread = null;
             }
 
             if (isGenerateStopEvent)
@@ -284,12 +307,7 @@ namespace WebRecorder
         /// </summary>
         public void SimulateMouseClick(POINT clickPoint, bool isSelectSimulatedEvent = false)
         {
-            if (mouseEventManager == null)
-            {
-                mouseEventManager = new MouseEventManager(webRawEventQueue, screenshotsManager, new EventOutsideBrowserHandler(webRawEventQueue),
-                    new WebEventHandlerFactory(SelectElementHandler, mshtmlUtils, EventHandlerHelper, chromeEventHandlerHelper));
-            }
-            mouseEventManager.HandleLeftMouseDownEvent((IntPtr)MouseMessages.WM_LBUTTONDOWN, clickPoint, DateTime.Now,
+            GetMouseEventManager().HandleLeftMouseDownEvent((IntPtr)MouseMessages.WM_LBUTTONDOWN, clickPoint, DateTime.Now,
                 Guid.NewGuid().ToString(), true, isSelectSimulatedEvent);
         }
 
@@ -300,6 +318,89 @@ namespace WebRecorder
         public void SimulateKeyboardPress(uint keyCode, POINT relativeToScreenElementPoint)
         {
             Logger.Warn("SimulateKeyboardPress is not handled. Key code: " + keyCode);
+        }
+
+        private MouseEventManager GetMouseEventManager()
+        {
+            if (mouseEventManager == null)
+            {
+                mouseEventManager = new MouseEventManager(webRawEventQueue, screenshotsManager, new EventOutsideBrowserHandler(webRawEventQueue),
+                    new WebEventHandlerFactory(SelectElementHandler, mshtmlUtils, EventHandlerHelper, chromeEventHandlerHelper));
+            }
+            return mouseEventManager;
+        }
+
+        /// <summary>
+        /// Installs the low level mouse hook on a thread of its own, so the user's own clicks in the
+        /// browser are recorded until Stop. Windows only: elsewhere the failure is logged and the
+        /// recorder goes on without the user's clicks. A hook already installed is kept.
+        /// </summary>
+        private void StartMouseHook()
+        {
+            if (hookThread != null)
+            {
+                return;
+            }
+            Exception hookException = null;
+            var hookInstalled = new ManualResetEvent(false);
+            hookThread = new Thread(() =>
+            {
+                IntPtr mouseHook;
+                try
+                {
+                    hookThreadId = ExternalImports.GetCurrentThreadId();
+                    GetMouseEventManager();
+                    mouseHookProc = MouseHookCallback;
+                    mouseHook = ExternalImports.SetWindowsHookEx(WH_MOUSE_LL, mouseHookProc, ExternalImports.GetModuleHandle(null), 0);
+                    if (mouseHook == IntPtr.Zero)
+                    {
+                        throw new InvalidOperationException("Installing the mouse hook failed, error " + Marshal.GetLastWin32Error());
+                    }
+                }
+                catch (Exception e)
+                {
+                    hookException = e;
+                    hookInstalled.Set();
+                    return;
+                }
+                hookInstalled.Set();
+                Application.Run();
+                ExternalImports.UnhookWindowsHookEx(mouseHook);
+            }) { IsBackground = true, Name = "WebRecorderMouseHook" };
+            hookThread.SetApartmentState(ApartmentState.STA);
+            hookThread.Start();
+            hookInstalled.WaitOne();
+            if (hookException != null)
+            {
+                Logger.Error(hookException, "The mouse hook is not installed, the user's clicks are not recorded");
+                hookThread = null;
+            }
+        }
+
+        /// <summary>
+        /// The user's left and right mouse downs and wheel turns go to the mouse event manager; a
+        /// double click comes as two left downs, which the raw events processor joins.
+        /// </summary>
+        private IntPtr MouseHookCallback(int code, IntPtr wParam, IntPtr lParam)
+        {
+            if (code >= 0)
+            {
+                try
+                {
+                    var hookStruct = (MSLLHOOKSTRUCT)Marshal.PtrToStructure(lParam, typeof(MSLLHOOKSTRUCT));
+                    switch ((MouseMessages)(int)wParam)
+                    {
+                        case MouseMessages.WM_LBUTTONDOWN: GetMouseEventManager().HandleLeftMouseDownEvent(wParam, hookStruct.pt, DateTime.Now, Guid.NewGuid().ToString()); break;
+                        case MouseMessages.WM_RBUTTONDOWN: GetMouseEventManager().HandleRightMouseDownEvent(wParam, hookStruct.pt, DateTime.Now, Guid.NewGuid().ToString()); break;
+                        case MouseMessages.WM_MOUSEWHEEL: GetMouseEventManager().HandleMouseScrollEvent(wParam, hookStruct.pt, DateTime.Now, Guid.NewGuid().ToString()); break;
+                    }
+                }
+                catch (Exception e)
+                {
+                    Logger.Error(e, "Failed to record a mouse event");
+                }
+            }
+            return ExternalImports.CallNextHookEx(IntPtr.Zero, code, wParam, lParam);
         }
 
         private void CreateGenerators()

@@ -5,8 +5,8 @@ using TelraVan.WebRecorder;
 namespace WebRecorderUtils
 {
     /// <summary>
-    /// user32.dll and gdi32.dll functions used to capture window screenshots and to place
-    /// elements on the screen. Windows only: on other systems the calls throw.
+    /// user32.dll, gdi32.dll and kernel32.dll functions used to capture window screenshots, to place
+    /// elements on the screen and to hook the user's mouse. Windows only: on other systems the calls throw.
     /// </summary>
     public static class ExternalImports
     {
@@ -92,6 +92,24 @@ namespace WebRecorderUtils
 
         [DllImport("user32.dll")]
         public static extern bool ClientToScreen(IntPtr hWnd, ref POINT lpPoint);
+
+        [DllImport("user32.dll", SetLastError = true)]
+        public static extern IntPtr SetWindowsHookEx(int idHook, HookProc lpfn, IntPtr hMod, uint dwThreadId);
+
+        [DllImport("user32.dll", SetLastError = true)]
+        public static extern bool UnhookWindowsHookEx(IntPtr hhk);
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr CallNextHookEx(IntPtr hhk, int nCode, IntPtr wParam, IntPtr lParam);
+
+        [DllImport("user32.dll")]
+        public static extern bool PostThreadMessage(uint threadId, uint msg, IntPtr wParam, IntPtr lParam);
+
+        [DllImport("kernel32.dll")]
+        public static extern uint GetCurrentThreadId();
+
+        [DllImport("kernel32.dll", CharSet = CharSet.Auto)]
+        public static extern IntPtr GetModuleHandle(string lpModuleName);
 
         [DllImport("gdi32.dll")]
         public static extern IntPtr CreateCompatibleDC(IntPtr hdc);
