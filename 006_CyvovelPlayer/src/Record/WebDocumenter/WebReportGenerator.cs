@@ -5,6 +5,7 @@ using System.Xml.Serialization;
 using NLog;
 using Cyvovel.Model;
 using TelraVan.WebRecorder.Model;
+using WebRecorder.Rules;
 
 namespace Cyvovel.Player.Record.WebDocumenter
 {
@@ -12,7 +13,7 @@ namespace Cyvovel.Player.Record.WebDocumenter
     /// Writes the web documenter's steps as the documenter model (RecordingSession, as the
     /// universal documenter's ud.xml): one application recording per web application, one step
     /// per web step with its screenshots and table data, one text action per web action (its
-    /// evidence).
+    /// evidence with the action's message parameters filled in).
     /// </summary>
     public static class WebReportGenerator
     {
@@ -24,6 +25,7 @@ namespace Cyvovel.Player.Record.WebDocumenter
         public static void GenerateModelXml(string resultsFolder, string outputFolder, List<WebStep> webSteps, string xmlFilename)
         {
             var session = new RecordingSession();
+            var messageParametersBuilder = new MessageParametersBuilder();
             ApplicationRecording appRecording = null;
             int stepIndex = 1;
             foreach (WebStep webStep in webSteps)
@@ -48,7 +50,7 @@ namespace Cyvovel.Player.Record.WebDocumenter
                 };
                 int actionIndex = 0;
                 step.Actions = webStep.WebActions
-                    .Select(action => (AbstractAction)new TypeTextAction { Text = action.Evidence, ActionIndex = actionIndex++ })
+                    .Select(action => (AbstractAction)new TypeTextAction { Text = messageParametersBuilder.FormatEvidenceMessage(action.Evidence, action.MessageParameters), ActionIndex = actionIndex++ })
                     .ToList();
                 appRecording.Steps.Add(step);
             }
