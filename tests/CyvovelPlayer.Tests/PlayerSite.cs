@@ -13,13 +13,14 @@ namespace CyvovelPlayer.Tests
 {
     /// <summary>
     /// The Cyvovel site on 127.0.0.1 as the Player talks to it: GZip XML requests in, and for each
-    /// the reply the test gives for its request type (a PlayerEmptyResponse otherwise). The Player's
-    /// connector and facade are pointed at it.
+    /// the reply the test gives for its request type or path (a PlayerEmptyResponse otherwise). The
+    /// Player's connector and facade are pointed at it.
     /// </summary>
     public sealed class PlayerSite : IDisposable
     {
         private readonly HttpListener listener = new HttpListener();
         private readonly Dictionary<string, string> replies = new Dictionary<string, string>();
+        private readonly Dictionary<string, string> plainReplies = new Dictionary<string, string>();
         private readonly List<string> requests = new List<string>();
 
         public PlayerSite(string uid)
@@ -45,11 +46,27 @@ namespace CyvovelPlayer.Tests
         }
 
         /// <summary>
+        /// Answers requests to path (e.g. "/hotSynchServlet/") with the plain, unzipped reply.
+        /// </summary>
+        public void ReplyPlain(string path, string reply)
+        {
+            plainReplies[path] = reply;
+        }
+
+        /// <summary>
+        /// The requests received so far, each "METHOD path?query", a new line and the unzipped body.
+        /// </summary>
+        public List<string> Received
+        {
+            get { lock (requests) { return new List<string>(requests); } }
+        }
+
+        /// <summary>
         /// The unzipped bodies of the requests received so far.
         /// </summary>
         public List<string> Requests
         {
-            get { lock (requests) { return new List<string>(requests); } }
+            get { return Received.ConvertAll(request => request.Substring(request.IndexOf('\n') + 1)); }
         }
 
         public string RequestOf(string requestType)
@@ -84,7 +101,13 @@ namespace CyvovelPlayer.Tests
                 }
                 lock (requests)
                 {
-                    requests.Add(body);
+                    requests.Add(context.Request.HttpMethod + " " + context.Request.Url.PathAndQuery + "\n" + body);
+                }
+                string plainReply;
+                if (plainReplies.TryGetValue(context.Request.Url.AbsolutePath, out plainReply))
+                {
+                    context.Response.Close(Encoding.UTF8.GetBytes(plainReply), false);
+                    continue;
                 }
                 string reply = "<PlayerEmptyResponse><serverTime>1</serverTime></PlayerEmptyResponse>";
                 foreach (var entry in replies)
