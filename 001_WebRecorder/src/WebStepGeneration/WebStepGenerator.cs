@@ -264,12 +264,12 @@ namespace WebRecorder.WebStepGeneration
         }
 
         /// <summary>
-        /// A Navigate event always yields NavigationEvent, which Process treats as a full step of
+        /// A navigation (NavigationEnd) event always yields NavigationEvent, which Process treats as a full step of
         /// its own. No other rule is evaluated for it.
         /// </summary>
         StepClosingReason GetStepClosingReason(WebAction currentAction, List<WebAction> prevActions, string currentGroupFieldIdInUse)
         {
-            if (currentAction.WebEvent.EventType == WebEventType.Navigate)
+            if (currentAction.WebEvent.EventType == WebEventType.NavigationEnd)
             {
                 return StepClosingReason.NavigationEvent;
             }

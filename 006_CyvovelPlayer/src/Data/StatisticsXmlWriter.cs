@@ -266,10 +266,10 @@ namespace Cyvovel.Player.Data
             {
                 failureReasons.Add(StepFailureReason.StepPassedManually);
             }
-            // TypeMatch and TextMatch both count as a message mismatch here; any other
+            // UNEXPECTED and MIS_MATCHED both count as a message mismatch here; any other
             // MessageValidationStatus adds no reason.
-            if (runResult.MessageStatus.Equals(MessageValidationStatus.TypeMatch) ||
-                runResult.MessageStatus.Equals(MessageValidationStatus.TextMatch))
+            if (runResult.MessageStatus.Equals(MessageValidationStatus.UNEXPECTED) ||
+                runResult.MessageStatus.Equals(MessageValidationStatus.MIS_MATCHED))
             {
                 failureReasons.Add(StepFailureReason.UNEXPECTED_MESSAGE);
             }

@@ -568,9 +568,9 @@ namespace Cyvovel.Player.RecorderLogic{
 
         public void OpenWebPageForCancel()
         {
-            // Only script-launched legacy recordings open a follow-up page; any other launch or
+            // Only site-launched legacy recordings open a follow-up page; any other launch or
             // recording type opens nothing.
-            if (PlayerAppContext.GetInstance().LaunchBy == LaunchBy.LAUNCH_SCRIPT && PlayerAppContext.GetInstance().ModelSpecificRecording is CyvovelLegacyRecording)
+            if (LaunchByHelper.IsSite(PlayerAppContext.GetInstance().LaunchBy) && PlayerAppContext.GetInstance().ModelSpecificRecording is CyvovelLegacyRecording)
             {
                 if (LaunchModeHelper.IsSapPlayer(PlayerAppContext.GetInstance().LaunchMode) 
                     || LaunchModeHelper.IsUnitTestMode(PlayerAppContext.GetInstance().LaunchMode)
@@ -578,13 +578,11 @@ namespace Cyvovel.Player.RecorderLogic{
                 {
                     BrowserConnector.getInstance().openTaskPage(0);
                 }
-                else if (PlayerAppContext.GetInstance().LaunchMode == LaunchMode.LABORATORY_TEST)
+                else if (PlayerAppContext.GetInstance().LaunchMode == LaunchMode.RECORDER_FROM_REQUIREMENT)
                 {
                     BrowserConnector.getInstance().openRequirementPage();
                 }
-                else if (PlayerAppContext.GetInstance().LaunchMode == LaunchMode.MANUAL_SCENARIO ||
-                         PlayerAppContext.GetInstance().LaunchMode == LaunchMode.MANUAL_SCENARIO_UD ||
-                         PlayerAppContext.GetInstance().LaunchMode == LaunchMode.MANUAL_SCENARIO_WEB)
+                else if (LaunchModeHelper.IsAppendMode(PlayerAppContext.GetInstance().LaunchMode))
                 {
                     // Both casts must hold here; the enclosing check has already ensured the
                     // recording is a CyvovelLegacyRecording.
@@ -703,20 +701,20 @@ namespace Cyvovel.Player.RecorderLogic{
         {
             get
             {
-                if (PlayerAppContext.GetInstance().LaunchMode == LaunchMode.TRANSPORTS_TEST)
+                if (PlayerAppContext.GetInstance().LaunchMode == LaunchMode.IMPORT_TRANSPORTS)
                 {
                     return CyvovelStrings.Transports;
                 }
-                if (PlayerAppContext.GetInstance().LaunchMode == LaunchMode.REQUIREMENT_BUILD_TEST ||
-                    PlayerAppContext.GetInstance().LaunchMode == LaunchMode.REQUIREMENT_RELEASE_TEST)
+                if (PlayerAppContext.GetInstance().LaunchMode == LaunchMode.IMPORT_BLUEPRINTS ||
+                    PlayerAppContext.GetInstance().LaunchMode == LaunchMode.EXPORT_BLUEPRINTS)
                 {
                     return CyvovelStrings.Blueprints;
                 }
-                if (PlayerAppContext.GetInstance().LaunchMode == LaunchMode.CHANGE_REQUEST)
+                if (PlayerAppContext.GetInstance().LaunchMode == LaunchMode.IMPORT_CHANGE_REQUESTS)
                 {
                     return CyvovelStrings.ChangeRequests;
                 }
-                if (PlayerAppContext.GetInstance().LaunchMode == LaunchMode.CHANGE_REQUEST_ACCELERATOR)
+                if (PlayerAppContext.GetInstance().LaunchMode == LaunchMode.SYNC_ACC)
                 {
                     return CyvovelStrings.SyncAcc;
                 }

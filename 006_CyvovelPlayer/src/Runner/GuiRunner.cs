@@ -83,7 +83,7 @@ namespace Cyvovel.Player.Runner
             {
                 return new GuiUnitTestInitializer();
             }
-            if (launchMode.IsOracleRecorder() || launchMode == LaunchMode.ORACLE_RECORDER_INSTANT_TEST_SEAMLESS)
+            if (launchMode.IsOracleRecorder())
             {
                 return new GuiOracleRecorderInitializer();
             }

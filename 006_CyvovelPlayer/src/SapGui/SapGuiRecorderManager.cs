@@ -87,7 +87,7 @@ namespace Cyvovel.Player.SapGui
             }
             else
             {
-                throw new StartRecordingException("Failed start recording SAP session.", RecordingSystemType.S4Hana);
+                throw new StartRecordingException("Failed start recording SAP session.", RecordingSystemType.SAP);
             }
 
 
@@ -759,7 +759,7 @@ namespace Cyvovel.Player.SapGui
                 // check sap-msg does not indicate error
                 MessageType messageType = DataUtils.getMessageType(this.sapGuiComConnectorService.GetMessageType());
 
-                if (messageType == WeltaRa.Data.Enums.MessageType.SapErrorMessage || messageType == WeltaRa.Data.Enums.MessageType.SapAbendMessage)
+                if (messageType == WeltaRa.Data.Enums.MessageType.ERROR || messageType == WeltaRa.Data.Enums.MessageType.SapAbendMessage)
                 {
                     string message = this.sapGuiComConnectorService.GetMessageText();
                     if (!string.IsNullOrEmpty(message) && message.Contains("ZP_RECORD does not exist"))

@@ -231,7 +231,7 @@ namespace Cyvovel.Player.SapGui{
 
         private void RaiseSapMessageReceivedEvent() {
             try {
-                // Null unless the status bar shows a success message, so only success messages
+                // Null unless the status bar shows a success or information message (INFO), so only those
                 // reach subscribers.
                 SapMessage sapMessage = runner.GetSapMessageFromEndRequest();
                 if (OnSapMessageReceived != null && sapMessage != null)

@@ -113,7 +113,7 @@ namespace Cyvovel.Player.SapGui {
 		}
 
 		private MessageType getMessageScreenType(TestStep step) {
-            return MessageType.Success;
+            return MessageType.INFO;
 		}
 		
 		public bool isUnsyncMessageScreen(TestStep step, bool isInActivity){
@@ -184,10 +184,10 @@ namespace Cyvovel.Player.SapGui {
 
 		public SapMessage GetSapMessageFromEndRequest(){
 			logger.Debug("getting sap msg.");
-		    // Only success messages are turned into SapMessage objects; every other type returns
+		    // Only success and information messages (INFO) are turned into SapMessage objects; every other type returns
 		    // null.
 		    MessageType messageType = DataUtils.getMessageType(sapConnectorService.GetMessageType().Trim());
-            if (messageType != MessageType.Success){
+            if (messageType != MessageType.INFO){
 				return null;
 			}
 			SapMessage msgRes = new SapMessage();			

@@ -304,7 +304,7 @@ namespace Cyvovel.Player.WebSite
 
             _isWriteXmlToLog = resp.writeXmlToLog;
 
-            if (LaunchBy == LaunchBy.SITE || LaunchBy == LaunchBy.USER)
+            if (LaunchByHelper.IsSite(LaunchBy) || LaunchBy == LaunchBy.USER)
             {
                 try
                 {
@@ -1048,7 +1048,7 @@ namespace Cyvovel.Player.WebSite
             bool webRecorded = false;
             foreach (RecordingDataEntry recordingDataEntry in req.recordingDataList)
             {
-                if (recordingDataEntry.recSysType == RecordingSystemType.WINDOWS && !udRecorded)
+                if (recordingDataEntry.recSysType == RecordingSystemType.UNIVERSAL_DOCUMENTER && !udRecorded)
                 {
                     sb.Append("&wasUdRecorded=true");
                     udRecorded = true;

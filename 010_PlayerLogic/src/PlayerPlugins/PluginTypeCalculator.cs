@@ -28,7 +28,7 @@ namespace PlayerLogic.PlayerPlugins
                 {typeof(PlayableScriptCommandInstruction), PlayableScriptPluginType.COMMAND },
                 {typeof(PlayableScriptParameterInstruction), PlayableScriptPluginType.PARAMETER },
                 {typeof(PlayableScriptRandomInstruction), PlayableScriptPluginType.RANDOM },
-                {typeof(PlayableScriptBaseInstruction), PlayableScriptPluginType.DUMMY },
+                {typeof(PlayableScriptBaseInstruction), PlayableScriptPluginType.MANUAL },
             };
         }
 

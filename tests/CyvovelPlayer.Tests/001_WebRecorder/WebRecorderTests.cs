@@ -29,9 +29,9 @@ namespace CyvovelPlayer.Tests
         }
 
         /// <summary>
-        /// Typing into the user field, then a click on Log in, then stop: the typing closes a step
-        /// together with the "Go to" of the first event, and the click (after a navigating rule)
-        /// starts the next step, led by the sleep its rule asks for; the stop closes it.
+        /// Typing into the user field, then a click on Log in, then stop: the "Go to" of the first
+        /// event is a step of its own, the typing closes the next one, and the click (after a
+        /// navigating rule) starts the third, led by the sleep its rule asks for; the stop closes it.
         /// </summary>
         [Fact]
         public void RawTypingAndClickGoThroughTheRecorderAndComeOutAsStepsWithTheRuleDisplayText()
@@ -66,11 +66,12 @@ namespace CyvovelPlayer.Tests
             var displayed = steps.Select(step => step.WebActions.Select(action => builder.FormatEvidenceMessage(action.Evidence, action.MessageParameters)).ToArray()).ToArray();
             Assert.Equal(new[]
             {
-                new[] { "Go to: \"" + PageUrl + "\"", "Type alice in User name" },
+                new[] { "Go to: \"" + PageUrl + "\"" },
+                new[] { "Type alice in User name" },
                 new[] { "Sleep for 1 seconds", "Click on Log in" }
             }, displayed);
-            Assert.Equal("rule-type-text-input", steps[0].WebActions[1].UsedRule);
-            Assert.Equal("//input[@id='user' and @type='text']", steps[0].WebActions[1].DomElementTagComparisonXpath);
+            Assert.Equal("rule-type-text-input", steps[1].WebActions[0].UsedRule);
+            Assert.Equal("//input[@id='user' and @type='text']", steps[1].WebActions[0].DomElementTagComparisonXpath);
         }
 
         /// <summary>

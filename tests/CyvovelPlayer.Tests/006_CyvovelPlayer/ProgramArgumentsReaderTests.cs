@@ -51,6 +51,12 @@ namespace CyvovelPlayer.Tests
             Assert.Equal(LaunchMode.APPENDER, appender.LaunchMode);
             Assert.Equal(15, appender.stepIdToBreak);
             Assert.Equal(LaunchBy.Unknown, appender.LaunchBy);
+
+            // A seamless instant test is an instant test and a SAP recorder: its run id is read.
+            var seamless = Read("CyvovelPlayer.exe", "u4", "https://site.example/", "RECORDER_INSTANT_TEST_SEAMLESS", "WIDGETQC", "4321");
+            Assert.True(seamless.AreAllArgumentsValid);
+            Assert.True(seamless.IsSeamless && seamless.LaunchMode.IsSapProject());
+            Assert.Equal(4321, seamless.ExternalApplicationRunId);
         }
 
         [Fact]

@@ -18,7 +18,7 @@ namespace CyvovelPlayer.Tests
 {
     /// <summary>
     /// A script built from JSON, played by instruction, by step and to its end through
-    /// ScriptPlayer, PlayRunner and the command, parameter and dummy plugins.
+    /// ScriptPlayer, PlayRunner and the command, parameter and manual plugins.
     /// </summary>
     public class ScriptPlayerTests
     {
@@ -48,7 +48,7 @@ namespace CyvovelPlayer.Tests
             PlayableScript script = provider.GetScript();
             accessor.InitScript(script);
             Assert.Single(script.Sections);
-            Assert.True(script.PluginTypes.SetEquals(new[] { PlayableScriptPluginType.COMMAND, PlayableScriptPluginType.PARAMETER, PlayableScriptPluginType.DUMMY }));
+            Assert.True(script.PluginTypes.SetEquals(new[] { PlayableScriptPluginType.COMMAND, PlayableScriptPluginType.PARAMETER, PlayableScriptPluginType.MANUAL }));
 
             PlayLocation first = navigator.GetFirstExecutablePlayLocation();
             Assert.Equal(new PlayLocation(1, 1, 1), first);
@@ -60,13 +60,13 @@ namespace CyvovelPlayer.Tests
             Assert.Equal(new PlayLocation(1, 1, 2), results.Single().NextPlayLocation);
 
             // By step: parameter, JavaScript block, validate, skip-next; the popup after the skip is
-            // not run; the dummy ends the step.
+            // not run; the plain instruction is left to the user (manual), so auto play stops before it.
             results = Play(player => player.PlayByStep(new PlayLocation(1, 1, 2)));
-            Assert.Equal(new[] { 2, 3, 4, 5, 7 }, results.Select(r => r.CurrentPlayLocation.InstructionIndex));
+            Assert.Equal(new[] { 2, 3, 4, 5 }, results.Select(r => r.CurrentPlayLocation.InstructionIndex));
             Assert.All(results, r => Assert.Equal(InstructionRunStatus.Passed, r.RunStatus));
             Assert.False(accessor.GetInstruction(new PlayLocation(1, 1, 6)).IsExecutable);
-            Assert.Equal(new PlayLocation(1, 2, 1), results.Last().NextPlayLocation);
-            Assert.True(results.Last().IsFinishedAutoPlaying);
+            Assert.True(accessor.GetInstruction(new PlayLocation(1, 1, 7)).IsManual);
+            Assert.Equal(new PlayLocation(1, 1, 7), results.Last().NextPlayLocation);
             // The parameter plugin set 5, the script block doubled it, the validate expression read it.
             Assert.Equal("10", parameters.GetParameter("total").Value);
             Assert.Equal("True", accessor.GetInstruction(new PlayLocation(1, 1, 4)).Variables[0].FinalValue);

@@ -158,7 +158,6 @@ namespace TelraVan.Player.PlayableScript
         MENU,
         TAB,
         INPUT,
-        Posted,
     }
 
     /// <summary>

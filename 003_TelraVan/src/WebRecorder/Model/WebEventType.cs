@@ -19,7 +19,6 @@ namespace TelraVan.WebRecorder.Model
         NavigationStart = ExpectedWindow,
         NavigationStop = Stop,
         FieldsGrouping = FieldGrouping,
-        Navigate,
         CLOSE_WINDOW_EVENT = NavigationStart,
         LAST_WINDOW_EVENT = NavigationStart,
         STOP_EVENT = NavigationStop

@@ -313,7 +313,7 @@ namespace Cyvovel.Player.Record.SAP
 
         #region shared validations
         /// <summary>
-        /// False for a null instruction or one whose first operation is Posted; otherwise true.
+        /// False for a null instruction or one whose first operation is GUI; otherwise true.
         /// </summary>
         public static bool ActivityValidateFirstInstructionIsNotGuiOperation(PlayableScriptBaseInstruction firstInstruction)
         {
@@ -323,7 +323,7 @@ namespace Cyvovel.Player.Record.SAP
             }
 
             if (firstInstruction is PlayableScriptSapOperationInstruction &&
-                                                ((PlayableScriptSapOperationInstruction)firstInstruction).OperationType == PlayableScriptOperationType.Posted)
+                                                ((PlayableScriptSapOperationInstruction)firstInstruction).OperationType == PlayableScriptOperationType.GUI)
             {
                 return false;
             }

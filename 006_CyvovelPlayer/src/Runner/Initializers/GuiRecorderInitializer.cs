@@ -53,7 +53,7 @@ namespace Cyvovel.Player.Runner.Initializers
                         // which may differ from the id passed to initRequirementTaskId above.
                         BrowserConnector.getInstance().closeTaskPage(WebSite.PlayerWebSiteFacade.GetInstance().RequirementTaskId);
                     }
-                    else if (Context.LaunchMode == LaunchMode.GUIStandalone || Context.LaunchMode == LaunchMode.GUIStandaloneLink)
+                    else if (LaunchModeHelper.IsAppendMode(Context.LaunchMode))
                     {
                         IModelSpecificRecording modelSpecificRecording = PlayerAppContext.GetInstance().ModelSpecificRecording;
                         // Only legacy recordings carry an appending scenario id; other models

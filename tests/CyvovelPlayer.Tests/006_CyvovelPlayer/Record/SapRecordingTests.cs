@@ -16,7 +16,7 @@ namespace CyvovelPlayer.Tests
     /// <summary>
     /// A SAP session recorded as the Player records it: RecorderLogic sets up the SAP recorder engine
     /// and starts it through RecorderMgr, SAP GUI raises its events on the in-memory session, ZP_RECORD
-    /// leaves its trace, RecorderMgr stops the recording and builds the upload request.
+    /// leaves its trace, RecorderMgr stops the recording and builds the upload request; the status bar's message is collected.
     /// </summary>
     [Collection("SapSession")]
     public class SapRecordingTests
@@ -27,6 +27,8 @@ namespace CyvovelPlayer.Tests
         public void RecordsTheSessionIntoTheUploadRequest()
         {
             RecorderMgr.ClearInstance();
+            var messages = new SapRecordingMessagesHandler();
+            ((SapRecording)TelraVan.PlayerAppContext.GetInstance().SystemSpecificRecording).SapRecordingMessagesHandler = messages;
             SapSessionStandIn.Resolve<IRecorderLogic>().StartRecordFromPlayer(new List<RecordingSystemType> { RecordingSystemType.SAP });
 
             // The start sends ZP_RECORD the trace file's 8.3 path (kernel32, Windows only), then opens
@@ -58,6 +60,8 @@ namespace CyvovelPlayer.Tests
             Assert.Equal("OR", (string)change.Element("command").Element("param"));
             Assert.Equal("VA01", (string)recording.Elements("event").Single(e => (string)e.Attribute("name") == "EndRequest").Attribute("transaction"));
             Assert.Equal(RecorderMgr.getInstance().ScreenshotHandler.ScreenshotGroupId, request.screenshotGroupId);
+            // The status bar's success message ("S") reached the recording's messages.
+            Assert.Single(messages.GetAllMessages(), message => message.Contains("Order 4711 saved"));
         }
     }
 }

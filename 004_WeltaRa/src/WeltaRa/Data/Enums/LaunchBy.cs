@@ -17,8 +17,6 @@ namespace WeltaRa.Data.Enums
         Other,
         NONE,
         Unknown,
-        SITE,
-        USER,
-        LAUNCH_SCRIPT
+        USER
     }
 }

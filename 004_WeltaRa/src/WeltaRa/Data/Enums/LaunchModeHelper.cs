@@ -68,7 +68,8 @@ namespace WeltaRa.Data.Enums
                    launchMode.Equals(LaunchMode.RECORDER_FROM_REQUIREMENT) || 
                    launchMode.Equals(LaunchMode.APPENDER) || 
                    launchMode.Equals(LaunchMode.RECORDER_FROM_TEMPLATE) || 
-                   launchMode.Equals(LaunchMode.RECORDER_INSTANT_TEST);
+                   launchMode.Equals(LaunchMode.RECORDER_INSTANT_TEST) || 
+                   launchMode.Equals(LaunchMode.RECORDER_INSTANT_TEST_SEAMLESS);
         }
 
         public static bool IsGenericRecorder(this LaunchMode launchMode)
@@ -82,7 +83,8 @@ namespace WeltaRa.Data.Enums
         {
             return launchMode.Equals(LaunchMode.ORACLE_RECORDER) || 
                    launchMode.Equals(LaunchMode.ORACLE_APPENDER) || 
-                   launchMode.Equals(LaunchMode.ORACLE_RECORDER_INSTANT_TEST);
+                   launchMode.Equals(LaunchMode.ORACLE_RECORDER_INSTANT_TEST) || 
+                   launchMode.Equals(LaunchMode.ORACLE_RECORDER_INSTANT_TEST_SEAMLESS);
         }
 
         /// <summary>
@@ -133,7 +135,9 @@ namespace WeltaRa.Data.Enums
         public static bool IsInstantTestMode(this LaunchMode launchMode)
         {
             return launchMode == LaunchMode.RECORDER_INSTANT_TEST || 
+                launchMode == LaunchMode.RECORDER_INSTANT_TEST_SEAMLESS ||
                 launchMode == LaunchMode.ORACLE_RECORDER_INSTANT_TEST ||
+                launchMode == LaunchMode.ORACLE_RECORDER_INSTANT_TEST_SEAMLESS ||
                 launchMode == LaunchMode.GENERIC_RECORDER_INSTANT_TEST;
         }
 

@@ -6,8 +6,6 @@ namespace WeltaRa.Data.Enums
         ERROR,
         WARNING,
         INFO,
-        Success,
-        SapErrorMessage,
         SapAbendMessage
     }
 }

@@ -6,8 +6,6 @@ namespace WeltaRa.Data.Enums
         EMPTY, 
         MATCH, 
         UNEXPECTED, 
-        MIS_MATCHED,
-        TextMatch,
-        TypeMatch
+        MIS_MATCHED
     }
 }

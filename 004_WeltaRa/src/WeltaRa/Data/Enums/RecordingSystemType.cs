@@ -26,8 +26,6 @@ namespace WeltaRa.Data.Enums
         OMEGA = 8,
         JSE,
         UNKNOWN,
-        UNREGISTERED_APPLICATION,
-        WINDOWS,
-        S4Hana
+        UNREGISTERED_APPLICATION
     }
 }
