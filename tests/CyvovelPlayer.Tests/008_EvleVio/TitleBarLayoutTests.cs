@@ -26,14 +26,10 @@ namespace CyvovelPlayer.Tests
         private static readonly string[] TitleButtons = { "btnX", "btnMin", "settings_Btn", "btn_pushpin", "collapse_btn" };
 
         [Fact]
-        public void AboutForm_ShowsTheTitleBesideTheCloseButtonAndThePushpin()
+        public void AboutSynchronizerAndLaunchFormsShowTheirTitleBesideTheirButtons()
         {
             AssertTitleBar(new BaseAboutForm("1.0.0", "About", "Cyvovel Test Player"), "btnX", "btn_pushpin");
-        }
 
-        [Fact]
-        public void SynchronizerForm_ShowsItsLongestTitleBesideTheButtons()
-        {
             LaunchMode launchMode = PlayerAppContext.GetInstance().LaunchMode;
             try
             {
@@ -46,11 +42,8 @@ namespace CyvovelPlayer.Tests
             {
                 PlayerAppContext.GetInstance().LaunchMode = launchMode;
             }
-        }
 
-        [Fact]
-        public void LaunchForm_IsLaidOutFromItsResources()
-        {
+            // The launch form is laid out from its own resources.
             var form = new LaunchForm("Cyvovel Test Player");
             Assert.Equal(new Size(352, 150), form.ClientSize);
             Assert.Equal(new Rectangle(18, 80, 316, 20), form.Controls["progressBar1"].Bounds);
