@@ -8,6 +8,7 @@ using TelraVan.Player.PlayableScript;
 using EvleVio.Localization;
 using PlayerLogic.Interfaces.PlayerPlugins;
 using PlayerLogic.Interfaces.WebPlayer;
+using TelraVan.WebRecorder.Context;
 using WebRecorder.Common.Context;
 using WebRecorder.Rules.Reader;
 
@@ -33,7 +34,13 @@ namespace PlayerLogic.WebPlayer
             this.webInstructionPlayer = webInstructionPlayer;
             this.commandPlugin = commandPlugin;
             // Rules are read once when the player is built and shared with the instruction player
-            // for all later runs.
+            // for all later runs. When no rules files were loaded into WebRecorderContext yet (a
+            // script with no web recording), the rules files in the web recorder folder are loaded
+            // first.
+            if (WebRecorderContext.CurrentContext.RuleFiles == null)
+            {
+                WebRecorderContextFactory.CreateInstance();
+            }
             IRulesReader rulesReader = new RulesReader();
             Dictionary<string, RuleObject> rules = rulesReader.GetRulesDictionary();
             webInstructionPlayer.setRules(rules);

@@ -6,23 +6,20 @@ using System.Threading;
 using PlayerLogic;
 using PlayerLogic.DataTypes;
 using PlayerLogic.Interfaces;
-using PlayerLogic.Interfaces.PlayerPlugins;
-using PlayerLogic.PlayerPlugins;
 using TelraVan;
-using TelraVan.Interfaces;
-using TelraVan.Interfaces.Player;
 using TelraVan.Player;
+using TelraVan.WebRecorder.Context;
 using WeltaRa.Data.Enums;
 using Xunit;
 
 namespace CyvovelPlayer.Tests
 {
     /// <summary>
-    /// SAP playback as the Player joins it: the program's LightCore registry builds the SAP player
-    /// (SapPlayerPlugin and the instruction players behind it), PlayRunner calls the plugin for each
-    /// instruction of a script read from JSON, against the in-memory session of SapSessionStandIn.
-    /// (The plugin's PreScript, which starts ZP_RECORD with the trace file's 8.3 path, needs Windows
-    /// and is not run.)
+    /// SAP playback as the Player joins it: the program's LightCore registry builds the script player
+    /// and the SAP player (SapPlayerPlugin and the instruction players behind it), PlayRunner calls
+    /// the plugin for each instruction of a script read from JSON, against the in-memory session of
+    /// SapSessionStandIn. (The plugin's PreScript, which starts ZP_RECORD with the trace file's 8.3
+    /// path, needs Windows and is not run.)
     /// </summary>
     [Collection("SapSession")]
     public class SapPlayerTests
@@ -57,20 +54,15 @@ namespace CyvovelPlayer.Tests
         }
 
         /// <summary>
-        /// Plays the whole script from its first instruction and returns the instruction results. The
-        /// runner gets the SAP plugin from the registry; the web plugin is left out (it needs the web
-        /// recorder's rule files, which a SAP script does not use).
+        /// Plays the whole script from its first instruction on the registry's script player, as the
+        /// player initializer resolves it, and returns the instruction results. The script has no web
+        /// recording, so no rules files were loaded for the web player the runner holds.
         /// </summary>
         private static List<InstructionRunCompletedResult> PlayScript()
         {
-            var provider = SapSessionStandIn.Resolve<IScriptProvider>();
-            provider.SetScript(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "006_CyvovelPlayer", "Data", "sap_script.json")));
-            var parameters = SapSessionStandIn.Resolve<IPlayParameters>();
-            var runner = new PlayRunner(new RandomPlayerPlugin(null), null, new DummyPlugin(), new CommandPlugin(parameters), new ManualPlugin(),
-                SapSessionStandIn.Resolve<ISapPlayerPlugin>(), SapSessionStandIn.Resolve<IPlayerAppContext>(), new ParameterPlugin(parameters));
-            var navigator = SapSessionStandIn.Resolve<IScriptNavigator>();
-            var player = new ScriptPlayer(runner, navigator, SapSessionStandIn.Resolve<IScriptAccessor>(), provider,
-                new InstructionPlayer(runner, navigator, SapSessionStandIn.Resolve<IVariablesResolver>(), parameters), null, SapSessionStandIn.Resolve<IPlayerAppContext>(), null, SapSessionStandIn.Resolve<IVariablesStringFormatter>());
+            typeof(WebRecorderContext).GetProperty("RuleFiles").SetValue(WebRecorderContext.CurrentContext, null);
+            SapSessionStandIn.Resolve<IScriptProvider>().SetScript(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "006_CyvovelPlayer", "Data", "sap_script.json")));
+            var player = SapSessionStandIn.Resolve<IScriptPlayer>();
 
             var results = new List<InstructionRunCompletedResult>();
             var completed = new ManualResetEventSlim();
@@ -78,7 +70,7 @@ namespace CyvovelPlayer.Tests
             player.OnInstructionRunCompleted += (sender, result) => results.Add(result);
             player.OnPlayRunCompleted += (sender, args) => { completedArgs = args; completed.Set(); };
             player.InitScript();
-            player.PlayScript(navigator.GetFirstExecutablePlayLocation());
+            player.PlayScript(SapSessionStandIn.Resolve<IScriptNavigator>().GetFirstExecutablePlayLocation());
 
             Assert.True(completed.Wait(TimeSpan.FromSeconds(20)));
             Assert.Null(completedArgs.Error);
