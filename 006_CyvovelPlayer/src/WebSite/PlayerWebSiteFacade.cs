@@ -685,8 +685,8 @@ namespace Cyvovel.Player.WebSite
         }
 
         /// <summary>
-        /// Uploads one screenshot file into its group and returns the address of its page on the
-        /// site.
+        /// Uploads one screenshot file into its group and returns its screenshot id, the name the
+        /// site knows it by.
         /// </summary>
         public string UploadScreenshot(String fileName, String groupId, String screenshotId, String playerLaunchInfoUid)
         {
@@ -696,7 +696,7 @@ namespace Cyvovel.Player.WebSite
             request.filename = screenshotId;
             request.fileContentBase64 = IOUtil.convertFileToBase64(fileName);
             SendServerRequest(request);
-            return new CyvovelPlayerUrlBuilder(WebSiteConnector.GetInstance().GetSiteUrl()).BuildScreenshotPageUrl(screenshotId, groupId);
+            return screenshotId;
         }
 
         public void CancelScreenshotUpload(String groupId, String playerLaunchInfoUid)

@@ -51,8 +51,8 @@ namespace Cyvovel.Player.Record.Manual.Defect
                                     ImageFormat.Png.ToString();
             ImageHelper.SaveImageToFile(imageData.Screenshot, screenshotFile);
 
-            // The same uid fills two upload arguments. The string the server returns is passed
-            // back to the caller.
+            // The same uid fills two upload arguments. The screenshot's id is passed back to the
+            // caller as its name.
             string vUId = PlayerWebSiteFacade.GetInstance().GetUid();
             return PlayerWebSiteFacade.GetInstance().UploadScreenshot(screenshotFile, vUId, filename, vUId);
         }

@@ -51,8 +51,8 @@ namespace Cyvovel.Player.Record.Manual.Defect
             string screenshotFile = PlayerDirectories.getInstance().CurrentRunScreenshotDirectory + filename + "." + ImageFormat.Png.ToString();
             ImageHelper.SaveImageToFile(imageData.Screenshot, screenshotFile);
 
-            // One uid is passed in two argument positions, and the server's response is returned
-            // as is.
+            // One uid is passed in two argument positions, and the screenshot's id is returned as
+            // its name.
             string vUId = PlayerWebSiteFacade.GetInstance().GetUid();
             return PlayerWebSiteFacade.GetInstance().UploadScreenshot(screenshotFile, vUId, filename, vUId);
         }
