@@ -156,15 +156,13 @@ namespace Cyvovel.Player.Defect
                 {
                     transaction = "";
                 }
-                // This cast throws if the recording is not a CyvovelTMRecording. Any exception is
-                // caught and logged by reportDefect.
                 if (transaction == PlayerConsts.NON_SAP_TRANSACTION) //this is externalApplication mode
                 {
                     defect = new DefectData
                     {
                         Description = "",
                         Text = defectText.ToString(),
-                        Transaction = ((CyvovelTMRecording)modelSpecificRecording).TmStepTransaction,
+                        Transaction = (modelSpecificRecording as CyvovelTMRecording)?.TmStepTransaction ?? "",
                     };
                 }
                 else
