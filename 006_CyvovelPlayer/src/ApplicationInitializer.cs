@@ -115,7 +115,9 @@ namespace Cyvovel.Player
 
         /// <summary>
         /// Also called between chained runs; a seamless run starts recording with the selections of
-        /// the active runner instead of showing a window.
+        /// the active runner instead of showing a window. At the first start no run is active and
+        /// no recording data is downloaded yet, so nothing starts here: the run's recording is
+        /// started through IRecorderLogic.StartSeamlessRecorder after InitRecording.
         /// </summary>
         public void StartApp()
         {
@@ -123,21 +125,8 @@ namespace Cyvovel.Player
             {
                 LaunchApp();
             }
-            else
+            else if (GuiRunner.ActiveRunner != null)
             {
-                // At the first start no run is active yet: the run of the program arguments is
-                // made active here, and GuiRunner.Run replaces it when the run starts.
-                if (GuiRunner.ActiveRunner == null)
-                {
-                    GuiRunner.ActiveRunner = new GuiRunner(new GuiInitializerContext()
-                    {
-                        LaunchBy = PlayerAppContext.GetInstance().LaunchBy,
-                        LaunchMode = PlayerAppContext.GetInstance().LaunchMode,
-                        Uid = PlayerAppContext.GetInstance().PlayerUid,
-                        StartTime = DateTime.Now,
-                        IsSeamless = true
-                    }, null);
-                }
                 SeamlessMgr.Start(GuiRunner.ActiveRunner.Context.IsErpRecordingSelected,
                                   GuiRunner.ActiveRunner.Context.IsUdRecordingSelected,
                                   GuiRunner.ActiveRunner.Context.IsWebRecordingSelected);

@@ -2,6 +2,9 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using Cyvovel.Player;
+using Cyvovel.Player.Runner;
+using TelraVan;
 using Xunit;
 
 namespace CyvovelPlayer.Tests
@@ -9,7 +12,7 @@ namespace CyvovelPlayer.Tests
     /// <summary>
     /// Runs the Player (Main -> PlayerMain.Init) in its own process, since it ends with
     /// Environment.Exit: without the WPF UI it stops where the navigation controller is resolved
-    /// and closes through ApplicationCloser.
+    /// and closes through ApplicationCloser. The start of the app after that point is run here.
     /// </summary>
     public class StartTests
     {
@@ -38,6 +41,26 @@ namespace CyvovelPlayer.Tests
             Assert.Contains("Exiting", log);
             // The terminate file stands from the start of the closing until its end.
             Assert.Empty(Directory.GetFiles(tempDir, "terminate_*", SearchOption.AllDirectories));
+        }
+
+        /// <summary>
+        /// A seamless launch at its first start: no run is active and no recording data is
+        /// downloaded yet, so StartApp starts no seamless recording.
+        /// </summary>
+        [Fact]
+        public void SeamlessLaunchGetsPastStartApp()
+        {
+            GuiRunner.ActiveRunner = null;
+            PlayerAppContext.GetInstance().ModelSpecificRecording = null;
+            PlayerAppContext.GetInstance().IsSeamless = true;
+            try
+            {
+                new ApplicationInitializer(null, null).StartApp();
+            }
+            finally
+            {
+                PlayerAppContext.GetInstance().IsSeamless = false;
+            }
         }
     }
 }
