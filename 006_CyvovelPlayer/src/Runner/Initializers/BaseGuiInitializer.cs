@@ -47,8 +47,13 @@ namespace Cyvovel.Player.Runner.Initializers
             return null;
         }
 
+        /// <summary>
+        /// Closes the run's form (the navigator's current form), which ends its Application.Run.
+        /// Runs shown in the WPF windows have none.
+        /// </summary>
         public void TerminateRunForeground()
         {
+            PlayerNavigator.GetInstance().CurrentForm?.Close();
         }
 
         public void TerminateRunBackground()

@@ -1,7 +1,13 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Cyvovel.Player.Gui;
+using Cyvovel.Player.Runner;
 using Cyvovel.Player.WebSite;
 using TelraVan.Interfaces.Recorder;
+using WeltaRa.Api.Impl;
 using WeltaRa.Config;
 using WeltaRa.Data.Enums;
 using WeltaRa.PlayerData;
@@ -12,7 +18,7 @@ namespace CyvovelPlayer.Tests
     /// <summary>
     /// The synchronizer's blueprint import: SapGuiRecorderManager runs the ABAP export on the SAP
     /// session with the file it should write, and the file is handed on to the site (PlayerSite on
-    /// 127.0.0.1) as the synchronizer form does after it.
+    /// 127.0.0.1) as the synchronizer form does after it; the launch of the synchronizer's form.
     /// </summary>
     [Collection("SapSession")]
     public class SynchronizerTests
@@ -37,6 +43,29 @@ namespace CyvovelPlayer.Tests
 
                 Assert.True(PlayerWebSiteFacade.GetInstance().UploadSynchronizerData(LaunchMode.IMPORT_BLUEPRINTS, synchParams));
                 Assert.Equal("POST /hotSynchServlet/?uid=u1&action=importBlueprints\nBP;Order to Cash;1.0", site.Received.Single());
+            }
+        }
+
+        /// <summary>
+        /// A synchronizer launch shows its form until the user closes it (here SAP GUI cannot be
+        /// reached, so the form offers only Close); Close ends the form and the run.
+        /// </summary>
+        [Fact]
+        public void CloseEndsTheSynchronizerForm()
+        {
+            using (var site = new PlayerSite("u1"))
+            {
+                var launch = new Thread(() => GuiRunner.Run(new GuiInitializerContext { LaunchMode = LaunchMode.IMPORT_BLUEPRINTS, Uid = "u1" }, null)) { IsBackground = true };
+                launch.SetApartmentState(ApartmentState.STA);
+                launch.Start();
+                Button close = null;
+                Assert.True(SpinWait.SpinUntil(() => (close = PlayerNavigator.GetInstance().CurrentForm?.Controls.Find("btnClose", true).Cast<Button>().SingleOrDefault()) != null
+                    && close.IsHandleCreated && (bool)close.Invoke(new Func<bool>(() => close.Visible)), 30000));
+
+                close.Invoke(new Action(close.PerformClick));
+
+                Assert.True(launch.Join(30000));
+                Assert.True(PlayerNavigator.GetInstance().CurrentForm.IsDisposed);
             }
         }
     }
