@@ -34,6 +34,25 @@ namespace CyvovelPlayer.Tests
             }
         }
 
+        /// <summary>
+        /// The plain requests of the synchronizer (hotSynchServlet): a reply led by 'S' gives its
+        /// text, and each request gives its connection back, so that several in a row all return.
+        /// </summary>
+        [Fact]
+        public void SendHttpRequest_SeveralInARow_AllReturnTheirReply()
+        {
+            using (var site = new PlayerSite("u1"))
+            {
+                site.ReplyPlain("/hotSynchServlet/", "Sdone");
+
+                for (int i = 0; i < 3; i++)
+                {
+                    Assert.Equal("done", WebSiteConnector.GetInstance().SendHttpRequest("hotSynchServlet/", "?uid=u1&action=notifySynchronizeStarted", false));
+                }
+                Assert.Equal(3, site.Received.Count);
+            }
+        }
+
         [Theory]
         [InlineData("INVALID_REQ", typeof(WebSiteProtocolException))]
         [InlineData("AUTHENTICATION_FAILURE", typeof(WebSiteConnectorGeneralException))]

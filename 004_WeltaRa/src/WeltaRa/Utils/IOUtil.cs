@@ -15,10 +15,12 @@ namespace WeltaRa.Utils
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
 
         /// <summary>
-        /// Reads the stream to its end; the stream is left open.
+        /// Reads the stream to its end and closes it; for a response stream this gives the
+        /// connection back.
         /// </summary>
         public static byte[] readAllBytes(Stream stream)
         {
+            using (stream)
             using (var memoryStream = new MemoryStream())
             {
                 stream.CopyTo(memoryStream);
