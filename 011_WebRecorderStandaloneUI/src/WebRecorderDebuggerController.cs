@@ -5,6 +5,7 @@ using HtmlAgilityPack;
 using NLog;
 using TelraVan.WebRecorder;
 using TelraVan.WebRecorder.Model;
+using WebRecorder.Rules;
 using WebRecorder.Utils;
 
 namespace WebRecorderStandaloneUI
@@ -110,7 +111,8 @@ namespace WebRecorderStandaloneUI
         }
 
         /// <summary>
-        /// Adds the action as a row. The page's HTML is saved to a debug folder the row links to.
+        /// Adds the action as a row, its evidence with the action's message parameters filled in.
+        /// The page's HTML is saved to a debug folder the row links to.
         /// </summary>
         public virtual void HandleNewAction(Triple<WebAction, int, string> webActionInStep)
         {
@@ -132,7 +134,7 @@ namespace WebRecorderStandaloneUI
             }
 
             AddRowData(webActionInStep, htmlFolder);
-            string eventText = !string.IsNullOrEmpty(webAction.Evidence) ? webAction.Evidence : webAction.RawEvent?.RawEventType;
+            string eventText = !string.IsNullOrEmpty(webAction.Evidence) ? new MessageParametersBuilder().FormatEvidenceMessage(webAction.Evidence, webAction.MessageParameters) : webAction.RawEvent?.RawEventType;
             object[] row = { webActionInStep.Item2, webActionInStep.Item3, eventText, htmlFolder != "" ? "HTML" : "", webAction.UsedRule };
             HandleNewRow?.Invoke(row);
         }

@@ -13,8 +13,9 @@ namespace CyvovelPlayer.Tests
 {
     /// <summary>
     /// The debugger form's controller listens to the web recorder's action-in-step queue and turns each
-    /// action into a grid row, keeping the row's screenshot and page HTML for the row's links. Starting
-    /// the recorder reads the rules of the process-wide WebRecorderContext, hence the collection.
+    /// action into a grid row (its evidence with its message parameters filled in), keeping the row's
+    /// screenshot and page HTML for the row's links. Starting the recorder reads the rules of the
+    /// process-wide WebRecorderContext, hence the collection.
     /// </summary>
     [Collection("WebRecorderContext")]
     public class WebRecorderDebuggerControllerTests
@@ -28,7 +29,12 @@ namespace CyvovelPlayer.Tests
             controller.HandleNewRow += row => { lock (rows) rows.Add(row); };
             var action = new WebAction
             {
-                Evidence = "Click on \"Save\"",
+                Evidence = "Type {input} in {field}",
+                MessageParameters = new Dictionary<string, WebActionMessageParameter>
+                {
+                    { "input", new WebActionMessageParameter("input", "alice", null) },
+                    { "field", new WebActionMessageParameter("field", "User name", null) }
+                },
                 UsedRule = "GENERAL_17",
                 WebEvent = new WebEvent
                 {
@@ -49,7 +55,7 @@ namespace CyvovelPlayer.Tests
             controller.Stop();
             Assert.False(controller.WebRecorder.IsRecording);
 
-            Assert.Equal(new object[] { 3, "NewPage", "Click on \"Save\"", "HTML", "GENERAL_17" }, rows.Single());
+            Assert.Equal(new object[] { 3, "NewPage", "Type alice in User name", "HTML", "GENERAL_17" }, rows.Single());
             Assert.Null(controller.GetScreenshot(0));
             Assert.Equal("/tmp/Screenshot_1.png", controller.GetScreenshot(1).Path);
             string htmlFile = Directory.GetFiles(controller.GetHtmlFolder(1)).Single();
