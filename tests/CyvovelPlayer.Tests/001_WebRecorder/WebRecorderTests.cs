@@ -43,23 +43,7 @@ namespace CyvovelPlayer.Tests
 
             recorder.PassEventOrActionToQueue(KeyUp("a", "1"));
             recorder.PassEventOrActionToQueue(KeyUp("alice", "2"));
-            recorder.PassEventOrActionToQueue(new WebRawEvent
-            {
-                RawEventType = EventListenerConsts.LEFT_CLICK,
-                HtmlDom = Page("value=\"alice\"", "cyvovel-event=\"mouse:lbuttondown\""),
-                HtmlDomElement = "<button id=\"login\">Log in</button>",
-                DomElementTagName = "BUTTON",
-                DomElementId = "login",
-                ClickX = 40,
-                ClickY = 80,
-                WinEventIdentifier = "3",
-                Url = PageUrl,
-                TabTitle = "Login",
-                DomBrowserHwnd = "1001",
-                BrowserType = WebRecorderBrowserType.IE,
-                BrowserTypeAndVersion = "IE 11",
-                EventDateTime = DateTime.Now
-            });
+            recorder.PassEventOrActionToQueue(Click("3"));
             recorder.Stop(true, true);
 
             var builder = new MessageParametersBuilder();
@@ -148,7 +132,7 @@ namespace CyvovelPlayer.Tests
             Assert.Equal(PageUrl, recorded.RawEvent.Url);
         }
 
-        private static WebRawEvent KeyUp(string typedValue, string winEventIdentifier)
+        internal static WebRawEvent KeyUp(string typedValue, string winEventIdentifier)
         {
             return new WebRawEvent
             {
@@ -158,6 +142,27 @@ namespace CyvovelPlayer.Tests
                 DomElementTagName = "INPUT",
                 DomElementId = "user",
                 KeyPressed = typedValue.Substring(typedValue.Length - 1).ToUpperInvariant(),
+                WinEventIdentifier = winEventIdentifier,
+                Url = PageUrl,
+                TabTitle = "Login",
+                DomBrowserHwnd = "1001",
+                BrowserType = WebRecorderBrowserType.IE,
+                BrowserTypeAndVersion = "IE 11",
+                EventDateTime = DateTime.Now
+            };
+        }
+
+        internal static WebRawEvent Click(string winEventIdentifier)
+        {
+            return new WebRawEvent
+            {
+                RawEventType = EventListenerConsts.LEFT_CLICK,
+                HtmlDom = Page("value=\"alice\"", "cyvovel-event=\"mouse:lbuttondown\""),
+                HtmlDomElement = "<button id=\"login\">Log in</button>",
+                DomElementTagName = "BUTTON",
+                DomElementId = "login",
+                ClickX = 40,
+                ClickY = 80,
                 WinEventIdentifier = winEventIdentifier,
                 Url = PageUrl,
                 TabTitle = "Login",

@@ -555,10 +555,14 @@ namespace Cyvovel.Player.Record.WebDocumenter
             ScreenshotsManager.UploadScreenshotImage(clonedScreenshot);
 
             // The clone's path is derived by swapping the old id for the new one. This relies on
-            // the old id appearing in the source path, and every occurrence of it is replaced.
-            clonedScreenshot.Path = clonedScreenshot.Path.Replace(previousScreenshotId, clonedScreenshot.ScreenshotId);
-            // The file is written as 24 bits per pixel at the rewritten path.
-            ImageHelper.SaveImageToFileIn24BppFormat(clonedScreenshot.Bitmap, clonedScreenshot.Path);
+            // the old id appearing in the source path, and every occurrence of it is replaced. A
+            // screenshot never saved has no path; the caller saves it.
+            if (clonedScreenshot.Path != null)
+            {
+                clonedScreenshot.Path = clonedScreenshot.Path.Replace(previousScreenshotId, clonedScreenshot.ScreenshotId);
+                // The file is written as 24 bits per pixel at the rewritten path.
+                ImageHelper.SaveImageToFileIn24BppFormat(clonedScreenshot.Bitmap, clonedScreenshot.Path);
+            }
         }
 
         public string CreateAndSaveMarkedScreenshot(string path, List<DrawInformation> drawInformationList)
