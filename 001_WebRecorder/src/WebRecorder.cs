@@ -35,12 +35,14 @@ namespace WebRecorder
     {
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
 
+        private const int WH_KEYBOARD_LL = 13;
         private const int WH_MOUSE_LL = 14;
         private const uint WM_QUIT = 0x0012;
 
         private readonly ScreenshotsManager screenshotsManager = new ScreenshotsManager();
         private readonly ChromeEventHandlerHelper chromeEventHandlerHelper;
         private readonly MshtmlUtils mshtmlUtils = new MshtmlUtils();
+        private readonly WebEventHandlerFactory webEventHandlerFactory;
         /// <summary>
         /// The generators keep state between events; raw events and ready actions passed in from
         /// outside reach them one at a time.
@@ -57,12 +59,14 @@ namespace WebRecorder
         /// </summary>
         private MouseEventManager mouseEventManager;
         /// <summary>
-        /// While recording, the low level mouse hook is called through this thread's message loop.
-        /// The hook procedure is kept here so it is not collected while the hook is installed.
+        /// While recording, the low level mouse and keyboard hooks are called through this thread's
+        /// message loop. The hook procedures are kept here so they are not collected while the hooks
+        /// are installed.
         /// </summary>
         private Thread hookThread;
         private uint hookThreadId;
         private HookProc mouseHookProc;
+        private HookProc keyboardHookProc;
         private WebRecorderBlackWhiteState blackWhiteState;
         private string dateFormat;
         private bool useAiAsRecordingFallback;
@@ -73,6 +77,7 @@ namespace WebRecorder
             this.chromeEventHandlerHelper = chromeEventHandlerHelper;
             SelectElementHandler = new SelectElementHandler(mshtmlUtils, chromeEventHandlerHelper);
             EventHandlerHelper = new EventHandlerHelper();
+            webEventHandlerFactory = new WebEventHandlerFactory(SelectElementHandler, mshtmlUtils, EventHandlerHelper, chromeEventHandlerHelper);
             EvidenceList = new ObservableCollection<string>();
             RuleFileName = new ObservableCollection<string>();
             UsedRule = new ObservableCollection<string>();
@@ -149,7 +154,7 @@ namespace WebRecorder
             StepQueue.ConsumeAsync();
             ActionInStepQueue.ConsumeAsync();
             webRawEventQueue.ConsumeAsync();
-            StartMouseHook();
+            StartHooks();
             IsRecording = true;
         }
 
@@ -162,7 +167,7 @@ namespace WebRecorder
             StepQueue.ConsumeAsync();
             ActionInStepQueue.ConsumeAsync();
             webRawEventQueue.ConsumeAsync();
-            StartMouseHook();
+            StartHooks();
             IsRecording = true;
         }
 
@@ -312,8 +317,8 @@ namespace WebRecorder
         }
 
         /// <summary>
-        /// Key presses reach the recorder only through the browser's own keyboard events; nothing
-        /// in the recorder turns a simulated key into a raw event, so it is logged and dropped.
+        /// The user's key presses reach the recorder through the keyboard hook; nothing in the
+        /// recorder turns a simulated key into a raw event, so it is logged and dropped.
         /// </summary>
         public void SimulateKeyboardPress(uint keyCode, POINT relativeToScreenElementPoint)
         {
@@ -325,17 +330,18 @@ namespace WebRecorder
             if (mouseEventManager == null)
             {
                 mouseEventManager = new MouseEventManager(webRawEventQueue, screenshotsManager, new EventOutsideBrowserHandler(webRawEventQueue),
-                    new WebEventHandlerFactory(SelectElementHandler, mshtmlUtils, EventHandlerHelper, chromeEventHandlerHelper));
+                    webEventHandlerFactory);
             }
             return mouseEventManager;
         }
 
         /// <summary>
-        /// Installs the low level mouse hook on a thread of its own, so the user's own clicks in the
-        /// browser are recorded until Stop. Windows only: elsewhere the failure is logged and the
-        /// recorder goes on without the user's clicks. A hook already installed is kept.
+        /// Installs the low level mouse and keyboard hooks on a thread of their own, so the user's
+        /// own clicks and typing in the browser are recorded until Stop. Windows only: elsewhere the
+        /// failure is logged and the recorder goes on without them. Hooks already installed are
+        /// kept.
         /// </summary>
-        private void StartMouseHook()
+        private void StartHooks()
         {
             if (hookThread != null)
             {
@@ -346,15 +352,18 @@ namespace WebRecorder
             hookThread = new Thread(() =>
             {
                 IntPtr mouseHook;
+                IntPtr keyboardHook;
                 try
                 {
                     hookThreadId = ExternalImports.GetCurrentThreadId();
                     GetMouseEventManager();
                     mouseHookProc = MouseHookCallback;
                     mouseHook = ExternalImports.SetWindowsHookEx(WH_MOUSE_LL, mouseHookProc, ExternalImports.GetModuleHandle(null), 0);
-                    if (mouseHook == IntPtr.Zero)
+                    keyboardHookProc = KeyboardHookCallback;
+                    keyboardHook = ExternalImports.SetWindowsHookEx(WH_KEYBOARD_LL, keyboardHookProc, ExternalImports.GetModuleHandle(null), 0);
+                    if (mouseHook == IntPtr.Zero || keyboardHook == IntPtr.Zero)
                     {
-                        throw new InvalidOperationException("Installing the mouse hook failed, error " + Marshal.GetLastWin32Error());
+                        throw new InvalidOperationException("Installing the mouse and keyboard hooks failed, error " + Marshal.GetLastWin32Error());
                     }
                 }
                 catch (Exception e)
@@ -366,13 +375,14 @@ namespace WebRecorder
                 hookInstalled.Set();
                 Application.Run();
                 ExternalImports.UnhookWindowsHookEx(mouseHook);
-            }) { IsBackground = true, Name = "WebRecorderMouseHook" };
+                ExternalImports.UnhookWindowsHookEx(keyboardHook);
+            }) { IsBackground = true, Name = "WebRecorderHooks" };
             hookThread.SetApartmentState(ApartmentState.STA);
             hookThread.Start();
             hookInstalled.WaitOne();
             if (hookException != null)
             {
-                Logger.Error(hookException, "The mouse hook is not installed, the user's clicks are not recorded");
+                Logger.Error(hookException, "The mouse and keyboard hooks are not installed, the user's clicks and typing are not recorded");
                 hookThread = null;
             }
         }
@@ -398,6 +408,45 @@ namespace WebRecorder
                 catch (Exception e)
                 {
                     Logger.Error(e, "Failed to record a mouse event");
+                }
+            }
+            return ExternalImports.CallNextHookEx(IntPtr.Zero, code, wParam, lParam);
+        }
+
+        /// <summary>
+        /// A key-up of the user goes to the keyboard event handler of the browser in the foreground,
+        /// whose raw event of the focused element goes to the raw event queue; the raw events
+        /// processor merges the key-ups of one field into its typing. Key-ups outside a browser
+        /// have no handler and are not recorded.
+        /// </summary>
+        private IntPtr KeyboardHookCallback(int code, IntPtr wParam, IntPtr lParam)
+        {
+            if (code >= 0)
+            {
+                try
+                {
+                    var hookStruct = (KBDLLHOOKSTRUCT)Marshal.PtrToStructure(lParam, typeof(KBDLLHOOKSTRUCT));
+                    if ((hookStruct.flags & KBDLLHOOKSTRUCTFlags.LLKHF_UP) != 0)
+                    {
+                        // The keys go to the foreground window, which is found as for a click the
+                        // player simulates.
+                        GuiThreadInfo winInfo = CurrentWindowManager.Instance.GetCurrentGuiThreadInfoOnMouseDown(System.Drawing.Point.Empty, true);
+                        IWebKeyboardEventHandler keyboardEventHandler = webEventHandlerFactory.CreateKeyboardEventHandler(winInfo.BrowserType);
+                        if (keyboardEventHandler != null)
+                        {
+                            var screenshot = screenshotsManager.CaptureWindowScreenshot(winInfo.ForegroundBrowserHwnd,
+                                WebContext.CurrentContext.WebRecorderSettingsHolder.Configuration.ScreenshotBehavior);
+                            WebRawEvent rawEvent = keyboardEventHandler.RequestWebRawEvent(winInfo, ((Keys)hookStruct.vkCode).ToString(), screenshot, Guid.NewGuid().ToString());
+                            if (rawEvent != null)
+                            {
+                                webRawEventQueue.Enqueue(rawEvent);
+                            }
+                        }
+                    }
+                }
+                catch (Exception e)
+                {
+                    Logger.Error(e, "Failed to record a keyboard event");
                 }
             }
             return ExternalImports.CallNextHookEx(IntPtr.Zero, code, wParam, lParam);

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Runtime.InteropServices;
+using Cyvovel.Model;
+using EventListener.Common;
 using TelraVan.WebRecorder;
 using TelraVan.WebRecorder.Context;
 using TelraVan.WebRecorder.Model;
@@ -10,9 +12,9 @@ using WebRecorderUtils;
 namespace PlatformConnector
 {
     /// <summary>
-    /// What the mouse event handlers of all browsers share: the click point relative to the
-    /// browser's DOM window, the element's place in the screenshot and the fields every mouse raw
-    /// event carries. The Windows calls only work on Windows.
+    /// What the mouse and keyboard event handlers of all browsers share: the click point relative
+    /// to the browser's DOM window, the element's place in the screenshot and the fields every mouse
+    /// or key-up raw event carries. The Windows calls only work on Windows.
     /// </summary>
     public class EventHandlerHelper
     {
@@ -63,6 +65,27 @@ namespace PlatformConnector
                 Screenshot = eventParams.CapturedScreenshot,
                 WinEventIdentifier = eventParams.WinEventIdentifier,
                 IsMouseScrollEvent = eventParams.IsScrollEvent,
+                IsOperationOutsideHtml = false
+            };
+        }
+
+        /// <summary>
+        /// Creates a key-up raw event with the fields taken from the hook's event; the caller adds
+        /// the page and the focused element.
+        /// </summary>
+        public WebRawEvent CreateKeyUpRawEvent(GuiThreadInfo guiThreadInfo, string keyPressed, Screenshot screenshot, string winEventIdentifier)
+        {
+            return new WebRawEvent
+            {
+                RawEventType = EventListenerConsts.KEYUP_STR,
+                DomBrowserHwnd = guiThreadInfo.DomBrowserHwnd.ToString(),
+                KeyPressed = keyPressed,
+                EventDateTime = DateTime.Now,
+                BrowserType = guiThreadInfo.BrowserType,
+                BrowserTypeAndVersion = guiThreadInfo.BrowserType.ToString(),
+                ZoomRatio = WebContext.CurrentContext != null ? WebContext.CurrentContext.WindowsScalingFactor : 1f,
+                Screenshot = screenshot,
+                WinEventIdentifier = winEventIdentifier,
                 IsOperationOutsideHtml = false
             };
         }

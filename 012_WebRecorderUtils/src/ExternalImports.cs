@@ -6,7 +6,8 @@ namespace WebRecorderUtils
 {
     /// <summary>
     /// user32.dll, gdi32.dll and kernel32.dll functions used to capture window screenshots, to place
-    /// elements on the screen and to hook the user's mouse. Windows only: on other systems the calls throw.
+    /// elements on the screen and to hook the user's mouse and keyboard. Windows only: on other
+    /// systems the calls throw.
     /// </summary>
     public static class ExternalImports
     {

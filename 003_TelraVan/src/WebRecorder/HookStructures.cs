@@ -15,6 +15,18 @@ namespace TelraVan.WebRecorder
     }
 
     /// <summary>
+    /// Field order matches the Win32 low-level keyboard hook struct, so do not reorder fields.
+    /// </summary>
+    public struct KBDLLHOOKSTRUCT
+    {
+        public uint vkCode;
+        public uint scanCode;
+        public KBDLLHOOKSTRUCTFlags flags;
+        public uint time;
+        public IntPtr dwExtraInfo;
+    }
+
+    /// <summary>
     /// Field order matches the Win32 low-level mouse hook struct, so do not reorder fields.
     /// </summary>
     public struct MSLLHOOKSTRUCT

@@ -13,8 +13,8 @@ namespace PlatformConnector.Chrome
 {
     /// <summary>
     /// Talks to the web recorder's Chrome extension through the pipe of its native host: asks
-    /// for the element at a point of a tab, for a select element's chosen value, for a spied
-    /// element, and checks that the extension is there.
+    /// for the element at a point of a tab, for the element that has the focus, for a select
+    /// element's chosen value, for a spied element, and checks that the extension is there.
     /// </summary>
     public class ChromeEventHandlerHelper : IChromeEventHandlerHelper
     {
@@ -35,6 +35,14 @@ namespace PlatformConnector.Chrome
         public ChromeEventDetails RequestSelectChromeEventDetails(IntPtr domHwnd, POINT relativePoint, string rawEventType)
         {
             return RequestEventDetails("getSelectedElement", domHwnd, relativePoint, rawEventType);
+        }
+
+        /// <summary>
+        /// Asks the extension for the element that has the focus in the tab, for a key event.
+        /// </summary>
+        public ChromeEventDetails RequestActiveChromeEventDetails(IntPtr domHwnd, string eventString)
+        {
+            return RequestEventDetails("getActiveElement", domHwnd, new POINT(0, 0), eventString);
         }
 
         /// <summary>

@@ -1,10 +1,21 @@
+using System.Drawing;
+using Cyvovel.Model;
+using EventListener.Common;
+using mshtml;
+using NLog;
+using TelraVan.WebRecorder;
+using TelraVan.WebRecorder.Model;
+
 namespace PlatformConnector.IE
 {
     /// <summary>
-    /// Keyboard event handler for Internet Explorer pages.
+    /// Keyboard event handler for Internet Explorer pages: reads the focused element from the
+    /// page's DOM (through frames) and records it with the page, marked by the cyvovel event
+    /// attribute and with its current value.
     /// </summary>
     public class IEWebKeyboardEventHandler : IWebKeyboardEventHandler
     {
+        private static readonly Logger logger = LogManager.GetCurrentClassLogger();
         private readonly MshtmlUtils mshtmlUtils;
         private readonly SelectElementHandler selectElementHandler;
         private readonly EventHandlerHelper eventHandlerHelper;
@@ -14,6 +25,45 @@ namespace PlatformConnector.IE
             this.mshtmlUtils = mshtmlUtils;
             this.selectElementHandler = selectElementHandler;
             this.eventHandlerHelper = eventHandlerHelper;
+        }
+
+        public WebRawEvent RequestWebRawEvent(GuiThreadInfo guiThreadInfo, string keyPressed, Screenshot screenshot, string winEventIdentifier)
+        {
+            IHTMLDocument2 doc = new IEConnector().DocumentFromDOM(guiThreadInfo.DomBrowserHwnd);
+            EventObj eventObj = doc != null ? mshtmlUtils.GetActiveElement(doc) : null;
+            if (eventObj == null)
+            {
+                logger.Warn("No focused element found in IE window " + guiThreadInfo.DomBrowserHwnd + " for the key " + keyPressed);
+                return null;
+            }
+
+            IHTMLDocument2 ieDocument = eventObj.HtmlDom;
+            IHTMLElement element = eventObj.HtmlElement;
+            POINT relativeToIeHwndPoint;
+            Rectangle elementBorder = mshtmlUtils.GetElementBorderRelativeToAllScreens(element, eventObj.ElementOffset, guiThreadInfo.DomBrowserHwnd, 1, out relativeToIeHwndPoint);
+
+            WebRawEvent rawEvent = eventHandlerHelper.CreateKeyUpRawEvent(guiThreadInfo, keyPressed, screenshot, winEventIdentifier);
+            mshtmlUtils.AddCyvovelAttribute(element, EventListenerConsts.KEYUP_STR, ieDocument);
+            try
+            {
+                rawEvent.Url = ieDocument.url;
+                rawEvent.TabTitle = mshtmlUtils.GetDocumentTitle(doc);
+                rawEvent.HtmlDom = ieDocument.body.outerHTML;
+                rawEvent.HtmlDomElement = element.outerHTML;
+                rawEvent.DomElementTagName = element.tagName;
+                rawEvent.DomElementId = element.id;
+                rawEvent.DomElementName = mshtmlUtils.GetElementAttribute(element, "name");
+                rawEvent.DomElementText = element.innerText;
+                rawEvent.DomElementTitle = element.title;
+                rawEvent.DomElementType = mshtmlUtils.GetElementAttribute(element, "type");
+                rawEvent.FrameList = eventObj.FrameList;
+                rawEvent.ElementSectionRelativeToScreenshot = eventHandlerHelper.GetElementSectionRelativeToScreenshot(elementBorder, guiThreadInfo.ForegroundBrowserHwnd);
+            }
+            finally
+            {
+                mshtmlUtils.RemoveCyvovelAttribute(element);
+            }
+            return rawEvent;
         }
     }
 }

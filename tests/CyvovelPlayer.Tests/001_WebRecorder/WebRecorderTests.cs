@@ -29,9 +29,10 @@ namespace CyvovelPlayer.Tests
         }
 
         /// <summary>
-        /// Typing into the user field, then a click on Log in, then stop: the typing closes a step
-        /// together with the "Go to" of the first event, and the click (after a navigating rule)
-        /// starts the next step, led by the sleep its rule asks for; the stop closes it.
+        /// Typing into the user field (key-ups as the keyboard hook's route builds them), then a click
+        /// on Log in, then stop: the typing closes a step together with the "Go to" of the first
+        /// event, and the click (after a navigating rule) starts the next step, led by the sleep its
+        /// rule asks for; the stop closes it.
         /// </summary>
         [Fact]
         public void RawTypingAndClickGoThroughTheRecorderAndComeOutAsStepsWithTheRuleDisplayText()
@@ -132,24 +133,22 @@ namespace CyvovelPlayer.Tests
             Assert.Equal(PageUrl, recorded.RawEvent.Url);
         }
 
+        /// <summary>
+        /// The key-up raw event as the keyboard event handlers build it for the hook's key, with the
+        /// focused user field and its page.
+        /// </summary>
         internal static WebRawEvent KeyUp(string typedValue, string winEventIdentifier)
         {
-            return new WebRawEvent
-            {
-                RawEventType = EventListenerConsts.KEYUP_STR,
-                HtmlDom = Page("value=\"" + typedValue + "\" cyvovel-value=\"" + typedValue + "\" cyvovel-event=\"keyboardclick\"", ""),
-                HtmlDomElement = "<input id=\"user\" type=\"text\" cyvovel-value=\"" + typedValue + "\">",
-                DomElementTagName = "INPUT",
-                DomElementId = "user",
-                KeyPressed = typedValue.Substring(typedValue.Length - 1).ToUpperInvariant(),
-                WinEventIdentifier = winEventIdentifier,
-                Url = PageUrl,
-                TabTitle = "Login",
-                DomBrowserHwnd = "1001",
-                BrowserType = WebRecorderBrowserType.IE,
-                BrowserTypeAndVersion = "IE 11",
-                EventDateTime = DateTime.Now
-            };
+            WebRawEvent keyUp = new PlatformConnector.EventHandlerHelper().CreateKeyUpRawEvent(
+                new PlatformConnector.GuiThreadInfo { BrowserType = WebRecorderBrowserType.IE, DomBrowserHwnd = (IntPtr)1001 },
+                typedValue.Substring(typedValue.Length - 1).ToUpperInvariant(), null, winEventIdentifier);
+            keyUp.HtmlDom = Page("value=\"" + typedValue + "\" cyvovel-value=\"" + typedValue + "\" cyvovel-event=\"keyboardclick\"", "");
+            keyUp.HtmlDomElement = "<input id=\"user\" type=\"text\" cyvovel-value=\"" + typedValue + "\">";
+            keyUp.DomElementTagName = "INPUT";
+            keyUp.DomElementId = "user";
+            keyUp.Url = PageUrl;
+            keyUp.TabTitle = "Login";
+            return keyUp;
         }
 
         internal static WebRawEvent Click(string winEventIdentifier)
