@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using GalaSoft.MvvmLight.Messaging;
 using EvleVio.Localization;
 using WeltaRa.Api.Ifc;
-using WeltaRa.Api.Impl;
 using WeltaRa.Browser;
 using WeltaRa.Config;
 using WeltaRa.Data.Enums;
