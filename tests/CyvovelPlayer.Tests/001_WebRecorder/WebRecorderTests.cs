@@ -29,9 +29,10 @@ namespace CyvovelPlayer.Tests
         }
 
         /// <summary>
-        /// Typing into the user field, then a click on Log in, then stop: the "Go to" of the first
-        /// event is a step of its own, the typing closes the next one, and the click (after a
-        /// navigating rule) starts the third, led by the sleep its rule asks for; the stop closes it.
+        /// Typing into the user field (key-ups as the keyboard hook's route builds them), then a click
+        /// on Log in, then stop: the "Go to" of the first event is a step of its own, the typing closes
+        /// the next one, and the click (after a navigating rule) starts the third, led by the sleep its
+        /// rule asks for; the stop closes it.
         /// </summary>
         [Fact]
         public void RawTypingAndClickGoThroughTheRecorderAndComeOutAsStepsWithTheRuleDisplayText()
@@ -43,23 +44,7 @@ namespace CyvovelPlayer.Tests
 
             recorder.PassEventOrActionToQueue(KeyUp("a", "1"));
             recorder.PassEventOrActionToQueue(KeyUp("alice", "2"));
-            recorder.PassEventOrActionToQueue(new WebRawEvent
-            {
-                RawEventType = EventListenerConsts.LEFT_CLICK,
-                HtmlDom = Page("value=\"alice\"", "cyvovel-event=\"mouse:lbuttondown\""),
-                HtmlDomElement = "<button id=\"login\">Log in</button>",
-                DomElementTagName = "BUTTON",
-                DomElementId = "login",
-                ClickX = 40,
-                ClickY = 80,
-                WinEventIdentifier = "3",
-                Url = PageUrl,
-                TabTitle = "Login",
-                DomBrowserHwnd = "1001",
-                BrowserType = WebRecorderBrowserType.IE,
-                BrowserTypeAndVersion = "IE 11",
-                EventDateTime = DateTime.Now
-            });
+            recorder.PassEventOrActionToQueue(Click("3"));
             recorder.Stop(true, true);
 
             var builder = new MessageParametersBuilder();
@@ -149,16 +134,35 @@ namespace CyvovelPlayer.Tests
             Assert.Equal(PageUrl, recorded.RawEvent.Url);
         }
 
-        private static WebRawEvent KeyUp(string typedValue, string winEventIdentifier)
+        /// <summary>
+        /// The key-up raw event as the keyboard event handlers build it for the hook's key, with the
+        /// focused user field and its page.
+        /// </summary>
+        internal static WebRawEvent KeyUp(string typedValue, string winEventIdentifier)
+        {
+            WebRawEvent keyUp = new PlatformConnector.EventHandlerHelper().CreateKeyUpRawEvent(
+                new PlatformConnector.GuiThreadInfo { BrowserType = WebRecorderBrowserType.IE, DomBrowserHwnd = (IntPtr)1001 },
+                typedValue.Substring(typedValue.Length - 1).ToUpperInvariant(), null, winEventIdentifier);
+            keyUp.HtmlDom = Page("value=\"" + typedValue + "\" cyvovel-value=\"" + typedValue + "\" cyvovel-event=\"keyboardclick\"", "");
+            keyUp.HtmlDomElement = "<input id=\"user\" type=\"text\" cyvovel-value=\"" + typedValue + "\">";
+            keyUp.DomElementTagName = "INPUT";
+            keyUp.DomElementId = "user";
+            keyUp.Url = PageUrl;
+            keyUp.TabTitle = "Login";
+            return keyUp;
+        }
+
+        internal static WebRawEvent Click(string winEventIdentifier)
         {
             return new WebRawEvent
             {
-                RawEventType = EventListenerConsts.KEYUP_STR,
-                HtmlDom = Page("value=\"" + typedValue + "\" cyvovel-value=\"" + typedValue + "\" cyvovel-event=\"keyboardclick\"", ""),
-                HtmlDomElement = "<input id=\"user\" type=\"text\" cyvovel-value=\"" + typedValue + "\">",
-                DomElementTagName = "INPUT",
-                DomElementId = "user",
-                KeyPressed = typedValue.Substring(typedValue.Length - 1).ToUpperInvariant(),
+                RawEventType = EventListenerConsts.LEFT_CLICK,
+                HtmlDom = Page("value=\"alice\"", "cyvovel-event=\"mouse:lbuttondown\""),
+                HtmlDomElement = "<button id=\"login\">Log in</button>",
+                DomElementTagName = "BUTTON",
+                DomElementId = "login",
+                ClickX = 40,
+                ClickY = 80,
                 WinEventIdentifier = winEventIdentifier,
                 Url = PageUrl,
                 TabTitle = "Login",
