@@ -37,32 +37,13 @@ namespace PlatformConnector.IE
                 return null;
             }
 
-            IHTMLDocument2 ieDocument = eventObj.HtmlDom;
             IHTMLElement element = eventObj.HtmlElement;
             POINT relativeToIeHwndPoint;
             Rectangle elementBorder = mshtmlUtils.GetElementBorderRelativeToAllScreens(element, eventObj.ElementOffset, guiThreadInfo.DomBrowserHwnd, 1, out relativeToIeHwndPoint);
 
             WebRawEvent rawEvent = eventHandlerHelper.CreateKeyUpRawEvent(guiThreadInfo, keyPressed, screenshot, winEventIdentifier);
-            mshtmlUtils.AddCyvovelAttribute(element, EventListenerConsts.KEYUP_STR, ieDocument);
-            try
-            {
-                rawEvent.Url = ieDocument.url;
-                rawEvent.TabTitle = mshtmlUtils.GetDocumentTitle(doc);
-                rawEvent.HtmlDom = ieDocument.body.outerHTML;
-                rawEvent.HtmlDomElement = element.outerHTML;
-                rawEvent.DomElementTagName = element.tagName;
-                rawEvent.DomElementId = element.id;
-                rawEvent.DomElementName = mshtmlUtils.GetElementAttribute(element, "name");
-                rawEvent.DomElementText = element.innerText;
-                rawEvent.DomElementTitle = element.title;
-                rawEvent.DomElementType = mshtmlUtils.GetElementAttribute(element, "type");
-                rawEvent.FrameList = eventObj.FrameList;
-                rawEvent.ElementSectionRelativeToScreenshot = eventHandlerHelper.GetElementSectionRelativeToScreenshot(elementBorder, guiThreadInfo.ForegroundBrowserHwnd);
-            }
-            finally
-            {
-                mshtmlUtils.RemoveCyvovelAttribute(element);
-            }
+            rawEvent.ElementSectionRelativeToScreenshot = eventHandlerHelper.GetElementSectionRelativeToScreenshot(elementBorder, guiThreadInfo.ForegroundBrowserHwnd);
+            mshtmlUtils.FillRawEventFromElement(rawEvent, doc, eventObj, EventListenerConsts.KEYUP_STR);
             return rawEvent;
         }
     }

@@ -39,33 +39,14 @@ namespace PlatformConnector.IE
 
             POINT relativePoint = eventHandlerHelper.GetPointRelativeToWindow(ieHwnd, winMouseDownEventParams.AbsolutePoint);
             EventObj eventObj = mshtmlUtils.GetElementFromPoint(doc, relativePoint);
-            IHTMLDocument2 ieDocument = eventObj.HtmlDom;
             IHTMLElement element = eventObj.HtmlElement;
             POINT relativeToIeHwndPoint;
             Rectangle elementBorder = mshtmlUtils.GetElementBorderRelativeToAllScreens(element, eventObj.ElementOffset, ieHwnd, 1, out relativeToIeHwndPoint);
             IntPtr foregroundHwnd = winMouseDownEventParams.GuiThreadInfo.ForegroundBrowserHwnd;
 
             WebRawEvent rawEvent = eventHandlerHelper.CreateMouseRawEvent(winMouseDownEventParams, WebRecorderBrowserType.IE);
-            mshtmlUtils.AddCyvovelAttribute(element, winMouseDownEventParams.EventString, ieDocument);
-            try
-            {
-                rawEvent.Url = ieDocument.url;
-                rawEvent.TabTitle = mshtmlUtils.GetDocumentTitle(doc);
-                rawEvent.HtmlDom = ieDocument.body.outerHTML;
-                rawEvent.HtmlDomElement = element.outerHTML;
-                rawEvent.DomElementTagName = element.tagName;
-                rawEvent.DomElementId = element.id;
-                rawEvent.DomElementName = mshtmlUtils.GetElementAttribute(element, "name");
-                rawEvent.DomElementText = element.innerText;
-                rawEvent.DomElementTitle = element.title;
-                rawEvent.DomElementType = mshtmlUtils.GetElementAttribute(element, "type");
-                rawEvent.FrameList = eventObj.FrameList;
-                rawEvent.ElementSectionRelativeToScreenshot = eventHandlerHelper.GetElementSectionRelativeToScreenshot(elementBorder, foregroundHwnd);
-            }
-            finally
-            {
-                mshtmlUtils.RemoveCyvovelAttribute(element);
-            }
+            rawEvent.ElementSectionRelativeToScreenshot = eventHandlerHelper.GetElementSectionRelativeToScreenshot(elementBorder, foregroundHwnd);
+            mshtmlUtils.FillRawEventFromElement(rawEvent, doc, eventObj, winMouseDownEventParams.EventString);
 
             Point clickRelativeToScreenshot = eventHandlerHelper.GetElementSectionRelativeToScreenshot(
                 new Rectangle(winMouseDownEventParams.AbsolutePoint.x, winMouseDownEventParams.AbsolutePoint.y, 0, 0), foregroundHwnd).Location;

@@ -6,6 +6,7 @@ using EventListener.Common;
 using mshtml;
 using NLog;
 using TelraVan.WebRecorder;
+using TelraVan.WebRecorder.Model;
 using WebRecorderUtils;
 
 namespace PlatformConnector.IE
@@ -462,6 +463,35 @@ namespace PlatformConnector.IE
             foreach (string id in removeIds)
             {
                 idsOfInputElementsWithCyvovelValue.Remove(id);
+            }
+        }
+
+        /// <summary>
+        /// Fills the raw event with the page and the element of eventObj; the element carries the
+        /// cyvovel event attribute while the page's HTML is read.
+        /// </summary>
+        public void FillRawEventFromElement(WebRawEvent rawEvent, IHTMLDocument2 doc, EventObj eventObj, string eventString)
+        {
+            IHTMLDocument2 ieDocument = eventObj.HtmlDom;
+            IHTMLElement element = eventObj.HtmlElement;
+            AddCyvovelAttribute(element, eventString, ieDocument);
+            try
+            {
+                rawEvent.Url = ieDocument.url;
+                rawEvent.TabTitle = GetDocumentTitle(doc);
+                rawEvent.HtmlDom = ieDocument.body.outerHTML;
+                rawEvent.HtmlDomElement = element.outerHTML;
+                rawEvent.DomElementTagName = element.tagName;
+                rawEvent.DomElementId = element.id;
+                rawEvent.DomElementName = GetElementAttribute(element, "name");
+                rawEvent.DomElementText = element.innerText;
+                rawEvent.DomElementTitle = element.title;
+                rawEvent.DomElementType = GetElementAttribute(element, "type");
+                rawEvent.FrameList = eventObj.FrameList;
+            }
+            finally
+            {
+                RemoveCyvovelAttribute(element);
             }
         }
 
