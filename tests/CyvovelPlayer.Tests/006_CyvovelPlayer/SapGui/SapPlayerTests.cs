@@ -8,6 +8,8 @@ using PlayerLogic.DataTypes;
 using PlayerLogic.Interfaces;
 using TelraVan;
 using TelraVan.Player;
+using TelraVan.Player.ScriptRunResult;
+using Cyvovel.Player.Record;
 using TelraVan.WebRecorder.Context;
 using WeltaRa.Data.Enums;
 using Xunit;
@@ -18,8 +20,8 @@ namespace CyvovelPlayer.Tests
     /// SAP playback as the Player joins it: the program's LightCore registry builds the script player
     /// and the SAP player (SapPlayerPlugin and the instruction players behind it), PlayRunner calls
     /// the plugin for each instruction of a script read from JSON, against the in-memory session of
-    /// SapSessionStandIn. (The plugin's PreScript, which starts ZP_RECORD with the trace file's 8.3
-    /// path, needs Windows and is not run.)
+    /// SapSessionStandIn; the save service uploads the run's results. (The plugin's PreScript, which
+    /// starts ZP_RECORD with the trace file's 8.3 path, needs Windows and is not run.)
     /// </summary>
     [Collection("SapSession")]
     public class SapPlayerTests
@@ -29,13 +31,33 @@ namespace CyvovelPlayer.Tests
         [Fact]
         public void PlaysInputTableCellOperationValidationAndSystemMessage()
         {
-            List<InstructionRunCompletedResult> results = PlayScript();
+            using (var site = new PlayerSite("u1"))
+            {
+                RecorderMgr.ClearInstance();
+                SapSessionStandIn.Resolve<IRecorderLogic>().StartRecordFromPlayer(new List<RecordingSystemType> { RecordingSystemType.SAP });
+                List<InstructionRunCompletedResult> results = PlayScript();
 
-            Assert.Equal(5, results.Count);
-            Assert.All(results, r => Assert.Equal(InstructionRunStatus.Passed, r.RunStatus));
-            Assert.Equal("OR", sap.OrderType.Text);
-            Assert.Equal("M-02", ((SAPFEWSELib.GuiTextField)sap.Items.GetAbsoluteRow(0).Item(0)).Text);
-            Assert.Equal(new[] { "SendCommand(/00)" }, sap.Session.Calls);
+                Assert.Equal(5, results.Count);
+                Assert.All(results, r => Assert.Equal(InstructionRunStatus.Passed, r.RunStatus));
+                Assert.Equal("OR", sap.OrderType.Text);
+                Assert.Equal("M-02", ((SAPFEWSELib.GuiTextField)sap.Items.GetAbsoluteRow(0).Item(0)).Text);
+                Assert.Equal(new[] { "SendCommand(/00)" }, sap.Session.Calls);
+
+                // The results go to the site with the statuses the player window gathered.
+                var preSaveData = new PreSaveData { TestRunStatus = RunStatus.PASSED, ScenarioName = "Create sales order", LastExecutionPlayLocation = PlayLocation.Empty };
+                preSaveData.PreSaveStepDataList.Add(new PreSaveStepData(RunStatus.PASSED, RunStatusReason.AUTOMATICALLY));
+                foreach (InstructionRunCompletedResult result in results)
+                {
+                    preSaveData.PreSaveInstructionDataDictionary[result.CurrentPlayLocation] = new PreSaveInstructionData(result.RunStatus, RunStatusReason.AUTOMATICALLY);
+                    preSaveData.InstructionDepthInContainerDictionary[result.CurrentPlayLocation] = 0;
+                }
+                var saveService = SapSessionStandIn.Resolve<IScriptSaveService>();
+                saveService.UploadScript(saveService.CreateFinishPlaybackRequest(preSaveData));
+
+                string upload = site.RequestOf("FinishPlaybackRequest");
+                Assert.Contains("<testResult>Passed</testResult>", upload);
+                Assert.Equal(5, upload.Split(new[] { "\"status\":" + (int)InstructionRunStatus.Passed + "," }, StringSplitOptions.None).Length - 1);
+            }
         }
 
         [Fact]
