@@ -10,6 +10,7 @@ using WeltaRa.Data.Enums;
 using WeltaRa.IoC;
 using WeltaRa.Statistics;
 using WeltaRa.WebSite;
+using WeltaRa.WebSite.RequestXml;
 using Cyvovel.Player.Defect;
 using Cyvovel.Player.Gui;
 using Cyvovel.Player.Html;
@@ -221,6 +222,17 @@ namespace Cyvovel.Player
             PlayerWebSiteFacade.GetInstance().InitLaunchBy(programArgs.LaunchBy);
             // The second argument is true here and in the chained-run path.
             PlayerWebSiteFacade.GetInstance().InitUid(programArgs.PlayerUid, true);            
+            PlayerWebSiteFacade.GetInstance().InitParams(new MyTestInitParams()
+            {
+                qcUserName = programArgs.QcUserName,
+                qcFolderPath = programArgs.QcFolderPath,
+                qcInstantTestFolderId = programArgs.QcInstantTestFolderId,
+                paramName = programArgs.ParamName,
+                paramValue = programArgs.ParamValue,
+                // An absent run id (-1) stays unset, that is zero.
+                externalApplicationRunId = Math.Max(programArgs.ExternalApplicationRunId, 0),
+                seamless = programArgs.IsSeamless
+            });
         }
 
         /// <summary>

@@ -1,7 +1,13 @@
 using Cyvovel.Player;
 using Cyvovel.Player.Infrastructure;
 using Cyvovel.Player.Utils;
+using Cyvovel.Player.WebSite;
+using Microsoft.Win32;
+using TelraVan;
+using WeltaRa.Config;
 using WeltaRa.Data.Enums;
+using WeltaRa.PlayerData;
+using WeltaRa.WebSite;
 using Xunit;
 
 namespace CyvovelPlayer.Tests
@@ -57,6 +63,36 @@ namespace CyvovelPlayer.Tests
             Assert.True(seamless.AreAllArgumentsValid);
             Assert.True(seamless.IsSeamless && seamless.LaunchMode.IsSapProject());
             Assert.Equal(4321, seamless.ExternalApplicationRunId);
+        }
+
+        /// <summary>
+        /// The initializer hands the launch line's QC user, folder and run id to the site facade,
+        /// which puts them into every recording upload.
+        /// </summary>
+        [Fact]
+        public void QcUserFolderAndRunIdOfTheLaunchLineReachTheUpload()
+        {
+            using (var site = new PlayerSite("u7"))
+            {
+                AppSettings.init(Registry.CurrentUser.CreateSubKey(@"Software\CyvovelPlayerTests"));
+                var args = Read("CyvovelPlayer.exe", "u7&&&qcbob&&&Root/Sub", WebSiteConnector.GetInstance().GetSiteUrl(), "RECORDER_INSTANT_TEST_SEAMLESS", "WIDGETQC", "4321");
+                try
+                {
+                    typeof(ApplicationInitializer).GetMethod("LoadSettingsAndProperties", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                        .Invoke(new ApplicationInitializer(null, null), new object[] { args });
+                    PlayerWebSiteFacade.GetInstance().UploadScenario(new UploadMultiRecordingRequest(), false);
+                }
+                finally
+                {
+                    PlayerAppContext.GetInstance().IsSeamless = false;
+                }
+
+                string upload = site.RequestOf("UploadMultiRecordingRequest");
+                Assert.Contains("<uid>u7</uid>", upload);
+                Assert.Contains("<qcUserName>qcbob</qcUserName>", upload);
+                Assert.Contains("<qcFolderId>Root/Sub</qcFolderId>", upload);
+                Assert.Contains("<externalApplicationRunId>4321</externalApplicationRunId>", upload);
+            }
         }
 
         [Fact]
