@@ -248,9 +248,9 @@ namespace WebRecorder.Rules
                     {
                         WebActionMessageParameter res;
                         // If the previous action has no parameter with this name, res stays null
-                        // and reading res.Value throws.
+                        // and the value is taken as null.
                         prevAction.MessageParameters.TryGetValue(labelFromPreviousAction.LabelName, out res);
-                        paramList.Add(currLabelPath.LabelName, new WebActionMessageParameter(currLabelPath.LabelName, res.Value, currLabelPath));
+                        paramList.Add(currLabelPath.LabelName, new WebActionMessageParameter(currLabelPath.LabelName, res?.Value, currLabelPath));
                         return;
                     }
                 }
