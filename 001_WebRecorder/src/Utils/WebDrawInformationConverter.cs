@@ -26,7 +26,10 @@ namespace WebRecorder.Utils
                 }
                 // The highlight box is the focused element's section mapped into screenshot
                 // coordinates, so the screenshot file must exist at its path.
-                Rectangle? sectionRectangle = rawInformation.GetFixedElementSectionRelativeToScreenshot(new Bitmap(rawInformation.Screenshot.Path));
+                Rectangle? sectionRectangle;
+                using (Bitmap screenshotBitmap = new Bitmap(rawInformation.Screenshot.Path)) {
+                    sectionRectangle = rawInformation.GetFixedElementSectionRelativeToScreenshot(screenshotBitmap);
+                }
                 if (sectionRectangle.HasValue) {
                     drawInfo.Type = DrawActionType.KeyboardHighLights;
                     // A given alternate location replaces only the box position; width and height
