@@ -1155,7 +1155,7 @@ namespace WebRecorder.WebActionGeneration
                     Evidence = systemMessages.DisplayString,
                     WebEvent = systemWebEvent,
                     NavigationFlag = false,
-                    ApplicationName = prevAction.ApplicationName,
+                    ApplicationName = (prevAction != null) ? prevAction.ApplicationName : prevWebFallbackAction.ApplicationName,
                     MessageParameters = messageParameters,
                     MessageId = systemMessages.MessageId,
                     UsedRule = RulesConst.RULE_ID_FOR_SYSTEM_MESSAGE_ACTION,
