@@ -98,6 +98,18 @@ namespace WebRecorder.WebActionGeneration
                 // int.Parse throws if the row-number label resolves to non-numeric text.
                 currentRowNum = int.Parse(currentRowValues[WebActionTableDetailsConsts.CURRENT_ROW_NUM_PARAM].Value);
             }
+            XPathNavigator currentRowNavigator = node.CreateNavigator().SelectSingleNode("ancestor-or-self::tr[1]");
+            if (currentRowNavigator != null)
+            {
+                foreach (XPathNavigator currentCellNode in currentRowNavigator.Select("td|th"))
+                {
+                    if (currentRowCellValues.Count == WebActionTableDetailsConsts.NUMBER_OF_CELLS_TO_SHOW_VALUES)
+                    {
+                        break;
+                    }
+                    currentRowCellValues.Add(GetCellValue(currentCellNode));
+                }
+            }
 
             return new WebActionTableDetails()
             {

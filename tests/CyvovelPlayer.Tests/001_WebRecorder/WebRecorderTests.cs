@@ -60,6 +60,29 @@ namespace CyvovelPlayer.Tests
         }
 
         /// <summary>
+        /// A click in a row of a table the rules file identifies: the step tells the table row by
+        /// the values of its first cells.
+        /// </summary>
+        [Fact]
+        public void ClickInATableRowCarriesTheRowValuesIntoTheStep()
+        {
+            var recorder = new WebRecorder.WebRecorder(new PlatformConnector.Chrome.ChromeEventHandlerHelper());
+            var steps = new List<WebStep>();
+            recorder.Start();
+            recorder.StepQueue.ProcessEntityEvent += step => { lock (steps) steps.Add(step); };
+            WebRawEvent click = Click("1");
+            click.HtmlDom = "<html><head><title>Login</title></head><body><table><tr><td>4711</td><td>Open</td><td>Berlin</td>"
+                + "<td><button id=\"edit\" cyvovel-event=\"mouse:lbuttondown\">Edit</button></td></tr></table></body></html>";
+            click.HtmlDomElement = "<button id=\"edit\">Edit</button>";
+            click.DomElementId = "edit";
+
+            recorder.PassEventOrActionToQueue(click);
+            recorder.Stop(true, true);
+
+            Assert.Contains(steps, step => step.TableEvidence == "In table in row number -1 (with values: 4711, Open, Berlin)");
+        }
+
+        /// <summary>
         /// A key on the text input matches the rule of the application's rules file; a click on a
         /// span, for which no file has a rule, falls back to the default left click rule.
         /// </summary>
