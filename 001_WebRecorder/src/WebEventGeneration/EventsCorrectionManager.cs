@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using NLog;
+using PlayerLogic.WebPlayer.WebSelectors;
 
 namespace WebRecorder.WebEventGeneration
 {
@@ -161,11 +162,10 @@ namespace WebRecorder.WebEventGeneration
             var htmlDocument = loadHtml(webEvent);
             var innerSearchString = String.Empty;
 
-            if (elementIdentefier.ElementId != null && elementIdentefier.ElementTag != null)
+            if (!String.IsNullOrEmpty(elementIdentefier.ElementId) && elementIdentefier.ElementTag != null)
             {
-                // The id is inserted without escaping, so an id containing a single quote gives an
-                // invalid expression.
-                innerSearchString = "//" + elementIdentefier.ElementTag + "[@id='" + elementIdentefier.ElementId + "']";
+                // The id is inserted as an XPath string literal, quoted to suit the characters it holds.
+                innerSearchString = "//" + elementIdentefier.ElementTag + "[@id=" + XPathLiteral.Of(elementIdentefier.ElementId) + "]";
 
             }
             else if (elementIdentefier.ElementXpath != null)
