@@ -79,7 +79,7 @@ namespace WebRecorder.WebEventGeneration
         {
             if (lastHwind != null && generatedEvents.Count > 0 && generatedEvents[0].RawEvent.RawEventType == EventListenerConsts.LAST_WINDOW_EVENT)
             {
-                if (generatedEvents.Count > 1 && generatedEvents[1].RawEvent.RawEventType != EventListenerConsts.STOP_EVENT)
+                if (generatedEvents.Count == 1 || generatedEvents[1].RawEvent.RawEventType != EventListenerConsts.STOP_EVENT)
                 {
                     if (generatedEvents.Count > 1 && generatedEvents[1].RawEvent.DomBrowserHwnd == lastHwind ||
                         prevMouseRawMsg != null && prevMouseRawMsg.DomBrowserHwnd == lastHwind || 
