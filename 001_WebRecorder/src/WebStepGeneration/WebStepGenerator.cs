@@ -508,13 +508,14 @@ namespace WebRecorder.WebStepGeneration
                     {
                         using (var currStream = File.Open(currentAction.RawEvent.Screenshot.Path, FileMode.Open))
                         {
-                            Bitmap prevImage = new Bitmap(prevStream);
-                            Bitmap currImage = new Bitmap(currStream);
-
-                            if (!screenshotsManager.IsSimilar(prevImage, currImage, true))
+                            using (Bitmap prevImage = new Bitmap(prevStream))
+                            using (Bitmap currImage = new Bitmap(currStream))
                             {
+                                if (!screenshotsManager.IsSimilar(prevImage, currImage, true))
+                                {
 
-                                return StepClosingReason.WebImageChanged;
+                                    return StepClosingReason.WebImageChanged;
+                                }
                             }
                         }
                     }
@@ -653,22 +654,25 @@ namespace WebRecorder.WebStepGeneration
             // present.
             if (currentAction.ScreenshotPath != null)
             {
-                var currentImage = new Bitmap(currentAction.ScreenshotPath);
-                var prevElementSectionRelativeToScreenshot = previousAction.RawEvent.GetFixedElementSectionRelativeToScreenshot(currentImage);
-                var elementInCurrentScreenshot = screenshotsManager.GetScreenshotSection(currentImage, prevElementSectionRelativeToScreenshot);
-
-                //Compare by screenshot
-                if (previousAction.ActionImage != null && elementInCurrentScreenshot != null
-                    && !screenshotsManager.IsSimilar(previousAction.ActionImage, elementInCurrentScreenshot, false))
+                using (var currentImage = new Bitmap(currentAction.ScreenshotPath))
                 {
-                    missingByImage = true;
-                }
+                    var prevElementSectionRelativeToScreenshot = previousAction.RawEvent.GetFixedElementSectionRelativeToScreenshot(currentImage);
+                    using (var elementInCurrentScreenshot = screenshotsManager.GetScreenshotSection(currentImage, prevElementSectionRelativeToScreenshot))
+                    {
+                        //Compare by screenshot
+                        if (previousAction.ActionImage != null && elementInCurrentScreenshot != null
+                            && !screenshotsManager.IsSimilar(previousAction.ActionImage, elementInCurrentScreenshot, false))
+                        {
+                            missingByImage = true;
+                        }
 
-                //Compare by text input control edges screenshot (because of a modern web app issue - instead of highlighting the web element a cursor is shown, therefore ignores by the action image comparison)
-                if (elementInCurrentScreenshot != null && IsTextInputControl(previousAction) && !missingByImage
-                    && screenshotsManager.AreTextInputControlEdgesAvailable(elementInCurrentScreenshot))
-                {
-                    missingByImage = !screenshotsManager.SimilarTextInputControlsEdges(previousAction.ActionImage, elementInCurrentScreenshot);
+                        //Compare by text input control edges screenshot (because of a modern web app issue - instead of highlighting the web element a cursor is shown, therefore ignores by the action image comparison)
+                        if (elementInCurrentScreenshot != null && IsTextInputControl(previousAction) && !missingByImage
+                            && screenshotsManager.AreTextInputControlEdgesAvailable(elementInCurrentScreenshot))
+                        {
+                            missingByImage = !screenshotsManager.SimilarTextInputControlsEdges(previousAction.ActionImage, elementInCurrentScreenshot);
+                        }
+                    }
                 }
             }
 
