@@ -1359,6 +1359,10 @@ namespace SapGuiConnector
             int visibleRowCount = gridView.VisibleRowCount;
             int firstSearchIndex = 0;
             int lastSearchIndex = firstSearchIndex + visibleRowCount - 1;
+            if (lastSearchIndex > gridView.RowCount - 1)
+            {
+                lastSearchIndex = gridView.RowCount - 1;
+            }
 
             rowIndex = SearchForwardSelectedRowInGridView(gridViewId, selectedRow, correlatedColumn, firstSearchIndex,
                 lastSearchIndex);
@@ -1367,6 +1371,10 @@ namespace SapGuiConnector
             {
                 firstSearchIndex = gridView.RowCount - 1;
                 lastSearchIndex = firstSearchIndex - visibleRowCount + 1;
+                if (lastSearchIndex < 0)
+                {
+                    lastSearchIndex = 0;
+                }
                 rowIndex = SearchBackwardSelectedRowInGridView(gridViewId, selectedRow, correlatedColumn,
                     firstSearchIndex, lastSearchIndex);
             }
@@ -2459,10 +2467,10 @@ namespace SapGuiConnector
                 logger.Info("FindTreeNode: params: " + nodeParams.ToString());
                 bool isMatched = false;
                 string nodeKey = GetNodeKeyByKeyOrPath(nodeParams, tree);
-                // The text check only applies when both a key was found and a text was recorded.
-                if (!string.IsNullOrEmpty(nodeKey) & !string.IsNullOrEmpty(nodeParams.text))
+                // The text check applies whenever a text was recorded.
+                if (!string.IsNullOrEmpty(nodeParams.text))
                 {
-                    isMatched = CheckIfNodeMatched(nodeParams, tree, nodeKey);
+                    isMatched = !string.IsNullOrEmpty(nodeKey) && CheckIfNodeMatched(nodeParams, tree, nodeKey);
                     if (!isMatched)
                     {
                         string foundNodeKey = FindTreeNodeByTreeMap(nodeParams, tree);

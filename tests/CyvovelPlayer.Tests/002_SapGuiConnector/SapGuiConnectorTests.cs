@@ -106,6 +106,10 @@ namespace CyvovelPlayer.Tests
             List<CommandParams> open = new List<CommandParams> { new CommandParams("DoubleClickNode", new List<string>()) };
             Assert.True(connector.RunTreeOperation(open, tree.Id, moved, null));
             Assert.Contains("DoubleClickNode(N2)", tree.Calls);
+            // A node whose key, path and text are all gone is not found: no command runs on an empty key.
+            TreeNodeParams gone = new TreeNodeParams { key = "GONE", text = "Order 9999" };
+            gone.path.AddRange(new[] { 9, 9 });
+            Assert.Throws<TreeNodeNotFoundException>(() => connector.RunTreeOperation(open, tree.Id, gone, null));
 
             Assert.Equal("S", connector.GetMessageType());
             Assert.Equal("Order 4711 saved", connector.GetMessageText());
