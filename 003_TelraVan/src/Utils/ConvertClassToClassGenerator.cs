@@ -32,9 +32,10 @@ namespace TelraVan.Utils
 
         public string Generate(Type sourceType, Type destinationType)
         {
-            // The top-level method is not added to methodsAddedList, so a nested property of the
-            // same source type makes it emit a second time.
+            // The top-level method is added to methodsAddedList, so a nested property of the
+            // same source type does not emit it a second time.
             string code = BuildConvertMethod(sourceType, destinationType.Name);
+            methodsAddedList.Add("Convert" + sourceType.Name);
 
             while (convertMethodQueue.Count > 0)
             {
@@ -151,12 +152,13 @@ namespace TelraVan.Utils
         public string BuildInitializeComplexProperty(string emptyClassSourceParamName, PropertyInfo sourceProperty)
         {
             Type propType = sourceProperty.PropertyType;
-            // The list method is named after the property, e.g. property Lines gives ConvertLines,
-            // so two types with a same-named list property share one method.
+            // The list method is named after the property and item type, e.g. property Lines of
+            // OrderLine gives ConvertLinesOfOrderLine, so each item type gets its own method.
             var listConvertMethodName = "Convert" + sourceProperty.Name;
             if (IsGenericList(propType))
             {
                 Type itemType = propType.GetGenericArguments().Single();
+                listConvertMethodName += "Of" + itemType.Name;
                 convertMethodQueue.Enqueue(new ConvertMethodParams()
                 {
                     IsList = true,
