@@ -112,6 +112,10 @@ namespace WeltaRa.EnvironmentConnector
                     // caused by listener stoped working
                     logger.Info("accept tcp client interupted");
                 }
+                catch (Exception e)
+                {
+                    logger.Error("failed handling request: " + e);
+                }
             }
             try
             {
