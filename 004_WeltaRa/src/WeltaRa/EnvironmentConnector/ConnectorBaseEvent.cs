@@ -20,8 +20,8 @@ namespace WeltaRa.EnvironmentConnector
         }
 
         /// <summary>
-        /// These auto-properties are separate from the eventName and eventParams fields the
-        /// constructor sets.
+        /// The constructor sets these auto-properties as well as the eventName and eventParams
+        /// fields.
         /// </summary>
         public List<string> EventParams
         {
@@ -33,6 +33,8 @@ namespace WeltaRa.EnvironmentConnector
         {
             this.eventName = eventName;
             eventParams = eventParmams;
+            EventName = eventName;
+            EventParams = eventParmams;
         }
     }
 }
