@@ -19,11 +19,14 @@ namespace WeltaRa.EnvironmentConnector
             {
                 string eventParams = "";
 
-                // A missing params element leaves eventParams null, which throws here.
-                foreach (String eventParam in connectorEvent.eventParams)
+                // A missing params element leaves eventParams null, so the loop is skipped then.
+                if (connectorEvent.eventParams != null)
                 {
-                    // Builds a string such as " a b" for params ["a", "b"], used only for logging.
-                    eventParams += " " + eventParam;
+                    foreach (String eventParam in connectorEvent.eventParams)
+                    {
+                        // Builds a string such as " a b" for params ["a", "b"], used only for logging.
+                        eventParams += " " + eventParam;
+                    }
                 }
 
                 logger.Info("event raised by oracle recorder - name: " + connectorEvent.eventName + " params:" + eventParams);
