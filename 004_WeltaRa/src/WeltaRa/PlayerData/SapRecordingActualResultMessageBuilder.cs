@@ -343,7 +343,7 @@ namespace WeltaRa.PlayerData
 			for (int i = 0; i < sapMessage.Parameters.Count; i++)
 			{
 				string curParam = sapMessage.Parameters[i];
-				if (Regex.Match(curParam, @"\d+").Success == false)
+				if (Regex.Match(curParam, @"\d+").Success == false && curParam.Length > 0)
 				{
 					return curParam;
 				}
