@@ -24,6 +24,13 @@ namespace CyvovelPlayer.Tests
                 Assert.True(CountNonWhite(marked, new Rectangle(0, 0, 400, 400)) > CountNonWhite(marked, new Rectangle(150, 150, 100, 100)));
                 Assert.Equal(Color.White.ToArgb(), marked.GetPixel(2, 2).ToArgb());
             }
+
+            // On a small screenshot no spot 125 px from the click fits: the marker is drawn at the click.
+            var smallClick = new DrawInformation { Type = DrawActionType.LEFT_CLICK, Location = new ActionLocation { X = 100, Y = 100 }, ActionIndex = 1 };
+            using (Bitmap marked = new MarkedImageGenerator(new MarkedImageConfiguration()).BuildMarkedImage(CreateWhitePng(200, 200), new List<DrawInformation> { smallClick }))
+            {
+                Assert.True(CountNonWhite(marked, new Rectangle(80, 80, 40, 40)) > 0, "nothing drawn at the click");
+            }
         }
 
         [Fact]
@@ -38,6 +45,11 @@ namespace CyvovelPlayer.Tests
                 Assert.False(string.IsNullOrEmpty(click.NoMarkedImageReason));
                 Assert.Equal(0, CountNonWhite(marked, new Rectangle(0, 0, 400, 400)));
             }
+
+            // -1 coordinates stand for an action without a location, which is marked.
+            var noLocation = new DrawInformation { Type = DrawActionType.LEFT_CLICK, Location = new ActionLocation { X = -1, Y = -1 }, ActionIndex = 1 };
+            new MarkedImageGenerator(new MarkedImageConfiguration()).BuildMarkedImage(path, new List<DrawInformation> { noLocation }).Dispose();
+            Assert.True(noLocation.MarkedImageAvailable);
         }
 
         private static string CreateWhitePng(int width, int height)

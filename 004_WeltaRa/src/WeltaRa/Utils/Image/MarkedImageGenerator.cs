@@ -159,19 +159,19 @@ namespace WeltaRa.Utils.Image
 		}
 
 		/// <summary>
-		/// Returns an empty rectangle when the area sticks out of the image on any side.
+		/// Clips the area to the image, and returns an empty rectangle when it lies wholly outside.
 		/// </summary>
 		private Rectangle GetSurroundingValidRectangle(Point upperLeft, int width, int height, Rectangle boundingRect)
 		{
-			if ((upperLeft.X < 0) ||
-				(upperLeft.Y < 0) ||
-				(upperLeft.X + width > boundingRect.Width) ||
-				(upperLeft.Y + height > boundingRect.Height))
+			if ((upperLeft.X + width <= 0) ||
+				(upperLeft.Y + height <= 0) ||
+				(upperLeft.X >= boundingRect.Width) ||
+				(upperLeft.Y >= boundingRect.Height))
 			{
 				return new Rectangle();
 			}
-			if (upperLeft.X < 0) upperLeft.X = 0;
-			if (upperLeft.Y < 0) upperLeft.Y = 0;
+			if (upperLeft.X < 0) { width += upperLeft.X; upperLeft.X = 0; }
+			if (upperLeft.Y < 0) { height += upperLeft.Y; upperLeft.Y = 0; }
 			if (upperLeft.X + width > boundingRect.Width) width = boundingRect.Width - upperLeft.X;
 			if (upperLeft.Y + height > boundingRect.Height) height = boundingRect.Height - upperLeft.Y;
 			return new Rectangle(upperLeft.X, upperLeft.Y, width, height);
@@ -181,7 +181,7 @@ namespace WeltaRa.Utils.Image
 		/// Adds one rated candidate, or nothing if the marker would leave the image. The
 		/// surrounding area is four times the marker size and centred on it. With a size of 40 it
 		/// is 160 px wide and starts 60 px (= (160-40)/2) left of and above the marker. Near edges
-		/// the surrounding rect can be empty while the marker itself is kept.
+		/// the surrounding rect is clipped to the image while the marker itself is kept.
 		/// </summary>
 		private void BuildValidPerimeterRectangle(Graphics graphics, Point actionPoint, ClockwisePosition pos, Rectangle baseImgRectangle, ref List<RatedRectangle> perimeter)
 		{
@@ -267,8 +267,11 @@ namespace WeltaRa.Utils.Image
 			// Reset so a location-less first action does not anchor on a marker from a previous
 			// image.
 			lastPositionedIndicator = new Rectangle();
-			Bitmap baseImage = new Bitmap(baseImageFilePath);
-			Bitmap img = ImageHelper.ChangeOpacity(baseImage, baseImage.Width, baseImage.Height, this.MarkedImageConfiguration.ImageTransperancy);
+			Bitmap img;
+			using (Bitmap baseImage = new Bitmap(baseImageFilePath))
+			{
+				img = ImageHelper.ChangeOpacity(baseImage, baseImage.Width, baseImage.Height, this.MarkedImageConfiguration.ImageTransperancy);
+			}
 			foreach (var drawInformation in drawInformations)
 			{
 				MarkActionRectangle(drawInformation, img);
@@ -417,8 +420,13 @@ namespace WeltaRa.Utils.Image
 			var hasLocation = (drawInformation.Location != null) && (drawInformation.Location.X != -1) && (drawInformation.Location.Y != -1);
 			Point actionLocation = CalcActionLocation(drawInformation, hasLocation);
 			List<RatedRectangle> perimeterRects = CalcPerimeterRectangels(graphics, actionLocation, baseImage);
+			// When no candidate spot fits inside the image, a spot at the action point is used.
+			if (perimeterRects.Count == 0)
+			{
+				var fallbackRect = GetActionRectangle(actionLocation, this.MarkedImageConfiguration.DrawingRectangleSize, baseImage);
+				perimeterRects.Add(new RatedRectangle(graphics, actionLocation, ClockwisePosition.TopRight, fallbackRect, fallbackRect));
+			}
 			RatePerimeterRectangles(ref perimeterRects, graphics);
-			// This throws when no candidate spot fits inside the image.
 			RatedRectangle perimeterRect = GetMaxRatedRectangle(perimeterRects);
 			this.indicatorsInUse.Add(perimeterRect.Rectangle);
 			Color fillColor = drawInformation.IsMouseAction ? Color.FromArgb(150, Color.Red) : Color.FromArgb(90, Color.Blue);
@@ -682,7 +690,7 @@ namespace WeltaRa.Utils.Image
 		/// </summary>
 		private bool IsMarkedImageAvailable(DrawInformation drawInformation, Bitmap baseImage, out string reason)
 		{
-			if (drawInformation.Location != null)
+			if ((drawInformation.Location != null) && (drawInformation.Location.X != -1) && (drawInformation.Location.Y != -1))
 			{
 				var actionLocation = new Point(drawInformation.Location.X, drawInformation.Location.Y);
 				var actionRectange = this.GetActionRectangle(actionLocation, this.MarkedImageConfiguration.DrawingRectangleSize, baseImage);
