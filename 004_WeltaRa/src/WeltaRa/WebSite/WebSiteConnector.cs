@@ -221,7 +221,8 @@ namespace WeltaRa.WebSite
         {
             _logger.Info("setting proxy configuration: address=" + proxyAddress + ", username=" + username + ", domain=" + domain);
             var proxy = CreateUserDefinedProxy(proxyAddress, username, password, domain);
-            _originalDefaultWebProxy = WebRequest.DefaultWebProxy;
+            if (!_useCustomProxy)
+                _originalDefaultWebProxy = WebRequest.DefaultWebProxy;
             WebRequest.DefaultWebProxy = proxy;
             _useCustomProxy = true;
             SaveCurrentProxySettings(proxy.Address.Host, proxy.Address.Port, username, password, domain);
