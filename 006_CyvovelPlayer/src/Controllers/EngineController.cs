@@ -156,30 +156,34 @@ public class EngineController : CyvovelControllerBase
     {
         var versions = new Dictionary<string, string>();
         var client = _httpClientWrapper.GetClient();
-        var originalTimeout = client.Timeout;
         _webProxy.SkipServerCertificateValidation = true;
-        client.Timeout = TimeSpan.FromSeconds(5);
-        foreach (var baseUrl in baseUrls)
+        try
         {
-            try
+            foreach (var baseUrl in baseUrls)
             {
-                var url = baseUrl + "/sap/public/bc/ui5_ui5/resources/sap-ui-version.json";
-                using var response = await client.GetAsync(url);
-                if (response.IsSuccessStatusCode)
+                try
                 {
-                    var content = await response.Content.ReadAsStringAsync();
-                    dynamic? jsonObj = JsonConvert.DeserializeObject(content);
-                    if (jsonObj?.version != null)
-                        versions[baseUrl] = jsonObj.version.ToString();
+                    var url = baseUrl + "/sap/public/bc/ui5_ui5/resources/sap-ui-version.json";
+                    using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(5));
+                    using var response = await client.GetAsync(url, cts.Token);
+                    if (response.IsSuccessStatusCode)
+                    {
+                        var content = await response.Content.ReadAsStringAsync();
+                        dynamic? jsonObj = JsonConvert.DeserializeObject(content);
+                        if (jsonObj?.version != null)
+                            versions[baseUrl] = jsonObj.version.ToString();
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Logger.Warn(ex, LogCyvovelContext.Engine, "Error fetching Fiori version from " + baseUrl);
                 }
             }
-            catch (Exception ex)
-            {
-                Logger.Warn(ex, LogCyvovelContext.Engine, "Error fetching Fiori version from " + baseUrl);
-            }
         }
-        client.Timeout = originalTimeout;
-        _webProxy.SkipServerCertificateValidation = false;
+        finally
+        {
+            _webProxy.SkipServerCertificateValidation = false;
+        }
         return Ok(versions);
     }
 
