@@ -364,16 +364,21 @@ namespace Cyvovel.Player.Html
                     //find the index of the first found icon
                     string statusIcon = FormattingUtils.FIELD_ERROR_ICON_HTML;
                     // Only one icon is removed per call, checked in this order: error, then
-                    // success, then failure.
+                    // filled, then not-found, then read-only.
                     int iconIndex = text.IndexOf(statusIcon, webObjectStartIndex, webObjectLength);
                     if (iconIndex < 0)
                     {
-                        statusIcon = FormattingUtils.FIELD_SUCCESS_ICON_HTML;
+                        statusIcon = FormattingUtils.FIELD_FILLED_ICON_HTML;
                         iconIndex = text.IndexOf(statusIcon, webObjectStartIndex, webObjectLength);
                     }
                     if (iconIndex < 0)
                     {
-                        statusIcon = FormattingUtils.FIELD_FAILURE_ICON_HTML;
+                        statusIcon = FormattingUtils.FIELD_NOT_FOUND_ICON_HTML;
+                        iconIndex = text.IndexOf(statusIcon, webObjectStartIndex, webObjectLength);
+                    }
+                    if (iconIndex < 0)
+                    {
+                        statusIcon = FormattingUtils.FIELD_READ_ONLY_ICON_HTML;
                         iconIndex = text.IndexOf(statusIcon, webObjectStartIndex, webObjectLength);
                     }
 
@@ -741,15 +746,14 @@ namespace Cyvovel.Player.Html
             {
                 // search <!--START ...-->.*<!--END ...-->
                 string fieldDesc = param.CorrelationFieldDesc;
-                fieldDesc = "[" + fieldDesc + "]";
+                string searchStr = "[" + fieldDesc + "]";
                 if (!String.IsNullOrEmpty(param.CorrelationOriginalValue))
                 {
-                    // The marker name must match the one updateCorrelationValueInMsg wrote. That
-                    // method adds " (orig)" only when the original text actually contained it, so
-                    // a marker written without it is not found here and remains in place.
-                    fieldDesc = fieldDesc + " (" + param.CorrelationOriginalValue + ")";
+                    // The marker name must match the one updateCorrelationValueInMsg wrote, which
+                    // is the bare description. The restored text adds " (orig)" whenever an
+                    // original value exists.
+                    searchStr = searchStr + " (" + param.CorrelationOriginalValue + ")";
                 }
-                string searchStr = fieldDesc;
                 string correlationValueStrPrefix = "<!--START " + fieldDesc + "-->";
                 string correlationValueStrSuffix = "<!--END " + fieldDesc + "-->";                
 
