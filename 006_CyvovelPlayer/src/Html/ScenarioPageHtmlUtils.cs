@@ -211,7 +211,7 @@ namespace Cyvovel.Player.Html
             int bodyStart = HtmlUtils.getBodyStart(htmlText);
             int bodyEnd = HtmlUtils.getBodyEnd(htmlText);
             String body = "";
-            if (bodyEnd > bodyStart)
+            if (bodyStart >= 0 && bodyEnd > bodyStart)
             {
                 int len = bodyEnd - bodyStart;
                 body = htmlText.Substring(bodyStart, len);
