@@ -113,8 +113,9 @@ namespace Cyvovel.Player.IoC
 
       //Web Recorder
       services.AddSingleton<RecorderLogic.RecorderLogic>();
-      services.AddSingleton<IWebRecorder, WebRecorder.WebRecorder>();
-      services.AddSingleton<IWebRecorderHandlers, WebRecorder.WebRecorder>();
+      services.AddSingleton<WebRecorder.WebRecorder>();
+      services.AddSingleton<IWebRecorder>(sp => sp.GetRequiredService<WebRecorder.WebRecorder>());
+      services.AddSingleton<IWebRecorderHandlers>(sp => sp.GetRequiredService<WebRecorder.WebRecorder>());
       services.AddSingleton<IChromeEventHandlerHelper, ChromeEventHandlerHelper>();
       services.AddSingleton<IWebMouseEventHandler, ChromeWebMouseEventHandler>();
       services.AddSingleton<ActionQueues>();
