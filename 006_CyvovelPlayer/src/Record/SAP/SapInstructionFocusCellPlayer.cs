@@ -112,6 +112,7 @@ namespace Cyvovel.Player.Record.SAP
                 catch (Exception ex)
                 {
                     logger.ErrorException("error while focus on grid view row cell: rowIndex=" + focusCells[0].Row + ", cellName=" + colName, ex);
+                    success = false;
                 }
                 finally
                 {
