@@ -97,7 +97,7 @@ namespace Cyvovel.Player.Record.SAP
             {
                 // This log uses the zero-based step index, unlike the one-based index in
                 // PlayInstruction.
-                logger.Warn(string.Format("ignoring F4-operation in step {0} instruction {1}", instructionOperation.ParentStep.Index, instructionOperation.Index));
+                logger.Warn(string.Format("ignoring F4-operation in step {0} instruction {1}", (instructionOperation.ParentStep != null) ? instructionOperation.ParentStep.Index : -1, instructionOperation.Index));
                 result = new InstructionExecutePluginResult(InstructionRunStatus.SkippedByUser, null);
             }
             return result;
