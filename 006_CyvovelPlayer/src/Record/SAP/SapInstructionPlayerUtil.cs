@@ -248,11 +248,11 @@ namespace Cyvovel.Player.Record.SAP
         }
 
         /// <summary>
-        /// This compares object references, not the format values.
+        /// This compares the format values, not object references.
         /// </summary>
         private static bool SameJapaneseFormat(UserFormatsData targetFormat, UserFormatsData srcFormat)
         {
-            return ((targetFormat.DateFormat) != null) && srcFormat.DateFormat == targetFormat.DateFormat && (targetFormat.DateFormat as SapJapaneseDateFormat) != null;
+            return ((targetFormat.DateFormat) != null) && srcFormat.DateFormat != null && object.Equals(srcFormat.DateFormat.Value, targetFormat.DateFormat.Value) && (targetFormat.DateFormat as SapJapaneseDateFormat) != null;
         }
 
         private static string FixJapaneseDateValue(string value)
