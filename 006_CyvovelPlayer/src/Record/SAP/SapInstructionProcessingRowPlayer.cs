@@ -40,11 +40,10 @@ namespace Cyvovel.Player.Record.SAP
                     string newValue = SapInstructionPlayerUtil.GetValueOfField(item, null);
 
                     // The first two checks handle one side being null. When both are null the
-                    // third check dereferences null, and the catch in ProcessList reports that as
-                    // a failure.
+                    // values are treated as matching.
                     if ((newValue == null && recordedValue != null) || 
                         (newValue != null && recordedValue == null) ||
-                        (!newValue.Trim().Equals(recordedValue.Trim())))
+                        (newValue != null && recordedValue != null && !newValue.Trim().Equals(recordedValue.Trim())))
                     {
                         fillRow = false;
                         break;
