@@ -71,13 +71,13 @@ namespace Cyvovel.Player.Record.SAP {
                         cellDescr = focusedCellColName;
                     }
                     // A null cell descriptor means no column is named for focus. An exception
-                    // leaves success true, so only an explicit false from the connector reports
-                    // failure.
+                    // or an explicit false from the connector reports failure.
                     success = sapGuiComConnectorService.FindGridViewFocusRow(gridGuiId, new List<TableRowParams>() { rowParams }, cellDescr, correlatedColumn);
                     if (!success) {
                         logger.Error("error while focus on grid view row cell: rowIndex=" + gridFocusedCells[0].Row + ", cellName=" + cellDescr);
                     }
                 } catch (Exception ex) {
+                    success = false;
                     logger.ErrorException("error while focus on grid view row cell: rowIndex=" + gridFocusedCells[0].Row + ", cellName=" + cellDescr, ex);
                 } finally {
                     logger.Info("Setting IsCaptureScreenshots to true");
