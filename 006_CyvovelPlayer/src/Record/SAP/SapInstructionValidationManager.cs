@@ -99,7 +99,7 @@ namespace Cyvovel.Player.Record.SAP
                             foreach (var fieldOverrideOptionAncestor in originalFieldOverrideOptions)
                             {
                             //there is not override logic that supports multiple ancestors for a given field , we recieve a list cause we use data structure that references all ancestors
-                                PlayerAppContext.GetInstance().Test.OverridenDescsPerStep.Add(fieldOverrideOptionAncestor, fieldOverrideOptionAncestor);
+                                PlayerAppContext.GetInstance().Test.OverridenDescsPerStep[fieldOverrideOptionAncestor] = fieldOverrideOptionAncestor;
                             }
                         }
 
