@@ -181,7 +181,7 @@ namespace Cyvovel.Player.Record.SAP
 
         /// <summary>
         /// Toggles are rebuilt from the expected screen data unless the step expects a message
-        /// screen; the context is cast without a null check, so a missing context fails here.
+        /// screen; setup is skipped when the step has no SAP step context.
         /// </summary>
         public void PreExecuteForTheFirstTimeInStepExpected(PlayableScriptBaseInstruction instruction)
         {
@@ -193,7 +193,13 @@ namespace Cyvovel.Player.Record.SAP
 
             if (!SapInstructionValidationManager.ExpectedValidateIsMessageScreen(sapStep))
             {
-                PlayableScriptScreenData latestApprovedScreenData = (sapStep.StepContext as PlayableScriptSapStepContext).ExpectedScreenData;
+                PlayableScriptSapStepContext sapStepContext = sapStep.StepContext as PlayableScriptSapStepContext;
+                if (sapStepContext == null)//this test is needed for playing a partial script 
+                {
+                    return;
+                }
+
+                PlayableScriptScreenData latestApprovedScreenData = sapStepContext.ExpectedScreenData;
 
                 SapInstructionPlayerUtil.ReconstructTogglesState(sapGuiComConnectorService, latestApprovedScreenData);
             }
