@@ -123,6 +123,10 @@ namespace Cyvovel.Player.Record.UD
             logger.Debug("RestartRecording()");
             // StopRecording(false) discards the current recording. Screenshots are not uploaded.
             StopRecording(false);
+            if (isPaused)
+            {
+                recordingStatus = RecordingStatus.NOT_RUN;
+            }
             StartRecording();
         }
 
