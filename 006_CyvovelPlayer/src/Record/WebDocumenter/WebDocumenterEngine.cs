@@ -241,7 +241,12 @@ namespace Cyvovel.Player.Record.WebDocumenter
         {
             logger.Debug("RestartRecording");
 
+            bool wasRunning = isRecorderStarted && !isPaused;
             StopRecording(false);
+            if (wasRunning)
+            {
+                isPaused = false;
+            }
             StartRecording();
         }
 
