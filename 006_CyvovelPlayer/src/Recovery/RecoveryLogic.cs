@@ -6,6 +6,7 @@ using TelraVan;
 using TelraVan.Interfaces;
 using TelraVan.Interfaces.Player;
 using CyvovelPlayer.Wpf.Events;
+using System;
 using System.Windows.Forms;
 
 namespace Cyvovel.Player.Recovery
@@ -23,12 +24,12 @@ namespace Cyvovel.Player.Recovery
             string caption = EvleVio.Localization.CyvovelStrings.ErrorWhileSavingScript;
             OpenRecoverMessageBoxEvent openRecoverDialog = new OpenRecoverMessageBoxEvent(DialogResult.None, caption, message, true, false);
 
-            // The dialog is sent through the UI dispatcher; when called off the UI thread it runs
-            // later, so the return value may still be DialogResult.None.
-            DispatcherHelper.CheckBeginInvokeOnUI(() =>
+            // The dialog is sent through the UI dispatcher and this call waits for it to complete,
+            // so the return value reflects the user's choice.
+            DispatcherHelper.UIDispatcher.Invoke(new Action(() =>
             {
                 Messenger.Default.Send(openRecoverDialog);
-            });
+            }));
             
             return openRecoverDialog.DialogResult;
         }
