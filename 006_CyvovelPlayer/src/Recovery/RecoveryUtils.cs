@@ -254,8 +254,22 @@ namespace Cyvovel.Player.Recovery
                         return res;
                     // The log and screenshots are sent only after the main request succeeded;
                     // their own failures do not change the result.
-                    RecoverLogRequest(recoveryObj.LogRequestPart);
-                    UploadScreenshots(recoveryObj);
+                    try
+                    {
+                        RecoverLogRequest(recoveryObj.LogRequestPart);
+                    }
+                    catch (Exception e)
+                    {
+                        logger.Warn("Problem recovering log from: " + recoveryObj.RecoveryFilePath + " cause: " + e.Message);
+                    }
+                    try
+                    {
+                        UploadScreenshots(recoveryObj);
+                    }
+                    catch (Exception e)
+                    {
+                        logger.Warn("Problem recovering screenshots from: " + recoveryObj.RecoveryFilePath + " cause: " + e.Message);
+                    }
                     ShowRecoveryResultPopup(recoveryObj, true);
                 }
             }
@@ -292,7 +306,7 @@ namespace Cyvovel.Player.Recovery
 
             // The ownership check is only made for a new scenario upload; finish-playback and
             // append uploads skip the server call.
-            if (recoveryObj.Type != typeof(FinishPlaybackRequest))
+            if (recoveryObj.RequestType != typeof(FinishPlaybackRequest).Name)
             {
                 if (!recoveryObj.IsAppend)
                 {

@@ -46,6 +46,8 @@ namespace CyvovelPlayer.Tests
 
                     RecoveryUtils.RecoverFailedRuns();
 
+                    // A finish-playback zip skips the scenario ownership check.
+                    Assert.Null(site.RequestOf("CheckIfScenarioExistsRequest"));
                     Assert.Contains("<uid>run-7</uid>", site.RequestOf("FinishPlaybackRequest"));
                     string log = site.RequestOf("UploadLogRequest");
                     string logText = Encoding.Default.GetString(Convert.FromBase64String(log.Split(new[] { "<logBase64>" }, StringSplitOptions.None)[1].Split('<')[0]));
