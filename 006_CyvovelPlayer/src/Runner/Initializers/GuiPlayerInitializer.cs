@@ -81,9 +81,12 @@ namespace Cyvovel.Player.Runner.Initializers
         {
             DownloadScriptDataResponse playbackData = GetPlaybackDataFromServer();
 
-            // playbackData may be null after all retries; the null checks in the next call and in
-            // InitPlayableScript do not cover the property reads that follow, which throw
-            // NullReferenceException.
+            // playbackData may be null after all retries; initialization stops with a clear error
+            // in that case.
+            if (playbackData == null)
+            {
+                throw new Record.InitializationException("Playback data could not be retrieved from the server");
+            }
             UpdatePlayerLoadingProgress(LoadingTaskType.PREPARING_THE_RUN);
 
             // Throws InitializationException when another player is running and the data does not
