@@ -94,10 +94,9 @@ namespace Cyvovel.Player.WebSite
                     logger.Info("Application UpdatedApplicationFullName: " + ad.UpdatedApplicationFullName);
                     logger.Info("Application Update location: " + ad.UpdateLocation);
                     Messenger.Default.Send<UpdateLaunchProgressBarEvent>(new UpdateLaunchProgressBarEvent("Checking for updates..."));
-                    // True only means an update exists; it becomes false again if installing it
-                    // fails.
-                    updated = ad.CheckForUpdate();
-                    if (updated)
+                    // True only means an update exists; updated is set only from the result of
+                    // installing it.
+                    if (ad.CheckForUpdate())
                     {
                         updated = performUpdate(ad);
                     }
