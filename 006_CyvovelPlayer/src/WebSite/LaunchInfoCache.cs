@@ -32,6 +32,17 @@ namespace Cyvovel.Player.WebSite
                 LaunchInfoCacheKey other = (LaunchInfoCacheKey)obj;
                 return this.mode == other.mode && this.scenarioId == other.scenarioId && this.taskId == other.taskId;
             }
+            public override int GetHashCode()
+            {
+                unchecked
+                {
+                    int hash = 17;
+                    hash = hash * 31 + mode.GetHashCode();
+                    hash = hash * 31 + taskId;
+                    hash = hash * 31 + scenarioId;
+                    return hash;
+                }
+            }
         }
 
         private class UpdateApplicationRunningCallback : IWebSiteCallback
