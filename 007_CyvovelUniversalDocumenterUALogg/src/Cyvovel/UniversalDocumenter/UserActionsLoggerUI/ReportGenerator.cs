@@ -320,9 +320,11 @@ namespace Cyvovel.UniversalDocumenter.UserActionsLoggerUI
             }
           }
         }
-        // Runs per application after that application's pairing loop. A DROP step that starts a
-        // new application is paired in that application's own pass, because the DRAG step's entry
-        // is already in the map.
+      }
+      // Runs after every application's pairing loop, so a DRAG step that ends one application is
+      // drawn with the drop location paired in the next application's pass.
+      foreach (ApplicationRecording applicationRecording in recordingSession.ApplicationsRecordings)
+      {
         foreach (Step currStep in applicationRecording.Steps)
         {
           BuildAndSaveMarkedImages(currStep);
