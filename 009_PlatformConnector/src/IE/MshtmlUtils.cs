@@ -80,9 +80,9 @@ namespace PlatformConnector.IE
             POINT activeElementOffset = new POINT(0, 0);
             var frameList = new List<string>();
             EventObj eventObj = GetElementFromPoint(doc, point, frameList, ref activeElementOffset);
-            // Unlike GetActiveElement, nothing is caught here, so a null result from the inner
-            // call makes this line throw.
-            eventObj.Url = doc.url;
+            // A null result from the inner call is returned as it is.
+            if (eventObj != null)
+                eventObj.Url = doc.url;
             return eventObj;
         }
 
@@ -173,6 +173,8 @@ namespace PlatformConnector.IE
             if (clickedFrameWindow2 != null)
             {
                 var clickedFrameDocument2 = GetFrameIHTMLDocument2(clickedFrameWindow2);
+                if (clickedFrameDocument2 == null)
+                    return new Triple<IHTMLDocument2, string, bool>(doc, frameIdentifier, false);
                 return new Triple<IHTMLDocument2, string, bool>(clickedFrameDocument2, frameIdentifier, true);
             }
 
@@ -193,7 +195,10 @@ namespace PlatformConnector.IE
             if (numberOfFrames == 1)
             {
                 var frameWindow = (IHTMLWindow2)doc.frames.item(0);
-                return new Triple<IHTMLDocument2, string, bool>(GetFrameIHTMLDocument2(frameWindow), frameIdentifier, true);
+                var singleFrameDocument = GetFrameIHTMLDocument2(frameWindow);
+                if (singleFrameDocument == null)
+                    return new Triple<IHTMLDocument2, string, bool>(doc, frameIdentifier, false);
+                return new Triple<IHTMLDocument2, string, bool>(singleFrameDocument, frameIdentifier, true);
             }
             for (int i = 0; i < numberOfFrames; i++)
             {
