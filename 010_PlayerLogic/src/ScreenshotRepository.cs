@@ -86,13 +86,15 @@ namespace PlayerLogic
                 // -1 means the request waits with no timeout.
                 request.Timeout = -1;
 
-                WebResponse response = request.GetResponse();
-                Stream responseStream = response.GetResponseStream();
-
-                // A response with no content type yields no image, without raising an error.
-                if (responseStream != null && !string.IsNullOrEmpty(response.ContentType))
+                using (WebResponse response = request.GetResponse())
                 {
-                    image = this.GetBitmapImageFromStream(responseStream);
+                    Stream responseStream = response.GetResponseStream();
+
+                    // A response with no content type yields no image, without raising an error.
+                    if (responseStream != null && !string.IsNullOrEmpty(response.ContentType))
+                    {
+                        image = this.GetBitmapImageFromStream(responseStream);
+                    }
                 }
             }
             catch (System.Exception ex)
