@@ -28,8 +28,8 @@ namespace PlayerLogic
         /// These three fields carry the last item seen across section and step boundaries. The
         /// first step of a section therefore links back to the last step of the section before it.
         /// The first Expected instruction of a step links back to that step's last Activity
-        /// instruction. Build never clears them, so a reused instance keeps its chain from the
-        /// previous call.
+        /// instruction. Build clears them at the start of each call, so a reused instance starts a
+        /// new chain.
         /// </summary>
         private PlayableScriptBaseInstruction prevInstruction;
         private PlayableScriptStep prevStep;
@@ -62,6 +62,13 @@ namespace PlayerLogic
         public void Build(PlayableScript script)
         {
             script.PluginTypes = new HashSet<PlayableScriptPluginType>();
+            prevInstruction = null;
+            prevStep = null;
+            prevSection = null;
+            if (script.Sections == null)
+            {
+                script.Sections = new List<PlayableScriptSection>();
+            }
             OrderSectionsByIndex(script);
             // Sections are first sorted by SectionIndex, then entries whose Index is 0 are
             // removed. The sort and the removal use different properties.
