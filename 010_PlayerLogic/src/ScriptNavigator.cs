@@ -78,6 +78,10 @@ namespace PlayerLogic
             ValidatePlayLocation(currentPlayLocation);
 
             PlayableScriptStep previousStep = scriptAccessor.GetStep(currentPlayLocation).PreviousStep;
+            while (previousStep != null && GetFirstExecutableInstructionFromStep(previousStep)?.ParentStep != previousStep)
+            {
+                previousStep = previousStep.PreviousStep;
+            }
             if (previousStep == null)
             {
                 return PlayLocation.Empty;
