@@ -170,9 +170,9 @@ namespace PlayerLogic
         }
 
         /// <summary>
-        /// This is async void, so the caller cannot await it. An exception thrown after the await,
-        /// including the one Play rethrows, is raised on the synchronization context instead of
-        /// returning to the caller. The caller learns that the run is over only from
+        /// This is async void, so the caller cannot await it. The exception Play rethrows is caught
+        /// here, since it is already logged and passed to OnPlayRunCompleted. The caller learns
+        /// that the run is over only from
         /// OnPlayRunCompleted.
         /// </summary>
         private async void PlayAsync(PlayLocation playLocation, PlayMode playMode)
@@ -183,10 +183,19 @@ namespace PlayerLogic
             if (!isPlaying)
             {
                 isPlaying = true;
-                await Task.Run(() => Play(playLocation, playMode));
-                // Stays true if Play throws, because the assignment after the await is never
-                // reached, and later calls are then rejected.
-                isPlaying = false;
+                try
+                {
+                    await Task.Run(() => Play(playLocation, playMode));
+                }
+                catch (ApplicationException)
+                {
+                    // Already logged by Play and reported through OnPlayRunCompleted.
+                }
+                finally
+                {
+                    // Cleared even if Play throws, so later calls are accepted.
+                    isPlaying = false;
+                }
             }
             else
             {
