@@ -386,7 +386,7 @@ namespace PlayerLogic.WebPlayer.Selenium
                 // Moves to the element first, so hover handlers fire before the click.
                 Actions builder = new Actions(WebDriver).MoveToElement(seleniumElementWrapper.SeleniumElement); ;
                 if (doubleclick)
-                    builder.DoubleClick(seleniumElementWrapper.SeleniumElement).Perform();
+                    builder.DoubleClick(seleniumElementWrapper.SeleniumElement);
                 builder.Build();
                 builder.Perform();
 
@@ -397,6 +397,10 @@ namespace PlayerLogic.WebPlayer.Selenium
                     lastInstructionHadSendKeys = true;
                         
                     ExecuteSendKeyWithSelenium(seleniumElementWrapper, sendKeys);
+                }
+                else if (doubleclick)
+                {
+                    // The double-click performed above already clicked the element.
                 }
                 else if (runByJs || // If swi is forkLifed run by ja script
                        !screenRatio.Equals(1) || // If zoom is not 100% run by js script
