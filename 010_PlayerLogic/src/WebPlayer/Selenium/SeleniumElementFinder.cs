@@ -219,11 +219,11 @@ namespace PlayerLogic.WebPlayer.Selenium
                     {
                         logger.Warn($"Failed to validate element by InstructionTextDoesntEqualSeleniumElementText, trying by attributes");
                         bool isElementValidByParams = false;
-                        if (!string.IsNullOrEmpty(instruction.DomElementTagName) && !string.IsNullOrEmpty(currentSeleniumElement.TagName) && currentSeleniumElement.TagName.ToLower() == instruction.DomElementTagName.ToLower())
+                        if (!string.IsNullOrEmpty(instruction.DomElementTagName) && !string.IsNullOrEmpty(currentSeleniumElement.TagName) && currentSeleniumElement.TagName.ToLower() == instruction.DomElementTagName.ToLower() && !string.IsNullOrEmpty(instruction.DomElementHtml))
                         {
                             HtmlDocument recordElementDoc = new HtmlDocument();
                             // The recorded markup is parsed and its first node is taken as the
-                            // recorded element. If that markup is empty, FirstChild is null.
+                            // recorded element.
                             recordElementDoc.LoadHtml(instruction.DomElementHtml.RemoveNewLines());
                             HtmlNode recordWebDomElement = recordElementDoc.DocumentNode.FirstChild;
                             HashSet<string> recordedDomAttributesDictionary = new HashSet<string>();
@@ -673,7 +673,7 @@ namespace PlayerLogic.WebPlayer.Selenium
             // On pages whose URL contains "force", the XPath is cut just before the first "svg",
             // which also drops the separator. The shortened path is written back to the
             // instruction, so later strategies use it.
-            if (xpath.Contains("svg") && instruction.NavigationUrl.Contains("force"))//if nested SVG tags are used
+            if (xpath == instruction.DomElementXpath && xpath.Contains("svg") && instruction.NavigationUrl.Contains("force"))//if nested SVG tags are used
             {
                 string updatedXpath = xpath.Substring(0, xpath.IndexOf("svg") - 1);
                 xpath = updatedXpath;
@@ -681,7 +681,7 @@ namespace PlayerLogic.WebPlayer.Selenium
             }
             // The same cut is made for "option", targeting the select that holds it. The substring
             // test also matches ids or text containing "option".
-            if (xpath.Contains("option") && instruction.NavigationUrl.Contains("force"))//can't find option element by its xpath
+            if (xpath == instruction.DomElementXpath && xpath.Contains("option") && instruction.NavigationUrl.Contains("force"))//can't find option element by its xpath
             {
                string updatedXpath = xpath.Substring(0, xpath.IndexOf("option") - 1);
                xpath = updatedXpath;
