@@ -12,6 +12,7 @@ using OpenQA.Selenium;
 using System.Text.RegularExpressions;
 using OpenQA.Selenium.Support.UI;
 using OpenQA.Selenium.Support.Extensions;
+using PlayerLogic.WebPlayer.WebSelectors;
 
 namespace PlayerLogic.WebPlayer.Selenium
 {
@@ -199,9 +200,8 @@ namespace PlayerLogic.WebPlayer.Selenium
                 if (!string.IsNullOrEmpty(instruction.DomElementText))
                 {
                     logger.Info("--- Try to find element by Tag, text and attribute");
-                    // The text is put into the XPath literal as is, so text containing a single
-                    // quote makes the expression invalid.
-                    findBy = By.XPath(string.Format("//{0}[text()='{1}'][{2}]", instruction.DomElementTagName, instruction.DomElementText, attributesByXpath));
+                    // The text is quoted as an XPath literal that suits the quotes it holds.
+                    findBy = By.XPath(string.Format("//{0}[text()={1}][{2}]", instruction.DomElementTagName, XPathLiteral.Of(instruction.DomElementText), attributesByXpath));
                 }
                 else
                 {
@@ -225,7 +225,7 @@ namespace PlayerLogic.WebPlayer.Selenium
                 if (!string.IsNullOrEmpty(instruction.DomElementText))
                 {
                     logger.Info("---Try to find element by Tag, text and class name");
-                    findBy = By.XPath(string.Format("//{0}[text()='{1}'][{2}]", instruction.DomElementTagName, instruction.DomElementText, classAttr));
+                    findBy = By.XPath(string.Format("//{0}[text()={1}][{2}]", instruction.DomElementTagName, XPathLiteral.Of(instruction.DomElementText), classAttr));
                 }
                 else
                 {
@@ -304,12 +304,12 @@ namespace PlayerLogic.WebPlayer.Selenium
         #region Special cases
         /// <summary>
         /// Rewrites the instruction in place before the list search. DomElementText becomes the
-        /// selected value unless that value is "Input", and DomElementXpath becomes a text-matched
-        /// path inside the list.
+        /// selected value unless that value is empty or "Input", and DomElementXpath becomes a
+        /// text-matched path inside the list.
         /// </summary>
         private void GetCorrectXpath(PlayableScriptWebInstruction instruction)
         {
-            if (instruction.SelectedValue != "Input")
+            if (!string.IsNullOrEmpty(instruction.SelectedValue) && instruction.SelectedValue != "Input")
             {
                 instruction.DomElementText = instruction.SelectedValue;
             }
@@ -739,15 +739,13 @@ namespace PlayerLogic.WebPlayer.Selenium
             if (instructionAttrs != null && instructionAttrs.Find(a => a.Name == "type") != null && instructionAttrs.Find(a => a.Name == "type").Value.ToLower() == "checkbox")
             {
                 // A checkbox is replaced by its parent. The last path step is dropped, and the
-                // parent's tag is taken from between the last '/' and the last '['. Example:
-                // ".../div[3]/input" becomes ".../div[3]" with tag "div". If the parent step has
-                // no index, or its index is not the last '[' in the path, endindex falls before
-                // startindex and Substring throws.
+                // parent's tag is taken from between the last '/' and the '[' after it. Example:
+                // ".../div[3]/input" becomes ".../div[3]" with tag "div". A parent step without an
+                // index yields its whole name as the tag.
                 String xpath = instruction.DomElementXpath.Substring(0, instruction.DomElementXpath.LastIndexOf('/'));
                 instruction.DomElementXpath = xpath;
                 int startindex = instruction.DomElementXpath.LastIndexOf('/') + 1;
-                int endindex = instruction.DomElementXpath.LastIndexOf('[');
-                instruction.DomElementTagName = instruction.DomElementXpath.Substring(startindex, endindex - startindex);
+                instruction.DomElementTagName = instruction.DomElementXpath.Substring(startindex).Split('[')[0];
                 // The parent's classes differ from the recorded checkbox's classes, so class
                 // validation is turned off for the rest of this instance's life.
                 skipValidateClass = true;
@@ -765,8 +763,7 @@ namespace PlayerLogic.WebPlayer.Selenium
                 String xpath = instruction.DomElementXpath.Substring(0, instruction.DomElementXpath.IndexOf("svg") - 1);
                 instruction.DomElementXpath = xpath;
                 int startindex = instruction.DomElementXpath.LastIndexOf('/') + 1;
-                int endindex = instruction.DomElementXpath.LastIndexOf('[');
-                instruction.DomElementTagName = instruction.DomElementXpath.Substring(startindex, endindex - startindex);
+                instruction.DomElementTagName = instruction.DomElementXpath.Substring(startindex).Split('[')[0];
                 skipValidateClass = true;
             }
         }
