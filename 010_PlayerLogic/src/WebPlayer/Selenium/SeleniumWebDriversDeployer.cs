@@ -7,6 +7,7 @@ using PlayerLogic.Interfaces;
 using System;
 using System.IO;
 using System.Net;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using WeltaRa.Utils;
 using ICSharpCode.SharpZipLib.Zip;
@@ -109,10 +110,10 @@ namespace PlayerLogic.WebPlayer.Selenium
             catch (Exception ex)
             {
                 Logger.ErrorException($"Error occured while trying to download or extract the selenium driver from the url: {driverZipUrl.AbsolutePath}", ex);
-                float versionFloat = Single.Parse(version);
-                if (versionFloat >= 73.0f)
+                float versionFloat;
+                if (Single.TryParse(version, NumberStyles.Float, CultureInfo.InvariantCulture, out versionFloat) && versionFloat >= 73.0f)
                 {
-                    DownloadAndExtractSeleniumDriver(folderName, driverZipFileName, $"{(versionFloat - 1.0f)}.0", driversFolder);
+                    DownloadAndExtractSeleniumDriver(folderName, driverZipFileName, $"{(versionFloat - 1.0f).ToString(CultureInfo.InvariantCulture)}.0", driversFolder);
                 }
             }      
         }
