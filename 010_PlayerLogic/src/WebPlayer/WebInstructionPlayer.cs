@@ -130,6 +130,11 @@ namespace PlayerLogic.WebPlayer
                 // is not turned into a Failed result.
                 SwitchToDefaultWebDom(webInstruction, webAutomationIntegrator);
             }
+            else if (String.IsNullOrEmpty(webInstruction.FrameList) && !String.IsNullOrEmpty(currentFrame))
+            {
+                webAutomationIntegrator.SwitchToDefaultContent();
+                currentFrame = "";
+            }
 
             try
             {
@@ -174,9 +179,10 @@ namespace PlayerLogic.WebPlayer
             IElementWrapper preFoundElement)
         {
             // Navigation returns before any frame switch or element lookup, and currentFrame is
-            // left unchanged.
+            // reset so the next framed instruction switches again.
             if (webInstruction.WebNavigation)
             {
+                currentFrame = "";
                 FormatNavigationParam(webInstruction);
                 webAutomationIntegrator.Navigate(webInstruction.NavigationUrl);
                 return new WebInstructionPlayerResult(
@@ -515,9 +521,9 @@ namespace PlayerLogic.WebPlayer
 
         private String extractCyvovelValue(String htmlElementString)
         {
-            // 14 is the length of "cyvovel-value"; when the attribute is missing, IndexOf returns
-            // -1 and the start becomes 13.
-            int startIndex = htmlElementString.IndexOf("cyvovel-value") + 14;
+            // 15 skips "cyvovel-value=" and the opening quote; when the attribute is missing, IndexOf
+            // returns -1 and the start becomes 14.
+            int startIndex = htmlElementString.IndexOf("cyvovel-value") + 15;
             // Ends one character before the next space; IndexOf giving -1 makes this -2, which
             // means the attribute is the last one before ">".
             int endIndex = (htmlElementString.IndexOf(" ", startIndex) - 1);
@@ -525,7 +531,7 @@ namespace PlayerLogic.WebPlayer
             {
                 endIndex = htmlElementString.IndexOf(">", startIndex) - 1;
             }
-            // With the -1 offsets, e.g. 'cyvovel-value="abc" x' gives '="ab'; the caller's catch
+            // With these offsets, e.g. 'cyvovel-value="abc" x' gives 'abc'; the caller's catch
             // handles an ArgumentOutOfRangeException.
             return htmlElementString.Substring(startIndex,
                 endIndex - startIndex);

@@ -37,7 +37,7 @@ namespace CyvovelPlayer.Tests
     {
         private const string Page = @"<html><head><title>Orders</title></head><body>
             <form><label>Order</label><input id='order-no' name='orderNo' type='text' value='4711'>
-            <div class='msg'>Order 4711 saved</div></form></body></html>";
+            <input id='pwd' type='password' value='s3cret'><div class='msg'>Order 4711 saved</div></form></body></html>";
 
         private readonly HttpListener server = new HttpListener();
         private readonly string userDataDir = Path.Combine(Path.GetTempPath(), "h010-chromium-" + Guid.NewGuid().ToString("N"));
@@ -90,6 +90,12 @@ namespace CyvovelPlayer.Tests
             var result = (WebInstructionPlayerResult)plugin.Execute(byId);
             Assert.Equal(InstructionRunStatus.Passed, result.Status);
             Assert.Equal("4711", result.AssignParameterValue);
+
+            // A password recorded as ****** is played with the value the recorded markup keeps for it.
+            var password = Instruction("pwd", "/html/body/form/input[2]", "input", "password", null, "<input id=\"pwd\" type=\"password\" cyvovel-value=\"s3cret\">");
+            password.Variables = new List<PlayableScriptVariable> { new PlayableScriptVariable { Name = "input", Value = "******" } };
+            Assert.Equal(InstructionRunStatus.Passed, ((WebInstructionPlayerResult)plugin.Execute(password)).Status);
+            Assert.Equal("s3cret", password.Variables[0].Value);
 
             // Validate-and-capture reads the attribute its variable names and checks it against the value captured when recording.
             var validate = new PlayableScriptWebValidateAndCaptureParameterFromElementInstruction { DomElementId = "order-no", DomElementTagName = "input", DomElementType = "text",
