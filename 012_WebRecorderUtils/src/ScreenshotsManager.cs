@@ -159,6 +159,10 @@ namespace WebRecorderUtils
                 WriteCaptureScreenshotLogError(activeScreen, winRectangle, ex);
                 return null;
             }
+            finally
+            {
+                wholeScreenBitmap?.Dispose();
+            }
         }
 
         private Screenshot CaptureAppScreenshotUsingCopyFromScreen(Screen activeScreen, IntPtr hwnd)
@@ -475,7 +479,9 @@ namespace WebRecorderUtils
                         // wait out.
                         using (var fs = File.Open(screenshot.Path, FileMode.Open))
                         {
-                            screenshot.Bitmap = new Bitmap(fs);
+                            var ms = new MemoryStream();
+                            fs.CopyTo(ms);
+                            screenshot.Bitmap = new Bitmap(ms);
                         }
                     }
                     catch (Exception ex)
