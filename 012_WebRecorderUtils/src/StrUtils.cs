@@ -19,16 +19,25 @@ namespace WebRecorderUtils
                 return domElement;
             }
 
-            // An unquoted value is cut up to the next space. If no space follows it, IndexOf
-            // returns -1, the +1 makes that 0, and the whole string is appended again.
+            // An unquoted value is cut up to the next space. If no space follows it, the value
+            // is cut up to the closing bracket, or to the end of the string.
             if (domElement.IndexOf("value=\"") < 0)
             {
-                return domElement.Substring(0, domElement.IndexOf("value=")) + domElement.Substring(domElement.IndexOf(" ",domElement.IndexOf("value=")) + 1);
+                int valueStart = domElement.IndexOf("value=");
+                int valueEnd = domElement.IndexOf(" ", valueStart);
+                if (valueEnd < 0)
+                {
+                    valueEnd = domElement.IndexOf(">", valueStart);
+                    return domElement.Substring(0, valueStart) + (valueEnd < 0 ? "" : domElement.Substring(valueEnd));
+                }
+                return domElement.Substring(0, valueStart) + domElement.Substring(valueEnd + 1);
             }
 
-            // The +7 skips past "value=\"" and the +2 skips the closing quote and one character
-            // after it. For example, "<input value=\"ab\" id=x>" gives "<input id=x>".
-            return domElement.Substring(0, domElement.IndexOf("value=")) + domElement.Substring(domElement.IndexOf("\"", domElement.IndexOf("value=") + 7) + 2);
+            // The +7 skips past "value=\"" and the cut skips the closing quote and one space
+            // after it, if any. For example, "<input value=\"ab\" id=x>" gives "<input id=x>".
+            int quoteEnd = domElement.IndexOf("\"", domElement.IndexOf("value=") + 7);
+            int cut = (quoteEnd + 1 < domElement.Length && domElement[quoteEnd + 1] == ' ') ? quoteEnd + 2 : quoteEnd + 1;
+            return domElement.Substring(0, domElement.IndexOf("value=")) + domElement.Substring(cut);
 
         }
 
