@@ -13,6 +13,7 @@ using TelraVan.WebRecorder;
 using TelraVan.WebRecorder.Model;
 using WebRecorder.Common.Context;
 using EventListener.Common;
+using PlayerLogic.WebPlayer.WebSelectors;
 namespace WebRecorder.Rules
 {
     public class MessageParametersBuilder : IMessageParametersBuilder
@@ -282,13 +283,13 @@ namespace WebRecorder.Rules
                 {
                     id = node.Id;
                 }
-                string xPath = "//label[@for='" + id + "']";
+                string xPath = "//label[@for=" + XPathLiteral.Of(id) + "]";
                 var navigator = (HtmlNodeNavigator)node.CreateNavigator();
                 label = GetValueSafelyTrimmedWithTitleFallback(navigator.SelectSingleNode(xPath));
                 if (string.IsNullOrEmpty(TrimSpecialCharacters(label)))
                 {
                     id = node.Id.Replace("input#", "");
-                    xPath = "//label[@f='" + id + "']";
+                    xPath = "//label[@f=" + XPathLiteral.Of(id) + "]";
                     label = GetValueSafelyTrimmedWithTitleFallback(navigator.SelectSingleNode(xPath));
                 }
                 if (string.IsNullOrEmpty(TrimSpecialCharacters(label)))
@@ -296,7 +297,7 @@ namespace WebRecorder.Rules
                     string ariaLabelledBy = node.GetAttributeValue("aria-labelledby", "");
                     if (ariaLabelledBy != "")
                     {
-                        xPath = "//label[@id='" + ariaLabelledBy + "']";
+                        xPath = "//label[@id=" + XPathLiteral.Of(ariaLabelledBy) + "]";
                         navigator = (HtmlNodeNavigator)node.CreateNavigator();
                         label = GetValueSafelyTrimmedWithTitleFallback(navigator.SelectSingleNode(xPath));
                     }

@@ -5,6 +5,7 @@ using TelraVan.Player.Commands;
 using System.Drawing;
 using NLog;
 using TelraVan.WebRecorder.Model;
+using PlayerLogic.WebPlayer.WebSelectors;
 
 namespace TelraVan.WebRecorder.Model
 {
@@ -240,7 +241,7 @@ namespace TelraVan.WebRecorder.Model
                 {
                     if (!string.IsNullOrEmpty(actionRelatedNode.Id))
                     {
-                        xpath = "//" + actionRelatedNode.Name + "[@id='" + actionRelatedNode.Id + "']";
+                        xpath = "//" + actionRelatedNode.Name + "[@id=" + XPathLiteral.Of(actionRelatedNode.Id) + "]";
                     }
                     else
                     {
