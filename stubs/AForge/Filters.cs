@@ -1,5 +1,5 @@
 // Stand-in for AForge.Imaging 2.2.5 (LGPL, not served by any registry): a small working
-// replacement of the filters that 012 ScreenshotsManager calls (grayscale, Otsu threshold, edges).
+// replacement of the filters that WebRecorderUtils.ScreenshotsManager calls (grayscale, Otsu threshold, edges).
 using System;
 using System.Drawing;
 

@@ -1,5 +1,5 @@
 // Stand-in for AForge.Imaging 2.2.5 (LGPL, not served by any registry): a small working
-// replacement of what 012 ScreenshotsManager calls. This file holds the pixel access the filters
+// replacement of what WebRecorderUtils.ScreenshotsManager calls. This file holds the pixel access the filters
 // below share: 8 bpp grayscale bitmaps read and written through LockBits.
 using System;
 using System.Drawing;

@@ -1,5 +1,5 @@
 // Stand-in for AForge.Imaging 2.2.5 (LGPL, not served by any registry): a small working
-// replacement of the exhaustive template matching that 012 ScreenshotsManager calls.
+// replacement of the exhaustive template matching that WebRecorderUtils.ScreenshotsManager calls.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

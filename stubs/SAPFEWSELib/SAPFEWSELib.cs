@@ -1,11 +1,11 @@
 // Stand-in for SAPFEWSELib, the SAP GUI Scripting API of SAP GUI for Windows (the COM interop of
 // sapfewse.ocx; a host program, not served by any registry). Plain classes with the types and
-// members that 002_SapGuiConnector calls: they hold the values a caller sets, so that a session tree
+// members that the SapGuiConnector calls: they hold the values a caller sets, so that a session tree
 // (application, connections, sessions, windows, controls) can be built in memory, and they record
 // the actions called on them. They have no SAP behaviour of their own. Lookups (FindById,
 // FindAllByName...) only search the children the caller added; events fire only when the caller
 // raises them (Raise... methods). The ISapControlTarget/ISapSessionTarget interfaces and the session
-// event delegates are also in 002 SapGuiConnector.cs as embedded interop copies, out of this build
+// event delegates are also in src/SapGuiConnector/SapGuiConnector.cs as embedded interop copies, out of this build
 // (#if SAPFEWSELIB_INTEROP); they are declared here so the stand-in's classes can implement them.
 using System;
 using System.Collections;
