@@ -133,7 +133,7 @@ namespace WebRecorder.WebEventGeneration
                                 }
                                 else
                                 {
-                                    logger.Info(String.Format("WinEvent Identifier {0}: Do not fix to the input's original value as it was when first touching it WR-707.", webEvent.RawEvent.WinEventIdentifier));
+                                    logger.Info(String.Format("WinEvent Identifier {0}: Do not fix to the input's original value as it was when first touching it.", webEvent.RawEvent.WinEventIdentifier));
                                 }
                             }
                         }
