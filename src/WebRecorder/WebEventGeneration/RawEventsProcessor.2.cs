@@ -404,7 +404,7 @@ namespace WebRecorder.WebEventGeneration
                 ProceedWithRawEventMessage(prevLastWindowEvent, generatedEvents, prevLastWindowEvent.Screenshot);
                 prevLastWindowEvent = null;
 
-                //Wr-410 stop event must be generated to range event, but must be ignored for the flow numbers
+                //stop event must be generated to range event, but must be ignored for the flow numbers
                 rawEvent.IsStopEventNeedToBeIgnored = true;
             }
             ProceedWithRawEventMessage(rawEvent, generatedEvents, null);

@@ -1,7 +1,7 @@
 namespace WeltaRa.Data.Enums
 {
     /// <summary>
-    /// I21314825 by launch by widget use the different enums for qc and cyvovel
+    /// by launch by widget use the different enums for qc and cyvovel
     /// </summary>
     public enum LaunchBy
     {
