@@ -41,7 +41,7 @@ namespace SapGuiConnector
                     if (singleCommand.Length >= 3)
                     {
                         String commandKey = Conversions.ToString(singleCommand.GetValue(1));
-                        if (String.Equals("sendVKey", commandKey) && Operators.ConditionalCompareObjectEqual(singleCommand.GetValue(2), 4, false))
+                        if (String.Equals("sendVKey", commandKey) && Operators.ConditionalCompareObjectEqual(singleCommand.GetValue(2), SapGuiConsts.F4_VKEY, false))
                         {// the VKey is equal to 4/F4
                             // Only the field that had focus is checked, and only a GuiCTextField
                             // counts as an F4 start.

@@ -785,7 +785,7 @@ namespace SapGuiConnector
         {
             // For type 2, columns are listed by name with titles looked up per name; empty names
             // are skipped.
-            if (tree.GetTreeType() == 2)
+            if (tree.GetTreeType() == SapGuiConsts.TREE_TYPE_COLUMN)
             {
                 SAPFEWSELib.GuiCollection colNames = (SAPFEWSELib.GuiCollection)tree.GetColumnNames();
                 SAPFEWSELib.GuiCollection colHeaders = (SAPFEWSELib.GuiCollection)tree.GetColumnHeaders();
@@ -809,7 +809,7 @@ namespace SapGuiConnector
             }
             else
             {
-                if (tree.GetTreeType() == 1)
+                if (tree.GetTreeType() == SapGuiConsts.TREE_TYPE_LIST)
                 {
                     SAPFEWSELib.GuiCollection colHeaders2 = (SAPFEWSELib.GuiCollection)tree.GetColumnHeaders();
                     SAPFEWSELib.GuiCollection colTitles2 = (SAPFEWSELib.GuiCollection)tree.GetColumnTitles();

@@ -158,8 +158,8 @@ namespace WeltaRa.PlayerData
 			{
 				return false;
 			}
-			// A heuristic type of 999 marks a known message as non-relevant.
-			return this.SapMessageToCrowdSapMessageData[crowdSapMessageIdentifier].heuristicType != 999;
+			// A heuristic type of NonRelevant marks a known message as non-relevant.
+			return this.SapMessageToCrowdSapMessageData[crowdSapMessageIdentifier].heuristicType != (int)RecordingMessagesHeuristicType.NonRelevant;
 		}
 
 		private bool IsMessageAlreadyAdded(SapMessage sapMessage)

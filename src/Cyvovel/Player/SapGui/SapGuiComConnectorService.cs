@@ -758,7 +758,7 @@ namespace Cyvovel.Player.SapGui
                 // The message window is recognised only by program SAPMSDYP together with screen
                 // 10. The program name comparison is ordinal and case-sensitive. Any failure is
                 // treated as no message window.
-                if (String.Equals("SAPMSDYP", prog) && screenNumber == 10)
+                if (String.Equals("SAPMSDYP", prog) && screenNumber == SapConsts.MESSAGE_SCREEN_NUMBER)
                 {
                     isMsgWindow = true;
                 }

@@ -89,7 +89,7 @@ namespace Cyvovel.Player.SapGui {
 			try {
 				TestStepScreenData screenData = isInActivity ? step.ActivityScreen : step.ExpectedScreen;
 				if (screenData != null && string.Equals("SAPMSDYP", screenData.ProgramName,
-						StringComparison.CurrentCultureIgnoreCase) && 10 == screenData.ScreenNumber) {
+						StringComparison.CurrentCultureIgnoreCase) && SapConsts.MESSAGE_SCREEN_NUMBER == screenData.ScreenNumber) {
 					isMessageScreen = true;
 				}
 			}

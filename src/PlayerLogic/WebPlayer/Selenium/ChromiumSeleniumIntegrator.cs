@@ -274,8 +274,8 @@ namespace PlayerLogic.WebPlayer.Selenium
         public void SetFocusToHwnd(IntPtr hwnd)
         {
             SetForegroundWindow(hwnd);
-            // 3 is SW_MAXIMIZE, not the SW_SHOW constant declared above.
-            ShowWindow(hwnd, 3);
+            // SW_MAXIMIZE, not the SW_SHOW constant declared above.
+            ShowWindow(hwnd, (int)WebRecorderUtils.ExternalImports.ShowWindowCommands.Maximize);
         }
 
         protected void FindWindowByOptionsAttribute()
