@@ -85,7 +85,7 @@ namespace Cyvovel.Player.Html
                 string updatedText = text;
 
                 // insert the field status icon to the text
-                if (status == Infra.Data.Enums.FieldFillStatus.SUCCESS)
+                if (status == FieldFillStatus.SUCCESS)
                 {
                     string statusIcon = FIELD_FILLED_ICON_HTML;
                     string actualValueHtml = addActual ? getActualValueHtml(actualValue) : null;

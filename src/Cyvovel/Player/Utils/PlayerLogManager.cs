@@ -1,5 +1,4 @@
 using Cyvovel.Player.Infrastructure;
-using Infra = WeltaRa;
 using System;
 using System.Windows.Forms;
 using System.Web;

@@ -10,7 +10,6 @@ using TelraVan.Player.Expression;
 using WeltaRa.ExpressionResolver.Cyvovel;
 using WeltaRa.Log;
 using WeltaRa.System;
-using PlaybackOptions = WeltaRa.ExpressionResolver.Cyvovel.ComparisonOptions;
 
 namespace TelraVan.Player.PlayableScript
 {
@@ -711,7 +710,7 @@ namespace TelraVan.Player.PlayableScript
         /// Defaults to equality when no operator is supplied.
         /// </summary>
         public string Operator { get; set; } = "=";
-        public PlaybackOptions Options { get; set; }
+        public ComparisonOptions Options { get; set; }
     }
 
     [Serializable]

@@ -20,7 +20,7 @@ namespace Cyvovel.Player.WebSocket.Utils
     {
 
         /// <summary>
-        /// Converts the from recording action to PanScript action  - Serializable object
+        /// Converts the from recording action to PlayableScript action  - Serializable object
         /// </summary>
         /// <param name="recordedAction">Action.</param>
         public static PlayableScriptWebInstruction Convert(RecordedAction recordedAction)
