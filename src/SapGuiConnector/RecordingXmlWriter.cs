@@ -1120,7 +1120,7 @@ namespace SapGuiConnector
                     writer.WriteStartElement("cell");
                     writer.WriteAttributeString("rowIndex", Conversions.ToString(rowIndex));
                     writer.WriteAttributeString("colIndex", Conversions.ToString(colIndex));
-                    writer.WriteAttributeString("colName", Conversions.ToString(colName));
+                    writer.WriteAttributeString("colName", colName);
                     String cellType = grid.GetCellType(rowIndex, colName);
                     String cellState = grid.GetCellState(rowIndex, colName);
                     String changeable = Conversions.ToString(grid.GetCellChangeable(rowIndex, colName));
@@ -1151,7 +1151,7 @@ namespace SapGuiConnector
             {
                 writer.WriteStartElement("selection");
                 writer.WriteAttributeString("currentCellRow", Conversions.ToString(grid.CurrentCellRow));
-                writer.WriteAttributeString("currentCellColumn", Conversions.ToString(grid.CurrentCellColumn));
+                writer.WriteAttributeString("currentCellColumn", grid.CurrentCellColumn);
                 // The selectedRows text is written raw in its range format, unlike the expanded
                 // list used for cell writing.
                 writer.WriteAttributeString("selectionMode", grid.SelectionMode);

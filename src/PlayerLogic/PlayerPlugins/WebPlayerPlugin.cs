@@ -53,7 +53,7 @@ namespace PlayerLogic.PlayerPlugins
                 return new InstructionExecutePluginResult(InstructionRunStatus.Passed);
             }
             
-            return webPlayer.ExecuteInstructionAndHiddenInstructions((object)instruction as PlayableScriptWebInstruction);
+            return webPlayer.ExecuteInstructionAndHiddenInstructions(instruction as PlayableScriptWebInstruction);
         }
 
         public void PostScript()

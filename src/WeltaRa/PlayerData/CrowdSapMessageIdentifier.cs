@@ -78,7 +78,7 @@ namespace WeltaRa.PlayerData
         /// </summary>
         public override string ToString()
         {
-            return string.Format("{0}-{1}-{2}-{3}-{4}", Id, Number, Transaction, Program, Screen).ToString();
+            return string.Format("{0}-{1}-{2}-{3}-{4}", Id, Number, Transaction, Program, Screen);
         }
     }
 }

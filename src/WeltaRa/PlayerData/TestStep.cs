@@ -377,7 +377,7 @@ namespace WeltaRa.PlayerData
             allInputs = new List<TestComponent>();
             foreach (TestStepField field in inputs)
             {
-                allInputs.Add((TestComponent)field);
+                allInputs.Add(field);
             }
             foreach (TestGridView gridView in InputGridViews)
             {
@@ -397,7 +397,7 @@ namespace WeltaRa.PlayerData
             allOutputs = new List<TestComponent>();
             foreach (TestStepField field in outputs)
             {
-                allOutputs.Add((TestComponent)field);
+                allOutputs.Add(field);
             }
             foreach (TestGridView gridView in outputGridViews)
             {

@@ -743,7 +743,7 @@ namespace Cyvovel.Player.Controllers
             }
             else if (instructionToPlay?.GetType() == typeof(PlayableScriptWebInstruction))
             {
-                additionalLog = $"SubType: {((PlayableScriptBaseInstruction)instructionToPlay).SubType} ToolType: {((PlayableScriptBaseInstruction)instructionToPlay)?.ToolType}";
+                additionalLog = $"SubType: {instructionToPlay.SubType} ToolType: {instructionToPlay?.ToolType}";
             }
 
             Logger.Info(LogCyvovelContext.ToClient, $"Play instruction number: {instructionToPlay?.Number} Type: {instructionToPlay?.Type} {additionalLog}");

@@ -51,7 +51,7 @@ namespace Cyvovel.Player.Data
                 // The player version comes from the running application rather than from
                 // playerStats.
                 writer.WriteAttributeString("player_version",
-                    System.Windows.Forms.Application.ProductVersion.ToString());
+                    System.Windows.Forms.Application.ProductVersion);
                 writer.WriteAttributeString("dot_net_fw_version", playerStats.DotNetFwVersion ?? "");
                 writer.WriteAttributeString("windows_version", playerStats.WindowsVersion ?? "");
                 writer.WriteAttributeString("zoom_message_displayed",

@@ -308,7 +308,7 @@ namespace Cyvovel.Player.Gui
         {
             // Height grows by half plus an eighth using integer division; for example 160 becomes
             // 160 + 80 + 20 = 260.
-            int newHeight = (int)(msgForm.Height + (msgForm.Height / 2) + (msgForm.Height / 8));
+            int newHeight = msgForm.Height + (msgForm.Height / 2) + (msgForm.Height / 8);
             System.Drawing.Size size = new System.Drawing.Size(newWidth, newHeight);
             msgForm.Size = size;
         }

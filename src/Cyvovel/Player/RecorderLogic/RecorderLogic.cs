@@ -584,9 +584,7 @@ namespace Cyvovel.Player.RecorderLogic{
                 }
                 else if (LaunchModeHelper.IsAppendMode(PlayerAppContext.GetInstance().LaunchMode))
                 {
-                    // Both casts must hold here; the enclosing check has already ensured the
-                    // recording is a CyvovelLegacyRecording.
-                    int appendingScenarioId = ((IModelSpecificRecording)(CyvovelLegacyRecording)PlayerAppContext.GetInstance().ModelSpecificRecording).AppendingScenarioId;
+                    int appendingScenarioId = PlayerAppContext.GetInstance().ModelSpecificRecording.AppendingScenarioId;
                     BrowserConnector.getInstance().openCallingScenarioPage(appendingScenarioId);
                 }
             }

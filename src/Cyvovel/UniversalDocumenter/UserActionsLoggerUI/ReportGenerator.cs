@@ -369,7 +369,7 @@ namespace Cyvovel.UniversalDocumenter.UserActionsLoggerUI
     private List<DrawInformation> GetDrawInformationsAndUpdateLocations(Step step)
     {
       List<DrawInformation> drawInfos = new List<DrawInformation>();
-      foreach (AbstractAction action in ((Step)step).Actions)
+      foreach (AbstractAction action in step.Actions)
       {
         DrawInformation drawInformation;
         actionDrawInformation.TryGetValue(action, out drawInformation);
@@ -428,7 +428,7 @@ namespace Cyvovel.UniversalDocumenter.UserActionsLoggerUI
       body += "<h3 style='color:blue'>Step #" + step.StepIndex + " Process Name = " + WebUtility.HtmlEncode(appName) + @"</h3>";
       // StartStepReason is not HTML-encoded. Enum text needs no escaping.
       body += @"<h4 style='color:blue'> [Start step reason:" + step.StartStepReason + "]</h4>";
-      foreach (AbstractAction action in ((Step)step).Actions)
+      foreach (AbstractAction action in step.Actions)
       {
         String actionName = GetActionName(action);
         body += "<h3>" + WebUtility.HtmlEncode(actionName) + "</h3>";

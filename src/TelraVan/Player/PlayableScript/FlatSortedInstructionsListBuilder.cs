@@ -45,7 +45,7 @@ namespace TelraVan.Player.PlayableScript
             // Ties on InstructionIndex keep their recorded order, since OrderBy is a stable sort.
             container.InstructionsSet = container.InstructionsSet.OrderBy(x => x.InstructionIndex).ToList();
             foreach (PlayableScriptBaseInstruction subInstruction in container.InstructionsSet) {
-                allInstructionsList.Add(subInstruction as PlayableScriptBaseInstruction);
+                allInstructionsList.Add(subInstruction);
                 // Set before recursing so any nested child can already walk up to this container.
                 subInstruction.ParentContainer = container;
                 AddInstructionsInContainerByOrder(subInstruction, allInstructionsList);

@@ -35,7 +35,7 @@ namespace Cyvovel.Player.Gui.Deprecated
                 base.Text = title;
                 this.FormTitle = title;
             }
-            ((Control)this.btnRetry).Visible = addRetryBtn;
+            this.btnRetry.Visible = addRetryBtn;
             this.linkToCyvovel.Visible = showLink;
             if (!string.IsNullOrEmpty(relativePath))
             {

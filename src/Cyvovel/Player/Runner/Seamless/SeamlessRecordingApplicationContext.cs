@@ -58,7 +58,7 @@ namespace Cyvovel.Player.Runner.Seamless
 
             }
 
-            CyvovelLegacyRecording plRec = (CyvovelLegacyRecording)((TelraVan.PlayerAppContext)TelraVan.PlayerAppContext.GetInstance()).ModelSpecificRecording;
+            CyvovelLegacyRecording plRec = (CyvovelLegacyRecording)TelraVan.PlayerAppContext.GetInstance().ModelSpecificRecording;
             plRec.ScenarioName = name.Trim();
             // With no description the scenario description falls back to "Seamless".
             plRec.ScenarioDesc = !string.IsNullOrEmpty(description) ? description.Trim() : "Seamless";

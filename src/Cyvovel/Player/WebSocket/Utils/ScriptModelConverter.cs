@@ -51,7 +51,7 @@ namespace Cyvovel.Player.WebSocket.Utils
                 // This runs after the rule check in CalculateSelectedValue, which reads
                 // webAction.Rule without a null test. Like the ConfirmPageLoadByJs line below, it
                 // therefore expects Rule to be set on every web action.
-                action.SelectedValue = CalculateSelectedValue(recordedAction, (TelraVan.WebRecorder.Model.WebAction)webAction);
+                action.SelectedValue = CalculateSelectedValue(recordedAction, webAction);
                 action.RuleId = webAction.UsedRule;
                 action.WebFallback = webAction.IsWebFallback;
                 action.RuleFileName = webAction.RuleFileName;
