@@ -3627,8 +3627,7 @@ namespace SapGuiConnector
             // screen coordinates.
             left = checked(gridView.ScreenLeft + left);
             top = checked(gridView.ScreenTop + top);
-            var pd = new ControlCoordinates(width, height, left, top) { IsHidden = isHiddenCell };
-            return pd;
+            return new ControlCoordinates(width, height, left, top) { IsHidden = isHiddenCell };
         }
 
         /**

@@ -56,8 +56,7 @@ namespace SapGuiConnector
         {
             // The marker between name and type keeps "ab"+1 and "a"+"b1" on distinct keys, e.g.
             // "OK***_TYPE_***31".
-            String key = name + "***_TYPE_***" + type;
-            return key;
+            return name + "***_TYPE_***" + type;
         }
 
         /// <summary>

@@ -60,8 +60,7 @@ namespace WebRecorderUtils
                 {
                     try
                     {
-                        StackTrace t = new StackTrace();
-                        logger.Warn("Entity enqueue was ignored. entity is null, call stack: " + t.ToString());
+                        logger.Warn("Entity enqueue was ignored. entity is null, call stack: " + new StackTrace().ToString());
                         return;
                     }catch (Exception)
                     {

@@ -123,7 +123,6 @@ namespace WebRecorderUtils
         /// </summary>
         private static Rectangle GetElementSectionRelativeToWindowRectangle(Rectangle elementBorderRelativeToAllScreens, Rectangle? winRectangle, Screen activeScreen, bool shouldCutAppScreenshot)
         {
-            Rectangle resultRect;
             // GetWindowRectangle never returns null, so the else branch cannot be reached from
             // GetElementSectionRelativeToScreenshot.
             if (winRectangle != null)
@@ -145,11 +144,9 @@ namespace WebRecorderUtils
             }
             else //insane case: window that does not exists, return an empty rectangle
             {
-                resultRect = new Rectangle();
-                return resultRect;
+                return new Rectangle();
             }
-            resultRect = elementBorderRelativeToAllScreens;
-            return resultRect;
+            return elementBorderRelativeToAllScreens;
         }
 
         /// <summary>

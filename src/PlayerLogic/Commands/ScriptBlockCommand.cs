@@ -53,8 +53,7 @@ namespace PlayerLogic.Commands
 
         private string fixCyvovelVarsNaming(string jsScript)
         {
-            string result = jsScript.Replace(CYVOVEL_VARS_PREFIX_FROM_USER, CYVOVEL_VARS_PREFIX_LEGAL);
-            return result;
+            return jsScript.Replace(CYVOVEL_VARS_PREFIX_FROM_USER, CYVOVEL_VARS_PREFIX_LEGAL);
         }
 
         private void storePlayParamsInJSCode(ScriptBlockCommandParams runScriptCommandParams, WeltaRa.Interfaces.IScriptEngine engine)

@@ -147,8 +147,7 @@ namespace PlayerLogic.WebPlayer
         private void LogExecutionEnding(PlayableScriptBaseInstruction instruction, WebInstructionPlayerResult executionResult, Stopwatch watch)
         {
             watch.Stop();
-            long newTime = watch.ElapsedMilliseconds;
-            logger.Info("Total time elapsed to execute element: " + newTime.ToString() + " MilliSeconds");
+            logger.Info("Total time elapsed to execute element: " + watch.ElapsedMilliseconds.ToString() + " MilliSeconds");
             logger.Info(string.Format("Finished executing {0} instruction. Instruction index: {1}, got status: {2}",
                     instruction.IsHidden ? "hidden" : "not hidden",
                     instruction.InstructionIndex,

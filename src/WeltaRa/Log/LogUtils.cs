@@ -86,14 +86,13 @@ namespace WeltaRa.Log
 		/// </summary>
 		public static WhenNotEqualFilter createThreadIgnoreFilter(string threadName)
 		{
-			WhenNotEqualFilter filter = new WhenNotEqualFilter
+			return new WhenNotEqualFilter
                 {
                     Layout = "${threadname}",
                     Action = FilterResult.Ignore,
                     IgnoreCase = false,
                     CompareTo = threadName
                 };
-		    return filter;
 		}
 
         /// <summary>

@@ -441,8 +441,7 @@ namespace WeltaRa.PlayerData
         public void initStats()
         {
             stats = new TestStepStatistics();
-            int numOfFields = AllInputs.Count + ListProcessingRows.Count;
-            stats.NumOfFields = numOfFields;
+            stats.NumOfFields = AllInputs.Count + ListProcessingRows.Count;
         }
 
         public void filterFields()

@@ -132,8 +132,7 @@ namespace PlayerLogic.WebPlayer.Selenium
                     {
                         SeleniumIntegrator seleniumIntegrator = webAutomationIntegrator as SeleniumIntegrator;
                         SeleniumElementWrapper seleniumeElementWrapper = new SeleniumElementWrapper(seleniumElement);
-                        bool blinkElemnt = true;
-                        seleniumIntegrator.HighlightElement(seleniumeElementWrapper, blinkElemnt);
+                        seleniumIntegrator.HighlightElement(seleniumeElementWrapper, true);
                         if (firstFoundedSeleniumElement == null)
                             firstFoundedSeleniumElement = seleniumElement;
 
@@ -638,26 +637,23 @@ namespace PlayerLogic.WebPlayer.Selenium
 
         private string GetSiblingXpath(string parent ,string searchTextElement, PlayableScriptWebInstruction instruction)
         {
-            string lastParent = parent;
             // The XPath is cut after the last occurrence of the parent text. If it is absent,
             // LastIndexOf returns -1 and the cut keeps a prefix as long as the parent text minus
             // one.
-            int indx = instruction.DomElementXpath.LastIndexOf(lastParent);
-            string xpathToParent = instruction.DomElementXpath.Substring(0, indx + lastParent.Length);
+            int indx = instruction.DomElementXpath.LastIndexOf(parent);
+            string xpathToParent = instruction.DomElementXpath.Substring(0, indx + parent.Length);
             char quotationMarkType = searchTextElement.IndexOf('"') > -1 ? '\'' : '"';   
             // translate lowercases only ASCII A to Z. The search text is lowercased with ToLower,
             // so non-ASCII capitals can fail to match.
-            var xpathQuery = String.Format("{0}//*[translate(string(),'ABCDEFGHIJKLMNOPQRSTUVWXYZ','abcdefghijklmnopqrstuvwxyz')={2}{1}{2}]", xpathToParent,
+            return String.Format("{0}//*[translate(string(),'ABCDEFGHIJKLMNOPQRSTUVWXYZ','abcdefghijklmnopqrstuvwxyz')={2}{1}{2}]", xpathToParent,
              searchTextElement.ToLower(), quotationMarkType);//converting the string to lowercase
-            return  xpathQuery;
         }
         private string ConcatSiblingXpath(string parentXpath, string searchTextElement, PlayableScriptWebInstruction instruction)
         {
             char quotationMarkType = searchTextElement.IndexOf('"') > -1 ? '\'' : '"';   
-            var xpathQuery = String.Format("{0}{1}//*[translate(string(),'ABCDEFGHIJKLMNOPQRSTUVWXYZ','abcdefghijklmnopqrstuvwxyz')={3}{2}{3}]",
+            return String.Format("{0}{1}//*[translate(string(),'ABCDEFGHIJKLMNOPQRSTUVWXYZ','abcdefghijklmnopqrstuvwxyz')={3}{2}{3}]",
                  instruction.DomElementXpath, parentXpath,
              searchTextElement.ToLower(), quotationMarkType);//converting the string to lowercase
-            return xpathQuery;
         }
         private IWebElement FindAndCheckElementByXPath(string xpath, string xpathSearchValue, IWebAutomationIntegrator webAutomationIntegrator,
             PlayableScriptWebInstruction instruction, bool isFindingElementByTextMethod)

@@ -352,10 +352,7 @@ namespace PlayerLogic.WebPlayer.Selenium
         {
             string text = instruction.DomElementText;
             char descriptionChar = text.IndexOf('"') > -1 ? '\'' : '"';
-            string xpath = string.Format("{0}{1}//*[translate(string(),'ABCDEFGHIJKLMNOPQRSTUVWXYZ','abcdefghijklmnopqrstuvwxyz')={3}{2}{3}]", instruction.DomElementXpath, parentXpath, text.ToLower(), descriptionChar);
-
-
-            return xpath;
+            return string.Format("{0}{1}//*[translate(string(),'ABCDEFGHIJKLMNOPQRSTUVWXYZ','abcdefghijklmnopqrstuvwxyz')={3}{2}{3}]", instruction.DomElementXpath, parentXpath, text.ToLower(), descriptionChar);
         }
 
         private string GetRadioXpath(PlayableScriptWebInstruction instruction)
@@ -445,8 +442,7 @@ namespace PlayerLogic.WebPlayer.Selenium
                 }
             }
 
-            var element2 = ValidateByAttributes(instruction, seleniumElementsWithSameTag);
-            return element2;
+            return ValidateByAttributes(instruction, seleniumElementsWithSameTag);
         }
 
         private IWebElement ValidateByAttributes(PlayableScriptWebInstruction instruction, List<IWebElement> seleniumElements)

@@ -371,8 +371,7 @@ namespace PlayerLogic.WebPlayer.Selenium
                         if (!string.IsNullOrEmpty(iframe) && iframe.Contains(";")
                             && (new string[] { "id:", "name:", "title:", "class:", "index:" }).Any(x => iframe.Contains(x)))
                         {
-                            var frameProperties = new FrameProperties();
-                            frameProperties = GetFrameProperties(iframe);
+                            var frameProperties = GetFrameProperties(iframe);
 
                             if (!string.IsNullOrEmpty(frameProperties.id))
                             {

@@ -52,8 +52,7 @@ namespace Cyvovel.Player.Record.SAP
             // runs, so it acts on the same focus as when recorded.
             HighlightsHandler.getInstance().ClearHighlights();
             SapInstructionPlayerUtil.SetFocusToFieldWithCursor(sapGuiComConnectorService, instructionOperation, instructionOperation.FieldWithCursor);
-            InstructionExecutePluginResult res = RunOperationByType(instructionOperation);
-            return res;
+            return RunOperationByType(instructionOperation);
         }
 
         private InstructionExecutePluginResult RunOperationByType(PlayableScriptSapOperationInstruction instructionOperation)
@@ -284,8 +283,7 @@ namespace Cyvovel.Player.Record.SAP
                 }
                 else if (type != null)
                 {
-                    String cmd = okCode;
-                    result = sapGuiComConnectorService.RunCommandByTechnicalName(cmd, type);
+                    result = sapGuiComConnectorService.RunCommandByTechnicalName(okCode, type);
                 }   
                 else
                 {

@@ -36,7 +36,6 @@ namespace Cyvovel.Player.Record.SAP
         /// </summary>
         public static string GetValueOfField(PlayableScriptSapInstruction instruction, PlayableScriptStepContext stepContext = null)
         {
-            string result = string.Empty;
             string dateFormatAlias = IocContainer.Container.Resolve<IVariablesStringFormatter>().FormatWithFinalValue(instruction.FieldDescriptor.Value, instruction.Variables);
             if (dateFormatAlias == null)
             {
@@ -45,9 +44,7 @@ namespace Cyvovel.Player.Record.SAP
 
             UserFormatsData source = GetRecordedUsersFormats(instruction, stepContext);
 
-            result = GetFormatSafeValue(dateFormatAlias, instruction, source, PlayerAppContext.GetInstance().CurrentUserFormats);
-
-            return result;
+            return GetFormatSafeValue(dateFormatAlias, instruction, source, PlayerAppContext.GetInstance().CurrentUserFormats);
         }
 
         /// <summary>
@@ -299,8 +296,7 @@ namespace Cyvovel.Player.Record.SAP
 
             DateTime dateResult = DateTime.MinValue;
 
-            var result = DateTime.TryParseExact(currentValue, format, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dateResult);
-            return result;
+            return DateTime.TryParseExact(currentValue, format, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dateResult);
         }
 
         private static bool isSupportedDecimalFormat(string format)
