@@ -208,14 +208,14 @@ namespace WeltaRa.Browser {
 
 
 		public void closeTaskPage(int taskId) {
-			AsyncInvocationDelegate openBrowserDelegate = new AsyncInvocationDelegate(() => {
+			AsyncInvocationDelegate closeBrowserDelegate = new AsyncInvocationDelegate(() => {
 				try {
 					this.browserHandler.closeTaskPage(taskId);
 				} catch (Exception exc) {
 					logger.ErrorException("error while close task page for taskId=" + taskId, exc);
 				}
 			});
-			openBrowserDelegate.BeginInvoke(null, null);
+			closeBrowserDelegate.BeginInvoke(null, null);
 		}
 		public string getTaskPageUrl(int taskId) {
 			return urlBuilder.BuildTaskPageUrl(taskId);
@@ -249,14 +249,14 @@ namespace WeltaRa.Browser {
 		}
 
 		public void closeCallingScenarioPage(int appendingScenarioAppId) {
-			AsyncInvocationDelegate openBrowserDelegate = new AsyncInvocationDelegate(() => {
+			AsyncInvocationDelegate closeBrowserDelegate = new AsyncInvocationDelegate(() => {
 				try {
 					this.browserHandler.closeCallingScenarioPage(appendingScenarioAppId);
 				} catch (Exception exc) {
 					logger.ErrorException("error while cloase calling scenario page for appendingScenarioAppId =" + appendingScenarioAppId, exc);
 				}
 			});
-			openBrowserDelegate.BeginInvoke(null, null);
+			closeBrowserDelegate.BeginInvoke(null, null);
 		}
 
 		public string getCallingScenarioPageUrl(int testScenarioId) {

@@ -443,11 +443,11 @@ namespace WeltaRa.Config
             }
         }
 
-        public static void SetApplicationVersion(string p)
+        public static void SetApplicationVersion(string version)
         {
-            if (p != "unknown")
+            if (version != "unknown")
             {
-                ApplicationVersion = p;
+                ApplicationVersion = version;
             }
             else
             {

@@ -446,18 +446,16 @@ namespace WeltaRa.PlayerData
 
         public void filterFields()
         {
-            // The variable names are swapped, but the log messages match the lists: the first
-            // count is for inputs and the second for outputs.
             Predicate<TestStepField> toFilter = new Predicate<TestStepField>(DataUtils.toFilterField);
-            int outputsFilteredNum = inputs.RemoveAll(toFilter);
-            if (outputsFilteredNum > 0)
-            {
-                logger.Warn(outputsFilteredNum + " inputs were filtered in step " + (index + 1));
-            }
-            int inputsFilteredNum = outputs.RemoveAll(toFilter);
+            int inputsFilteredNum = inputs.RemoveAll(toFilter);
             if (inputsFilteredNum > 0)
             {
-                logger.Warn(inputsFilteredNum + " outputs were filtered in step " + (index + 1));
+                logger.Warn(inputsFilteredNum + " inputs were filtered in step " + (index + 1));
+            }
+            int outputsFilteredNum = outputs.RemoveAll(toFilter);
+            if (outputsFilteredNum > 0)
+            {
+                logger.Warn(outputsFilteredNum + " outputs were filtered in step " + (index + 1));
             }
             // Rebuilt after filtering so that the removed fields do not stay in the cached
             // component lists.

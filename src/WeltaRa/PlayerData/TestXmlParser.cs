@@ -809,11 +809,11 @@ namespace WeltaRa.PlayerData
         private static TestTextEdit parseTextEdit(XmlNode textEditNode)
         {
             XmlElement textEditElement = (XmlElement)textEditNode;
-            TestTextEdit textEditOutput = new TestTextEdit();
+            TestTextEdit textEdit = new TestTextEdit();
             
-            parseComponent(textEditElement, textEditOutput);
-            textEditOutput.Value = readValue(textEditElement, "value");
-            return textEditOutput;
+            parseComponent(textEditElement, textEdit);
+            textEdit.Value = readValue(textEditElement, "value");
+            return textEdit;
         }
         
         private static TestStepOperation parseNormalOperation(XmlNode operationNode)
@@ -1089,8 +1089,8 @@ namespace WeltaRa.PlayerData
                 // Adds entries in document order, matching nested descendants too. An empty
                 // element adds "".
                 foreach (XmlNode listNode in nodeList) {                    
-                    String playbackWebActionString = listNode.InnerText;
-                    listToFill.Add(playbackWebActionString);
+                    String text = listNode.InnerText;
+                    listToFill.Add(text);
                 }
             }
         }

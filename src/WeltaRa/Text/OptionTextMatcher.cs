@@ -86,10 +86,10 @@ public static class OptionTextMatcher
 
         // A null value is treated as empty, and an empty value can match only an option whose
         // trimmed label is empty.
-        var slaveMatcher = WildcardMatcher.Create((selectedValue ?? string.Empty).Trim());
+        var valueMatcher = WildcardMatcher.Create((selectedValue ?? string.Empty).Trim());
 
         // 1. Exact literal match first on the full option label
-        int exactIndex = FindExactIndex(options, slaveMatcher.Pattern);
+        int exactIndex = FindExactIndex(options, valueMatcher.Pattern);
         // Comparison uses the raw pattern with escapes intact, so an option that literally reads
         // "a*b" wins over wildcard matching.
         if (exactIndex >= 0)
@@ -97,12 +97,12 @@ public static class OptionTextMatcher
             return exactIndex;
         }
 
-        if (!slaveMatcher.HasWildcard)
+        if (!valueMatcher.HasWildcard)
         {
-            string unescaped = Unescape(slaveMatcher);
+            string unescaped = Unescape(valueMatcher);
             // If unescaping changes nothing, the exact search above already failed, so it is not
             // repeated.
-            if (unescaped != slaveMatcher.Pattern)
+            if (unescaped != valueMatcher.Pattern)
             {
                 return FindExactIndex(options, unescaped);
             }
@@ -115,7 +115,7 @@ public static class OptionTextMatcher
             var candidate = options[i];
             // Options are trimmed before matching and null options are skipped; the first match in
             // list order wins.
-            if (candidate != null && slaveMatcher.IsMatch(candidate.Trim()))
+            if (candidate != null && valueMatcher.IsMatch(candidate.Trim()))
             {
                 return i;
             }

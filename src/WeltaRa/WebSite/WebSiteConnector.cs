@@ -926,12 +926,12 @@ namespace WeltaRa.WebSite
             return fullPath.StartsWith(baseFullPath, StringComparison.OrdinalIgnoreCase);
         }
 
-        private bool ShouldReload(string relativePath)
+        private bool ShouldReload(string filePath)
         {
             foreach (string extension in _nonCacheableExtensions)
 	        {
 		        // A case-sensitive suffix match with no dot required, so "style.css" matches.
-		        if (relativePath != null && relativePath.EndsWith(extension))
+		        if (filePath != null && filePath.EndsWith(extension))
 			    {
 			        return true;
 			    }

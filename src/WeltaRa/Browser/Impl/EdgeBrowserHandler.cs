@@ -40,9 +40,9 @@ namespace WeltaRa.Browser.Impl
 
                     // This fallback is reached only when starting msedge.exe throws, for example
                     // when the executable cannot be found.
-                    ApplicationActivationManager appasymanager = new ApplicationActivationManager();
+                    ApplicationActivationManager activationManager = new ApplicationActivationManager();
                     uint pid;
-                    appasymanager.ActivateApplication(
+                    activationManager.ActivateApplication(
                             OldEdgeName,
                             url,
                             ActivateOptions.None,

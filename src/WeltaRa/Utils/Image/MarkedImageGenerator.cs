@@ -348,16 +348,16 @@ namespace WeltaRa.Utils.Image
 		private RatedRectangle GetMaxRatedRectangle(List<RatedRectangle> ratedRectangles)
 		{
 			var rank = ratedRectangles[0].Rank;
-			var rr = ratedRectangles[0];
+			var bestRect = ratedRectangles[0];
 			foreach (var ratedRect in ratedRectangles)
 			{
 				if (ratedRect.Rank < rank)
 				{
-					rr = ratedRect;
+					bestRect = ratedRect;
 					rank = ratedRect.Rank;
 				}
 			}
-			return rr;
+			return bestRect;
 		}
 
 		/// <summary>
@@ -437,7 +437,7 @@ namespace WeltaRa.Utils.Image
 					baseImage.Height);
 			Rectangle actionIdRect = perimeterRect.Rectangle;
 			lastPositionedIndicator = actionIdRect;
-			var actionRward = new Rectangle();
+			var actionRect = new Rectangle();
 			if (drawInformation.Type == DrawActionType.KEY_PRESSED_ACTION || drawInformation.Type == DrawActionType.TYPE_TEXT_ACTION)
 			{
 				var isSpecialKeyAction = IsSpecialKeyAction(drawInformation);
@@ -458,7 +458,7 @@ namespace WeltaRa.Utils.Image
 
 				if (hasLocation)
 				{
-					DrawActionEclipse(graphics, actionRward, boundaryColor);
+					DrawActionEclipse(graphics, actionRect, boundaryColor);
 					var dashedPen = GetDashedLinePen(boundaryColor, 1);
 					DrawLine(dashedPen, graphics, actionLocation, perimeterRect.RectangleEndLinePoint);
 				}
@@ -480,8 +480,8 @@ namespace WeltaRa.Utils.Image
 
 				// The connector starts at the middle of the drag line, not at the drag point.
 				actionIdRect = perimeterRect.Rectangle;
-				var greyPen = this.GetSingleArrowedLinePen(Color.Black);
-				DrawLine(greyPen, graphics, location, dropLocation);
+				var arrowPen = this.GetSingleArrowedLinePen(Color.Black);
+				DrawLine(arrowPen, graphics, location, dropLocation);
 
 				var middlePoint = calcMiddlePointOfLine(dropLocation, location);
 				DrawDnDEllipse(graphics, actionIdRect, Color.White, Color.Black);
@@ -492,8 +492,8 @@ namespace WeltaRa.Utils.Image
 			}
 			else if (drawInformation.Type == DrawActionType.LEFT_CLICK)
 			{
-				actionRward = GetActionRectangle(actionLocation, this.MarkedImageConfiguration.DrawingRectangleSize / 4, baseImage);
-				DrawActionEclipse(graphics, actionRward, boundaryColor);
+				actionRect = GetActionRectangle(actionLocation, this.MarkedImageConfiguration.DrawingRectangleSize / 4, baseImage);
+				DrawActionEclipse(graphics, actionRect, boundaryColor);
 				var dashedPen = GetDashedLinePen(boundaryColor, 1);
 				DrawLine(dashedPen, graphics, actionLocation, perimeterRect.RectangleEndLinePoint);
 				DrawLeftClickEllipse(graphics, actionIdRect, fillColor, boundaryColor);
@@ -501,8 +501,8 @@ namespace WeltaRa.Utils.Image
 			}
 			else if (drawInformation.Type == DrawActionType.DOUBLE_CLICK)
 			{
-				actionRward = GetActionRectangle(actionLocation, this.MarkedImageConfiguration.DrawingRectangleSize / 4, baseImage);
-				DrawActionEclipse(graphics, actionRward, Color.FromArgb(150, boundaryColor));
+				actionRect = GetActionRectangle(actionLocation, this.MarkedImageConfiguration.DrawingRectangleSize / 4, baseImage);
+				DrawActionEclipse(graphics, actionRect, Color.FromArgb(150, boundaryColor));
 				var dashedPen = GetDashedLinePen(boundaryColor, 1);
 				DrawLine(dashedPen, graphics, actionLocation, perimeterRect.RectangleEndLinePoint);
 				DrawClickEllipse(graphics, actionIdRect, Color.FromArgb(150, Color.White), boundaryColor);
@@ -511,8 +511,8 @@ namespace WeltaRa.Utils.Image
 			}
 			else if (drawInformation.Type == DrawActionType.RIGHT_CLICK)
 			{
-				actionRward = GetActionRectangle(actionLocation, this.MarkedImageConfiguration.DrawingRectangleSize / 4, baseImage);
-				DrawActionEclipse(graphics, actionRward, boundaryColor);
+				actionRect = GetActionRectangle(actionLocation, this.MarkedImageConfiguration.DrawingRectangleSize / 4, baseImage);
+				DrawActionEclipse(graphics, actionRect, boundaryColor);
 				var dashedPen = GetDashedLinePen(boundaryColor, 1);
 				DrawLine(dashedPen, graphics, actionLocation, perimeterRect.RectangleEndLinePoint);
 				DrawRightClickArcs(graphics, actionIdRect, fillColor, boundaryColor);
@@ -531,10 +531,10 @@ namespace WeltaRa.Utils.Image
 
 				// Drag and drop ends use a full-size circle at the point itself instead of a
 				// placed marker.
-				actionRward = GetActionRectangle(actionLocation, this.MarkedImageConfiguration.DrawingRectangleSize, baseImage);
-				DrawDnDEllipse(graphics, actionRward, Color.FromArgb(200, Color.White), boundaryColor);
-				DrawActionIdText(graphics, drawInformation.ActionIndex.ToString(), actionRward);
-				DrawDndArrow(graphics, drawInformation.Location, dropLocation, boundaryColor, MouseActionTypeEnum.Drag, actionRward);
+				actionRect = GetActionRectangle(actionLocation, this.MarkedImageConfiguration.DrawingRectangleSize, baseImage);
+				DrawDnDEllipse(graphics, actionRect, Color.FromArgb(200, Color.White), boundaryColor);
+				DrawActionIdText(graphics, drawInformation.ActionIndex.ToString(), actionRect);
+				DrawDndArrow(graphics, drawInformation.Location, dropLocation, boundaryColor, MouseActionTypeEnum.Drag, actionRect);
 			}
 			else if (drawInformation.Type == DrawActionType.DROP)
 			{
@@ -545,10 +545,10 @@ namespace WeltaRa.Utils.Image
 					return;
 				}
 
-				actionRward = GetActionRectangle(actionLocation, this.MarkedImageConfiguration.DrawingRectangleSize, baseImage);
-				DrawDnDEllipse(graphics, actionRward, Color.FromArgb(200, Color.White), boundaryColor);
-				DrawActionIdText(graphics, drawInformation.ActionIndex.ToString(), actionRward);
-				DrawDndArrow(graphics, dragLocation, drawInformation.Location, boundaryColor, MouseActionTypeEnum.Drop, actionRward);
+				actionRect = GetActionRectangle(actionLocation, this.MarkedImageConfiguration.DrawingRectangleSize, baseImage);
+				DrawDnDEllipse(graphics, actionRect, Color.FromArgb(200, Color.White), boundaryColor);
+				DrawActionIdText(graphics, drawInformation.ActionIndex.ToString(), actionRect);
+				DrawDndArrow(graphics, dragLocation, drawInformation.Location, boundaryColor, MouseActionTypeEnum.Drop, actionRect);
 			}
 		}
 
@@ -572,11 +572,11 @@ namespace WeltaRa.Utils.Image
 
 			if (drawInformation.Type == DrawActionType.DRAG_AND_DROP)
 			{
-				var dragLocation = drawInformation.DropLocation;
-				if (dragLocation != null)
+				var dropLocation = drawInformation.DropLocation;
+				if (dropLocation != null)
 				{
-					var dragPoint = new Point(dragLocation.X, dragLocation.Y);
-					actionLocation = calcMiddlePointOfLine(actionLocation, dragPoint);
+					var dropPoint = new Point(dropLocation.X, dropLocation.Y);
+					actionLocation = calcMiddlePointOfLine(actionLocation, dropPoint);
 				}
 			}
 			else if (drawInformation.Type == DrawActionType.TYPE_IN_INPUT)
@@ -753,26 +753,26 @@ namespace WeltaRa.Utils.Image
 		private Pen GetSingleArrowedLinePen(Color color)
 		{
 			var customArrow = new AdjustableArrowCap(4, 4);
-			Pen bluePen = new Pen(color, 3.0f);
-			bluePen.StartCap = LineCap.RoundAnchor;
-			bluePen.CustomEndCap = customArrow;
-			return bluePen;
+			Pen pen = new Pen(color, 3.0f);
+			pen.StartCap = LineCap.RoundAnchor;
+			pen.CustomEndCap = customArrow;
+			return pen;
 		}
 
 		private Pen GetDoubleArrowedLinePen(Color color)
 		{
 			var customArrow = new AdjustableArrowCap(4, 4);
-			Pen bluePen = new Pen(color, 1f);
-			bluePen.CustomStartCap = customArrow;
-			bluePen.CustomEndCap = customArrow;
-			return bluePen;
+			Pen pen = new Pen(color, 1f);
+			pen.CustomStartCap = customArrow;
+			pen.CustomEndCap = customArrow;
+			return pen;
 		}
 
 		private Pen GetDashedLinePen(Color color, int width)
 		{
-			Pen bluePen = new Pen(color, width);
-			bluePen.DashStyle = DashStyle.Dot;
-			return bluePen;
+			Pen pen = new Pen(color, width);
+			pen.DashStyle = DashStyle.Dot;
+			return pen;
 		}
 
 		private void DrawKeyRectangleAndText(Graphics graphics, string text, Rectangle keyRectangle, global::System.Drawing.Color color)
@@ -790,28 +790,28 @@ namespace WeltaRa.Utils.Image
 			graphics.FillPie(new SolidBrush(fillColor), surroundingBigRectangle, 270, 180);
 			graphics.DrawEllipse(new Pen(bounaryColor, 1), surroundingBigRectangle);
 		}
-		private void drawTriangle(Graphics graphics, global::System.Drawing.Color color, PointF x1, PointF x2, PointF x3)
+		private void drawTriangle(Graphics graphics, global::System.Drawing.Color color, PointF p1, PointF p2, PointF p3)
 		{
-			var greenBrush = new SolidBrush(color);
-			var trianglePoints = new PointF[] { x1, x2, x3 };
-			FillMode name = FillMode.Winding;
-			graphics.FillPolygon(greenBrush, trianglePoints, name);
+			var brush = new SolidBrush(color);
+			var trianglePoints = new PointF[] { p1, p2, p3 };
+			FillMode fillMode = FillMode.Winding;
+			graphics.FillPolygon(brush, trianglePoints, fillMode);
 		}
 
 		private void drawTriangle(Graphics graphics, global::System.Drawing.Color color, PointF left, PointF right, int height, int verticalDirection)
 		{
-			var greenBrush = new SolidBrush(color);
+			var brush = new SolidBrush(color);
 			// The apex is height px from the base midpoint, above it for -1 and below it for 1.
 			var top = new PointF((left.X + right.X) / 2, left.Y + height * verticalDirection);
 			var trianglePoints = new PointF[] { left, right, top };
-			FillMode name = FillMode.Winding;
-			graphics.FillPolygon(greenBrush, trianglePoints, name);
+			FillMode fillMode = FillMode.Winding;
+			graphics.FillPolygon(brush, trianglePoints, fillMode);
 		}
 
 		private void DrawActionEclipse(Graphics graphics, Rectangle actionRectangle, Color color)
 		{
-			var greenBrush = new SolidBrush(color);
-			graphics.FillEllipse(greenBrush, actionRectangle);
+			var brush = new SolidBrush(color);
+			graphics.FillEllipse(brush, actionRectangle);
 		}
 
 		private void DrawDragAndDropArrow(Rectangle actionIdRect, Graphics graphics, Color color, Point dragLocation, Point dropLocation)
