@@ -18,6 +18,7 @@ using EventListener.Common;
 using NLog;
 using OpenQA.Selenium.Remote;
 using TelraVan.Interfaces.Player;
+using PlayerLogic.WebPlayer.WebSelectors;
 
 
 
@@ -414,7 +415,7 @@ namespace PlayerLogic.WebPlayer.Selenium
                             //for iFRAMES
                             if (!string.IsNullOrEmpty(frameProperties.id))
                             {
-                                if (CheckForCorrectFrame(WebDriver.FindElements(By.XPath(string.Format("//iframe[@id='{0}']", frameProperties.id))), webInstruction,
+                                if (CheckForCorrectFrame(WebDriver.FindElements(By.XPath(string.Format("//iframe[@id={0}]", XPathLiteral.Of(frameProperties.id)))), webInstruction,
                                         webAutomationIntegrator, elementFinder))
                                     continue;
                             }

@@ -190,12 +190,11 @@ namespace TelraVan.WebRecorder.Model
 
                     #region ElementVisible
 
-                    // The id is placed into the XPath unescaped, so an id containing a quote
-                    // breaks the query.
-                    var parentNodeIsButton = $"//{elementTagName}[@id='{elementId}']/ancestor::*[contains(@style,'display:none')]";
-                    var parentNodeIsButtonCondition2 = $"//{elementTagName}[@id='{elementId}']/ancestor::*[contains(@style,'visibility:hidden')]";
-                    var parentNodeIsButtonCondition3 = $"//{elementTagName}[@id='{elementId}']/ancestor::*[contains(@visible,'false')]";
-                    var parentNodeIsButtonCondition4 = $"//{elementTagName}[@id='{elementId}']/ancestor::*[@hidden]";
+                    // The id is placed into the XPath as a literal quoted to suit the quotes it holds.
+                    var parentNodeIsButton = $"//{elementTagName}[@id={XPathLiteral.Of(elementId)}]/ancestor::*[contains(@style,'display:none')]";
+                    var parentNodeIsButtonCondition2 = $"//{elementTagName}[@id={XPathLiteral.Of(elementId)}]/ancestor::*[contains(@style,'visibility:hidden')]";
+                    var parentNodeIsButtonCondition3 = $"//{elementTagName}[@id={XPathLiteral.Of(elementId)}]/ancestor::*[contains(@visible,'false')]";
+                    var parentNodeIsButtonCondition4 = $"//{elementTagName}[@id={XPathLiteral.Of(elementId)}]/ancestor::*[@hidden]";
 
                     HtmlAgilityPack.HtmlNode parentActionRelatedNodeIsButton = html.DocumentNode.SelectSingleNode(parentNodeIsButton);
                     HtmlAgilityPack.HtmlNode parentActionRelatedNodeIsButtonCondition2 = html.DocumentNode.SelectSingleNode(parentNodeIsButtonCondition2);
