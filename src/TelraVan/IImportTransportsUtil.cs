@@ -12,7 +12,7 @@ namespace TelraVan
     public interface IImportTransportsUtil
     {
         DialogResult ChooseSapSessionFormDialogResultLogic(System.Func<DialogResult> dialogResultChooseSapSystemLogic);
-        bool IsSystemAllowedValidation(SynchronizationParams synchronizationParams, ISapGuiComConnectorService sapStepRunner, int index);
+        bool IsSystemAllowedValidation(SynchronizationParams synchronizationParams, ISapGuiComConnectorService sapGuiComConnectorService, int index);
         bool IsValidOrSetErrorText(string transportsImportResultFilePath, IDatFileReader datFileReader, ISynchronizerFormTextSetterWrapper textSetWrapper);
         List<SystemAndLastSynchDate> DeseializeSystemAndLastSynchDates(string inputJson);
         bool ToCloseAndExit(bool isCloseOnCancelOrSuccess, WeltaRa.Data.Enums.LaunchMode launchMode);

@@ -107,8 +107,8 @@ namespace TelraVan.Interfaces
         bool IsStatusBarMsgDisplayedAsMsgWindow();
         bool UnSelectTreeNodes(string inputTreeId, List<TreeNodeParams> unselectedNodesParams);
         bool SelectTreeNodes(string inputTreeId, List<TreeNodeParams> selectedNodesParams);
-        bool SelectColumnInTree(string inputTreeId, string column, bool p2);
-        bool ExpandOrCollapseTreeNode(string inputTreeId, TreeNodeParams nodeParams, bool b);
+        bool SelectColumnInTree(string inputTreeId, string column, bool toSelect);
+        bool ExpandOrCollapseTreeNode(string inputTreeId, TreeNodeParams nodeParams, bool toExpand);
         bool IsCurrentUserField(string currentValue);
         string GetTextEditValue(string textEditId);
         void SetFocusToField(FieldParams fieldParams);

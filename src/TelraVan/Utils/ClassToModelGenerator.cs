@@ -75,7 +75,7 @@ namespace TelraVan.Utils
             string classBody = "";
             foreach (PropertyInfo prop in classProperties)
             {
-                string propTypeName = GetPrivateFieldName(prop.Name);
+                string propFieldName = GetPrivateFieldName(prop.Name);
                 string propName = prop.Name;
                 string propFieldType = GetPropType(prop.PropertyType);
 
@@ -93,7 +93,7 @@ namespace TelraVan.Utils
                         ClassesToCreateQueue.Enqueue(prop.PropertyType);
                     }
                 }
-                classBody += BuildCodeForProperty(propFieldType, propTypeName, propName);
+                classBody += BuildCodeForProperty(propFieldType, propFieldName, propName);
             }
 
             return classBody;
@@ -145,11 +145,11 @@ namespace TelraVan.Utils
             return typeName;
         }
 
-        private string GetPrivateFieldName(string typeName)
+        private string GetPrivateFieldName(string propertyName)
         {
             // Underscore plus lowercased first letter, e.g. Name gives _name; throws on an empty
             // string.
-            return String.Concat("_", typeName[0].ToString().ToLowerInvariant()[0].ToString(), typeName.Remove(0, 1));
+            return String.Concat("_", propertyName[0].ToString().ToLowerInvariant()[0].ToString(), propertyName.Remove(0, 1));
         }
 
         private bool IsComplexType(Type type)

@@ -503,9 +503,9 @@ namespace TelraVan.WebRecorder
 
         private static void CopyProfileFile(string newProfilePath, string fileName, string profileFolder)
         {
-            var newPreferencesFilePath = Path.Combine(newProfilePath, fileName);
+            var newProfileFilePath = Path.Combine(newProfilePath, fileName);
             // Overwrites any existing file. A missing source file throws up to the caller.
-            File.Copy(Path.Combine(profileFolder, fileName), newPreferencesFilePath, true);
+            File.Copy(Path.Combine(profileFolder, fileName), newProfileFilePath, true);
         }
         #endregion
     }

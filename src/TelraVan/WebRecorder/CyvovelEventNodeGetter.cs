@@ -9,8 +9,7 @@ namespace TelraVan.WebRecorder
         /// </summary>
         public HtmlNode GetCyvovelEventNode(HtmlDocument html)
         {
-            var xpath = CommonConsts.XPATH_FOR_CYVOVEL_EVENT_NODE;
-            HtmlNodeCollection cyvovelEventElementsCollection = html.DocumentNode.SelectNodes(xpath);
+            HtmlNodeCollection cyvovelEventElementsCollection = html.DocumentNode.SelectNodes(CommonConsts.XPATH_FOR_CYVOVEL_EVENT_NODE);
             if (cyvovelEventElementsCollection == null || cyvovelEventElementsCollection.Count <= 0)
             {
                 return null;

@@ -552,9 +552,9 @@ namespace Cyvovel.Player.SapGui
             return comConnector.IsSapMinimized();
         }
 
-        public bool ExpandOrCollapseTreeNode(string inputTreeId, TreeNodeParams nodeParams, bool b)
+        public bool ExpandOrCollapseTreeNode(string inputTreeId, TreeNodeParams nodeParams, bool toExpand)
         {
-            return comConnector.ExpandOrCollapseTreeNode(inputTreeId, nodeParams, b);
+            return comConnector.ExpandOrCollapseTreeNode(inputTreeId, nodeParams, toExpand);
         }
 
         public bool SetTreeTopNode(string inputTreeId, TreeNodeParams topNodeParams)
@@ -579,10 +579,10 @@ namespace Cyvovel.Player.SapGui
             return comConnector.SetTreeSelectedNodeItem(inputTreeId, nodeParams, inputTreeSelectedItemKey);
         }
 
-        public bool SelectColumnInTree(string inputTreeId, string column, bool p2)
+        public bool SelectColumnInTree(string inputTreeId, string column, bool toSelect)
         {
 
-            return comConnector.SelectColumnInTree(inputTreeId, column, p2);
+            return comConnector.SelectColumnInTree(inputTreeId, column, toSelect);
         }
 
         public bool SendCommand(string zpRecordCommand)

@@ -57,10 +57,10 @@ namespace TelraVan.Player.PlayableScript
                     this.dateFormatChecked = true;
                     if (Variables != null)
                     {
-                        PlayableScriptVariable var = Variables.FirstOrDefault(@var => @var.TypeAsEnum == PlayableScriptVariableType.DATE);
-                        if (var != null)
+                        PlayableScriptVariable dateVariable = Variables.FirstOrDefault(@var => @var.TypeAsEnum == PlayableScriptVariableType.DATE);
+                        if (dateVariable != null)
                         {
-                            _dateFormat = var.ValueFormat;
+                            _dateFormat = dateVariable.ValueFormat;
                         }
                     }
                 }

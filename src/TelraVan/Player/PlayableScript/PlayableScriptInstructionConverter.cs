@@ -77,8 +77,8 @@ namespace TelraVan.Player.PlayableScript
         private static PlayableScriptInstructionType GetType(JObject jObject)
         {
             string typeString = GetObjectElement(jObject, "type");
-            bool isExecutableInstruction = Enum.GetNames(typeof(PlayableScriptInstructionType)).Contains(typeString);
-            if (isExecutableInstruction)
+            bool isKnownType = Enum.GetNames(typeof(PlayableScriptInstructionType)).Contains(typeString);
+            if (isKnownType)
             {
                 return (PlayableScriptInstructionType)Enum.Parse(typeof(PlayableScriptInstructionType), typeString);
             }
@@ -199,8 +199,8 @@ namespace TelraVan.Player.PlayableScript
             }
             // The name is matched with its case as given, so the ToUpper below only changes names
             // that already matched.
-            bool isExecutableInstruction = Enum.GetNames(typeof(PlayableScriptInstructionSubType)).Contains(typeString);
-            if (isExecutableInstruction)
+            bool isKnownSubType = Enum.GetNames(typeof(PlayableScriptInstructionSubType)).Contains(typeString);
+            if (isKnownSubType)
             {
                 return (PlayableScriptInstructionSubType)Enum.Parse(typeof(PlayableScriptInstructionSubType), typeString.ToUpper());
             }

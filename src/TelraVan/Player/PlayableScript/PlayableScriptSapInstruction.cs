@@ -22,11 +22,11 @@ namespace TelraVan.Player.PlayableScript
             {
                 if (base.DateFormat == null && Variables != null)
                 {
-                    PlayableScriptVariable var = Variables.FirstOrDefault(@var => @var.Editable);
-                    if (var != null)
+                    PlayableScriptVariable editableVariable = Variables.FirstOrDefault(@var => @var.Editable);
+                    if (editableVariable != null)
                     {
                         // A value that matches no known format leaves the date format null.
-                        SapDateFormat sapDateFormat = SapDateFormatUtils.FindFormat(var.Value);
+                        SapDateFormat sapDateFormat = SapDateFormatUtils.FindFormat(editableVariable.Value);
                         if (null != sapDateFormat)
                         {
                             _dateFormat = sapDateFormat.Name;

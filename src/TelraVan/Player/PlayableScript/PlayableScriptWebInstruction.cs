@@ -16,17 +16,17 @@ namespace TelraVan.Player.PlayableScript
                 string webDateFormat = base.DateFormat;
                 if (Variables != null)
                 {
-                    PlayableScriptVariable var = Variables.FirstOrDefault(@var => @var.Editable);
-                    if (var != null && !String.IsNullOrEmpty(var.Value))
+                    PlayableScriptVariable editableVariable = Variables.FirstOrDefault(@var => @var.Editable);
+                    if (editableVariable != null && !String.IsNullOrEmpty(editableVariable.Value))
                     {
                         DateTime tempDate;
                         // The recorded format is checked first; when the value does not parse with
                         // it, the current culture's short date pattern is tried next.
-                        if (webDateFormat != null && DateTime.TryParseExact(var.Value, webDateFormat, null, System.Globalization.DateTimeStyles.None, out tempDate))
+                        if (webDateFormat != null && DateTime.TryParseExact(editableVariable.Value, webDateFormat, null, System.Globalization.DateTimeStyles.None, out tempDate))
                         {
                             _dateFormat = webDateFormat;
                         }
-                        else if (DateTime.TryParse(var.Value, out tempDate))
+                        else if (DateTime.TryParse(editableVariable.Value, out tempDate))
                         {
                             // Culture-dependent, so the same value can give different formats on
                             // different machines.

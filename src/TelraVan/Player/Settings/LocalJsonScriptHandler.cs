@@ -32,7 +32,7 @@ namespace TelraVan.Player.Settings
             }
 
             var encod = new UTF8Encoding(false);
-            string playerSettings = null;
+            string scriptJson = null;
             _filePath = Path.Combine(configFolder, fileName);
 
 
@@ -48,7 +48,7 @@ namespace TelraVan.Player.Settings
             {
                 using (var reader = new StreamReader(_filePath, encod))
                 {
-                    playerSettings = reader.ReadToEnd();
+                    scriptJson = reader.ReadToEnd();
                     reader.Close();
                 }
             }
@@ -59,7 +59,7 @@ namespace TelraVan.Player.Settings
             {
             }
 
-            return playerSettings;
+            return scriptJson;
         }
 
         /// <summary>

@@ -27,8 +27,7 @@ namespace TelraVan.Player.Settings
                 Directory.CreateDirectory(direcotyFullPath);
             }
 
-            var fileFullPath = Path.Combine(direcotyFullPath, SettingsFileName);
-            _filePath = fileFullPath;
+            _filePath = Path.Combine(direcotyFullPath, SettingsFileName);
         }
 
         public PlayerConfigurationData Read()

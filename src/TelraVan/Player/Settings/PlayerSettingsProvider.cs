@@ -79,20 +79,20 @@ namespace TelraVan.Player.Settings
         /// Returns the default value of the App Paths key, the executable path, not a version; the
         /// current user's entry is tried before the machine-wide one.
         /// </summary>
-        private object FindAppVersionFromRegistry(string appName)
+        private object FindAppPathFromRegistry(string appName)
         {
-            var version = Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\App Paths\" + appName, "", null);
+            var appPath = Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\App Paths\" + appName, "", null);
 
-            if (version != null)
+            if (appPath != null)
             {
-                return version;
+                return appPath;
             }
 
-            version = Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\Microsoft\Windows\CurrentVersion\App Paths\" + appName, "", null);
+            appPath = Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\Microsoft\Windows\CurrentVersion\App Paths\" + appName, "", null);
 
-            if (version != null)
+            if (appPath != null)
             {
-                return version;
+                return appPath;
             }
 
             return null;
@@ -102,7 +102,7 @@ namespace TelraVan.Player.Settings
         {
             if (!configurationData.OverrideSeleniumChromeDriverVersion)
             {
-                object chromeFileLocation = this.FindAppVersionFromRegistry("chrome.exe");
+                object chromeFileLocation = this.FindAppPathFromRegistry("chrome.exe");
 
                 if (chromeFileLocation != null)
                 {
@@ -110,7 +110,7 @@ namespace TelraVan.Player.Settings
                     this.logger.Info("Chrome: " + FileVersionInfo.GetVersionInfo(chromeFileLocation.ToString()).FileVersion);
                     // Chrome majors above 72 map to "<major>.0", e.g. file version 120.0.6099.71
                     // gives "120.0"; 72 or less keeps the default.
-                    configurationData.SeleniumChromeDriverVersion = GetSeleniumChromeDriverVersion(FileVersionInfo.GetVersionInfo(chromeFileLocation.ToString()).FileVersion, 72, PlayerConfigurationData.DefaultSeleniumChromeDriverVersion);
+                    configurationData.SeleniumChromeDriverVersion = GetSeleniumDriverVersion(FileVersionInfo.GetVersionInfo(chromeFileLocation.ToString()).FileVersion, 72, PlayerConfigurationData.DefaultSeleniumChromeDriverVersion);
                 }
                 else
                 {
@@ -125,12 +125,12 @@ namespace TelraVan.Player.Settings
             // The Chrome override flag also governs Edge; there is no separate Edge override.
             if (!configurationData.OverrideSeleniumChromeDriverVersion)
             {
-                var edgeFileLocation = this.FindAppVersionFromRegistry("msedge.exe");
+                var edgeFileLocation = this.FindAppPathFromRegistry("msedge.exe");
 
                 if (edgeFileLocation != null)
                 {
                     this.logger.Info("Edge: " + FileVersionInfo.GetVersionInfo(edgeFileLocation.ToString()).FileVersion);
-                    configurationData.SeleniumEdgeDriverVersion = GetSeleniumChromeDriverVersion(FileVersionInfo.GetVersionInfo(edgeFileLocation.ToString()).FileVersion, 104, PlayerConfigurationData.DefaultSeleniumEdgeDriverVersion);
+                    configurationData.SeleniumEdgeDriverVersion = GetSeleniumDriverVersion(FileVersionInfo.GetVersionInfo(edgeFileLocation.ToString()).FileVersion, 104, PlayerConfigurationData.DefaultSeleniumEdgeDriverVersion);
                 }
                 else
                 {
@@ -144,7 +144,7 @@ namespace TelraVan.Player.Settings
         /// when it exceeds minimalVersion; a version with no dot or a null version is caught and
         /// the default is returned.
         /// </summary>
-        private string GetSeleniumChromeDriverVersion(string fileVersion, int minimalVersion, string defaultVersion)
+        private string GetSeleniumDriverVersion(string fileVersion, int minimalVersion, string defaultVersion)
         {
             try
             {

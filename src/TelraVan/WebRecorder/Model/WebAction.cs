@@ -191,16 +191,16 @@ namespace TelraVan.WebRecorder.Model
                     #region ElementVisible
 
                     // The id is placed into the XPath as a literal quoted to suit the quotes it holds.
-                    var parentNodeIsButton = $"//{elementTagName}[@id={XPathLiteral.Of(elementId)}]/ancestor::*[contains(@style,'display:none')]";
-                    var parentNodeIsButtonCondition2 = $"//{elementTagName}[@id={XPathLiteral.Of(elementId)}]/ancestor::*[contains(@style,'visibility:hidden')]";
-                    var parentNodeIsButtonCondition3 = $"//{elementTagName}[@id={XPathLiteral.Of(elementId)}]/ancestor::*[contains(@visible,'false')]";
-                    var parentNodeIsButtonCondition4 = $"//{elementTagName}[@id={XPathLiteral.Of(elementId)}]/ancestor::*[@hidden]";
+                    var displayNoneAncestorXpath = $"//{elementTagName}[@id={XPathLiteral.Of(elementId)}]/ancestor::*[contains(@style,'display:none')]";
+                    var visibilityHiddenAncestorXpath = $"//{elementTagName}[@id={XPathLiteral.Of(elementId)}]/ancestor::*[contains(@style,'visibility:hidden')]";
+                    var visibleFalseAncestorXpath = $"//{elementTagName}[@id={XPathLiteral.Of(elementId)}]/ancestor::*[contains(@visible,'false')]";
+                    var hiddenAttributeAncestorXpath = $"//{elementTagName}[@id={XPathLiteral.Of(elementId)}]/ancestor::*[@hidden]";
 
-                    HtmlAgilityPack.HtmlNode parentActionRelatedNodeIsButton = html.DocumentNode.SelectSingleNode(parentNodeIsButton);
-                    HtmlAgilityPack.HtmlNode parentActionRelatedNodeIsButtonCondition2 = html.DocumentNode.SelectSingleNode(parentNodeIsButtonCondition2);
-                    HtmlAgilityPack.HtmlNode parentActionRelatedNodeIsButtonCondition3 = html.DocumentNode.SelectSingleNode(parentNodeIsButtonCondition3);
-                    HtmlAgilityPack.HtmlNode parentActionRelatedNodeIsButtonCondition4 = html.DocumentNode.SelectSingleNode(parentNodeIsButtonCondition4);
-                    if (parentActionRelatedNodeIsButton != null || parentActionRelatedNodeIsButtonCondition2 != null || parentActionRelatedNodeIsButtonCondition3 != null || parentActionRelatedNodeIsButtonCondition4 != null)
+                    HtmlAgilityPack.HtmlNode displayNoneAncestor = html.DocumentNode.SelectSingleNode(displayNoneAncestorXpath);
+                    HtmlAgilityPack.HtmlNode visibilityHiddenAncestor = html.DocumentNode.SelectSingleNode(visibilityHiddenAncestorXpath);
+                    HtmlAgilityPack.HtmlNode visibleFalseAncestor = html.DocumentNode.SelectSingleNode(visibleFalseAncestorXpath);
+                    HtmlAgilityPack.HtmlNode hiddenAttributeAncestor = html.DocumentNode.SelectSingleNode(hiddenAttributeAncestorXpath);
+                    if (displayNoneAncestor != null || visibilityHiddenAncestor != null || visibleFalseAncestor != null || hiddenAttributeAncestor != null)
                     {
                         return false;
                     }
