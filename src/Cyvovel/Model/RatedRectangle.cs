@@ -134,9 +134,9 @@ namespace Cyvovel.Model
         {
             int x1 = System.Math.Min(rect1.X, rect2.X);
             int y1 = System.Math.Min(rect1.Y, rect2.Y);
-            int length = System.Math.Max(rect1.X + rect1.Width, rect2.X + rect2.Width);
-            int width = System.Math.Max(rect1.Y + rect1.Height, rect2.Y + rect2.Height);
-            return new Rectangle(x1, y1, length - x1, width - y1);
+            int right = System.Math.Max(rect1.X + rect1.Width, rect2.X + rect2.Width);
+            int bottom = System.Math.Max(rect1.Y + rect1.Height, rect2.Y + rect2.Height);
+            return new Rectangle(x1, y1, right - x1, bottom - y1);
         }
 
         /// <summary>

@@ -124,12 +124,12 @@ namespace Cyvovel.Player.Defect
                     sbDesc.Append(txn.Transaction).Append(" - ");
                 }
 
-                // True here means no message part has been written yet, despite the name.
-                bool isErrorOrWarning = true;
+                // True here means no message part has been written yet.
+                bool noMessagePartWritten = true;
                 if (result.MessageStatus == MessageValidationStatus.MIS_MATCHED)
                 {
                     sbDesc.Append("Incorrect message");
-                    isErrorOrWarning = false;
+                    noMessagePartWritten = false;
                 }
                 else
                 {
@@ -144,7 +144,7 @@ namespace Cyvovel.Player.Defect
                         {
                             sbDesc.Append("Warning").Append(" - ").Append(expectedMsg.Text);
                         }
-                        isErrorOrWarning = false;
+                        noMessagePartWritten = false;
                     }
                 }
 
@@ -153,7 +153,7 @@ namespace Cyvovel.Player.Defect
                 int countFields = getCompositeFieldsCount(result.ExpectedFailedOutputs.Keys);
                 if (countFields == 1)
                 {
-                    if (!isErrorOrWarning)
+                    if (!noMessagePartWritten)
                     {
                         sbDesc.Append("; ");
                     }
@@ -168,7 +168,7 @@ namespace Cyvovel.Player.Defect
                 }
                 else if (countFields > 1)
                 {
-                    if (!isErrorOrWarning)
+                    if (!noMessagePartWritten)
                     {
                         sbDesc.Append("; ");
                     }

@@ -512,9 +512,9 @@ namespace Cyvovel.Player.Record
         public int[] saveRecordingEnhancedSync(string testResult, string textComment, string textActualResult, DateTime? signatureDate)
         {
             // The second upload argument is true only for a site launch that is not seamless.
-            bool isSiteSeamless = LaunchByHelper.IsSite(PlayerAppContext.GetInstance().LaunchBy) && !PlayerAppContext.GetInstance().IsSeamless;
+            bool showProgressPage = LaunchByHelper.IsSite(PlayerAppContext.GetInstance().LaunchBy) && !PlayerAppContext.GetInstance().IsSeamless;
             UploadMultiRecordingRequest uploadRecordingRequest = createUploadRecordingRequest(false, testResult, textComment, textActualResult, signatureDate);
-            return PlayerWebSiteFacade.GetInstance().UploadScenario(uploadRecordingRequest, isSiteSeamless);
+            return PlayerWebSiteFacade.GetInstance().UploadScenario(uploadRecordingRequest, showProgressPage);
         }
 
         public int[] saveRecordingEnhancedRecoverySync(string testResult, string textComment, string textActualResult)
@@ -523,7 +523,7 @@ namespace Cyvovel.Player.Record
                                                     testResult, textComment, textActualResult));
             StatisticsMgr.getInstance().Stats.RecorderPerformanceStatistics.updateRecordSaveWasClicked();
 
-            bool isSiteSeamless = LaunchByHelper.IsSite(PlayerAppContext.GetInstance().LaunchBy) && (!PlayerAppContext.GetInstance().IsSeamless);
+            bool showProgressPage = LaunchByHelper.IsSite(PlayerAppContext.GetInstance().LaunchBy) && (!PlayerAppContext.GetInstance().IsSeamless);
             UploadMultiRecordingRequest uploadRecordingRequest = createUploadRecordingRequest(false, testResult, textComment, textActualResult, null);
 
             bool retry = true;
@@ -543,7 +543,7 @@ namespace Cyvovel.Player.Record
                 {
                     HandleRecoverNow(uploadRecordingRequest);
                 }
-                uploadResult = PlayerWebSiteFacade.GetInstance().UploadScenario(uploadRecordingRequest, isSiteSeamless);
+                uploadResult = PlayerWebSiteFacade.GetInstance().UploadScenario(uploadRecordingRequest, showProgressPage);
                 HandleUploadRecordingResult(uploadResult, out retry, out enableRecovery);
             }
 

@@ -158,7 +158,7 @@ namespace Cyvovel.Player.RecorderLogic{
         {
             // Stays null when the instant-test seamless path is taken, or in normal mode with no
             // model specific recording; callers must allow for a null result.
-            int[] providerIds = null;
+            int[] executionDetails = null;
             if (LaunchModeHelper.IsInstantTestMode(PlayerAppContext.GetInstance().LaunchMode))//Instant Test Mode
             {
                 if (PlayerAppContext.GetInstance().IsSeamless)
@@ -167,14 +167,14 @@ namespace Cyvovel.Player.RecorderLogic{
                 }
                 else
                 {
-                    providerIds = RecorderMgr.getInstance().saveRecordingEnhancedSync(testResult, textComment, textActualResult, signatureDate);
+                    executionDetails = RecorderMgr.getInstance().saveRecordingEnhancedSync(testResult, textComment, textActualResult, signatureDate);
                 }
             }
             else if(PlayerAppContext.GetInstance().ModelSpecificRecording != null)//Normal Recording Mode
             {
-                providerIds = SaveRecording();
+                executionDetails = SaveRecording();
             }
-            return providerIds;
+            return executionDetails;
         }
 
         public int[] SaveRecording()

@@ -192,7 +192,7 @@ namespace Cyvovel.Player.WebSite
         {
             _logger.Info("retrieve playback xml from " + CorporateFinals.CORPORATE_NAME + "...");
             DownloadPlaybackDataRequest request = new DownloadPlaybackDataRequest();
-            ValidateUid(request);
+            SetRequestUid(request);
             request.myTestInitParams = this._myTestInitParams;
 
             StatisticsMgr.getInstance().Stats.RecorderPerformanceStatistics.updateClickonceT3Start();
@@ -227,7 +227,7 @@ namespace Cyvovel.Player.WebSite
             _logger.Info("Request from " + LaunchBy + " - retrieve recording data from " + CorporateFinals.CORPORATE_NAME + "...");
            
             DownloadRecordingDataRequest req = new DownloadRecordingDataRequest();
-            ValidateUid(req);
+            SetRequestUid(req);
             req.myTestInitParams = this._myTestInitParams;
             StatisticsMgr.getInstance().Stats.RecorderPerformanceStatistics.updateClickonceT3Start();
             DownloadRecordingDataResponse resp = (DownloadRecordingDataResponse)SendServerRequest(req);
@@ -248,7 +248,7 @@ namespace Cyvovel.Player.WebSite
             return SendServerRequestAsync(req, callback);
         }
 
-        private void ValidateUid(UpdateInitInformationRequest req)
+        private void SetRequestUid(UpdateInitInformationRequest req)
         {
             req.uid = _uid;
         }
@@ -993,7 +993,7 @@ namespace Cyvovel.Player.WebSite
         {
             _logger.Info("Oracle Recorder - retrieve recording data from Cyvovel...");
             DownloadOracleRecordingDataRequest req = new DownloadOracleRecordingDataRequest();
-            ValidateUid(req);
+            SetRequestUid(req);
             req.myTestInitParams = this._myTestInitParams;
             DownloadOracleRecordingDataResponse resp = (DownloadOracleRecordingDataResponse)SendServerRequest(req);
             if (resp != null)

@@ -336,8 +336,8 @@ namespace Cyvovel.Player.Record.SAP
             List<CommandParams> commands = new List<CommandParams>();
             foreach (PlayableScriptGuiCommand command in guiOperation.GuiCommands)
             {
-                CommandParams gui = new CommandParams(command.MethodName, command.Parameters);
-                commands.Add(gui);
+                CommandParams commandParams = new CommandParams(command.MethodName, command.Parameters);
+                commands.Add(commandParams);
             }
             return commands;
         }

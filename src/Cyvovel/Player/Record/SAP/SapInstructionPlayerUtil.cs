@@ -36,15 +36,15 @@ namespace Cyvovel.Player.Record.SAP
         /// </summary>
         public static string GetValueOfField(PlayableScriptSapInstruction instruction, PlayableScriptStepContext stepContext = null)
         {
-            string dateFormatAlias = IocContainer.Container.Resolve<IVariablesStringFormatter>().FormatWithFinalValue(instruction.FieldDescriptor.Value, instruction.Variables);
-            if (dateFormatAlias == null)
+            string formattedValue = IocContainer.Container.Resolve<IVariablesStringFormatter>().FormatWithFinalValue(instruction.FieldDescriptor.Value, instruction.Variables);
+            if (formattedValue == null)
             {
                 throw new ArgumentException(string.Format("Could not find value variable in step {0} instruction {1}.", instruction.ParentStep.Index, instruction.Index));
             }
 
             UserFormatsData source = GetRecordedUsersFormats(instruction, stepContext);
 
-            return GetFormatSafeValue(dateFormatAlias, instruction, source, PlayerAppContext.GetInstance().CurrentUserFormats);
+            return GetFormatSafeValue(formattedValue, instruction, source, PlayerAppContext.GetInstance().CurrentUserFormats);
         }
 
         /// <summary>

@@ -61,11 +61,11 @@ namespace Cyvovel.Player.Record.SAP
                 return new InstructionExecutePluginResult(WeltaRa.Data.Enums.InstructionRunStatus.Failed, failureReason);
             }
 
-            var actualScreenTitle = sapGuiComConnectorService.GetProgramName();
+            var actualProgramName = sapGuiComConnectorService.GetProgramName();
             var actualScreenNumber = sapGuiComConnectorService.GetScreenNumber();
 
             // The program name is compared ignoring case, using the current culture.
-            if (string.Equals(screenData.ProgramName, actualScreenTitle, StringComparison.CurrentCultureIgnoreCase) == false)
+            if (string.Equals(screenData.ProgramName, actualProgramName, StringComparison.CurrentCultureIgnoreCase) == false)
             {
                 failureReason = string.Format(CyvovelStrings.TheActualSAPScreenDoesntMatchTheExpected, screenData.ProgramName);
                 return new InstructionExecutePluginResult(WeltaRa.Data.Enums.InstructionRunStatus.Failed, failureReason);

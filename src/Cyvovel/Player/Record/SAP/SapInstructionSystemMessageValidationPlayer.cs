@@ -146,11 +146,11 @@ namespace Cyvovel.Player.Record.SAP {
         }
         
         private InstructionExecutePluginResult ValidateExpectedMsg(PlayableScriptSapSystemMessageInstruction sapInstruction, PlayableScriptSapStepContext stepContext) {
-            SystemMessageType funcExpectedMsgType = sapInstruction.MessageType;
+            SystemMessageType expectedMsgType = sapInstruction.MessageType;
             // Variables are resolved into the expected text before comparing, so the check runs
             // against final values, not placeholders.
             var msgText = variablesStringFormatter.FormatWithFinalValue(sapInstruction.MessageToValidate, sapInstruction.Variables);
-            return ValidateMsg(funcExpectedMsgType, sapInstruction.MessageId, sapInstruction.MessageNumber, msgText); 
+            return ValidateMsg(expectedMsgType, sapInstruction.MessageId, sapInstruction.MessageNumber, msgText); 
         }
 
         private bool IsUnsyncMessageScreen(PlayableScriptSapStepContext stepContext, bool isInActivity) {

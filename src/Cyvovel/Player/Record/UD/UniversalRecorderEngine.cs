@@ -388,11 +388,11 @@ namespace Cyvovel.Player.Record.UD
                 {
                     try
                     {
-                        using (TextReader tw = new StreamReader(infoFiePath))
+                        using (TextReader reader = new StreamReader(infoFiePath))
                         {
                             XmlSerializer xs = new XmlSerializer(typeof(WorkingFolderFilesInfo));
-                            WorkingFolderFilesInfo obj2 = (WorkingFolderFilesInfo)xs.Deserialize(tw);
-                            totalFilesSizeInByte = obj2.TotalFilesSizeInByte;
+                            WorkingFolderFilesInfo filesInfo = (WorkingFolderFilesInfo)xs.Deserialize(reader);
+                            totalFilesSizeInByte = filesInfo.TotalFilesSizeInByte;
                         }
                     }
                     catch (Exception e)
@@ -429,7 +429,7 @@ namespace Cyvovel.Player.Record.UD
                         sortedOldDir.Add(sortKey, oldDir);
                     }
                     long totalFilesSizeInByte = 0;
-                    int notDeletedOldFolders = 0;
+                    int deletedOldFolders = 0;
 
                     foreach (DirectoryInfo oldDir in sortedOldDir.Values)
                     {
@@ -454,8 +454,7 @@ namespace Cyvovel.Player.Record.UD
                                 if ((DateTime.Now - oldDir.CreationTime).TotalDays > MAX_DAYS_TO_KEEP_FAILED_RECORDINGS)
                                 {
                                     oldDir.Delete(true);
-                                    // This counts deleted folders, despite its name.
-                                    notDeletedOldFolders++;
+                                    deletedOldFolders++;
                                     continue;
                                 }
                             }
@@ -463,7 +462,7 @@ namespace Cyvovel.Player.Record.UD
                             if (totalFilesSizeInByte >= MAX_WORKING_FOLDERS_TOTAL_SIZE_IN_BYTE && !oldDir.FullName.Equals(currentUDWorkingDir))
                             {
                                 oldDir.Delete(true);
-                                notDeletedOldFolders++;
+                                deletedOldFolders++;
                             }
 
 
@@ -474,7 +473,7 @@ namespace Cyvovel.Player.Record.UD
                         }
                     }
 
-                    logger.Info(notDeletedOldFolders + " old recordings were deleted.");
+                    logger.Info(deletedOldFolders + " old recordings were deleted.");
                 }
             }
             catch (Exception e)

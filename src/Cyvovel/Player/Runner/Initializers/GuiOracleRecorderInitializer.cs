@@ -33,7 +33,7 @@ namespace Cyvovel.Player.Runner.Initializers
 
         private IRecorderLogic recorderLogic;
 
-        #region GuiPlayerInitializer
+        #region GuiOracleRecorderInitializer
 
         protected override void InitBySite()
         {

@@ -24,7 +24,7 @@ namespace Cyvovel.Player.Runner.Initializers
     {
         public static NLog.Logger Logger = LogManager.GetCurrentClassLogger();
 
-        #region GuiPlayerInitializer
+        #region GuiRecorderInitializer
 
         protected override void InitBySite()
         {

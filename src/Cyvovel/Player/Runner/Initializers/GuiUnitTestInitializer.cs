@@ -21,7 +21,7 @@ namespace Cyvovel.Player.Runner.Initializers
     {
         public static NLog.Logger logger = LogManager.GetCurrentClassLogger();
 
-        #region BeQuietInitializer
+        #region GuiUnitTestInitializer
 
         protected override void InitBySite()
         {

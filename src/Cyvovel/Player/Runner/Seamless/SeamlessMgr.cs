@@ -63,9 +63,9 @@ namespace Cyvovel.Player.Runner.Seamless
             }
         }
 
-        private static void HandleStartException(Exception e, RecorderFailureReason recordingResult)
+        private static void HandleStartException(Exception e, RecorderFailureReason failureReason)
         {
-            GuiRunner.ActiveRunner.GuiRunnerCallback.OnRecordingFailed(GuiRunner.ActiveRunner.Context, recordingResult, e.Message);
+            GuiRunner.ActiveRunner.GuiRunnerCallback.OnRecordingFailed(GuiRunner.ActiveRunner.Context, failureReason, e.Message);
             // Rethrowing with "throw e" resets the stack trace to this method.
             throw e;
         }
