@@ -49,9 +49,9 @@ namespace PlayerLogic
             logger.Info($"Started executing instruction: {instruction}, play location: {instructionPlayLocation}");
             // Execute runs before CreateActualValuesMap, so the map holds the ActualValue set
             // during execution.
-            var stepRunCompletedArgs = new InstructionRunCompletedResult(Execute(instruction), instructionPlayLocation, CreateActualValuesMap(instruction));
-            logger.Info($"Finished executing instruction: {instruction}, play location: {instructionPlayLocation}, got result: {stepRunCompletedArgs}");
-            return stepRunCompletedArgs;
+            var instructionRunCompletedResult = new InstructionRunCompletedResult(Execute(instruction), instructionPlayLocation, CreateActualValuesMap(instruction));
+            logger.Info($"Finished executing instruction: {instruction}, play location: {instructionPlayLocation}, got result: {instructionRunCompletedResult}");
+            return instructionRunCompletedResult;
         }
 
         private InstructionExecutePluginResult Execute(PlayableScriptBaseInstruction instruction)

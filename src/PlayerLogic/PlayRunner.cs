@@ -125,9 +125,9 @@ namespace PlayerLogic
                 ExecutePluginPostStepCaseNotExecuted(stepPlugins, instruction.PluginType, step);
             }
 
-            foreach (PlayableScriptBaseInstruction lastExpectedInstructions in step.Expected)
+            foreach (PlayableScriptBaseInstruction expectedInstruction in step.Expected)
             {
-                ExecutePluginPostStepCaseNotExecuted(stepPlugins, lastExpectedInstructions.PluginType, step);
+                ExecutePluginPostStepCaseNotExecuted(stepPlugins, expectedInstruction.PluginType, step);
             }
 
             step.IsFinishedExecuting = true;

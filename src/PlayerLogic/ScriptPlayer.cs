@@ -466,10 +466,10 @@ namespace PlayerLogic
 
         private InstructionRunCompletedResult CreateErrorInstructionRunCompletedResult(PlayLocation errorPlayLocation)
         {
-            var playCompletedResult = new InstructionRunCompletedResult(new InstructionExecutePluginResult(InstructionRunStatus.Error, CyvovelStrings.PlayerInstructionRunUnhandledException), errorPlayLocation);
-            playCompletedResult.IsExceptionOccurred = true;
+            var runCompletedResult = new InstructionRunCompletedResult(new InstructionExecutePluginResult(InstructionRunStatus.Error, CyvovelStrings.PlayerInstructionRunUnhandledException), errorPlayLocation);
+            runCompletedResult.IsExceptionOccurred = true;
 
-            return playCompletedResult;
+            return runCompletedResult;
         }
 
         private string ConcatInstructions(System.Collections.Generic.List<PlayableScriptBaseInstruction> instructions)

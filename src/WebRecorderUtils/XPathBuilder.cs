@@ -30,11 +30,11 @@ namespace WebRecorderUtils
         private string GetNode(IHTMLElement child)
         {
             int sameNodeCount = 1;
-            foreach (IHTMLElement tmp in (IHTMLElementCollection)child.parentElement.children)
+            foreach (IHTMLElement sibling in (IHTMLElementCollection)child.parentElement.children)
             {
-                if (tmp == child)
-                { return string.Format("{0}[{1}]", tmp.tagName, sameNodeCount); }
-                if (tmp.tagName == child.tagName)
+                if (sibling == child)
+                { return string.Format("{0}[{1}]", sibling.tagName, sameNodeCount); }
+                if (sibling.tagName == child.tagName)
                 { sameNodeCount++; }
             }
             throw new InvalidOperationException("Child node somehow not found in its parent's ChildNodes property.");
@@ -43,11 +43,11 @@ namespace WebRecorderUtils
         private string GetNode(HtmlNode node)
         {
             int sameNodeCount = 1;
-            foreach (HtmlNode tmp in node.ParentNode.ChildNodes)
+            foreach (HtmlNode sibling in node.ParentNode.ChildNodes)
             {
-                if (tmp == node)
-                { return string.Format("{0}[{1}]", tmp.Name, sameNodeCount); }
-                if (tmp.Name == node.Name)
+                if (sibling == node)
+                { return string.Format("{0}[{1}]", sibling.Name, sameNodeCount); }
+                if (sibling.Name == node.Name)
                 { sameNodeCount++; }
             }
             throw new InvalidOperationException("Child node somehow not found in its parent's ChildNodes property.");
@@ -85,10 +85,10 @@ namespace WebRecorderUtils
         /// </summary>
         private int GetNodePosition(IHTMLElement child){
             int sameNodeCount = 1;
-            foreach (object tmp in (IHTMLElementCollection)child.parentElement.children)
+            foreach (object sibling in (IHTMLElementCollection)child.parentElement.children)
             {
 
-                if ((IHTMLElement)tmp == child) { return sameNodeCount; }
+                if ((IHTMLElement)sibling == child) { return sameNodeCount; }
                 sameNodeCount++;
             }
             throw new InvalidOperationException("Child node somehow not found in its parent's ChildNodes property.");

@@ -26,16 +26,16 @@ namespace PlayerLogic.Commands
         {
             if (commandParams is ScriptBlockCommandParams)
             {
-                ScriptBlockCommandParams runScriptCommandParams = commandParams as ScriptBlockCommandParams;
+                ScriptBlockCommandParams scriptBlockCommandParams = commandParams as ScriptBlockCommandParams;
                 jsEngine = WeltaRa.Utils.JSengineFactory.Instance.createScriptEngine();
-                storePlayParamsInJSCode(runScriptCommandParams, jsEngine);
-                runScriptCommandParams.JSScript = fixCyvovelVarsNaming(runScriptCommandParams.JSScript);
+                storePlayParamsInJSCode(scriptBlockCommandParams, jsEngine);
+                scriptBlockCommandParams.JSScript = fixCyvovelVarsNaming(scriptBlockCommandParams.JSScript);
                 jsEngine.SetValue("httpGet", new Func<string, string>(WeltaRa.Utils.JSengineFactory.Instance.httpGet));
                 jsEngine.SetValue("httpPost", new Func<string, string, string>(WeltaRa.Utils.JSengineFactory.Instance.httpPost));
 
                 try
                 {
-                    jsEngine.Execute(runScriptCommandParams.JSScript);
+                    jsEngine.Execute(scriptBlockCommandParams.JSScript);
                 }
                 catch (System.ApplicationException e)
                 {
@@ -43,7 +43,7 @@ namespace PlayerLogic.Commands
                     return new InstructionExecutePluginResult(InstructionRunStatus.RunFailed);
                 }
 
-                getPlayParamsFromJSCode(runScriptCommandParams, jsEngine);
+                getPlayParamsFromJSCode(scriptBlockCommandParams, jsEngine);
 
                 return new InstructionExecutePluginResult(InstructionRunStatus.Passed);
             }
@@ -56,9 +56,9 @@ namespace PlayerLogic.Commands
             return jsScript.Replace(CYVOVEL_VARS_PREFIX_FROM_USER, CYVOVEL_VARS_PREFIX_LEGAL);
         }
 
-        private void storePlayParamsInJSCode(ScriptBlockCommandParams runScriptCommandParams, WeltaRa.Interfaces.IScriptEngine engine)
+        private void storePlayParamsInJSCode(ScriptBlockCommandParams scriptBlockCommandParams, WeltaRa.Interfaces.IScriptEngine engine)
         {
-            Dictionary<String, TelraVan.Player.PlayParameter.PlayParameterValue> playParams = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<String, TelraVan.Player.PlayParameter.PlayParameterValue>>(runScriptCommandParams.playParameters.GetSerializedParameters());
+            Dictionary<String, TelraVan.Player.PlayParameter.PlayParameterValue> playParams = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<String, TelraVan.Player.PlayParameter.PlayParameterValue>>(scriptBlockCommandParams.playParameters.GetSerializedParameters());
 
             foreach (KeyValuePair<string, TelraVan.Player.PlayParameter.PlayParameterValue> item in playParams)
             {
@@ -74,13 +74,13 @@ namespace PlayerLogic.Commands
             }
         }
 
-        private void getPlayParamsFromJSCode(ScriptBlockCommandParams runScriptCommandParams, WeltaRa.Interfaces.IScriptEngine engine)
+        private void getPlayParamsFromJSCode(ScriptBlockCommandParams scriptBlockCommandParams, WeltaRa.Interfaces.IScriptEngine engine)
         {
-            Dictionary<String, TelraVan.Player.PlayParameter.PlayParameterValue> playParams = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<String, TelraVan.Player.PlayParameter.PlayParameterValue>>(runScriptCommandParams.playParameters.GetSerializedParameters());
+            Dictionary<String, TelraVan.Player.PlayParameter.PlayParameterValue> playParams = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<String, TelraVan.Player.PlayParameter.PlayParameterValue>>(scriptBlockCommandParams.playParameters.GetSerializedParameters());
             foreach (KeyValuePair<string, TelraVan.Player.PlayParameter.PlayParameterValue> item in playParams)
             {
                 var getValue = engine.GetValue(CYVOVEL_VARS_PREFIX_LEGAL + item.Key);
-                runScriptCommandParams.playParameters.AddParameter(item.Key, getValue.ToString());
+                scriptBlockCommandParams.playParameters.AddParameter(item.Key, getValue.ToString());
             }
         }
     }

@@ -498,15 +498,14 @@ namespace PlayerLogic.WebPlayer
                     try
                     {
                         foreach (PlayableScriptVariable
-                        var in webInstruction.Variables)
+                        variable in webInstruction.Variables)
                         {
-                            if (var.Name != null && var.Name == "input" &&
-                                var.Value == "******")
+                            if (variable.Name != null && variable.Name == "input" &&
+                                variable.Value == "******")
                             {
-                                String hidden =
+                                variable.Value =
                                     extractCyvovelValue(
                                         webInstruction.DomElementHtml);
-                                var.Value = hidden;
                             }
                         }
                     }

@@ -195,7 +195,7 @@ namespace PlayerLogic.WebPlayer.Selenium
             Logger.Info("initial zoom: " + screenRatio.ToString());
 
             IntPtr originalWindowHandle = GetForegroundWindow();
-            Process originalProcessObj = getMainWindowHandle(originalWindowHandle);
+            Process originalProcessObj = GetWindowOwnerProcess(originalWindowHandle);
 
             if (!this.WebDriverBrowserHwnd.Equals(System.IntPtr.Zero))
             {

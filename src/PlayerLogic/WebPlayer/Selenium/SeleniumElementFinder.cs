@@ -435,7 +435,7 @@ namespace PlayerLogic.WebPlayer.Selenium
             // Both ratios must exceed 0.3 to reject. That means more than 30% of live words are
             // absent from the recording, and the edit distance is over 30% of the live length. A
             // high ratio on only one of them still passes.
-            if (disimilarWords / recordHtmlList.Count > 0.3 && ComputeSimilarity(recordHtml, currentSeleniumOuterHtml) / (double)currentSeleniumOuterHtml.Length > 0.3)
+            if (disimilarWords / recordHtmlList.Count > 0.3 && ComputeEditDistance(recordHtml, currentSeleniumOuterHtml) / (double)currentSeleniumOuterHtml.Length > 0.3)
             {
                 return false;
             }
@@ -443,10 +443,10 @@ namespace PlayerLogic.WebPlayer.Selenium
         }
 
         /// <summary>
-        /// This returns the Levenshtein edit distance, not a similarity, so larger means more
+        /// The Levenshtein edit distance, so larger means more
         /// different. Memory is (n+1)×(m+1) ints. For example, "kitten" and "sitting" give 3.
         /// </summary>
-        public static int ComputeSimilarity(string s, string t)
+        public static int ComputeEditDistance(string s, string t)
         {
             if (String.IsNullOrEmpty(s))
             {
@@ -481,10 +481,10 @@ namespace PlayerLogic.WebPlayer.Selenium
                 {
                     int cost = (t[j - 1] == s[i - 1]) ? 0 : 1;
 
-                    int temp1 = d[i - 1, j] + 1;
-                    int temp2 = d[i, j - 1] + 1;
-                    int temp3 = d[i - 1, j - 1] + cost;
-                    d[i, j] = Math.Min(Math.Min(temp1, temp2), temp3);
+                    int deletionCost = d[i - 1, j] + 1;
+                    int insertionCost = d[i, j - 1] + 1;
+                    int substitutionCost = d[i - 1, j - 1] + cost;
+                    d[i, j] = Math.Min(Math.Min(deletionCost, insertionCost), substitutionCost);
                 }
             }
 

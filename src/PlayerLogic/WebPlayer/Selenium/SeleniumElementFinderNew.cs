@@ -339,10 +339,10 @@ namespace PlayerLogic.WebPlayer.Selenium
             // XPath has no escape inside literals. The text is wrapped in single quotes when it
             // holds a double quote, otherwise in double quotes. Text holding both kinds still
             // breaks the expression.
-            char descriptionChar = text.IndexOf('"') > -1 ? '\'' : '"';
+            char quotationMark = text.IndexOf('"') > -1 ? '\'' : '"';
             // translate lowercases only A to Z in the page text, matched against text.ToLower().
             // Letters outside ASCII can therefore differ in case and miss.
-            xpath = string.Format("{0}//{3}[translate(string(),'ABCDEFGHIJKLMNOPQRSTUVWXYZ','abcdefghijklmnopqrstuvwxyz')={2}{1}{2}]",xpath, text.ToLower(), descriptionChar, instruction.DomElementTagName);
+            xpath = string.Format("{0}//{3}[translate(string(),'ABCDEFGHIJKLMNOPQRSTUVWXYZ','abcdefghijklmnopqrstuvwxyz')={2}{1}{2}]",xpath, text.ToLower(), quotationMark, instruction.DomElementTagName);
 
 
             return xpath;
@@ -351,19 +351,19 @@ namespace PlayerLogic.WebPlayer.Selenium
         private string ConcatSiblingXpath(string parentXpath, PlayableScriptWebInstruction instruction)
         {
             string text = instruction.DomElementText;
-            char descriptionChar = text.IndexOf('"') > -1 ? '\'' : '"';
-            return string.Format("{0}{1}//*[translate(string(),'ABCDEFGHIJKLMNOPQRSTUVWXYZ','abcdefghijklmnopqrstuvwxyz')={3}{2}{3}]", instruction.DomElementXpath, parentXpath, text.ToLower(), descriptionChar);
+            char quotationMark = text.IndexOf('"') > -1 ? '\'' : '"';
+            return string.Format("{0}{1}//*[translate(string(),'ABCDEFGHIJKLMNOPQRSTUVWXYZ','abcdefghijklmnopqrstuvwxyz')={3}{2}{3}]", instruction.DomElementXpath, parentXpath, text.ToLower(), quotationMark);
         }
 
         private string GetRadioXpath(PlayableScriptWebInstruction instruction)
         {
             string text = instruction.DomElementText;
-            char descriptionChar = text.IndexOf('"') > -1 ? '\'' : '"';
+            char quotationMark = text.IndexOf('"') > -1 ? '\'' : '"';
             if (instructionAttrs.Find(a => a.Name.ToLower() == "value") != null)
             {
                 // Matches the radio by group name and by the recorded text as its value. Throws if
                 // the recorded HTML has a value attribute but no name attribute.
-                return string.Format("{0}[@type='radio' and @name='{1}' and @value={3}{2}{3}]", "//input", instructionAttrs.Find(a => a.Name.ToLower() == "name").Value, text, descriptionChar);
+                return string.Format("{0}[@type='radio' and @name='{1}' and @value={3}{2}{3}]", "//input", instructionAttrs.Find(a => a.Name.ToLower() == "name").Value, text, quotationMark);
             }
 
             return instruction.DomElementXpath;

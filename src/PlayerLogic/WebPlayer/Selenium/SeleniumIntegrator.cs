@@ -162,10 +162,10 @@ namespace PlayerLogic.WebPlayer.Selenium
         /// Returns the process that owns the given window handle, or null if no running process
         /// matches.
         /// </summary>
-        public Process getMainWindowHandle(IntPtr id)
+        public Process GetWindowOwnerProcess(IntPtr windowHandle)
         {
             uint processId;
-            GetWindowThreadProcessId(id, out processId);
+            GetWindowThreadProcessId(windowHandle, out processId);
             return Process.GetProcesses().FirstOrDefault(x=> x.Id == processId);
         }
 
@@ -269,26 +269,26 @@ namespace PlayerLogic.WebPlayer.Selenium
             var frameProperties = new FrameProperties();
             if (!string.IsNullOrEmpty(frameList))
             {
-                var ifdata = frameList.Split(';');
+                var frameParts = frameList.Split(';');
                 // Contains matches anywhere in the part, so "className:x" also satisfies "name:"
                 // and a value containing "id:" can be picked for id.
-                var id = ifdata.Where(x => x.Contains("id:")).FirstOrDefault();
+                var id = frameParts.Where(x => x.Contains("id:")).FirstOrDefault();
                 frameProperties.id = !string.IsNullOrEmpty(id)
                     ? id.Substring(id.IndexOf(":") + 1, id.Length - id.IndexOf(":") - 1)
                     : string.Empty;
-                var name = ifdata.Where(x => x.Contains("name:")).FirstOrDefault();
+                var name = frameParts.Where(x => x.Contains("name:")).FirstOrDefault();
                 frameProperties.name = !string.IsNullOrEmpty(name)
                     ? name.Substring(name.IndexOf(":") + 1, name.Length - name.IndexOf(":") - 1)
                     : string.Empty;
-                var title = ifdata.Where(x => x.Contains("title:")).FirstOrDefault();
+                var title = frameParts.Where(x => x.Contains("title:")).FirstOrDefault();
                 frameProperties.title = !string.IsNullOrEmpty(title)
                     ? title.Substring(title.IndexOf(":") + 1, title.Length - title.IndexOf(":") - 1)
                     : string.Empty;
-                var fclass = ifdata.Where(x => x.Contains("class:")).FirstOrDefault();
+                var fclass = frameParts.Where(x => x.Contains("class:")).FirstOrDefault();
                 frameProperties.className = !string.IsNullOrEmpty(fclass)
                     ? fclass.Substring(fclass.IndexOf(":") + 1, fclass.Length - fclass.IndexOf(":") - 1)
                     : string.Empty;
-                var index = ifdata.Where(x => x.Contains("index:")).FirstOrDefault();
+                var index = frameParts.Where(x => x.Contains("index:")).FirstOrDefault();
                 frameProperties.index = !string.IsNullOrEmpty(index)
                     ? index.Substring(index.IndexOf(":") + 1, index.Length - index.IndexOf(":") - 1)
                     : string.Empty;
@@ -443,14 +443,14 @@ namespace PlayerLogic.WebPlayer.Selenium
                         {
                             if (CheckForCorrectFrame(WebDriver.FindElements(By.Name(iframe)), webInstruction,
                                 webAutomationIntegrator, elementFinder)) continue;
-                            var xpath = "";
+                            var namePrefix = "";
                             var index = iframe.IndexOf("-", System.StringComparison.Ordinal);
                             if (index > 0)
                             {
                                 // The prefix keeps the '-', e.g. "frame-12" gives "frame-". The
                                 // result of the lookup is ignored, so the loop goes on either way.
-                                xpath = iframe.Substring(0, index + 1);
-                                var nameList = WebDriver.FindElements(By.XPath("//*[starts-with(@name, '" + xpath + "')]"));
+                                namePrefix = iframe.Substring(0, index + 1);
+                                var nameList = WebDriver.FindElements(By.XPath("//*[starts-with(@name, '" + namePrefix + "')]"));
                                 CheckForCorrectFrame(nameList, webInstruction, webAutomationIntegrator, elementFinder);
                             }
                         }
