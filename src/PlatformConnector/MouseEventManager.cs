@@ -119,16 +119,15 @@ namespace PlatformConnector
         
         private WinMouseDownEventParams CreateWinMouseDownEventParams(IntPtr wParam, POINT clickPoint, DateTime eventElapsedTimeBeginTime, GuiThreadInfo guiThreadInfo, string winEventIdentifier, bool isPlayerSimulatedEvent,bool isSelectSimulatedEvent, bool isScrollEvent)
         {
-            var clickPoint2 = new POINT(clickPoint.x, clickPoint.y);
             logger.Info($"CreateWinMouseDownEventParams, ActiveScreen = {guiThreadInfo.ForegroundBrowserHwnd}");
-            var winMouseDownEventParams = new WinMouseDownEventParams
+            return new WinMouseDownEventParams
             {
                 GuiThreadInfo = guiThreadInfo,
                 EventString = StrUtils.GetMouseEventStr(EventListenerConsts.MOUSE_PREFIX, ((MouseMessages)(int)wParam).ToString()),
                 ActiveScreen = Screen.FromHandle(guiThreadInfo.ForegroundBrowserHwnd),
                 CapturedScreenshot = screenshotsManager.CaptureWindowScreenshot(guiThreadInfo.ForegroundBrowserHwnd,
                     WebContext.CurrentContext.WebRecorderSettingsHolder.Configuration.ScreenshotBehavior),
-                AbsolutePoint = clickPoint2,
+                AbsolutePoint = clickPoint,
                 EventElapsedTimeBeginTime = eventElapsedTimeBeginTime,
                 WinEventIdentifier = winEventIdentifier,
                 IsLastEventOutsideBrowser = isLastEventOutsideBrowser,
@@ -136,7 +135,6 @@ namespace PlatformConnector
                 IsSimulatedPlayerSelectEvent= isSelectSimulatedEvent,
                 IsScrollEvent = isScrollEvent
             };
-            return winMouseDownEventParams;
         }
         
         private void WriteDebugLogMessage(string message, string winEventIdentifier)

@@ -192,12 +192,12 @@ namespace PlatformConnector
         }
 
         public void InitSelectElementData(WebRawEvent mouseRawEvent, POINT relativePoint, string innerText,
-            IntPtr ieHwnd)
+            IntPtr domHwnd)
         {
             firstSelectRawEvent = mouseRawEvent;
             firstSelectRelativePoint = relativePoint;
             firstSelectInnerText = innerText;
-            firstSelectDomHwnd = ieHwnd;
+            firstSelectDomHwnd = domHwnd;
         }
 
         public bool PrevEventIsClickOnOption()

@@ -260,7 +260,6 @@ namespace SapGuiConnector
                                 // Lookup failures are swallowed, and the command then contributes
                                 // no node.
                                 ProjectData.SetProjectError(ex);
-                                Exception nodeEx = ex;
                                 ProjectData.ClearProjectError();
                             }
                         }
@@ -525,11 +524,11 @@ namespace SapGuiConnector
             return res;
         }
 
-        private void WriteWindow(SAPFEWSELib.GuiFrameWindow w, bool fullWrite, bool writeChildren = true)
+        private void WriteWindow(SAPFEWSELib.GuiFrameWindow window, bool fullWrite, bool writeChildren = true)
         {
             if (fullWrite)
             {
-                SAPFEWSELib.GuiSession session = (SAPFEWSELib.GuiSession)w.Parent;
+                SAPFEWSELib.GuiSession session = (SAPFEWSELib.GuiSession)window.Parent;
                 // On a full write, the window writes only the F4 field, and only at an F4 end
                 // point whose field id is found in this window.
                 if (f4Tracker.IsF4EndPoint(session))
@@ -537,7 +536,7 @@ namespace SapGuiConnector
                     String f4FieldId = f4Tracker.GetF4FieldId();
                     if (!string.IsNullOrEmpty(f4FieldId))
                     {
-                        SAPFEWSELib.GuiComponent f4Field = w.FindById(f4FieldId, System.Reflection.Missing.Value);
+                        SAPFEWSELib.GuiComponent f4Field = window.FindById(f4FieldId, System.Reflection.Missing.Value);
                         if (f4Field != null)
                         {
                             WriteComponent(f4Field, true, "f4Component", writeChildren);
@@ -547,9 +546,9 @@ namespace SapGuiConnector
             }
         }
         
-        private void WriteGuidScrollbarData(SAPFEWSELib.GuiScrollbar e, String prefix)
+        private void WriteGuidScrollbarData(SAPFEWSELib.GuiScrollbar scrollbar, String prefix)
         {
-            writer.WriteAttributeString(prefix + "scrollPosition", e.Position.ToString());
+            writer.WriteAttributeString(prefix + "scrollPosition", scrollbar.Position.ToString());
         }
 
         private void WriteContainerData(SAPFEWSELib.GuiVContainer container)
@@ -579,9 +578,9 @@ namespace SapGuiConnector
                     WriteComponent(child, true, "component", true);
                     // Each COM child is released right after it is written so large screens do not
                     // accumulate references.
-                    object xfixobjreleased = child;
-                    memUtil.ReleaseChild(ref xfixobjreleased);
-                    child = (SAPFEWSELib.GuiComponent)xfixobjreleased;
+                    object releasedChild = child;
+                    memUtil.ReleaseChild(ref releasedChild);
+                    child = (SAPFEWSELib.GuiComponent)releasedChild;
                 }
             }
         }
@@ -736,8 +735,7 @@ namespace SapGuiConnector
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception logEx = ex;
-                logger.ErrorException("Error while retrieving root-node for tree " + tree.Id, logEx);
+                logger.ErrorException("Error while retrieving root-node for tree " + tree.Id, ex);
                 ProjectData.ClearProjectError();
             }
 
@@ -755,7 +753,6 @@ namespace SapGuiConnector
                 catch (Exception ex)
                 {
                     ProjectData.SetProjectError(ex);
-                    Exception logEx = ex;
                     // Any failure while stepping ends the walk through the empty key.
                     nodeKey = "";
                     ProjectData.ClearProjectError();
@@ -845,8 +842,7 @@ namespace SapGuiConnector
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception logEx = ex;
-                logger.WarnException("Error while getting column title for colName=" + colName, logEx);
+                logger.WarnException("Error while getting column title for colName=" + colName, ex);
                 ProjectData.ClearProjectError();
             }
             
@@ -932,8 +928,7 @@ namespace SapGuiConnector
                 catch (Exception ex)
                 {
                     ProjectData.SetProjectError(ex);
-                    Exception logEx = ex;
-                    logger.ErrorException("Error while writing grid view cell data for grid " + grid.Id, logEx);
+                    logger.ErrorException("Error while writing grid view cell data for grid " + grid.Id, ex);
                     ProjectData.ClearProjectError();
                 }
                 finally
@@ -1177,9 +1172,9 @@ namespace SapGuiConnector
                 {
                     for (int i = 0, loopTo1 = selectedCellsForTestRecorder.Count - 1; i <= loopTo1; i++)
                     {
-                        String cellRowIndex = Conversions.ToString(selectedCellsForTestRecorder.Item(i));
+                        String selectedCell = Conversions.ToString(selectedCellsForTestRecorder.Item(i));
                         writer.WriteStartElement("selectedCell");
-                        writer.WriteAttributeString("rownumAndColName", cellRowIndex);
+                        writer.WriteAttributeString("rownumAndColName", selectedCell);
                         writer.WriteEndElement();
                     }
                 }
@@ -1292,9 +1287,9 @@ namespace SapGuiConnector
                                 {
                                     WriteComponent(child, true, "component", true);
                                 }
-                                object xfixobjreleased = child;
-                                memUtil.ReleaseChild(ref xfixobjreleased);
-                                child = (SAPFEWSELib.GuiComponent)xfixobjreleased;
+                                object releasedChild = child;
+                                memUtil.ReleaseChild(ref releasedChild);
+                                child = (SAPFEWSELib.GuiComponent)releasedChild;
                             }
                         }
                         else
@@ -1303,9 +1298,9 @@ namespace SapGuiConnector
                             if (child != null)
                             {
                                 WriteComponent(child, true, "component", true);
-                                object xfixobjreleased1 = child;
-                                memUtil.ReleaseChild(ref xfixobjreleased1);
-                                child = (SAPFEWSELib.GuiComponent)xfixobjreleased1;
+                                object releasedChild = child;
+                                memUtil.ReleaseChild(ref releasedChild);
+                                child = (SAPFEWSELib.GuiComponent)releasedChild;
                             }
                         }
                     }

@@ -1616,15 +1616,15 @@ namespace SapGuiConnector
 
                         // Normalizes numbers through long, so leading zeros and a leading plus
                         // sign do not block a match.
-                        long delcare;
-                        if (long.TryParse(actualVal, out delcare))
+                        long parsedNumber;
+                        if (long.TryParse(actualVal, out parsedNumber))
                         {
-                            actualVal = Conversions.ToString(delcare);
+                            actualVal = Conversions.ToString(parsedNumber);
                         }
 
-                        if (long.TryParse(expectedVal, out delcare))
+                        if (long.TryParse(expectedVal, out parsedNumber))
                         {
-                            expectedVal = Conversions.ToString(delcare);
+                            expectedVal = Conversions.ToString(parsedNumber);
                         }
 
                         if (gridView.GetCellType(checked((int) rowIndex), colName)
@@ -4660,9 +4660,9 @@ namespace SapGuiConnector
         /// <summary>
         /// Uses the session field directly, so it throws when no session is chosen.
         /// </summary>
-        private GuiComponent FindComponentByNameAndType(string okcode, string componentType)
+        private GuiComponent FindComponentByNameAndType(string technicalName, string componentType)
         {
-            return session.ActiveWindow.FindByName(okcode, componentType);
+            return session.ActiveWindow.FindByName(technicalName, componentType);
         }
 
         /// <summary>

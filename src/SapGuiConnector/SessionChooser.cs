@@ -229,9 +229,9 @@ namespace SapGuiConnector
             logger.Info("Current sessions for connection " + connection.Id + " are:");
             for (int idx = 0; idx <= connection.Sessions.Count - 1; idx++)
             {
-                GuiSession tmpSession = null;
-                tmpSession = (GuiSession)connection.Sessions.Item(idx);
-                logger.Info(idx + ". session id: " + tmpSession.Id + ". session number=" + tmpSession.Info.SessionNumber);
+                GuiSession session = null;
+                session = (GuiSession)connection.Sessions.Item(idx);
+                logger.Info(idx + ". session id: " + session.Id + ". session number=" + session.Info.SessionNumber);
             }
         }
 

@@ -531,8 +531,7 @@ namespace EvleVio.BaseForms
             {
                 // The index must be 0, 1 or 2, matching the normal, over and pressed order of the
                 // arrays.
-                Bitmap bitmap = bitmaps[index];
-                btn.BackgroundImage = bitmap;
+                btn.BackgroundImage = bitmaps[index];
             }
         }
 

@@ -16,7 +16,7 @@ namespace EvleVio.Localization
 	    public const string STR_Spanish = "Spanish";
 	    public const string STR_SPA = "es-ES";
 	    public const string STR_Russian = "Russian";
-	    public const string STR_RuMO = "ru-RU";
+	    public const string STR_RuRU = "ru-RU";
 	    public const string STR_French = "French";
 	    public const string STR_FrFR = "fr-FR";
 	    public const string STR_German = "German";
@@ -40,7 +40,7 @@ namespace EvleVio.Localization
 	                { STR_Japanese, new SupportedLanguge(STR_JaJP, Resources.flag_icon_Japan) },
 	                { STR_French, new SupportedLanguge(STR_FrFR, Resources.flag_icon_France) },
 	                { STR_Spanish, new SupportedLanguge(STR_SPA, Resources.flag_icon_Spain) },
-	                { STR_Russian, new SupportedLanguge(STR_RuMO, Resources.flag_icon_Russia) },
+	                { STR_Russian, new SupportedLanguge(STR_RuRU, Resources.flag_icon_Russia) },
 	                { STR_Portuguese, new SupportedLanguge(STR_PtBR, Resources.flag_icon_Brazil) },
 	            };
 		 }

@@ -195,10 +195,10 @@ namespace WebRecorder.Rules
         }
         private string ExecuteRegExMethod(HtmlAgilityPack.HtmlNode node, string xPathParamDataXPath, string paramArgument)
         {
-            var tmpData = GetValueSafelyTrimmedWithTitleFallback(((HtmlNodeNavigator)node.CreateNavigator()).SelectSingleNode(xPathParamDataXPath));
-            if (tmpData != null && tmpData.Trim().Length > 0)
+            var paramDataText = GetValueSafelyTrimmedWithTitleFallback(((HtmlNodeNavigator)node.CreateNavigator()).SelectSingleNode(xPathParamDataXPath));
+            if (paramDataText != null && paramDataText.Trim().Length > 0)
             {
-                Match match = Regex.Match(tmpData, paramArgument, RegexOptions.IgnoreCase);
+                Match match = Regex.Match(paramDataText, paramArgument, RegexOptions.IgnoreCase);
                 if (match.Success)
                 {
                     // When the pattern has a capture group, the first group is returned. Otherwise
@@ -231,9 +231,9 @@ namespace WebRecorder.Rules
         {
             StringBuilder htmlNodesTextResult = new StringBuilder();
             // This throws when no data XPath is configured, because the iterator is then null.
-            foreach (XPathNavigator kvp in xPathParamData)
+            foreach (XPathNavigator dataNode in xPathParamData)
             {
-                string htmlNodesData = SafeTrim(HttpUtility.HtmlDecode(kvp.Value.Replace("\r", "").Replace("\n", "").Trim()));
+                string htmlNodesData = SafeTrim(HttpUtility.HtmlDecode(dataNode.Value.Replace("\r", "").Replace("\n", "").Trim()));
                 htmlNodesTextResult.AppendLine(htmlNodesData);
             }
             return htmlNodesTextResult.ToString();

@@ -55,13 +55,13 @@ namespace WebRecorder.Utils
 			}
 			// The first grouping in file order whose XPath selects a node with non-empty text
 			// wins; later groupings are never tried.
-			foreach (FieldsGrouping pair in lRulesFile.FieldsGrouping)
+			foreach (FieldsGrouping fieldsGrouping in lRulesFile.FieldsGrouping)
 			{
 				// SelectNodes returns null, not an empty collection, when nothing matches.
-				HtmlNodeCollection htmlNodes = html.DocumentNode.SelectNodes(pair.XpathMatchExpression);
+				HtmlNodeCollection htmlNodes = html.DocumentNode.SelectNodes(fieldsGrouping.XpathMatchExpression);
 				if (IsNodesHaveValue(htmlNodes))
 				{
-					return new Pair<FieldsGrouping, HtmlNodeCollection>(pair, htmlNodes);
+					return new Pair<FieldsGrouping, HtmlNodeCollection>(fieldsGrouping, htmlNodes);
 				}
 			}
 			return null;

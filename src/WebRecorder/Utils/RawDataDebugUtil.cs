@@ -55,9 +55,9 @@ namespace WebRecorder.Utils
         /// the rule to its source.
         /// </summary>
         public static void SaveJsonRuleToTempFile(global::WebRecorder.Common.Context.RuleObject rule, string folderPath, string ruleFileName) {
-            string htmlFileName = string.Format(JSON_RULE_FILE_PREFIX, Guid.NewGuid());
+            string jsonFileName = string.Format(JSON_RULE_FILE_PREFIX, Guid.NewGuid());
 
-            using (StreamWriter writer = new StreamWriter(Path.Combine(folderPath, htmlFileName))) {
+            using (StreamWriter writer = new StreamWriter(Path.Combine(folderPath, jsonFileName))) {
                 writer.Write(Newtonsoft.Json.JsonConvert.SerializeObject(rule));
                 writer.WriteLine("");
                 writer.WriteLine(ruleFileName);

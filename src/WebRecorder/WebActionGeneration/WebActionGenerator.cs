@@ -35,7 +35,7 @@ namespace WebRecorder.WebActionGeneration
         /// <summary>
         /// The string form of IntPtr.Zero means no window handle is known yet.
         /// </summary>
-        private string lastIeHwnd = IntPtr.Zero.ToString();
+        private string lastBrowserHwnd = IntPtr.Zero.ToString();
         private readonly Logger logger = LogManager.GetCurrentClassLogger();
 
         private RuleDiscoveryHandler ruleDiscoveryHandler;
@@ -104,19 +104,16 @@ namespace WebRecorder.WebActionGeneration
                 // when neither applies.
                 if (webEvent.RawEvent.IsWebFallback)
                 {
-                    var createWebFallbackAction = CreateWebFallbackAction(webEvent, webEvent.DummyReason);
-                    webActions.Add(createWebFallbackAction);
+                    webActions.Add(CreateWebFallbackAction(webEvent, webEvent.DummyReason));
 
                 }
                 else if (webEvent.DummyReason != default(DummyReason))
                 {
-                    var createDummyAction = CreateDummyAction(webEvent, webEvent.DummyReason);
-                    webActions.Add(createDummyAction);
+                    webActions.Add(CreateDummyAction(webEvent, webEvent.DummyReason));
                 }
                 else
                 {
-                    var generate = this.Generate(webEvent);
-                    webActions.AddRange(generate);
+                    webActions.AddRange(this.Generate(webEvent));
                 }
 
                 foreach (var webAction in webActions)
@@ -273,7 +270,7 @@ namespace WebRecorder.WebActionGeneration
 
         private void removeSystemMessageIfAllOtherIgnored(List<WebAction> actionsCreated)
         {
-            List<WebAction> onlySystemMessagesList = new List<WebAction>();
+            List<WebAction> nonSystemMessageActions = new List<WebAction>();
             var IsOnlySystemMessage = true;
             foreach (var webAction in actionsCreated)
             {
@@ -295,12 +292,12 @@ namespace WebRecorder.WebActionGeneration
             {
                 if (!webAction.IsSystemMessageAction)
                 {
-                    onlySystemMessagesList.Add(webAction);
+                    nonSystemMessageActions.Add(webAction);
                 }
             }
 
             actionsCreated.Clear();
-            actionsCreated.AddRange(onlySystemMessagesList);
+            actionsCreated.AddRange(nonSystemMessageActions);
         }
 
         private WebEvent GeneratedNavigationEvent(WebEvent webEvent)
@@ -1282,14 +1279,14 @@ namespace WebRecorder.WebActionGeneration
             }
 
             // If a previous hwnd is known and it differs from the current one, the application changed.
-            if (!lastIeHwnd.Equals(IntPtr.Zero.ToString()))
+            if (!lastBrowserHwnd.Equals(IntPtr.Zero.ToString()))
             {
-                if (!lastIeHwnd.Equals(currentHwnd))
+                if (!lastBrowserHwnd.Equals(currentHwnd))
                 {
                     webAction.IsApplicationChanged = true;
                 }
             }
-            lastIeHwnd = currentHwnd;
+            lastBrowserHwnd = currentHwnd;
         }
 
         private WebAction HandleActionWithoutRule(WebEvent webEvent)

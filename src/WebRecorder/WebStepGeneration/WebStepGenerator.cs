@@ -234,9 +234,9 @@ namespace WebRecorder.WebStepGeneration
         /// GenerateStepWithFinalSetOfActions. It therefore does not advance currentStepNumber or
         /// become prevStep.
         /// </summary>
-        private WebStep CreateDummyStep(WebAction webAction, StepClosingReason sor)
+        private WebStep CreateDummyStep(WebAction webAction, StepClosingReason stepClosingReason)
         {
-            return new WebStep(sor)
+            return new WebStep(stepClosingReason)
             {
                 IsDummy = true,
                 WebActions = { webAction }
@@ -550,14 +550,14 @@ namespace WebRecorder.WebStepGeneration
         /// </summary>
         StepClosingReason SystemMessageActionClosingReason(WebAction currentAction, List<WebAction> prevActions)
         {
-            var missingPreviousStepUsingElementById = MissingPreviousElement(currentAction, prevActions);
+            var missingPreviousElementReason = MissingPreviousElement(currentAction, prevActions);
 
-            if (missingPreviousStepUsingElementById == StepClosingReason.MissingSrcElementById)
+            if (missingPreviousElementReason == StepClosingReason.MissingSrcElementById)
             {
                 return StepClosingReason.ShmooAndActionStartsNewStep;
             }
 
-            if (missingPreviousStepUsingElementById == StepClosingReason.MissingSrcElement)
+            if (missingPreviousElementReason == StepClosingReason.MissingSrcElement)
             {
                 return StepClosingReason.SourceWindowDetailsMouseMove;
             }

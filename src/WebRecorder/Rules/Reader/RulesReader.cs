@@ -70,12 +70,12 @@ namespace WebRecorder.Rules.Reader
             var rulesContainer = new RulesContainer();
 
             // Each file's ApplicationMatchCriteria must be non-null here, or this loop throws.
-            foreach (var rule in WebRecorderContext.CurrentContext.RuleFiles.Values)
+            foreach (var rulesFile in WebRecorderContext.CurrentContext.RuleFiles.Values)
             {
-                List<RuleObject> rulesObject = rule.Rules;
+                List<RuleObject> rules = rulesFile.Rules;
                 // The key is the rules file name from the match criteria, not the dictionary key
                 // of the context.
-                var keyValuePair = new KeyValuePair<string, List<RuleObject>>(rule.ApplicationMatchCriteria.RulesFileName, rulesObject);
+                var keyValuePair = new KeyValuePair<string, List<RuleObject>>(rulesFile.ApplicationMatchCriteria.RulesFileName, rules);
                 rulesContainer.AllRules.Add(keyValuePair);
             }
 
