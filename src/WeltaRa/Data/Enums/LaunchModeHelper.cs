@@ -82,7 +82,9 @@ namespace WeltaRa.Data.Enums
         public static bool IsOracleRecorder(this LaunchMode launchMode)
         {
             return launchMode.Equals(LaunchMode.ORACLE_RECORDER) || 
+                   launchMode.Equals(LaunchMode.ORACLE_RECORDER_FROM_REQUIREMENT) || 
                    launchMode.Equals(LaunchMode.ORACLE_APPENDER) || 
+                   launchMode.Equals(LaunchMode.ORACLE_RECORDER_FROM_TEMPLATE) || 
                    launchMode.Equals(LaunchMode.ORACLE_RECORDER_INSTANT_TEST) || 
                    launchMode.Equals(LaunchMode.ORACLE_RECORDER_INSTANT_TEST_SEAMLESS);
         }

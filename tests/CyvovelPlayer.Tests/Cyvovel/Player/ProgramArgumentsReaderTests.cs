@@ -63,6 +63,10 @@ namespace CyvovelPlayer.Tests
             Assert.True(seamless.AreAllArgumentsValid);
             Assert.True(seamless.IsSeamless && seamless.LaunchMode.IsSapProject());
             Assert.Equal(4321, seamless.ExternalApplicationRunId);
+
+            // Recording an Oracle test from a requirement is an Oracle recording, which is web.
+            var oracle = Read("CyvovelPlayer.exe", "u5", "https://site.example/", "ORACLE_RECORDER_FROM_REQUIREMENT", "CYVOVEL");
+            Assert.True(oracle.LaunchMode.IsOracleRecorder() && oracle.LaunchMode.IsWeb());
         }
 
         /// <summary>
