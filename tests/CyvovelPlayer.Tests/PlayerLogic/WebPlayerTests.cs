@@ -122,6 +122,23 @@ namespace CyvovelPlayer.Tests
             Assert.Equal("Order 4711 saved", result.ActualValue);
         }
 
+        /// <summary>
+        /// An IE instruction with no IE driver at hand: the integrator is not counted as started,
+        /// so the player's stop does not reach its missing driver.
+        /// </summary>
+        [Fact]
+        public void IntegratorWhoseDriverIsMissingIsNotStopped()
+        {
+            var settings = new Settings();
+            WebContext.CurrentContext.IEDriverDirectoryPath = null;
+            var repository = new SeleniumIntegratorsRepository(settings, new ChromeSeleniumIntegrator(settings),
+                new IeSeleniumIntegrator(settings, new ProtectionModeChangerForIeSelenium(settings)), new EdgeSeleniumIntegrator(settings));
+
+            repository.GetIntegrator(new PlayableScriptWebInstruction { BrowserType = "IE 11" });
+
+            Assert.Null(Record.Exception(() => repository.Stop()));
+        }
+
         private PlayableScriptWebInstruction Instruction(string id, string xpath, string tag, string type, string text, string html)
         {
             return new PlayableScriptWebCaptureParameterFromElementInstruction

@@ -96,10 +96,8 @@ namespace PlayerLogic.WebPlayer.Selenium
                 // Runs after the driver has started the browser, so its process and window already
                 // exist.
                 FindWindowByOptionsAttribute();
+                IsStarted = true;
             }
-
-            // Set even when no driver path was found and nothing was started.
-            IsStarted = true;
 
         }
 

@@ -26,8 +26,7 @@ namespace PlayerLogic.WebPlayer.Selenium
 
         public void Start()
         {
-            // With no driver directory the driver is never created, yet IsStarted is still set to
-            // true below, so later calls reach a null WebDriver.
+            // With no driver directory the driver is never created, and IsStarted stays false.
             if (string.IsNullOrEmpty(WebContext.CurrentContext.IEDriverDirectoryPath))
             {
                 Logger.Error("No IE selenium driver was found. Can't run the Web Player on IE");
@@ -52,8 +51,8 @@ namespace PlayerLogic.WebPlayer.Selenium
                 ieDriverService.HideCommandPromptWindow = true;
                 WebDriver = new InternetExplorerDriver(ieDriverService, options);
                 Init();
+                IsStarted = true;
             }
-            IsStarted = true;
         }
 
         public override void Stop()
