@@ -76,7 +76,7 @@ namespace PlayerLogic.WebPlayer.Selenium
                 }
                 else if (!Directory.Exists(driversSubfolder) || !File.Exists(currentDriverPath))
                 {
-                    DownloadAndExtractSeleniumDriver(folderName, driverZipFileName, version, driversFolder);
+                    driversSubfolder = DownloadAndExtractSeleniumDriver(folderName, driverZipFileName, version, driversFolder);
                 }
             }
             catch (WebException ex)
@@ -87,7 +87,7 @@ namespace PlayerLogic.WebPlayer.Selenium
             return driversSubfolder;
         }
 
-        private void DownloadAndExtractSeleniumDriver(string folderName, string driverZipFileName, string version, string driversFolder)
+        private string DownloadAndExtractSeleniumDriver(string folderName, string driverZipFileName, string version, string driversFolder)
         {
             string driverFullPath = FileSystemUtils.CombinePaths(driversFolder, folderName, version);
 
@@ -113,9 +113,10 @@ namespace PlayerLogic.WebPlayer.Selenium
                 float versionFloat;
                 if (Single.TryParse(version, NumberStyles.Float, CultureInfo.InvariantCulture, out versionFloat) && versionFloat >= 73.0f)
                 {
-                    DownloadAndExtractSeleniumDriver(folderName, driverZipFileName, $"{(versionFloat - 1.0f).ToString(CultureInfo.InvariantCulture)}.0", driversFolder);
+                    return DownloadAndExtractSeleniumDriver(folderName, driverZipFileName, $"{(versionFloat - 1.0f).ToString(CultureInfo.InvariantCulture)}.0", driversFolder);
                 }
             }      
+            return driverFullPath;
         }
 
         private int DownloadAndGetRemoteVersion(string folderName, string version, string driversFolder)
