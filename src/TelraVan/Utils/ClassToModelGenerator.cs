@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using TelraVan.WebRecorder;
 
 namespace TelraVan.Utils
@@ -101,6 +102,12 @@ namespace TelraVan.Utils
 
         private string BuildCodeForProperty(string typeName, string propFieldName, string propName)
         {
+            // Only whole type names in the type are rewritten, e.g. Int32? gives int?, while a
+            // property or model named StringValue keeps its name.
+            typeName = Regex.Replace(typeName, @"\bInt32\b", "int");
+            typeName = Regex.Replace(typeName, @"\bString\b", "string");
+            typeName = Regex.Replace(typeName, @"\bBoolean\b", "bool");
+            typeName = Regex.Replace(typeName, @"\bObject\b", "object");
             StringBuilder propertyCode = new StringBuilder();
             propertyCode.AppendLine(String.Format("   private {0} {1};", typeName, propFieldName));
             propertyCode.AppendLine();
@@ -111,17 +118,12 @@ namespace TelraVan.Utils
             propertyCode.AppendLine("   }");
             propertyCode.AppendLine();
 
-            // Text replacement over the whole property code, so a type or property name containing
-            // "Int32" or "String" is also rewritten, e.g. StringValue becomes stringValue.
-            return propertyCode.ToString().Replace("Int32", "int")
-                                          .Replace("String", "string")
-                                          .Replace(" Boolean ", " bool ")
-                                          .Replace(" Object ", " object ");
+            return propertyCode.ToString();
         }
 
         private string GetPropType(Type propertyType)
         {
-            string typeName = propertyType.Name;
+            string typeName = GetSourceTypeName(propertyType);
             if (IsGenericList(propertyType))
             {
                 // Any generic type that implements IList becomes ObservableCollection<T>, e.g.
@@ -145,6 +147,23 @@ namespace TelraVan.Utils
             return typeName;
         }
 
+        /// <summary>
+        /// The type as C# source writes it: Nullable`1 of Int32 gives Int32?, Dictionary`2 of
+        /// String and Int32 gives Dictionary&lt;String, Int32&gt;.
+        /// </summary>
+        private string GetSourceTypeName(Type type)
+        {
+            if (Nullable.GetUnderlyingType(type) != null)
+            {
+                return GetSourceTypeName(Nullable.GetUnderlyingType(type)) + "?";
+            }
+            if (!type.IsGenericType)
+            {
+                return type.Name;
+            }
+            return type.Name.Substring(0, type.Name.IndexOf('`')) + "<" + String.Join(", ", type.GetGenericArguments().Select(GetSourceTypeName)) + ">";
+        }
+
         private string GetPrivateFieldName(string propertyName)
         {
             // Underscore plus lowercased first letter, e.g. Name gives _name; throws on an empty
@@ -154,9 +173,9 @@ namespace TelraVan.Utils
 
         private bool IsComplexType(Type type)
         {
-            // Any reference type other than String and Object counts as complex, so arrays and
-            // interfaces are also treated as models.
-            return !type.IsValueType && type.Name != "String" && type.Name != "Object";
+            // Any reference type other than String, Object, an array or a generic type that is not
+            // a list counts as complex, so interfaces are also treated as models.
+            return !type.IsValueType && type.Name != "String" && type.Name != "Object" && !type.IsArray && (!type.IsGenericType || IsGenericList(type));
         }
 
         private bool IsGenericList(Type propertyType)

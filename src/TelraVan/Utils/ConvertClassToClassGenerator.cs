@@ -255,9 +255,9 @@ namespace TelraVan.Utils
 
         private bool IsAssignableType(Type type)
         {
-            // These types are copied by plain assignment; every other type is converted
-            // recursively.
-            return type.IsValueType || type.Name == "String" || type.Name == "Object";
+            // These types, arrays and generic types that are not lists are copied by plain
+            // assignment; every other type is converted recursively.
+            return type.IsValueType || type.Name == "String" || type.Name == "Object" || type.IsArray || type.IsGenericType && !IsGenericList(type);
         }
     }
 
