@@ -365,10 +365,9 @@ namespace PlayerLogic
                 {
                     return PlayLocation.Empty;
                 }
-                // Resumes after the paused instruction, not on it. If the paused one was last,
-                // GetPlayLocation gets null and the catch returns Empty. The next instruction is
-                // not checked for being executable.
-                return GetPlayLocation(instruction.NextInstruction);
+                // Resumes on the first executable instruction after the paused one, not on it. If
+                // none follows, GetPlayLocation gets null and the catch returns Empty.
+                return GetPlayLocation(GetFirstExecutableInstructionForward(instruction.NextInstruction));
             }
             catch (Exception)
             {

@@ -110,6 +110,18 @@ namespace CyvovelPlayer.Tests
             Assert.Equal(new PlayLocation(1, 2, 1), navigator.GetNextExecutableStepPlayLocation(new PlayLocation(1, 1, 4)));
             Assert.Equal(new PlayLocation(1, 1, 1), navigator.GetPreviousExecutableStepPlayLocation(new PlayLocation(1, 2, 2)));
             Assert.Equal(new PlayLocation(1, 3, 1), navigator.GetFirstExecutablePlayLocation(1, 3));
+            // A resume after the paused instruction skips the disabled one that follows it.
+            accessor.GetInstruction(new PlayLocation(1, 3, 3)).Uid = "paused";
+            ResumePlayData resumeData = PlayerAppContext.GetInstance().ResumeData;
+            PlayerAppContext.GetInstance().ResumeData = new ResumePlayData { PrevPausedInstructionUid = "paused" };
+            try
+            {
+                Assert.Equal(new PlayLocation(1, 3, 5), navigator.GetStartingLocationInResumeMode());
+            }
+            finally
+            {
+                PlayerAppContext.GetInstance().ResumeData = resumeData;
+            }
 
             Assert.True(navigator.IsPlayLocationPassedItsStoppingPoint(PlayMode.STEP, new PlayLocation(1, 1, 7), new PlayLocation(1, 2, 1)));
             Assert.False(navigator.IsPlayLocationPassedItsStoppingPoint(PlayMode.SECTION, new PlayLocation(1, 1, 7), new PlayLocation(1, 2, 1)));
