@@ -99,11 +99,10 @@ namespace WebRecorderUtils
         {
             lock (lockObj)
             {                
-                // Every call replaces the collection. If the old thread is still alive, it keeps
-                // reading the old queue and no thread reads the new one.
-                Queue = new BlockingCollection<T>();
+                // A call while the thread is still alive keeps the queue that thread reads.
                 if (this.ConsumerThread == null || !this.ConsumerThread.IsAlive)
                 {
+                    Queue = new BlockingCollection<T>();
                     this.ConsumerThread = new Thread(new ParameterizedThreadStart((x) =>
                     {
                         this.Consume();

@@ -436,7 +436,7 @@ namespace WebRecorder.WebActionGeneration
             }
             else
             {
-                TryGenerateWebActionUsingRule(webEvent, webActions);
+                currentNode = TryGenerateWebActionUsingRule(webEvent, webActions);
             }
 
             // Builders may return null (for example, a key-up without a rule on a non-key event,
@@ -489,7 +489,10 @@ namespace WebRecorder.WebActionGeneration
             }
         }
 
-        private void TryGenerateWebActionUsingRule(WebEvent webEvent, List<WebAction> actionsCreated)
+        /// <summary>
+        /// Returns the node the rule matched, or null when no rule matched.
+        /// </summary>
+        private HtmlNode TryGenerateWebActionUsingRule(WebEvent webEvent, List<WebAction> actionsCreated)
         {
             WebAction fieldGroupingWebAction = null;
             string rulesFileName = webEvent.AppDetails.RulesFileName;
@@ -508,7 +511,7 @@ namespace WebRecorder.WebActionGeneration
             if (resultPair != null && resultPair.Rule.IsExecutable == "false")
             {
                 logger.Info("Non exectable rule was matched, skipping action generation. Rule ID=" + resultPair.Rule.RuleId);
-                return;
+                return resultPair.Node;
             }
 
             // When the previous action was ignored, no group header is produced for this event.
@@ -539,6 +542,7 @@ namespace WebRecorder.WebActionGeneration
             }
 
             UpdateMessageId(fieldGroupingWebAction, webActionsList);
+            return resultPair?.Node;
         }
 
         private static void UpdateSilverlightAction(WebEvent webEvent, WebAction currentWebAction)

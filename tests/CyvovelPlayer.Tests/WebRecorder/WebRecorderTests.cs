@@ -83,6 +83,37 @@ namespace CyvovelPlayer.Tests
         }
 
         /// <summary>
+        /// A click on a link loads the next page by itself: the page load on the other host is not
+        /// a "Go to" step of its own. A resume while recording keeps the queues read, so the stop
+        /// still returns.
+        /// </summary>
+        [Fact]
+        public void PageLoadAfterALinkClickIsNoGoToStep()
+        {
+            var recorder = new WebRecorder.WebRecorder(new PlatformConnector.Chrome.ChromeEventHandlerHelper());
+            var steps = new List<WebStep>();
+            recorder.Start();
+            recorder.Resume();
+            recorder.StepQueue.ProcessEntityEvent += step => { lock (steps) steps.Add(step); };
+            WebRawEvent link = Click("1");
+            link.HtmlDom = "<html><head><title>Login</title></head><body><a id=\"help\" href=\"/help\" cyvovel-event=\"mouse:lbuttondown\">Help</a></body></html>";
+            link.HtmlDomElement = "<a id=\"help\">Help</a>";
+            link.DomElementTagName = "A";
+            link.DomElementId = "help";
+            WebRawEvent typing = KeyUp("bob", "2");
+            typing.Url = "http://localhost/help";
+
+            recorder.PassEventOrActionToQueue(link);
+            recorder.PassEventOrActionToQueue(typing);
+            Assert.True(System.Threading.Tasks.Task.Run(() => recorder.Stop(true, true)).Wait(TimeSpan.FromSeconds(30)));
+
+            var builder = new MessageParametersBuilder();
+            var displayed = steps.SelectMany(step => step.WebActions.Select(action => builder.FormatEvidenceMessage(action.Evidence, action.MessageParameters))).ToList();
+            Assert.Contains("Click on Help", displayed);
+            Assert.DoesNotContain("Go to: \"http://localhost/help\"", displayed);
+        }
+
+        /// <summary>
         /// A key on the text input matches the rule of the application's rules file; a click on a
         /// span, for which no file has a rule, falls back to the default left click rule.
         /// </summary>
