@@ -175,8 +175,7 @@ namespace WeltaRa.PlayerData
         {
             logger.Info("start parsing test xml...");
             // Any exception, including one rethrown by parseStep or a missing scenario element
-            // (NullReferenceException), is logged and swallowed. The test keeps the steps added
-            // before the failure, and icons are not read.
+            // (NullReferenceException), is logged and thrown on, so no partial test is returned.
             try
             {
                 XmlElement scenarioNode = (XmlElement)doc.GetElementsByTagName("scenario").Item(0);
@@ -197,6 +196,7 @@ namespace WeltaRa.PlayerData
             catch (Exception e)
             {
                 logger.FatalException("error while parsing test xml. cannot load test player", e);
+                throw;
             }
         }
 

@@ -79,6 +79,10 @@ namespace CyvovelPlayer.Tests
             Assert.Equal(new[] { "2", "MATNR" }, gridOperation.Commands[0].Parameters);
             // An unknown recording type after the screens flags the step, it does not stop the parse.
             Assert.True(second.IsBadFormat);
+
+            // A test XML without its scenario cannot be played: the parse fails instead of giving a test with no steps.
+            response.playbackXml = "<test><step><activity>Create order</activity></step></test>";
+            Assert.ThrowsAny<System.Exception>(() => TestXmlParser.parseTestXml(response));
         }
     }
 }
