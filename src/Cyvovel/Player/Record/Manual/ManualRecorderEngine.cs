@@ -63,10 +63,9 @@ namespace Cyvovel.Player.Record.Manual
 
         public void StopRecording(bool keepRecord)
         {
+            isRecordingStarted = false;
             if (keepRecord)
             {
-                isRecordingStarted = false;
-
                 if (IsActionsRecorded())
                 {
                     try

@@ -46,5 +46,17 @@ namespace CyvovelPlayer.Tests
                 Assert.Equal(2, manualRecording.Split(new[] { "ADD_DEFECT" }, System.StringSplitOptions.None).Length - 1);
             }
         }
+
+        [Fact]
+        public void ManualRecordingStoppedWithoutKeepingItTakesNoMoreSteps()
+        {
+            var manual = new Cyvovel.Player.Record.Manual.ManualRecorderEngine();
+            manual.StartRecording();
+            manual.StopRecording(false);
+
+            manual.AddManualStep("Open the order", "The order opens", "order.png", "SAP", "VA02", 0, "");
+
+            Assert.False(manual.IsActionsRecorded());
+        }
     }
 }
